@@ -1,0 +1,122 @@
+using System.Data;
+using AutoScale.Model;
+using AutoScale.DAL.Forms;
+
+
+namespace AutoScale.BLL.Forms
+{
+    /// <summary>
+    /// Report queries for the batch screens. Each call goes straight to a single data-layer
+    /// instance that is kept for the life of this object.
+    /// </summary>
+    public class B_BatchReport
+    {
+        /// <summary>
+        /// This one instance is shared by every method here, so a single B_BatchReport should not
+        /// be used from several threads at once.
+        /// </summary>
+        D_BatchReport db = new D_BatchReport();
+
+        public DataTable GetFormula()
+        {
+            try
+            {
+                DataTable dt = db.GetFormula();
+                return dt;
+            }
+            catch
+            {
+                // A bare throw rethrows and keeps the data layer's original stack trace.
+                throw;
+            }
+        }
+
+        public DataTable GetWorkOrder(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetWorkOrder(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        public DataTable GetCompletedBatch(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetCompletedBatch(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        public DataTable GetWeighingRecord(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetWeighingRecord(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        public DataTable GetAlarmMsg(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetAlarmMsg(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        public DataTable GetTraceData(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetTraceData(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        public DataTable GetWorkOrderFormula(ReportsModel rm)
+        {
+            try
+            {
+                DataTable dt = db.GetWorkOrderFormula(rm);
+                return dt;
+            }
+            catch
+            {
+                throw;
+            }
+        }
+        /// <summary>
+        /// The data layer writes the DataTable to the given path. Its true or false result is
+        /// passed back unchanged, and any exception is rethrown.
+        /// </summary>
+        public bool Export(string pSaveToFilePath, DataTable pSourceDt)
+        {
+            try
+            {
+                return db.Export(pSaveToFilePath, pSourceDt);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+    }
+}

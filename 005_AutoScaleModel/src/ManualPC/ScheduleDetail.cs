@@ -1,0 +1,117 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace AutoScale.Model.ManualPC;
+
+/// <summary>
+/// One row of the batch schedule. Batch is a string here, unlike the int batch counts on
+/// FormulaDetail and WorkOrderModel.
+/// </summary>
+public class ScheduleDetail : INotifyPropertyChanged
+{
+	private PropertyChangedEventHandler propertyChanged;
+
+	private string _WorkOrderNo;
+
+	private string _FormulaNo;
+
+	private string _FormulaName;
+
+	private string _Batch;
+
+	private int _MaterialMeteringState;
+
+	public string WorkOrderNo
+	{
+		get
+		{
+			return null;
+		}
+		set
+		{
+		}
+	}
+
+	public string FormulaNo
+	{
+		get
+		{
+			return null;
+		}
+		set
+		{
+		}
+	}
+
+	public string FormulaName
+	{
+		get
+		{
+			return null;
+		}
+		set
+		{
+		}
+	}
+
+	public string Batch
+	{
+		get
+		{
+			return null;
+		}
+		set
+		{
+		}
+	}
+
+	public int MaterialMeteringState
+	{
+		get
+		{
+			return 0;
+		}
+		set
+		{
+		}
+	}
+
+	public event PropertyChangedEventHandler PropertyChanged
+	{
+		add
+		{
+			// Lock-free add: Combine builds a new delegate from the snapshot, and CompareExchange
+			// publishes it only if no other thread replaced the field meanwhile. Otherwise the
+			// loop retries with the newer list.
+			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler2;
+			do
+			{
+				propertyChangedEventHandler2 = propertyChangedEventHandler;
+				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+			}
+			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+		}
+		remove
+		{
+			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler2;
+			do
+			{
+				propertyChangedEventHandler2 = propertyChangedEventHandler;
+				// Removing a handler that is not registered returns the list unchanged, so the
+				// exchange succeeds and nothing is removed.
+				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+			}
+			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+		}
+	}
+
+	private void OnPropertyChanged(string propertyName)
+	{
+	}
+}

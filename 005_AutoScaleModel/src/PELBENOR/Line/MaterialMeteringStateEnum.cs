@@ -1,0 +1,21 @@
+namespace AutoScale.Model.PELBENOR.Line
+{
+    /// <summary>
+    /// 电子称计量状态
+    /// </summary>
+    public enum MaterialMeteringStateEnum
+    {
+        /// <summary>
+        /// 下载
+        /// </summary>
+        DownLoad = 0,
+        /// <summary>
+        /// 计量中
+        /// </summary>
+        Metering = 1,
+        /// <summary>
+        /// 计量完成
+        /// </summary>
+        MeterComplete = 2
+    }
+}

@@ -1,0 +1,13 @@
+namespace AutoScale.Model.WebAPI.BELLATIA
+{
+    /// <summary>
+    /// Formula request carrying only its key.
+    /// </summary>
+    public class FormulaModel2
+    {
+        public string option { get; set; }
+        public string plant { get; set; }
+        public int? machineId { get; set; }
+        public string formulaCode { get; set; }
+    }
+}

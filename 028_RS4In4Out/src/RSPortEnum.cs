@@ -1,0 +1,37 @@
+namespace RS4In4Out
+{
+    /// <summary>
+    /// Keys of the RSPort state dictionary. Error starts true and gates notifications for
+    /// unrecognised frames.
+    /// </summary>
+    public enum StateID
+    {
+        /// <summary>
+        /// 典型数据错误
+        /// </summary>
+        Error,
+        Input1,
+        Input2,
+        Input3,
+        Input4,
+        Output1,
+        Output2,
+        Output3,
+        Output4
+    }
+
+    public enum OutputNo
+    {
+        All,
+        One,
+        Two,
+        Three,
+        Four
+    }
+
+    public enum WriteState
+    {
+        OFF,
+        ON
+    }
+}
