@@ -42,4 +42,14 @@ namespace DeviceService.Handshake
         void ReceiveOFF();
         void Refresh(); 
     }
+
+    /// <summary>
+    /// 监视一个握手点位: each change of DeviceValue is raised as "1" or "0"
+    /// </summary>
+    public interface IMonitorDevice : IDisposable
+    {
+        event NetWork.ReceiveEvent.DeviceActionEventArgs DeviceActionComplete;
+        string MonitorName { get; set; }
+        bool DeviceValue { get; set; }
+    }
 }

@@ -55,6 +55,11 @@ namespace DeviceService.NetWork
             object requestHandle);
 
         /// <summary>
+        /// Event handler (delegates) for the DataChanged event of a sub-server group
+        /// </summary>
+        public delegate void DataChangedEventHandler(DeviceService.Device.Item[] ItemValues, object requestHandle);
+
+        /// <summary>
         /// Event handler (delegates) for the DataChange event
         /// </summary>
         /// <param name="subscriptionHandle"></param>
@@ -69,10 +74,8 @@ namespace DeviceService.NetWork
         /// Event handler (PLC Reply)
         /// </summary>
         /// <param name="sender"></param>
-        /// <param name="ItemValues"></param>
-        /// <param name="TransactionID"></param>
-        /// <param name="Errors"></param>
-        public delegate void PLCRespondHandler(object sender, List<Item> ItemValues, int TransactionID, int Errors);
+        /// <param name="pointValue">address to value read, or for a write the start address to its status code</param>
+        public delegate void PLCRespondHandler(object sender, Dictionary<string, string> pointValue);
 
         /// <summary>
         /// Event handler (delegate) For recive Loop back message
@@ -101,5 +104,10 @@ namespace DeviceService.NetWork
         /// </summary>
         /// <param name="ActionEventArgs"></param>
         public delegate void DountdownEventArgs(     object[] ActionEventArgs);
+
+        /// <summary>
+        /// Event handler (delegate) for a line of text received on a serial port
+        /// </summary>
+        public delegate void StringDataReceivedHandler(object sender, string data);
     }
 }
