@@ -16,8 +16,8 @@ namespace AutoScale.APIService
         private object lockHelper = new object();
 
         /// <summary>
-        /// The base directory ends with a separator, so the sub-folder names below are appended
-        /// directly.
+        /// Log() gives the base directory a trailing separator (mono-service leaves it off), so the
+        /// sub-folder names below are appended directly.
         /// </summary>
         private string LogPath = AppDomain.CurrentDomain.BaseDirectory;
 
@@ -52,7 +52,7 @@ namespace AutoScale.APIService
             return log;
         }
 
-        public Log() : this(AppDomain.CurrentDomain.BaseDirectory)
+        public Log() : this(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar)
         {
         }
 

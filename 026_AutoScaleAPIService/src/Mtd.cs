@@ -29,7 +29,7 @@ namespace AutoScale.APIService
                 System.Xml.XmlDataDocument doc = new System.Xml.XmlDataDocument();
 
                 set.IgnoreComments = true;//忽略文档里面的注释
-                XmlReader reader = System.Xml.XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "AutoScale.exe.config", set);
+                XmlReader reader = System.Xml.XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config"), set);
                 doc.Load(reader);
                 XmlNode xn = doc.SelectSingleNode("configuration");
                 XmlNode xns = xn.SelectSingleNode("appSettings");

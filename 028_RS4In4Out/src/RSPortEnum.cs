@@ -17,7 +17,7 @@ namespace RS4In4Out
         Output1,
         Output2,
         Output3,
-        Output4
+        Output4, I5 = Input1, I6 = Input2, I7 = Input3, I8 = Input4
     }
 
     public enum OutputNo
@@ -26,12 +26,12 @@ namespace RS4In4Out
         One,
         Two,
         Three,
-        Four
+        Four, O1 = One, O2 = Two, O3 = Three, O4 = Four
     }
 
     public enum WriteState
     {
         OFF,
-        ON
+        ON, Off = OFF, On = ON
     }
 }

@@ -1,10 +1,4 @@
 using Xunit;
 
-namespace AutoScale.Tests
-{
-    public class SmokeTest
-    {
-        [Fact]
-        public void Runs() { Assert.True(true); }
-    }
-}
+// Tests open loopback peers, pseudo-terminals and files beside the test assembly: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

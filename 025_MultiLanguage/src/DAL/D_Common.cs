@@ -98,9 +98,8 @@ namespace MultiLanguage.DAL
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(pFilePath);
-            // Only direct children of the last top-level node are read; deeper elements are not
-            // visited.
-            System.Xml.XmlNodeList root = xmlDoc.LastChild.ChildNodes;
+            // Each WordCode sits under the Form element that holds its FormName.
+            System.Xml.XmlNodeList root = xmlDoc.LastChild.SelectNodes("Form/WordCode");
             pDt.Columns.Add("FormName");
             pDt.Columns.Add("CtrlType");
             pDt.Columns.Add("CtrlName");
@@ -110,8 +109,7 @@ namespace MultiLanguage.DAL
             foreach (XmlNode mm in root)
             {
                 DataRow dr = pDt.NewRow();
-                // FormName is always set to "" here, whatever the file holds.
-                dr["FormName"] = "";
+                dr["FormName"] = mm.ParentNode.Attributes["FormName"] != null ? mm.ParentNode.Attributes["FormName"].Value : "";
                 dr["CtrlType"] = mm.Attributes["CtrlType"] != null ? mm.Attributes["CtrlType"].Value : "";
                 dr["CtrlName"] = mm.Attributes["CtrlName"] != null ? mm.Attributes["CtrlName"].Value : "";
                 dr["Language"] = mm.Attributes["Language"] != null ? mm.Attributes["Language"].Value : "";
@@ -135,14 +133,14 @@ namespace MultiLanguage.DAL
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(pFilePath);
-            System.Xml.XmlNodeList root = xmlDoc.LastChild.ChildNodes;
+            System.Xml.XmlNodeList root = xmlDoc.LastChild.SelectNodes("Mapping_CtrlName/WordCode");
             pDt.Columns.Add("CtrlName");
             pDt.Columns.Add("OldText");
             pDt.Columns.Add("NewText");
             foreach (XmlNode mm in root)
             {
                 DataRow dr = pDt.NewRow();
-                dr["CtrlName"] = mm.Attributes["CtrlName"] != null ? mm.Attributes["CtrlName"].Value : "";
+                dr["CtrlName"] = mm.ParentNode.Attributes["CtrlName"] != null ? mm.ParentNode.Attributes["CtrlName"].Value : "";
                 dr["OldText"] = mm.Attributes["OldText"] != null ? mm.Attributes["OldText"].Value : "";
                 dr["NewText"] = mm.Attributes["NewText"] != null ? mm.Attributes["NewText"].Value : "";
                 pDt.Rows.Add(dr);

@@ -125,7 +125,7 @@ namespace MultiLanguage.DAL
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(pFilePath);
             // LastChild is the root only if no comment or processing instruction follows it.
-            XmlNodeList root = xmlDoc.LastChild.ChildNodes;
+            XmlNodeList root = xmlDoc.LastChild.SelectNodes("Form/WordCode");
             pDt.Columns.Add("FormName");
             pDt.Columns.Add("CtrlType");
             pDt.Columns.Add("CtrlName");
@@ -135,8 +135,8 @@ namespace MultiLanguage.DAL
             foreach (XmlNode mm in root)
             {
                 DataRow dr = pDt.NewRow();
-                // FormName is always "" on read; a missing attribute also reads as "".
-                dr["FormName"] = "";
+                // FormName comes from the enclosing Form element; a missing attribute reads as "".
+                dr["FormName"] = mm.ParentNode.Attributes["FormName"] != null ? mm.ParentNode.Attributes["FormName"].Value : "";
                 dr["CtrlType"] = mm.Attributes["CtrlType"] != null ? mm.Attributes["CtrlType"].Value : "";
                 dr["CtrlName"] = mm.Attributes["CtrlName"] != null ? mm.Attributes["CtrlName"].Value : "";
                 dr["Language"] = mm.Attributes["Language"] != null ? mm.Attributes["Language"].Value : "";
@@ -155,16 +155,15 @@ namespace MultiLanguage.DAL
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(pFilePath);
-            // Only the root's immediate children are visited; nested WordCode elements are not
-            // read.
-            XmlNodeList root = xmlDoc.LastChild.ChildNodes;
+            // Each WordCode sits under the Mapping_CtrlName element that holds its CtrlName.
+            XmlNodeList root = xmlDoc.LastChild.SelectNodes("Mapping_CtrlName/WordCode");
             pDt.Columns.Add("CtrlName");
             pDt.Columns.Add("OldText");
             pDt.Columns.Add("NewText");
             foreach (XmlNode mm in root)
             {
                 DataRow dr = pDt.NewRow();
-                dr["CtrlName"] = mm.Attributes["CtrlName"] != null ? mm.Attributes["CtrlName"].Value : "";
+                dr["CtrlName"] = mm.ParentNode.Attributes["CtrlName"] != null ? mm.ParentNode.Attributes["CtrlName"].Value : "";
                 dr["OldText"] = mm.Attributes["OldText"] != null ? mm.Attributes["OldText"].Value : "";
                 dr["NewText"] = mm.Attributes["NewText"] != null ? mm.Attributes["NewText"].Value : "";
                 pDt.Rows.Add(dr);
