@@ -1,4 +1,4 @@
-using MBDeviceService.Common;
+using MBDeviceService.Operation.NetWork;
 using MBDeviceService.Operation;
 using System;
 using System.Collections;
@@ -24,7 +24,7 @@ namespace MBDeviceService
         /// <summary>
         /// TCPIP连接对象
         /// </summary>
-        private NetTCPClient_2 netTCPClient;
+        private NetTCPClient netTCPClient;
 
         /// <summary>
         /// Modbus协议数据对象
@@ -98,7 +98,7 @@ namespace MBDeviceService
                 this.netCallback = new NetCallback();
 
                 //初始化TCPIP连接对象
-                this.netTCPClient = new NetTCPClient_2();
+                this.netTCPClient = new NetTCPClient();
                 // The client is disposed straight after construction, before it is used; each
                 // completion and each timeout disposes it again, so Send has to cope with a
                 // disposed client.
@@ -282,12 +282,11 @@ namespace MBDeviceService
                                     sb.Append(FunctionHelper.GetIns().Convert10To16(Convert.ToInt16(val), 4, true));
                                 }
                                 // The byte count goes in front of the data: 2 bytes per 16-bit
-                                // value, so 3 values give "06". Note that the register quantity
-                                // written just below is also StrValue.Length * 2.
+                                // value, so 3 values give "06".
                                 sb.Insert(0, string.Format("{0:X2}", writecount * 2));
                                 strValue = sb.ToString();
                                 strRequestPDU = int.Parse(strRequestPDU).ToString("X4");
-                                strRequestPDU += (StrValue.Length * 2).ToString("X4");
+                                strRequestPDU += StrValue.Length.ToString("X4");
                                 strRequestPDU += strValue;
                             }
                             else if (StartPoint.Substring(0, 2) == "MD" || StartPoint.Substring(0, 2) == "MR")
@@ -383,9 +382,6 @@ namespace MBDeviceService
                             {
                                 Modbus = new Mtd();
                                 Modbus.TransFlag = ((int)CommandCode.WriteMixed).ToString("X2").PadRight(4, '0');
-                                // The loop index goes into the protocol field, giving each frame a
-                                // different value; for example i = 3 gives "03" padded to "0300".
-                                Modbus.ProtocolFlag = i.ToString("X2").PadRight(4, '0');
                                 Modbus.StationFlag = int.Parse(StationNo).ToString("X2");
                                 Modbus.FunctionCode = ((int)CommandCode.WriteMixed).ToString("X2");
 

@@ -1,4 +1,4 @@
-namespace MBDeviceService.Operation
+namespace MBDeviceService
 {
 
     /// <summary>
@@ -81,5 +81,21 @@ namespace MBDeviceService.Operation
         /// 读取Mettler数据
         /// </summary>
         ReadMettlerData = 0x43,
+
+        /// <summary>
+        /// The names ModbusProtocol_2 and its callers use for the same function codes
+        /// </summary>
+        None = 0,
+        ReadBool = ReadCoils,
+        ReadBoolInput = ReadInputs,
+        ReadInt16 = ReadHoldingRegisters,
+        WriteMixed = WriteSingleCoil,
+        WriteDataInMixed = WriteSingleRegister,
+        FoceCoil = WriteMultipleCoils,
+        WirteInt16 = WriteMultipleRegisters,
+        CustomFunctionCode = CustomFunCode65,
+        ReadCoilStatus = ReadCoils,
+        WriteMultCoils = WriteMultipleCoils,
+        ForceMultCoils = WriteSingleCoil,
     }
 }

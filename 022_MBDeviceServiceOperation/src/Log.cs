@@ -24,7 +24,11 @@ namespace MBDeviceService.Operation
             DtuLog = 30,
             AsyncLog = 40,
             ModbusError = 50,
-            Modbus = 60
+            Modbus = 60,
+            PLC = 70,
+            Timeout = 80,
+            Communication = 90,
+            DeviceService = 100
         };
 
         /// <summary>

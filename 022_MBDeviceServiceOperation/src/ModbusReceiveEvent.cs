@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 
-namespace MBDeviceService.Operation
+namespace MBDeviceService
 {
     /// <summary>
     /// modbus响应数据事件

@@ -66,7 +66,8 @@ namespace MBDeviceService.Operation
                 String hostName = Dns.GetHostName();   //获取本机名  
                 IPAddress[] localIP = Dns.GetHostAddresses(hostName);
                 // Only IPv4 local addresses are candidates.
-                IPAddress[] ipadd = localIP.Where(ip => ip.AddressFamily == AddressFamily.InterNetwork).ToArray(); //只取IPv4的地址
+                // The loopback address is this machine too, so a device on 127.0.0.1 is reached.
+                IPAddress[] ipadd = localIP.Where(ip => ip.AddressFamily == AddressFamily.InterNetwork).Concat(new[] { IPAddress.Loopback }).ToArray(); //只取IPv4的地址
 
                 if (IsCorrectIP(RemoteIPAddress))
                 {

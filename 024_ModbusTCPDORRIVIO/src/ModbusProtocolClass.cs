@@ -1,3 +1,5 @@
+using MBDeviceService.Operation;
+
 namespace ModbusTCP.DORRIVIO
 {
     public class ModbusProtocolClass

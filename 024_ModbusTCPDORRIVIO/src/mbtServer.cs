@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Net;
 using System.Threading;
 using System.Security.AccessControl;
+using MBDeviceService.Operation;
 
 namespace ModbusTCP.DORRIVIO
 {
@@ -984,7 +985,7 @@ namespace ModbusTCP.DORRIVIO
                         }
                         try
                         {
-                            short[] tmpUintValue = FunctionHelper.GetIns().Convert16To10ForModbusReg(mpc.WriteMultiHexValue);
+                            short[] tmpUintValue = FunctionHelper.GetIns().Convert16To10ForModbusReg_16Bit(mpc.WriteMultiHexValue);
                             PointValue = new System.Collections.Generic.Dictionary<string, object>();
                             IOModel tmpIo7;
                             for (int i = 1; i <= mpc.AddressQty; i++)

@@ -73,7 +73,8 @@ namespace MBDeviceService.Operation.NetWork
                             netCallback.Rs232Client.SerialPort.DiscardOutBuffer();
                             // DataReceived fires once at least this many bytes are waiting;
                             // SerialPort rejects values below 1.
-                            netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
+                            // Mono's SerialPort has no threshold (NotImplementedException); the frame still goes out.
+                            try { netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength; } catch (NotImplementedException) { }
 
                             // Only the latest callback is kept, so a reply is reported against
                             // whichever request was sent last.
@@ -85,7 +86,7 @@ namespace MBDeviceService.Operation.NetWork
                             // Clearing data starts a new message, so stale partial bytes are never
                             // prefixed to this reply.
                             rsClient.data = null;
-                            this.rsClient.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
+                            try { this.rsClient.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength; } catch (NotImplementedException) { }
                             this.rsClient.SerialPort.BaseStream.Write(data, 0, data.Length); 
                         }
                         catch { }

@@ -70,10 +70,13 @@ namespace MBDeviceService.Operation.NetWork
                     var isOnline = this.IsOnline(this.tcpClient.TcpClient);
                     if (this.tcpClient.TcpClient.Connected && isOnline)
                     {
-                        netCallback.TcpClient = tcpClient;
+                        if (netCallback != null) netCallback.TcpClient = tcpClient;
                         // The read completes with whatever bytes arrive first, so a reply split
                         // across segments reaches NetComplete as more than one message.
-                        this.tcpClient.TcpClient.GetStream().BeginRead(netCallback.buffer, 0, netCallback.buffer.Length, new AsyncCallback(this.ReceiveCallback), netCallback);
+                        // A frame sent without a callback reads its reply into the link's buffer,
+                        // and ReceiveCallback drops it.
+                        byte[] buffer = netCallback != null ? netCallback.buffer : this.tcpClient.buffer;
+                        this.tcpClient.TcpClient.GetStream().BeginRead(buffer, 0, buffer.Length, new AsyncCallback(this.ReceiveCallback), netCallback);
 
                         this.tcpClient.resultData = null;
                         this.tcpClient.data = null;
