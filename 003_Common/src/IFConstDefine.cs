@@ -16,6 +16,39 @@ namespace Common
         ///  混炼称量
         /// </summary>
         MWS = 1,
+
+        /// <summary>
+        /// The other equipment kinds the interface checks name
+        /// </summary>
+        Mixing = 2,
+        BatchMixer = 3,
+        WMSPS = 4,
+        DWS = 5,
+        All = 6,
+        NULL = 7,
+    }
+
+    /// <summary>
+    /// 机台功能类型 (MachineAttribute.FunctionType, Mtd.FunctionType)
+    /// </summary>
+    public enum FunctionType
+    {
+        /// <summary>
+        /// 全部
+        /// </summary>
+        All = 0,
+        /// <summary>
+        /// 配料
+        /// </summary>
+        Add = 1,
+        /// <summary>
+        /// 人工配料
+        /// </summary>
+        Discharging = 2,
+        /// <summary>
+        /// 抓取
+        /// </summary>
+        Grab = 3,
     }
 
     /// <summary>

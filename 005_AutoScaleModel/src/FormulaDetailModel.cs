@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using AutoScale.Common;
 
 namespace AutoScale.Model
 {

@@ -122,6 +122,16 @@ namespace AutoScale.Model
             set { _tolerance = value; }
         }
 
+        private decimal? _inch;
+        /// <summary>
+        /// 点动
+        /// </summary>
+        public decimal? Inch
+        {
+            get { return _inch; }
+            set { _inch = value; }
+        }
+
         /// <summary>
         /// Two-digit string from "01" to "10"; the default "01" is the sequence that allows
         /// feeding. Compare it as text, so "1" does not equal "01".

@@ -13,14 +13,25 @@ public class InterfaceLogModel
 
 	public string _CreateTimeTo;
 
+	private string _IFParams;
+
+	private string _IFState;
+
+	private string _Notes;
+
+	private string _Corp;
+
+	private int _MachineID;
+
 	public string IFType
 	{
 		get
 		{
-			return null;
+			return _IFType;
 		}
 		set
 		{
+			_IFType = value;
 		}
 	}
 
@@ -28,10 +39,11 @@ public class InterfaceLogModel
 	{
 		get
 		{
-			return null;
+			return _IFCode;
 		}
 		set
 		{
+			_IFCode = value;
 		}
 	}
 
@@ -39,10 +51,11 @@ public class InterfaceLogModel
 	{
 		get
 		{
-			return null;
+			return _CreateTimeFrom;
 		}
 		set
 		{
+			_CreateTimeFrom = value;
 		}
 	}
 
@@ -50,10 +63,71 @@ public class InterfaceLogModel
 	{
 		get
 		{
-			return null;
+			return _CreateTimeTo;
 		}
 		set
 		{
+			_CreateTimeTo = value;
+		}
+	}
+
+	public string IFParams
+	{
+		get
+		{
+			return _IFParams;
+		}
+		set
+		{
+			_IFParams = value;
+		}
+	}
+
+	public string IFState
+	{
+		get
+		{
+			return _IFState;
+		}
+		set
+		{
+			_IFState = value;
+		}
+	}
+
+	public string Notes
+	{
+		get
+		{
+			return _Notes;
+		}
+		set
+		{
+			_Notes = value;
+		}
+	}
+
+	public string Corp
+	{
+		get
+		{
+			return _Corp;
+		}
+		set
+		{
+			_Corp = value;
+		}
+	}
+
+	public int MachineID
+	{
+		get
+		{
+			return _MachineID;
+		}
+		set
+		{
+			_MachineID = value;
 		}
 	}
 }

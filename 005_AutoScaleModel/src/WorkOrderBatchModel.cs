@@ -1,5 +1,4 @@
 using System;
-using AutoScale.Common;
 
 namespace AutoScale.Model
 {

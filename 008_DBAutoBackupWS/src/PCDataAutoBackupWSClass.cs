@@ -5,6 +5,8 @@ using System.Text;
 using System.Net.NetworkInformation;
 using System.IO;
 using System.Data;
+using Log = AutoScale.APIService.Log;
+using FilesOperation = DBDataClear.FilesOperation;
 
 namespace DBAutoBackupWS
 {

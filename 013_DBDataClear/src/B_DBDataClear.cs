@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Linq;
 using System.Text;
+using Log = AutoScale.APIService.Log;
 
 namespace DBDataClear
 {
@@ -20,16 +21,16 @@ namespace DBDataClear
         public DataTable GetSysDataBase()
         {
             // Database ids 1 to 4 are the SQL Server system databases. Those rows get a label
-            // appended to the name, so the DataBaseName column no longer holds the exact name for
+            // appended to the name, so the DBName column no longer holds the exact name for
             // them.
             try
             {
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine("SELECT DataBaseName =");
+                sb.AppendLine("SELECT DBName =");
                 sb.AppendLine("CASE");
                 sb.AppendLine("WHEN dbid IN (1, 2, 3, 4) THEN name + ' （系統庫）'");
                 sb.AppendLine("ELSE	name");
-                sb.AppendLine("END");
+                sb.AppendLine("END, DBPath = filename");
                 // Ordering by dbid lists the system databases first.
                 sb.AppendLine("FROM master.dbo.sysdatabases order by dbid");
                 // DBName is left empty here, so the connection has no Initial Catalog and the

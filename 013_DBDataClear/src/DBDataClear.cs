@@ -4,6 +4,7 @@ using System.Collections;
 using System.Data;
 using System.IO;
 using System.Windows.Forms;
+using FrmTemp = UserAuthority.frm_template;
 
 namespace DBDataClear
 {
@@ -172,7 +173,7 @@ namespace DBDataClear
                 {
                     // Each message is looked up in dtLang, with the built-in text used when no row
                     // matches. The label text fills {0}.
-                    tempRows = dtLang.Select("IDS_Script_WrongFormatIP");
+                    tempRows = dtLang.Select("ControlName='IDS_Script_WrongFormatIP'");
                     strErrInfo = tempRows.Length > 0 ? tempRows[0]["Text"].ToString() : "IP错误,保存到“{0}”失败！请检查数据库配置文件！";
                     strErrInfo = string.Format(strErrInfo, lblIPHost.Text);
                     MessageBox.Show(strErrInfo);
@@ -183,13 +184,13 @@ namespace DBDataClear
 
                 if (arrDBName.Count == 0)
                 {
-                    tempRows = dtLang.Select("IDS_NoDBSelect");
+                    tempRows = dtLang.Select("ControlName='IDS_NoDBSelect'");
                     strErrInfo = tempRows.Length > 0 ? tempRows[0]["Text"].ToString() : "没有数据库被选择！";
                     MessageBox.Show(strErrInfo);
                     return;
                 }
 
-                tempRows = dtLang.Select("IDS_ConfirmQuestion");
+                tempRows = dtLang.Select("ControlName='IDS_ConfirmQuestion'");
                 strErrInfo = tempRows.Length > 0 ? tempRows[0]["Text"].ToString() : "确认要进行操作(该操作不可逆転)？";
 
                 if (MessageBox.Show(strErrInfo, "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
@@ -205,13 +206,13 @@ namespace DBDataClear
 
                 if (clearTask.isDataSuc)
                 {
-                    tempRows = dtLang.Select("IDS_Succeed");
+                    tempRows = dtLang.Select("ControlName='IDS_Succeed'");
                     strErrInfo = tempRows.Length > 0 ? tempRows[0]["Text"].ToString() : "进行成功！";
                     MessageBox.Show(strErrInfo);
                 }
                 else
                 {
-                    tempRows = dtLang.Select("IDS_Failed");
+                    tempRows = dtLang.Select("ControlName='IDS_Failed'");
                     strErrInfo = tempRows.Length > 0 ? tempRows[0]["Text"].ToString() : "进行失败！";
                     MessageBox.Show(strErrInfo);
                 }

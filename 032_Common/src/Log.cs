@@ -54,6 +54,21 @@ namespace Common
         }
 
         /// <summary>
+        /// Root folder of the shared instance's logs, beside the program unless set. A property, as the
+        /// shared instance above is created before the static fields below it are set.
+        /// </summary>
+        public static string LogPath
+        {
+            get { return _logPath ?? AppDomain.CurrentDomain.BaseDirectory + "Log"; }
+            set { _logPath = value; }
+        }
+        private static string _logPath;
+
+        public Log() : this(LogPath)
+        {
+        }
+
+        /// <summary>
         /// 构造函数。
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -102,10 +117,10 @@ namespace Common
                 }
                 // One file per log type per local calendar day, named from the pattern yyyy-MM-dd
                 // plus ".txt".
-                strLogPath = strLogPath + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+                string fileName = DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
                 string logTitle = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 FilesOperation fo = new FilesOperation();
-                fo.SaveFile(strLogPath, logTitle, message, "UTF-8");//[文本文件UTF-8编码]
+                fo.SaveFile(strLogPath, fileName, logTitle + Environment.NewLine + message, "UTF-8");//[文本文件UTF-8编码]
             }
             catch
             {
@@ -136,12 +151,12 @@ namespace Common
                     case Log.LogType.WebServiceLog: strLogPath += @"\WebServiceLog\"; break;
                     case Log.LogType.DBCompareSynchronise: strLogPath += @"\DBCompareSynchronise\"; break;
                 }
-                strLogPath = strLogPath + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+                string fileName = DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
                 // LogFileName only prefixes the entry title; the file path is the same daily file
                 // as the two-argument overload.
                 string logTitle = LogFileName + "-"+ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 FilesOperation fo = new FilesOperation();
-                fo.SaveFile(strLogPath, logTitle, message, "UTF-8");//[文本文件UTF-8编码]
+                fo.SaveFile(strLogPath, fileName, logTitle + Environment.NewLine + message, "UTF-8");//[文本文件UTF-8编码]
             }
             catch
             {
@@ -183,6 +198,39 @@ namespace Common
 
                 // A null ex fails before this point, and the catch below drops the whole entry.
                 WriteLogMessage(logSb.ToString(), logType);
+            }
+            catch (Exception)
+            { }
+        }
+
+        /// <summary>
+        /// 写日志信息：错误信息, as an Error entry
+        /// </summary>
+        public void WriteErrorLog(Exception ex)
+        {
+            WriteErrorLog(ex, Log.LogType.Error);
+        }
+
+        /// <summary>
+        /// 写日志信息：错误信息, with the caller's log name in the entry title
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void WriteErrorLog(Exception ex, Log.LogType logType, string LogFileName)
+        {
+            try
+            {
+                DateTime dt = DateTime.Now;
+                string dataTime = "[" + dt.ToString("yyyy-MM-dd HH:mm:ss") + dt.Millisecond.ToString() + "]";
+                StringBuilder logSb = new StringBuilder();
+                logSb.AppendLine("***************************************");
+                logSb.AppendFormat("{0} 异常类型：{1}", dataTime, ex.GetBaseException().Message); logSb.AppendLine();
+                logSb.AppendFormat("{0} 异常内容：{1}", dataTime, ex.GetBaseException().StackTrace); logSb.AppendLine();
+                logSb.AppendFormat("{0} 日志类型：{1}", dataTime, logType); logSb.AppendLine();
+                logSb.AppendFormat("{0} 日志内容：{1}", dataTime, ex.Message); logSb.AppendLine();
+                logSb.AppendFormat("{0} 日志内容：{1}", dataTime, ex.Source); logSb.AppendLine();
+                logSb.AppendFormat("{0} 日志内容：{1}", dataTime, ex.StackTrace); logSb.AppendLine();
+                logSb.AppendLine("***************************************");
+                WriteLogMessage(logSb.ToString(), logType, LogFileName);
             }
             catch (Exception)
             { }
@@ -288,7 +336,17 @@ namespace Common
             PackingLog = 70,
             MESLog = 80,
             WebServiceLog = 90,
-            DBCompareSynchronise = 100
+            DBCompareSynchronise = 100,
+            // values named by the callers; they have no case in WriteLogMessage
+            Server, Both, Sys, Ex, Exception, UI, UIException, MACHINE, Station, SystemSetting, File, Key, Mtd, Platform,
+            Reserve, HTTP, Email, NetClient, OPCDrive, PLCWrite, PrintBarcode, AlarmLog, AddDataError, Barcode,
+            ManualScale, ManualOperation, ManualPCData, ManualPCInfo, Weighing, LeadOut, CommunicationLog, DBWriteOPLog,
+            BasicHardware, BusinessLog, SerialLog, NoteLog, TotalLog, XMLError, DataLog, DefaultLog, ManualLog, Write,
+            PROCESSEXECUTION, RUNNING, STACKINGPRODUCTION, WEIGHING, 异常, 提示, 软件故障, API, AutoScale, BELLATIA_Data, BLL, BatchLog,
+            CHANGE, COMMUNICATION, DBOperation, DBugLog, DataCommunication, Database, DateTime, E, ERROR, ErrorInfo, Event,
+            FastForRec, INFO, INFO_BUTTON_CLICK, INTERFACE, IWorkLog, LOGERROR, LOGREAD, MAIN, Notice, PLC, READ, REMARK, Read,
+            Readme, RollBackLog, SearchData, SysError, SystemInfo, UI_SCALE, WebServiceInfo, WebSvr, _Custom, _条码扫描仪,
+            业务UI异常, 称重服务
         }
         #endregion 内部类
     }

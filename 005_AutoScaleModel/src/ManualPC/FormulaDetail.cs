@@ -73,10 +73,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _WorkOrderNo;
 		}
 		set
 		{
+			_WorkOrderNo = value;
+			OnPropertyChanged("WorkOrderNo");
 		}
 	}
 
@@ -84,10 +86,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaNo;
 		}
 		set
 		{
+			_FormulaNo = value;
+			OnPropertyChanged("FormulaNo");
 		}
 	}
 
@@ -95,10 +99,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaName;
 		}
 		set
 		{
+			_FormulaName = value;
+			OnPropertyChanged("FormulaName");
 		}
 	}
 
@@ -106,10 +112,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _ProductName;
 		}
 		set
 		{
+			_ProductName = value;
+			OnPropertyChanged("ProductName");
 		}
 	}
 
@@ -117,10 +125,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _ProductNo;
 		}
 		set
 		{
+			_ProductNo = value;
+			OnPropertyChanged("ProductNo");
 		}
 	}
 
@@ -128,10 +138,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _Batch;
 		}
 		set
 		{
+			_Batch = value;
+			OnPropertyChanged("Batch");
 		}
 	}
 
@@ -139,10 +151,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _CurrentBatch;
 		}
 		set
 		{
+			_CurrentBatch = value;
+			OnPropertyChanged("CurrentBatch");
 		}
 	}
 
@@ -150,10 +164,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _StartBatch;
 		}
 		set
 		{
+			_StartBatch = value;
+			OnPropertyChanged("StartBatch");
 		}
 	}
 
@@ -161,10 +177,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _MaterialNO;
 		}
 		set
 		{
+			_MaterialNO = value;
+			OnPropertyChanged("MaterialNO");
 		}
 	}
 
@@ -172,10 +190,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _MaterialName;
 		}
 		set
 		{
+			_MaterialName = value;
+			OnPropertyChanged("MaterialName");
 		}
 	}
 
@@ -183,10 +203,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _BucketNO;
 		}
 		set
 		{
+			_BucketNO = value;
+			OnPropertyChanged("BucketNO");
 		}
 	}
 
@@ -194,10 +216,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _SetValue;
 		}
 		set
 		{
+			_SetValue = value;
+			OnPropertyChanged("SetValue");
 		}
 	}
 
@@ -205,10 +229,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _WeighingValue;
 		}
 		set
 		{
+			_WeighingValue = value;
+			OnPropertyChanged("WeighingValue");
 		}
 	}
 
@@ -216,10 +242,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _OverproofUp;
 		}
 		set
 		{
+			_OverproofUp = value;
+			OnPropertyChanged("OverproofUp");
 		}
 	}
 
@@ -227,10 +255,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _OverproofDown;
 		}
 		set
 		{
+			_OverproofDown = value;
+			OnPropertyChanged("OverproofDown");
 		}
 	}
 
@@ -238,10 +268,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _Tolerance;
 		}
 		set
 		{
+			_Tolerance = value;
+			OnPropertyChanged("Tolerance");
 		}
 	}
 
@@ -249,10 +281,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _Manufacturer;
 		}
 		set
 		{
+			_Manufacturer = value;
+			OnPropertyChanged("Manufacturer");
 		}
 	}
 
@@ -260,10 +294,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _ProductionTime;
 		}
 		set
 		{
+			_ProductionTime = value;
+			OnPropertyChanged("ProductionTime");
 		}
 	}
 
@@ -271,10 +307,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _OrderState;
 		}
 		set
 		{
+			_OrderState = value;
+			OnPropertyChanged("OrderState");
 		}
 	}
 
@@ -282,10 +320,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _IsJump;
 		}
 		set
 		{
+			_IsJump = value;
+			OnPropertyChanged("IsJump");
 		}
 	}
 
@@ -293,10 +333,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0L;
+			return _Sort;
 		}
 		set
 		{
+			_Sort = value;
+			OnPropertyChanged("Sort");
 		}
 	}
 
@@ -304,10 +346,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0L;
+			return _DenseRank;
 		}
 		set
 		{
+			_DenseRank = value;
+			OnPropertyChanged("DenseRank");
 		}
 	}
 
@@ -315,10 +359,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _Flag;
 		}
 		set
 		{
+			_Flag = value;
+			OnPropertyChanged("Flag");
 		}
 	}
 
@@ -326,10 +372,12 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return MaterialMeteringStateEnum.NotMetering;
+			return _MaterialMeteringState;
 		}
 		set
 		{
+			_MaterialMeteringState = value;
+			OnPropertyChanged("MaterialMeteringState");
 		}
 	}
 
@@ -345,6 +393,7 @@ public class FormulaDetail : INotifyPropertyChanged, IDisposable
 
 	private void OnPropertyChanged(string propertyName)
 	{
+		propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 
 	public void Dispose()

@@ -27,10 +27,12 @@ public class ScheduleDetail : INotifyPropertyChanged
 	{
 		get
 		{
-			return null;
+			return _WorkOrderNo;
 		}
 		set
 		{
+			_WorkOrderNo = value;
+			OnPropertyChanged("WorkOrderNo");
 		}
 	}
 
@@ -38,10 +40,12 @@ public class ScheduleDetail : INotifyPropertyChanged
 	{
 		get
 		{
-			return null;
+			return _FormulaNo;
 		}
 		set
 		{
+			_FormulaNo = value;
+			OnPropertyChanged("FormulaNo");
 		}
 	}
 
@@ -49,10 +53,12 @@ public class ScheduleDetail : INotifyPropertyChanged
 	{
 		get
 		{
-			return null;
+			return _FormulaName;
 		}
 		set
 		{
+			_FormulaName = value;
+			OnPropertyChanged("FormulaName");
 		}
 	}
 
@@ -60,10 +66,12 @@ public class ScheduleDetail : INotifyPropertyChanged
 	{
 		get
 		{
-			return null;
+			return _Batch;
 		}
 		set
 		{
+			_Batch = value;
+			OnPropertyChanged("Batch");
 		}
 	}
 
@@ -71,10 +79,12 @@ public class ScheduleDetail : INotifyPropertyChanged
 	{
 		get
 		{
-			return 0;
+			return _MaterialMeteringState;
 		}
 		set
 		{
+			_MaterialMeteringState = value;
+			OnPropertyChanged("MaterialMeteringState");
 		}
 	}
 
@@ -113,5 +123,6 @@ public class ScheduleDetail : INotifyPropertyChanged
 
 	private void OnPropertyChanged(string propertyName)
 	{
+		propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 }

@@ -51,10 +51,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _ScaleState;
 		}
 		set
 		{
+			_ScaleState = value;
+			OnPropertyChanged("ScaleState");
 		}
 	}
 
@@ -62,10 +64,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _RSState;
 		}
 		set
 		{
+			_RSState = value;
+			OnPropertyChanged("RSState");
 		}
 	}
 
@@ -73,10 +77,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _SystemMetering;
 		}
 		set
 		{
+			_SystemMetering = value;
+			OnPropertyChanged("SystemMetering");
 		}
 	}
 
@@ -84,10 +90,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _MaterialMetering;
 		}
 		set
 		{
+			_MaterialMetering = value;
+			OnPropertyChanged("MaterialMetering");
 		}
 	}
 
@@ -95,10 +103,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _RealWeight;
 		}
 		set
 		{
+			_RealWeight = value;
+			OnPropertyChanged("RealWeight");
 		}
 	}
 
@@ -106,10 +116,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _WorkOrderNo;
 		}
 		set
 		{
+			_WorkOrderNo = value;
+			OnPropertyChanged("WorkOrderNo");
 		}
 	}
 
@@ -117,10 +129,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaNo;
 		}
 		set
 		{
+			_FormulaNo = value;
+			OnPropertyChanged("FormulaNo");
 		}
 	}
 
@@ -128,10 +142,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaName;
 		}
 		set
 		{
+			_FormulaName = value;
+			OnPropertyChanged("FormulaName");
 		}
 	}
 
@@ -139,10 +155,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _CurrentBatch;
 		}
 		set
 		{
+			_CurrentBatch = value;
+			OnPropertyChanged("CurrentBatch");
 		}
 	}
 
@@ -150,10 +168,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _MaterialNo;
 		}
 		set
 		{
+			_MaterialNo = value;
+			OnPropertyChanged("MaterialNo");
 		}
 	}
 
@@ -161,10 +181,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _MaterialName;
 		}
 		set
 		{
+			_MaterialName = value;
+			OnPropertyChanged("MaterialName");
 		}
 	}
 
@@ -172,10 +194,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _SetValue;
 		}
 		set
 		{
+			_SetValue = value;
+			OnPropertyChanged("SetValue");
 		}
 	}
 
@@ -183,10 +207,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _OverproofUp;
 		}
 		set
 		{
+			_OverproofUp = value;
+			OnPropertyChanged("OverproofUp");
 		}
 	}
 
@@ -194,10 +220,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0m;
+			return _OverproofDown;
 		}
 		set
 		{
+			_OverproofDown = value;
+			OnPropertyChanged("OverproofDown");
 		}
 	}
 
@@ -205,10 +233,12 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _OverproofUpDown;
 		}
 		set
 		{
+			_OverproofUpDown = value;
+			OnPropertyChanged("OverproofUpDown");
 		}
 	}
 
@@ -247,6 +277,7 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 
 	private void OnPropertyChanged(string propertyName)
 	{
+		propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 
 	public void Dispose()

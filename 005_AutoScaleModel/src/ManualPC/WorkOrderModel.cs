@@ -48,14 +48,22 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 
 	public ObservableCollection<FormulaDetail> _listFormulaDetails;
 
+	private string _ChannelNo;
+
+	private string _MaterialNo;
+
+	private decimal _WeighingValue;
+
 	public string WorkOrderNo
 	{
 		get
 		{
-			return null;
+			return _WorkOrderNo;
 		}
 		set
 		{
+			_WorkOrderNo = value;
+			OnPropertyChanged("WorkOrderNo");
 		}
 	}
 
@@ -63,10 +71,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaNo;
 		}
 		set
 		{
+			_FormulaNo = value;
+			OnPropertyChanged("FormulaNo");
 		}
 	}
 
@@ -74,10 +84,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _FormulaName;
 		}
 		set
 		{
+			_FormulaName = value;
+			OnPropertyChanged("FormulaName");
 		}
 	}
 
@@ -85,10 +97,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _ProductName;
 		}
 		set
 		{
+			_ProductName = value;
+			OnPropertyChanged("ProductName");
 		}
 	}
 
@@ -96,10 +110,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _ProductNo;
 		}
 		set
 		{
+			_ProductNo = value;
+			OnPropertyChanged("ProductNo");
 		}
 	}
 
@@ -107,10 +123,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _Batch;
 		}
 		set
 		{
+			_Batch = value;
+			OnPropertyChanged("Batch");
 		}
 	}
 
@@ -118,10 +136,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _CurrentBatch;
 		}
 		set
 		{
+			_CurrentBatch = value;
+			OnPropertyChanged("CurrentBatch");
 		}
 	}
 
@@ -129,10 +149,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _StartBatch;
 		}
 		set
 		{
+			_StartBatch = value;
+			OnPropertyChanged("StartBatch");
 		}
 	}
 
@@ -140,10 +162,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _State;
 		}
 		set
 		{
+			_State = value;
+			OnPropertyChanged("State");
 		}
 	}
 
@@ -151,10 +175,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _Barcode;
 		}
 		set
 		{
+			_Barcode = value;
+			OnPropertyChanged("Barcode");
 		}
 	}
 
@@ -162,10 +188,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0;
+			return _OrderState;
 		}
 		set
 		{
+			_OrderState = value;
+			OnPropertyChanged("OrderState");
 		}
 	}
 
@@ -173,10 +201,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _IsJump;
 		}
 		set
 		{
+			_IsJump = value;
+			OnPropertyChanged("IsJump");
 		}
 	}
 
@@ -184,10 +214,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0L;
+			return _Sort;
 		}
 		set
 		{
+			_Sort = value;
+			OnPropertyChanged("Sort");
 		}
 	}
 
@@ -195,10 +227,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return 0L;
+			return _DenseRank;
 		}
 		set
 		{
+			_DenseRank = value;
+			OnPropertyChanged("DenseRank");
 		}
 	}
 
@@ -206,10 +240,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return false;
+			return _Flag;
 		}
 		set
 		{
+			_Flag = value;
+			OnPropertyChanged("Flag");
 		}
 	}
 
@@ -217,10 +253,12 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _CurrentState;
 		}
 		set
 		{
+			_CurrentState = value;
+			OnPropertyChanged("CurrentState");
 		}
 	}
 
@@ -233,10 +271,51 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 	{
 		get
 		{
-			return null;
+			return _listFormulaDetails;
 		}
 		set
 		{
+			_listFormulaDetails = value;
+			OnPropertyChanged("listFormulaDetails");
+		}
+	}
+
+	public string ChannelNo
+	{
+		get
+		{
+			return _ChannelNo;
+		}
+		set
+		{
+			_ChannelNo = value;
+			OnPropertyChanged("ChannelNo");
+		}
+	}
+
+	public string MaterialNo
+	{
+		get
+		{
+			return _MaterialNo;
+		}
+		set
+		{
+			_MaterialNo = value;
+			OnPropertyChanged("MaterialNo");
+		}
+	}
+
+	public decimal WeighingValue
+	{
+		get
+		{
+			return _WeighingValue;
+		}
+		set
+		{
+			_WeighingValue = value;
+			OnPropertyChanged("WeighingValue");
 		}
 	}
 
@@ -275,6 +354,7 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 
 	private void OnPropertyChanged(string propertyName)
 	{
+		propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 
 	public void FormulaDetailInLoad()

@@ -13,6 +13,7 @@ namespace AutoScale.Model.WebAPI
         public string ShiftName { get; set; }
         public string WorkOrderNo { get; set; }
         public string OrderDate { get; set; }
+        public string LineNo { get; set; }
         public string FormulaCode { get; set; }
         public string FormulaName { get; set; }
         public decimal FormulaWeight { get; set; }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 
 using UserAuthority.Common;
 using System.Data.SqlClient;
@@ -161,6 +162,30 @@ namespace UserAuthority.BLL
             try
             {
                 return du.GetAuthByGroupNoMenuNos(UserGroupNo, MenuNo);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        public DataTable GetUser()
+        {
+            try
+            {
+                return new D_Login().GetUser();
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        public List<AuthModel> GetAuthByUserAndMenuNo(string UserName, string Password, string MenuNo)
+        {
+            try
+            {
+                return du.GetAuthByUserAndMenuNo(UserName, Password, MenuNo);
             }
             catch
             {

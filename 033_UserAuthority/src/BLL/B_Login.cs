@@ -8,6 +8,7 @@ using UserAuthority.Common;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using AutoScale.MESApi;
+using AutoScale.Model;
 using System.Data;
 using System.Data.SqlClient;
 using UserAuthority.DAL;

@@ -1,4 +1,5 @@
 using AutoScale.MESApi;
+using AutoScale.Model;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using AxZKFPEngXControl;
 using System;
 using System.ComponentModel;
 using System.Data;

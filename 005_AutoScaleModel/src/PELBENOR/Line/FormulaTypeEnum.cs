@@ -18,6 +18,10 @@ namespace AutoScale.Model.PELBENOR.Line
         /// </summary>
         DeputyFormulaB = 3,
         /// <summary>
+        /// 原料
+        /// </summary>
+        RawMaterials = 4,
+        /// <summary>
         /// 手工加料
         /// </summary>
         HandFeed = 10
