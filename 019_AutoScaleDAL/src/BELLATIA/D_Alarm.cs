@@ -1,6 +1,6 @@
 using AutoScale.dbHelper;
 using AutoScale.Model;
-using AutoScale.Common;
+using Common;
 using System;
 using System.Linq;
 using System.Text;

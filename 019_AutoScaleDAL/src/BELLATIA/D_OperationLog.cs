@@ -30,7 +30,7 @@ namespace AutoScale.DAL.BELLATIA
                 {
                     sb.Clear();
                     sb.AppendLine("INSERT INTO [dbo].[t_SYS_OperationLog]([OperatingForm],[OperatingType] ,[Operator] ,[OperatingObject],[Field] ,[OldValve] ,[NewValue],[OperatingTime]) VALUES(");
-                    sb.AppendLine(string.Format(" '{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}')", SqlText(operationlog.OperatingForm), SqlText(operationlog.OperatingType), SqlText(operationlog.Operator), SqlText(operationlog.OperatingContent), SqlText(it.Field), SqlText(it.OldValve), SqlText(it.NewValue), operationlog.OperatingTime.ToString(DateFormatConst.DBDateTimeFormat)));
+                    sb.AppendLine(string.Format(" '{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}')", SqlText(operationlog.OperatingForm), SqlText(operationlog.OperatingType), SqlText(operationlog.Operator), SqlText(operationlog.OperatingObject), SqlText(it.Field), SqlText(it.OldValve), SqlText(it.NewValue), operationlog.OperatingTime.ToString(DateFormatConst.DBDateTimeFormat)));
                     str.Add(sb.ToString());
                 }
                 db.ExecuteSqlTran(str);

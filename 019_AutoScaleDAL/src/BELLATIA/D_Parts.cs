@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using AutoScale.dbHelper;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 
 namespace AutoScale.DAL.BELLATIA

@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using AutoScale.Model;
 using dbHelper;
-using AutoScale.Common;
+using Common;
 using Common;
 
 namespace AutoScale.DAL.Forms

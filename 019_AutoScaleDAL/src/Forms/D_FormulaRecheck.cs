@@ -206,5 +206,39 @@ namespace AutoScale.DAL.Forms
                throw;
            }
        }
+
+       /// <summary>
+       /// Saves the tolerance of each listed recheck parameter.
+       /// </summary>
+       public void SaveFormulaRecheckParams(System.Collections.Generic.List<Model.FormulaRecheckModel> FormulaRecheckModelList)
+       {
+           StringBuilder sb = new StringBuilder("set xact_abort on; begin tran;");
+           System.Collections.Generic.List<SqlParameter> ps = new System.Collections.Generic.List<SqlParameter>();
+           for (int i = 0; i < FormulaRecheckModelList.Count; i++)
+           {
+               sb.AppendFormat(" update t_MFG_FormulaRecheckParam set Tolerance=@Tolerance{0} where id=@id{0};", i);
+               ps.Add(new SqlParameter("@Tolerance" + i, FormulaRecheckModelList[i].Tolerance));
+               ps.Add(new SqlParameter("@id" + i, FormulaRecheckModelList[i].id));
+           }
+           sb.Append(" commit tran;");
+           db.ExecuteNonQuery(sb.ToString(), CommandType.Text, ps.ToArray());
+       }
+
+       /// <summary>
+       /// The recheck records of a period; an empty recipe code or barcode matches all.
+       /// </summary>
+       public DataTable GetFormulaRecheckRecord(string FormulaCode, string BatchBarcode, DateTime startTime, DateTime endTime)
+       {
+           StringBuilder sb = new StringBuilder();
+           sb.AppendLine(" select t1.[LineNo],t2.FormulaCode,ISNULL(t2.FormulaName,'') FormulaName,t1.Barcode,t1.CreateTime");
+           sb.AppendLine(" from t_MFG_FormulaRecheckRecord t1");
+           sb.AppendLine(" left join Tanks.BELLATIA_V5.dbo.t_MFG_Formula t2 on t2.[GUID] = t1.FormulaGuid");
+           sb.AppendLine(" where t1.CreateTime between @From and @To");
+           sb.AppendLine(" and (@FormulaCode='' or t2.FormulaCode like '%'+@FormulaCode+'%')");
+           sb.AppendLine(" and (@Barcode='' or t1.Barcode like '%'+@Barcode+'%')");
+           sb.AppendLine(" order by t1.CreateTime");
+           return db.ExecuteDataTable(sb.ToString(), CommandType.Text, new SqlParameter[] { new SqlParameter("@From", startTime), new SqlParameter("@To", endTime),
+               new SqlParameter("@FormulaCode", FormulaCode ?? string.Empty), new SqlParameter("@Barcode", BatchBarcode ?? string.Empty) });
+       }
     }
 }

@@ -1,4 +1,4 @@
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 using dbHelper;
 using System;
@@ -17,11 +17,11 @@ namespace AutoScale.DAL.Forms
             StringBuilder sb = new StringBuilder();
             // The word bank is cached in Mtd. When the cache is null it is loaded from the XML
             // file into the local variable through ref.
-            DataTable dt = AutoScale.Common.Mtd.dtMultiLanguageWordBank;
+            DataTable dt = Common.Mtd.dtMultiLanguageWordBank;
             if (dt == null)
             {
                 D_WordBank_XML d_word = new D_WordBank_XML();
-                d_word._ReadXmlToDtMultiWordBank(AutoScale.Common.Mtd.filePathWordBank, ref dt);
+                d_word._ReadXmlToDtMultiWordBank(Common.Mtd.filePathWordBank, ref dt);
             }
             sb.AppendLine("select OperatingForm from t_SYS_OperationLog group by OperatingForm ");
             DataTable dt1 = db.ExecuteDataTable(sb.ToString());
@@ -51,11 +51,11 @@ namespace AutoScale.DAL.Forms
         {
             try
             {
-                DataTable dt = AutoScale.Common.Mtd.dtMultiLanguageWordBank;
+                DataTable dt = Common.Mtd.dtMultiLanguageWordBank;
                 if (dt == null)
                 {
                     D_WordBank_XML d_word = new D_WordBank_XML();
-                    d_word._ReadXmlToDtMultiWordBank(AutoScale.Common.Mtd.filePathWordBank, ref dt);
+                    d_word._ReadXmlToDtMultiWordBank(Common.Mtd.filePathWordBank, ref dt);
                 }
                 DB db = new DB();
                 StringBuilder sb = new StringBuilder();

@@ -5,8 +5,7 @@ namespace AutoScale.DAL.Forms
     using System.Data;
     using System.Text;
     using System.Windows.Forms;
-    using AutoScale.Model.MasterData;
-    using AutoScale.Common;
+    using Common;
     using System.Linq;
 
     public class D_Rpt_WorkOrderBatch

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace AutoScale.DAL.Forms
 {
-    public class D_SystemConfig
+    public partial class D_SystemConfig
     {
         public DataTable GetIO_Config(string IOTableNo, string IOGroup)
         {

@@ -1,12 +1,10 @@
 using System;
 using System.Text;
-using AutoScale.Model.V2;
 using AutoScale.dbHelper;
 using System.Data;
 using System.Data.SqlClient;
 using Common;
 using System.Windows.Forms;
-using AutoScale.Model.MES;
 
 namespace AutoScale.DAL.MES
 {

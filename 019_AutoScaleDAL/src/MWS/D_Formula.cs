@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Collections;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 using System.Data.SqlClient;
 using AutoScale.dbHelper;

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using AutoScale.Model;
 using AutoScale.dbHelper;
-using AutoScale.Common;
+using Common;
 
 namespace AutoScale.DAL.MWS
 {

@@ -3,7 +3,7 @@ using System.Data;
 using System.Text;
 using AutoScale.Model;
 using AutoScale.dbHelper;
-using AutoScale.Common;
+using Common;
 
 namespace AutoScale.DAL.MWS
 {

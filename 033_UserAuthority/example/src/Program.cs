@@ -13,6 +13,8 @@ namespace LoginDialog
         static void Main()
         {
             Application.EnableVisualStyles();
+            // Without SQL Server the user list can't be read when the dialog loads: say so and keep the dialog.
+            Application.ThreadException += (s, e) => Console.WriteLine(e.Exception.Message);
             new B_Api().Login();
             Console.WriteLine("User: " + (UserAuthority.Common.Mtd.UserName ?? "(none)"));
         }

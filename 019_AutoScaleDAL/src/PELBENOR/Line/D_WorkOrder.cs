@@ -1,4 +1,4 @@
-using AutoScale.Common;
+using Common;
 using AutoScale.Model.PELBENOR.Line;
 using System;
 using System.Collections;
