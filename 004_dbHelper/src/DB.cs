@@ -20,12 +20,13 @@ namespace dbHelper
 
         /// <summary>
         /// The decrypted connstring setting is a format string whose {0} takes the database address and {1} the timeout.
+        /// It is decrypted with the key of the station program's Common (ServiceHelper, Mtd.TestConnection), which reads the same setting.
         /// </summary>
         private string connectionString
         {
             get
             {
-                return string.Format(Mtd.Decrypt("YOUR_DES_KEY", connstring ?? Mtd.GetAppConfigValue("connstring")), DBIP ?? Mtd.GetAppConfigValue("DBIP"), 15);
+                return string.Format(Mtd.Decrypt("DECRYPTION_KEY_PLACEHOLDER", connstring ?? Mtd.GetAppConfigValue("connstring")), DBIP ?? Mtd.GetAppConfigValue("DBIP"), 15);
             }
         }
 

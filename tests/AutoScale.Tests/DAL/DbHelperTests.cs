@@ -11,7 +11,7 @@ namespace AutoScale.Tests.DAL
     [Collection("AutoScale.exe.config")]
     public class DbHelperTests
     {
-        private const string Key = "YOUR_DES_KEY";
+        private const string Key = "DECRYPTION_KEY_PLACEHOLDER";
 
         private static string ConnectionString(global::dbHelper.DB db)
         {
