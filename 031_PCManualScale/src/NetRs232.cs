@@ -1,5 +1,6 @@
 using System;
 using System.IO.Ports;
+using PCManualScale.Common;
 namespace PCManualScale
 {
     //Weighing machine COM port

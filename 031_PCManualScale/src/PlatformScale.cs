@@ -1,50 +1,9 @@
 using System;
 using System.ComponentModel;
-namespace PCManualScale
+using PCManualScale.Common;
+using PCManualScale.Model;
+namespace PCManualScale.CustomScale
 {
-    /// <summary>
-    /// Range and zero limits plus stability durations; ZeroStableTimes and WeightStableTimes are in
-    /// seconds.
-    /// </summary>
-    public class PlatformScaleModel
-    {
-        private decimal _OverproofUp = 0;
-        public decimal OverproofUp
-        {
-            get { return _OverproofUp; }
-            set { _OverproofUp = value; }
-        }
-        private decimal _OverproofDown = 0;
-        public decimal OverproofDown
-        {
-            get { return _OverproofDown; }
-            set { _OverproofDown = value; }
-        }
-        private decimal _ZeroUpperlimit = 0;
-        public decimal ZeroUpperlimit
-        {
-            get { return _ZeroUpperlimit; }
-            set { _ZeroUpperlimit = value; }
-        }
-        private decimal _ZeroLowerlimit = 0;
-        public decimal ZeroLowerlimit
-        {
-            get { return _ZeroLowerlimit; }
-            set { _ZeroLowerlimit = value; }
-        }
-        private decimal _ZeroStableTimes = 0;
-        public decimal ZeroStableTimes
-        {
-            get { return _ZeroStableTimes; }
-            set { _ZeroStableTimes = value; }
-        }
-        private decimal _WeightStableTimes = 0;
-        public decimal WeightStableTimes
-        {
-            get { return _WeightStableTimes; }
-            set { _WeightStableTimes = value; }
-        }
-    }
     public class PlatformScale
     {
         #region
@@ -58,11 +17,11 @@ namespace PCManualScale
         public event DelegateEventHandler.StateArgs EWeightUnderRange;
 
         #endregion
-        public PlatformScaleModel platformScaleModel;
+        public PlatformScaleModel platformScaleModel = new PlatformScaleModel();
 
         private SerialPortModel serialPortModel;
 
-        private ScalePort scalePort;
+        private NetRs232 scalePort;
 
         private int ScaleOffLineTime = 0;
 
@@ -72,8 +31,12 @@ namespace PCManualScale
         public bool ScaleMetering = false;
 
         private decimal RealWeight = 0;
+        /// <summary>
+        /// 净重: the reading less the weight already added in this batch (PreSumWeight).
+        /// </summary>
+        private decimal NetWeight { get { return RealWeight - platformScaleModel.PreSumWeight; } }
 
-        private StableTimesClass WeighStableTimes;
+        public StableTimesClass WeighStableTimes;
         private bool _WeightOverRange = false;
         private bool _WeightUnderRange = false;
         private bool _WeightInRange = false;
@@ -88,7 +51,7 @@ namespace PCManualScale
 
                 WeighStableTimes.StableTimesReadCompleted += new Action<object>(WeighStableTimes_StableTimesCompleted);
 
-                scalePort = new ScalePort(serialPortModel.PortName, serialPortModel.BaudRate, (System.IO.Ports.Parity)serialPortModel.Parity, serialPortModel.DataBits, (System.IO.Ports.StopBits)serialPortModel.StopBits);
+                scalePort = new NetRs232(serialPortModel.PortName, serialPortModel.BaudRate, (System.IO.Ports.Parity)serialPortModel.Parity, serialPortModel.DataBits, (System.IO.Ports.StopBits)serialPortModel.StopBits);
                 scalePort.DataReceived += new DelegateEventHandler.DataReceivedArgs(scalePort_DataReceived);
                 scalePort.Open();
                 TestScalePortState();
@@ -112,7 +75,7 @@ namespace PCManualScale
                 if (ERealWeight != null)
                     ERealWeight(RealWeight);
                 if (ScaleMetering)
-                    WeighStableTimes.stableTimesModel.StableTimesFlag = RealWeight >= platformScaleModel.OverproofDown && RealWeight <= platformScaleModel.OverproofUp;
+                    WeighStableTimes.stableTimesModel.StableTimesFlag = NetWeight >= platformScaleModel.OverproofDown && NetWeight <= platformScaleModel.OverproofUp;
             }
             catch
             {
@@ -168,7 +131,7 @@ namespace PCManualScale
                             decimal ZeroTimes = 0;
                             while (!IsZeroing)
                             {
-                                if (RealWeight >= platformScaleModel.ZeroLowerlimit && RealWeight <= platformScaleModel.ZeroUpperlimit)
+                                if (NetWeight >= platformScaleModel.ZeroLowerlimit && NetWeight <= platformScaleModel.ZeroUpperlimit)
                                 {
                                     ZeroTimes++;
                                 }
@@ -239,19 +202,19 @@ namespace PCManualScale
                             // Polls every 100 ms until WeighingStop clears ScaleMetering.
                             while (ScaleMetering)
                             {
-                                if (RealWeight >= platformScaleModel.OverproofDown && RealWeight <= platformScaleModel.OverproofUp)
+                                if (NetWeight >= platformScaleModel.OverproofDown && NetWeight <= platformScaleModel.OverproofUp)
                                 {
                                     this.WeightInRange = true; ;
                                     this.WeightOverRange = false;
                                     this.WeightUnderRange = false;
                                 }
-                                else if (RealWeight > platformScaleModel.OverproofUp)
+                                else if (NetWeight > platformScaleModel.OverproofUp)
                                 {
                                     this.WeightInRange = false;
                                     this.WeightOverRange = true;
                                     this.WeightUnderRange = false;
                                 }
-                                else if (RealWeight < platformScaleModel.OverproofDown)
+                                else if (NetWeight < platformScaleModel.OverproofDown)
                                 {
                                     this.WeightInRange = false; ;
                                     this.WeightOverRange = false;
@@ -410,6 +373,14 @@ namespace PCManualScale
                 throw;
             }
             return ScaleData;
+        }
+
+        /// <summary>
+        /// 去皮: sends the tare command to the scale.
+        /// </summary>
+        public void WeighingT()
+        {
+            scalePort.SendData("T\r");
         }
 
         public void WeightRangeInit()

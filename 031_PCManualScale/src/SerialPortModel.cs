@@ -2,26 +2,8 @@ using System;
 using System.IO.Ports;
 using System.Threading;
 
-namespace PCManualScale
+namespace PCManualScale.Model
 {
-    #region
-    //Link DelegateEventHandler to resolve issues with different threads accessing
-    public class DelegateEventHandler
-    {
-        //When acquiring the data
-        //sender：Object that sent the event
-        //data：Scale weighing string
-        public delegate void DataReceivedArgs(object sender, string data);
-
-        /// <summary>
-        /// Carries online/offline or a range or completion flag.
-        /// </summary>
-        public delegate void StateArgs(bool state);
-
-        //The platform scale weighing feedback event
-        public delegate void WeightArgs(decimal weight);
-    }
-    #endregion
     public class SerialPortModel
     {
         private string _PortName = "COM1";

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace MODBUS.MicroScale.Business.CustomScale
+namespace CustomControl
 {
     /// <summary>
     /// 弹框提示对话框

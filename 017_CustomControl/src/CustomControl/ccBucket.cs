@@ -72,6 +72,7 @@ namespace CustomControl
         /// Written as 70.0 so the default is a double and matches the registered type.
         /// </summary>
         public static readonly DependencyProperty ViewContentWidthProperty = DependencyProperty.Register("ViewContentWidth", typeof(double), typeof(ccBucket), new UIPropertyMetadata(70.0));
+        public static readonly DependencyProperty RowHeight1Property = DependencyProperty.Register("RowHeight1", typeof(GridLength), typeof(ccBucket), new UIPropertyMetadata(new GridLength(5, GridUnitType.Star)));
 
         /// <summary>
         /// Both events use this shape. BucketNO receives TankNo and WorkOrderNo receives
@@ -265,6 +266,11 @@ namespace CustomControl
             get { return (double)GetValue(ViewContentWidthProperty); }
             set { SetValue(ViewContentWidthProperty, value); }
         }
+        public GridLength RowHeight1
+        {
+            get { return (GridLength)GetValue(RowHeight1Property); }
+            set { SetValue(RowHeight1Property, value); }
+        }
 
         private Grid BucketGrid;
         public override void OnApplyTemplate()
@@ -272,6 +278,12 @@ namespace CustomControl
             base.OnApplyTemplate();
             try
             {
+                BucketGrid = (Grid)this.GetTemplateChild("PART_BucketTitle");
+                if (BucketGrid != null)
+                    BucketGrid.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(BucketGrid_MouseLeftButtonDown);
+                Grid BucketTypeGrid = (Grid)this.GetTemplateChild("PART_BucketType");
+                if (BucketTypeGrid != null)
+                    BucketTypeGrid.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(BucketTypeGrid_MouseLeftButtonUp);
             }
             catch
             {

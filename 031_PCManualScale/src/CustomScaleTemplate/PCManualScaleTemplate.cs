@@ -7,6 +7,9 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
+using Log = global::Common.Log;
+using LogTypeEnum = global::Common.LogTypeEnum;
+using TypeHelper = global::Common.TypeHelper;
 
 namespace PCManualScale.CustomScaleTemplate
 {
@@ -43,6 +46,7 @@ namespace PCManualScale.CustomScaleTemplate
         public event WOBatchEventArgs EWOBatch;
         public event ScaleEventArgs EWorkOrderEnd;
         public event WeighingLightEventArgs EWeighingLight;
+        public event ScaleEventArgs EWeightConfirm;//手动确认未通过: A0073 连线异常, A0074 重量不在范围内, A0075 未计量或未归零
         #endregion
         public event CheckScaleBarcodeEventArgs ECheckScaleBarcode;
         public event UpdateScaleBarcodeEventArgs EUpdateScaleBarcode;
@@ -715,6 +719,8 @@ namespace PCManualScale.CustomScaleTemplate
                         arrLog.Clear();
                         arrLog.Add("磅秤连线异常");
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Handshake, TypeHelper.GetIns().GetDescription(LogTypeEnum.PCManualScaleLog));
+                        if (EWeightConfirm != null)
+                            EWeightConfirm("A0073");
                         return;
                     }
                     ///判断手动确认时解锁画面是否打开
@@ -743,6 +749,8 @@ namespace PCManualScale.CustomScaleTemplate
                             arrLog.Clear();
                             arrLog.Add("小秤-重量不在范围内");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Handshake, TypeHelper.GetIns().GetDescription(LogTypeEnum.PCManualScaleLog));
+                            if (EWeightConfirm != null)
+                                EWeightConfirm("A0074");
                             return;
                         }
                         // Stopping is allowed only while metering is running and zeroing has
@@ -761,6 +769,8 @@ namespace PCManualScale.CustomScaleTemplate
                             arrLog.Clear();
                             arrLog.Add("小秤-重量手动确认失败，未计量或不在零点范围");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Handshake, TypeHelper.GetIns().GetDescription(LogTypeEnum.PCManualScaleLog));
+                            if (EWeightConfirm != null)
+                                EWeightConfirm("A0075");
                         }
                     }
                     else
@@ -770,6 +780,8 @@ namespace PCManualScale.CustomScaleTemplate
                             arrLog.Clear();
                             arrLog.Add("大秤-重量不在范围内");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Handshake, TypeHelper.GetIns().GetDescription(LogTypeEnum.PCManualScaleLog));
+                            if (EWeightConfirm != null)
+                                EWeightConfirm("A0074");
                             return;
                         }
                         if (platformScale.ScaleMetering && platformScale.IsZeroing)
@@ -785,6 +797,8 @@ namespace PCManualScale.CustomScaleTemplate
                             arrLog.Clear();
                             arrLog.Add("大秤-重量手动确认失败，未计量或不在零点范围");
                             Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.Handshake, TypeHelper.GetIns().GetDescription(LogTypeEnum.PCManualScaleLog));
+                            if (EWeightConfirm != null)
+                                EWeightConfirm("A0075");
                         }
                     }
 
