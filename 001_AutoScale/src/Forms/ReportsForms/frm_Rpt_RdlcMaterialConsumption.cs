@@ -1,7 +1,5 @@
 using AutoScale.BLL;
 using AutoScale.Model;
-using AutoScale.Utility.Common;
-using AutoScale.Utility.UserData;
 
 using Common;
 

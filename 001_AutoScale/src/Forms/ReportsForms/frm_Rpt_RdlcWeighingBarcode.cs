@@ -1,8 +1,6 @@
 using AutoScale.BLL;
 using AutoScale.Forms.frmTemplates;
 using AutoScale.Model;
-using AutoScale.Utility.Common;
-using AutoScale.Utility.UserData;
 
 using Common;
 
