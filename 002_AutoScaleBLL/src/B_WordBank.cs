@@ -75,7 +75,7 @@ namespace AutoScale.BLL
                 }
                 // Alarm logs come from the reports data layer when XML is off, so the two sources
                 // must return matching columns for callers.
-                return new BELLATIA.D_Reports().GetAlarmLog(DateFrom, DateTo, AlarmGroup);
+                return new DAL.BELLATIA.D_Reports().GetAlarmLog(DateFrom, DateTo, AlarmGroup);
             }
             catch
             {
@@ -93,7 +93,7 @@ namespace AutoScale.BLL
                 {
                     return new D_WordBank_XML().GetConfigItems(IOGroup);                    
                 }
-                return new BELLATIA.D_Config().GetConfigItems(IOGroup);
+                return new DAL.BELLATIA.D_Config().GetConfigItems(IOGroup);
             }
             catch
             {
@@ -109,7 +109,7 @@ namespace AutoScale.BLL
                 {
                     return new D_WordBank_XML().GetProcessConfig();
                 }
-                return new BELLATIA.D_Formula().GetProcessConfig();
+                return new DAL.BELLATIA.D_Formula().GetProcessConfig();
             }
             catch
             {

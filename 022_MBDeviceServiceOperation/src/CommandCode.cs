@@ -97,5 +97,12 @@ namespace MBDeviceService
         ReadCoilStatus = ReadCoils,
         WriteMultCoils = WriteMultipleCoils,
         ForceMultCoils = WriteSingleCoil,
+
+        /// <summary>
+        /// The names the BLL sends the custom function code 41H under (YHModbusProtocol)
+        /// </summary>
+        YHAck = CustomFunCode65,
+        CNMD_WT_FORMULA_AUTH = CustomFunCode65,
+        命令0X41_顷倒允许或顷倒复位允许或PAUSE允许 = CustomFunCode65,
     }
 }

@@ -153,6 +153,12 @@ namespace AutoScale.BLL.BELLATIA
             }
         }
 
+        public delegate void UpdateWorkOrderBatchEventArgs(string WorkOrderNo, int Batch);
+        /// <summary>
+        /// 工单批次更新
+        /// </summary>
+        public static event UpdateWorkOrderBatchEventArgs UpdateWorkOrderBatch;
+
         /// <summary>
         /// 在物料追踪管理界面中，从T_Buckets获得数据源，获得手动模式下的可用物料桶的编号
         /// FirstBucket/LastBucket都可用于手动生产模式

@@ -5,8 +5,6 @@ using AutoScale.DAL.BELLATIA;
 using AutoScale.DAL;
 using AutoScale.Model;
 using Common;
-using AutoScale.BLL.Print;
-using AutoScale.DAL.CommonDAO;
 using Common.ConfigurationPolicy;
 
 namespace AutoScale.BLL.BELLATIA

@@ -118,5 +118,47 @@ namespace AutoScale.BLL.Forms
                 throw;
             }
         }
+
+        /// <summary>
+        /// Parameters of one batch of a work order.
+        /// </summary>
+        public DataTable GetParamView(string WorkOrderNo, int Batch)
+        {
+            try
+            {
+                return db.GetParamView(WorkOrderNo, Batch);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Saves the rows of dt that differ from dtOld.
+        /// </summary>
+        public void SaveParamView(DataTable dtOld, DataTable dt)
+        {
+            try
+            {
+                db.SaveParamView(dtOld, dt);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        public void DeleteParamView(string WorkOrderNo, int Batch)
+        {
+            try
+            {
+                db.DeleteParamView(WorkOrderNo, Batch);
+            }
+            catch
+            {
+                throw;
+            }
+        }
     }
 }

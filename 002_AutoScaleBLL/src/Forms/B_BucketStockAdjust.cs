@@ -82,5 +82,20 @@ namespace AutoScale.BLL.Forms
                 throw;
             }
         }
+
+        /// <summary>
+        /// 获取料罐的物料库存（BucketNo, MaterialNo, Qty）。
+        /// </summary>
+        public DataTable GetMaterialStock()
+        {
+            try
+            {
+                return new D_BucketStockAdjust().GetMaterialStock();
+            }
+            catch
+            {
+                throw;
+            }
+        }
     }
 }

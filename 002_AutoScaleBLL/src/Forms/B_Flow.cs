@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using AutoScale.DAL.Forms;
 using AutoScale.Model;
-using AutoScale.Common;
+using Common;
 using System.Data;
 
 namespace AutoScale.BLL.Forms

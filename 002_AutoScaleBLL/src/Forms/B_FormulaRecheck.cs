@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
-using AutoScale.Common.Forms;
 using AutoScale.Model;
 using AutoScale.DAL.Forms;
 
@@ -41,11 +40,11 @@ namespace AutoScale.BLL.Forms
         /// <summary>
         /// 根据配方获取当前配方设置的核料参数
         /// </summary>
-        public DataTable GetFormulaRecheckParams(string FormulaGuid = "")
+        public DataTable GetFormulaRecheckParams(string LineNo, string FormulaGuid = "")
         {
             try
             {
-                return new D_FormulaRecheck().GetFormulaRecheckParams(FormulaGuid);
+                return new D_FormulaRecheck().GetFormulaRecheckParams(LineNo, FormulaGuid);
             }
             catch (Exception ex)
             {
@@ -55,11 +54,11 @@ namespace AutoScale.BLL.Forms
             }
         }
 
-        public bool AddFormulaRecheckParams(FormulaRecheckModel formulaRecheckModel)
+        public bool AddFormulaRecheckParams(string LineNo, FormulaRecheckModel formulaRecheckModel)
         {
             try
             {
-                return new D_FormulaRecheck().AddFormulaRecheckParams(formulaRecheckModel);
+                return new D_FormulaRecheck().AddFormulaRecheckParams(LineNo, formulaRecheckModel);
             }
             catch (Exception ex)
             {
@@ -79,11 +78,11 @@ namespace AutoScale.BLL.Forms
             }
         }
 
-        public bool UpdateRecheckState(FormulaRecheckModel formulaRecheckModel)
+        public bool UpdateRecheckState(string LineNo, FormulaRecheckModel formulaRecheckModel)
         {
             try
             {
-                return new D_FormulaRecheck().UpdateRecheckState(formulaRecheckModel);
+                return new D_FormulaRecheck().UpdateRecheckState(LineNo, formulaRecheckModel.id);
             }
             catch (Exception ex)
             {
@@ -96,7 +95,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                return new D_FormulaRecheck().DelFormulaRecheckParams(formulaRecheckModel);
+                return new D_FormulaRecheck().DelFormulaRecheckParams(formulaRecheckModel.id);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,7 @@
 using System;
 
 using AutoScale.DAL.Forms;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 
 namespace AutoScale.BLL.Forms

@@ -239,5 +239,20 @@ namespace AutoScale.BLL.Forms
                 throw ex;
             }
         }
+
+        /// <summary>
+        /// 材料位料号（料桶的料号及料品信息）
+        /// </summary>
+        public DataTable GetBucketParts()
+        {
+            try
+            {
+                return new D_MaterialAndBucket().GetBucketParts();
+            }
+            catch
+            {
+                throw;
+            }
+        }
     }
 }

@@ -1,4 +1,4 @@
-using AutoScale.Common;
+using Common;
 using AutoScale.BLL;
 using AutoScale.Model;
 using AutoScale.DAL;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using AutoScale.Common.Forms;
 using AutoScale.Model;
 using AutoScale.DAL.Forms;
 

@@ -17,9 +17,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                // This read goes through B_WordBank, not D_SystemConfig, while the save below
-                // writes through D_SystemConfig.
-                return new B_WordBank().GetIO_Config(IOTableNo, IOGroup);
+                return new D_SystemConfig().GetIO_Config(IOTableNo, IOGroup);
             }
             catch
             {

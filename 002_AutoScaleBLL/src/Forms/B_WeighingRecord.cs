@@ -275,6 +275,49 @@ namespace AutoScale.BLL.Forms
             }
         }
 
+        /// <summary>
+        /// 条码检查开启时，记录完成批次的条码
+        /// </summary>
+        public bool AddWeighingRecordBarcode(AutoScale.Model.WorkOrderCompletionBarcodeModel workOrderCompletionBarcodeModel)
+        {
+            try
+            {
+                return new AutoScale.DAL.Forms.D_WeighingRecord().AddWeighingRecordBarcode(workOrderCompletionBarcodeModel);
+            }
+            catch
+            {
+                throw;
+            }
+        }
 
+        /// <summary>
+        /// 二维条码打印数据（工单、批次）
+        /// </summary>
+        public DataTable GetPrint2DBarcode(string WorkOrderNo, int Batch)
+        {
+            try
+            {
+                return new AutoScale.DAL.Forms.D_WeighingRecord().GetPrint2DBarcode(WorkOrderNo, Batch);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// 保存空桶检查数据；IsUpdateEndTime 为 true 时只更新结束时间
+        /// </summary>
+        public void SaveScaleCheckDataToDB(AutoScale.Model.ScaleCheckModel scm, bool IsUpdateEndTime)
+        {
+            try
+            {
+                new AutoScale.DAL.Forms.D_WeighingRecord().SaveScaleCheckDataToDB(scm, IsUpdateEndTime);
+            }
+            catch
+            {
+                throw;
+            }
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using AutoScale.DAL.MWS;
 using AutoScale.Model;
 using Common;
+using Common.ConfigurationPolicy;
 
 namespace AutoScale.BLL.MWS
 {

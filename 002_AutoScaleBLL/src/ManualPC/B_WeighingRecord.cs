@@ -24,7 +24,7 @@ namespace AutoScale.BLL.ManualPC
         {
             try
             {
-                return new AutoScale.DAL.ManualPC.D_WeighingRecord().AddWeighingRecordReaLTime(workOrderModel);
+                return new AutoScale.DAL.ManualPC.D_WeighingRecord().AddRealTimeWeighingRecord(workOrderModel);
             }
             catch (Exception e)
             {
