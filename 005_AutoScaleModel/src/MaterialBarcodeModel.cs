@@ -32,6 +32,10 @@ namespace AutoScale.Model
         /// How the scanned barcode is checked.
         /// </summary>
         public ScanBarcodeCheckModel barcodeCheckModel { get; set; }
+        /// <summary>
+        /// 操作员
+        /// </summary>
+        public string op1 { get; set; }
     }
 
 }

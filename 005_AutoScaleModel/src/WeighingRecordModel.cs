@@ -19,6 +19,10 @@ namespace AutoScale.Model
         public decimal WeighingValue { get; set; }
         public int IsError { get; set; }
         public int PrintError { get; set; }
+        public string LotNo { get; set; }
+        public decimal Parameter1 { get; set; }
+        public decimal Parameter2 { get; set; }
+        public decimal Parameter3 { get; set; }
     }
 
     /// <summary>

@@ -1,5 +1,8 @@
 using AutoScale.Model;
 using CustomScale.Business.Common.SystemManage;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
+using SystemClass = CustomScale.Business.Common.SystemManage.SystemClass;
+using WorkOrderModel = CustomScale.Business.CustomModel.WorkOrderModel;
 using CustomScale.Business.CustomModel;
 using CustomScale.Business.CustomScale;
 using CustomScale.Business.PropertyUI;
@@ -675,9 +678,9 @@ namespace CustomScale
                         // Notification fires only if no material of the head batch is already
                         // marked 完工. Marking them all 完工 next keeps a repeated call for the same
                         // head batch from notifying twice.
-                        if (scaleStart.listOutBucketFormulas.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == AutoScale.Model.ManualPC.MaterialMeteringStateEnum.完工).Count() == 0)
+                        if (scaleStart.listOutBucketFormulas.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == AutoScale.Model.ManualPC.MaterialMeteringStateEnum.MeterComplete).Count() == 0)
                         {
-                            scaleStart.listOutBucketFormulas.ForEach(w => w.MaterialMeteringState = AutoScale.Model.ManualPC.MaterialMeteringStateEnum.完工);
+                            scaleStart.listOutBucketFormulas.ForEach(w => w.MaterialMeteringState = AutoScale.Model.ManualPC.MaterialMeteringStateEnum.MeterComplete);
                             arrLog.Clear();
                             arrLog.Add($"通知手工磅开始计量");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.ManualScale, this.MSStationName);

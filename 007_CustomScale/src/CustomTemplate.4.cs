@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Collections;
 using AutoScale.BLL.Forms;
-using Common.DataConverts;
 using CustomScale.Business.PropertyUI;
 using System.Data;
 using System.Data.SqlClient;
@@ -15,7 +14,7 @@ using System.Reflection;
 using CustomScale.Business.CustomModel;
 using AutoScale.Model.ManualPC;
 using AutoScale.Model;
-using CustomScale.Business.Sys;
+using WorkOrderModel = AutoScale.Model.ManualPC.WorkOrderModel;
 using System.Windows.Threading;
 using CustomScale.Business.Common.SystemManage;
 
@@ -436,9 +435,9 @@ namespace CustomScale
                                 }
                             }
                             // The bucket number is zero-padded to two digits. For example, 3
-                            // matches "BucketRealTimeValueNotify_NO_03". If no property matches,
+                            // matches "BucketRealTimeValueNotify_MT_03". If no property matches,
                             // every bucket stays off.
-                            var m = mBucketNotifyProperty.Where(x => x.Name == "BucketRealTimeValueNotify_NO_" + string.Format("{0:00}", BucketNo)).FirstOrDefault();
+                            var m = mBucketNotifyProperty.Where(x => x.Name == "BucketRealTimeValueNotify_MT_" + string.Format("{0:00}", BucketNo)).FirstOrDefault();
                             if (m != null)
                             {
                                 var outBucket = m.GetValue(MBucketRealValueNotify, null);

@@ -43,5 +43,22 @@ namespace CustomScale
         public delegate void WorkOrderBatchChangeEventArgs(string workOrderNo, int Batch);
 
         public delegate void WorkOrderStateChangeEventArgs(object obj);
+
+        // The handlers behind the events: the five field-like events are read under these names,
+        // the others are kept in these fields by their add and remove accessors.
+        private ButtonActionEventArgs ng { get { return FormualToChoose; } }
+        private CustomActionEventArgs nh { get { return LicenseEvent; } }
+        private RepairStateChangeEventArgs ni { get { return RepairStateChange; } }
+        private RepairStateProcessChangeEventArgs nj { get { return RepairStateProcessChange; } }
+        private CustomActionEventArgs nl { get { return MScaleBucketRuning; } }
+        private System.Action<AutoScale.Model.ManualPC.WorkOrderModel> nm;
+        private System.Action nn;
+        private MSWorkOrderBatchChangeEventArgs no;
+        private GetMSWeightParamsArgs np;
+        private MSResetEventArgs nq;
+        private WorkOrderBarcodePrintArgs nr;
+        private MScaleBucketRunCompleteEventArgs ns;
+        private MScaleRuningArgs nt;
+        private RealBucketNoEventArgs nu;
     }
 }

@@ -15,34 +15,20 @@ using CustomScale.Business.CustomModel;
 using CustomScale.Business.Common.SystemManage;
 using AutoScale.BLL.Forms;
 using AutoScale.Model.ManualPC;
-using AutoScale.Common.Class;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
+using PrintBarcode = AutoScale.BarcodePrint.SystemClass.PrintBarcode;
+using RunButtonAttributeNotify = MODBUS.MicroScale.Business.PropertyUI.RunButtonAttributeNotify;
+using FormulaDetailModel = AutoScale.Model.FormulaDetailModel;
+using WorkOrderCompletionBarcodeModel = AutoScale.Model.WorkOrderCompletionBarcodeModel;
 using System.IO;
 using Microsoft.Win32;
-using Common.HelperClass;
 using System.Windows.Threading;
-using AutoScale.Common;
+using Common;
 using System.Collections;
 using System.Collections.ObjectModel;
 using CustomScale.Business.Common.SystemManage.SystemClass;
-using AutoScale.BLL.Wrapper;
-using System.Netmar.DriverService;
-using AutoScale.Common.RestfulUrl;
-using AutoScale.Common.RestfulClient;
 using System.Data;
 using AutoScale.BLL;
-using AutoScale.Common.Class.DataUploadRFID;
-using AutoScale.Common.Class.DevicesClass;
-using AutoScale.Common.RestfulResult.WeighingSystem;
-using CustomScale.Business.CustomReport;
-using AutoScale.Common.RestfulClient.WeighingSystem;
-using AutoScale.BLL.Forms.WeighingSystem;
-using AutoScale.Common.TcpClientFactory;
-using AutoScale.Common.TcpData;
-using AutoScale.Common.RestfulResult;
-using AutoScale.Common.RestfulClient.ProcessInformation;
-using AutoScale.Model.WeighingSystem;
-using CustomScale.Business.CustomModel.InterFaceModel;
-using AutoScale.Common.Class.DevicesClass.BarcodeScanning;
 
 
 namespace CustomScale
@@ -194,18 +180,10 @@ namespace CustomScale
         /// <summary>
         /// 原料库存发生变化
         /// </summary>
-        public delegate void MaterialStockChangeEventArgs();
-        /// <summary>
-        /// 原料库存发生变化
-        /// </summary>
         public event MaterialStockChangeEventArgs MaterialStockChange;
         #endregion
 
         #region 生产单状态发生变化
-        /// <summary>
-        /// 生产单状态发生变化
-        /// </summary>
-        public delegate void WorkOrderStateChangeEventArgs();
         /// <summary>
         /// 生产单状态发生变化
         /// </summary>
@@ -217,18 +195,10 @@ namespace CustomScale
         /// <summary>
         /// 生产单称量批发生变化
         /// </summary>
-        public delegate void WorkOrderBatchChangeEventArgs();
-        /// <summary>
-        /// 生产单称量批发生变化
-        /// </summary>
         public event WorkOrderBatchChangeEventArgs WorkOrderBatchChange;
         #endregion
 
         #region 左树中按钮事件
-        /// <summary>
-        /// 左树中按钮的事件
-        /// </summary>
-        public delegate void ButtonActionEventArgs(CustomScale.Business.CustomModel.WorkOrderModel woModel, FormulaDetailModel fdmModel);
         /// <summary>
         /// 左树中按钮的事件
         /// </summary>
@@ -239,27 +209,15 @@ namespace CustomScale
         /// <summary>
         /// 自定义事件，返回一个object类型的值
         /// </summary>
-        public delegate void CustomActionEventArgs(object objValue);
-        /// <summary>
-        /// 自定义事件，返回一个object类型的值
-        /// </summary>
         public event CustomActionEventArgs LicenseEvent;
         #endregion
 
         #region 维修状态改变的事件
         /// <summary>
-        /// 维修状态改变的事件
-        /// </summary>
-        public delegate void RepairStateChangeEventArgs();
-        /// <summary>
         /// 维修状态改变条码绑定成功和维修单号绑定成功的事件
         /// </summary>
         public event RepairStateChangeEventArgs RepairStateChange;
 
-        /// <summary>
-        /// 维修状态改变的事件
-        /// </summary>
-        public delegate void RepairStateProcessChangeEventArgs(RepairBindingNotify.RepairState rsState);
         /// <summary>
         /// 维修状态改变条码绑定成功和维修单号绑定成功的事件
         /// </summary>
@@ -267,13 +225,6 @@ namespace CustomScale
         #endregion
 
         #region 打印条码的事件
-        /// <summary>
-        /// 打印条码的事件
-        /// </summary>
-        /// <param name="pbType">1:机台标签；2:成品标签</param>
-        /// <param name="listwoModels">数据集</param>
-        /// <param name="ICdata">IC卡数据</param>
-        public delegate void PrintBarcodeEventArgs(int pbType, ObservableCollection<WorkOrderCompletionBarcodeModel> listwoModels, string ICdata);
         /// <summary>
         /// 打印条码的事件
         /// </summary>

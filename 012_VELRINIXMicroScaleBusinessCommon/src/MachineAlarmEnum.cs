@@ -90,5 +90,14 @@ namespace VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum
         /// </summary>
         [Description("推杆气缸故障")]
         TroubleshootingPushRodCylinder = 14,
+
+        [Description("堆叠超时")]
+        StackingTimeout = 15,
+
+        [Description("出桶异常")]
+        Bucketout = 16,
+
+        [Description("液压不足")]
+        LiquidStressShortage = 17,
     }
 }

@@ -53,6 +53,7 @@ namespace AutoScale.BarcodePrint.SystemClass
                         _itemBarcode.printCodes = new List<PrintBarcode.PrintCode>();
                         _itemBarcode.print2DCodes = new List<PrintBarcode.Print2DCode>();
                         _itemBarcode.print2DCodeTypes = new List<PrintBarcode.Print2DCodeType>();
+                        _itemBarcode.printCodeTypes = new List<PrintBarcode.PrintCodeType>();
 
                         _itemBarcode.PrintName = ((XmlElement)xn2).GetAttribute("PrintName");
                         _itemBarcode.StationName = ((XmlElement)xn2).GetAttribute("StationName");                        
@@ -121,6 +122,17 @@ namespace AutoScale.BarcodePrint.SystemClass
                                     _item2DCodeType.Type = ((XmlElement)node).GetAttribute("Type");
                                     _item2DCodeType.Text = ((XmlElement)node).GetAttribute("Text");                                    
                                     _itemBarcode.print2DCodeTypes.Add(_item2DCodeType);
+                                    break;
+                                case "PrintCodeType":
+                                    PrintBarcode.PrintCodeType _itemCodeType = new PrintBarcode.PrintCodeType();
+                                    _itemCodeType.Order = int.Parse(((XmlElement)node).GetAttribute("Order"));
+                                    _itemCodeType.ValidFlag = ((XmlElement)node).GetAttribute("ValidFlag") == "Y";
+                                    _itemCodeType.BarcodeFlag = ((XmlElement)node).GetAttribute("BarcodeFlag") == "Y";
+                                    _itemCodeType.Length = int.Parse(((XmlElement)node).GetAttribute("Length"));
+                                    _itemCodeType.Format = ((XmlElement)node).GetAttribute("Format");
+                                    _itemCodeType.Type = ((XmlElement)node).GetAttribute("Type");
+                                    _itemCodeType.Text = ((XmlElement)node).GetAttribute("Text");
+                                    _itemBarcode.printCodeTypes.Add(_itemCodeType);
                                     break;
                             }
                         }

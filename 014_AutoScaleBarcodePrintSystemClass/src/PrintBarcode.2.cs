@@ -74,6 +74,17 @@ namespace AutoScale.BarcodePrint.SystemClass
             set { _print2DCodeTypes = value; }
         }
 
+        private List<PrintCodeType> _printCodeTypes;
+
+        /// <summary>
+        /// The parts of the completion barcode, which the station composes in Order.
+        /// </summary>
+        public List<PrintCodeType> printCodeTypes
+        {
+            get { return _printCodeTypes; }
+            set { _printCodeTypes = value; }
+        }
+
         public PrintBarcode() { }
 
         /// <summary>
@@ -466,6 +477,21 @@ namespace AutoScale.BarcodePrint.SystemClass
                 get { return text; }
                 set { text = value; }
             }
+        }
+
+        /// <summary>
+        /// One part of the completion barcode. BarcodeFlag marks the parts of the prefix that the
+        /// database numbers serially.
+        /// </summary>
+        public class PrintCodeType
+        {
+            public int Order { get; set; }
+            public bool ValidFlag { get; set; }
+            public bool BarcodeFlag { get; set; }
+            public int Length { get; set; }
+            public string Format { get; set; }
+            public string Type { get; set; }
+            public string Text { get; set; }
         }
 
     }

@@ -878,6 +878,16 @@ namespace MBDeviceService
         }
         #endregion
         #endregion
+
+        /// <summary>
+        /// Drops the request in progress: the timeout stops and the connection closes, so its
+        /// reply is not waited for. The object stays usable for the next request.
+        /// </summary>
+        public void Dispose()
+        {
+            this.OperationTimerTimeout.Stop();
+            if (this.netTCPClient != null) this.netTCPClient.Dispose();
+        }
     }
 
     /// <summary>

@@ -1,8 +1,8 @@
 using AutoScale.Model;
-using DriverServiceEx;
-using DriverServiceEx.Device;
-using DriverServiceEx.Handshake;
-using DriverServiceEx.ReceiveEvent;
+using DeviceService; using DeviceService.NetWork;
+using DeviceService.Device;
+using DeviceService.Handshake;
+using static DeviceService.NetWork.ReceiveEvent;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -398,7 +398,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         ISubGroupPCControlReset.AsyncWriteComplete += new AsyncWriteCompleteEventHandler(ISubGroupPCControlReset_AsyncWriteComplete);
                         //系統復歸交握
                         IPCRequestHandshakeSystemReset = ISubServer.CreatePCRequestHandshake(IDeviceChannel, "DeviceRestart");
-                        IPCRequestHandshakeSystemReset.DeviceActionComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeSystemReset_DeviceActionComplete);
+                        IPCRequestHandshakeSystemReset.DeviceActionComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeSystemReset_DeviceActionComplete);
                     }
                     catch (Exception ex)
                     {
@@ -763,7 +763,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                     try
                     {
                         IPCRequestHandshakeWOMeteringStart = ISubServer.CreatePCRequestHandshake(IDeviceChannel, "WOMeteringStart");
-                        IPCRequestHandshakeWOMeteringStart.DeviceActionComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeWOMeteringStart_DeviceActionComplete);
+                        IPCRequestHandshakeWOMeteringStart.DeviceActionComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeWOMeteringStart_DeviceActionComplete);
                     }
                     catch (Exception ex)
                     {
@@ -849,7 +849,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         ISubGroupFormula = ISubServer.CreateGroup(IDeviceChannel, "Formula");
                         ISubGroupFormula.AsyncWriteComplete += new AsyncWriteCompleteEventHandler(ISubGroupFormula_AsyncWriteComplete);
                         IPCRequestHandshakeFormula = ISubServer.CreatePCRequestHandshake(IDeviceChannel, "FormulaDownLoad");
-                        IPCRequestHandshakeFormula.DeviceActionComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeFormula_DeviceActionComplete);
+                        IPCRequestHandshakeFormula.DeviceActionComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeFormula_DeviceActionComplete);
                     }
                     catch (Exception ex)
                     {
@@ -894,14 +894,14 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                     // DecimalDigit 0 and 300 with DecimalDigit 2. A result beyond
                                     // the int range makes int.Parse throw; the error is logged and
                                     // nothing is written.
-                                    item.Value = int.Parse(Math.Floor((decimal)formulaDetailModel.BucketStation * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor((decimal)formulaDetailModel.BucketStation * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                 }
                                 else if (item.Name == "BNO")
                                 {
                                     // BucketDoor uses the same scaling as SNO, but goes through
                                     // Convert.ToDecimal first. A value that cannot be converted
                                     // throws and stops the whole write.
-                                    item.Value = int.Parse(Math.Floor(Convert.ToDecimal(formulaDetailModel.BucketDoor) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(Convert.ToDecimal(formulaDetailModel.BucketDoor) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                 }
                                 // Every item in the group is logged and written, not only SNO and
                                 // BNO. The others go out as they stand after
@@ -1051,7 +1051,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 {
                                     // The flag is scaled like the other integer items: flag 2
                                     // gives 2 with DecimalDigit 0 and 20 with DecimalDigit 1.
-                                    item.Value = int.Parse(Math.Floor(Convert.ToDecimal(flag) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(Convert.ToDecimal(flag) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                 }
                             }
                             // The request handle is TransactionID plus the flag, so each flag
@@ -1082,9 +1082,10 @@ namespace Melvirix.MicroScale.Business.CustomScale
             try
             {
                 int flag;
-                // The parsed request handle is what ESystemStatusFlag receives. TryParse leaves 0
-                // when the handle is not an integer string.
+                // The handle went out as TransactionID plus the flag, so ESystemStatusFlag receives
+                // the handle less TransactionID.
                 int.TryParse(requestHandle.ToString(), out flag);
+                flag -= ISubGroupSystemStatusFlag.DeviceGroup.TransactionID;
                 // A failed item suppresses both the log and ESystemStatusFlag, so callers get no
                 // reply for that flag.
                 if (ItemValues != null && ItemValues.Where(v => v.ResultID == false).Count() == 0)
@@ -1199,10 +1200,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
             try
             {
                 int weighingLightSignal;
-                // The parsed handle is cast straight to WeighingLightSignalEnum. A number with no
-                // named member still casts and reaches the description lookup and the event as it
-                // is.
+                // The handle went out as TransactionID plus the signal, so the signal is the
+                // handle less TransactionID. A number with no named member still casts and
+                // reaches the description lookup and the event as it is.
                 int.TryParse(requestHandle.ToString(), out weighingLightSignal);
+                weighingLightSignal -= ISubGroupWeighingLight.DeviceGroup.TransactionID;
                 // One failed lamp item suppresses EWeighingLight for the whole write.
                 if (ItemValues != null && ItemValues.Where(v => v.ResultID == false).Count() == 0)
                 {
@@ -1458,11 +1460,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         // is EBatchStationRotate raised. Removing or reordering one of these
                         // subscriptions stops the chain at that step, with the PC answer left in
                         // the state it last reached.
-                        IPLCRepuestHandshakeBStationRotate.DeviceActionComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_DeviceActionComplete);
-                        IPLCRepuestHandshakeBStationRotate.ReceiveONComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_ReceiveONComplete);
-                        IPLCRepuestHandshakeBStationRotate.RequestOFFComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_RequestOFFComplete);
-                        IPLCRepuestHandshakeBStationRotate.ReceiveOFFComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_ReceiveOFFComplete);
-                        IPLCRepuestHandshakeBStationRotate.StartOFFComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_StartOFFComplete);
+                        IPLCRepuestHandshakeBStationRotate.DeviceActionComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_DeviceActionComplete);
+                        IPLCRepuestHandshakeBStationRotate.ReceiveONComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_ReceiveONComplete);
+                        IPLCRepuestHandshakeBStationRotate.RequestOFFComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_RequestOFFComplete);
+                        IPLCRepuestHandshakeBStationRotate.ReceiveOFFComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_ReceiveOFFComplete);
+                        IPLCRepuestHandshakeBStationRotate.StartOFFComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPLCRepuestHandshakeBStationRotate_StartOFFComplete);
                     }
                     catch (Exception ex)
                     {
@@ -1611,7 +1613,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                     try
                     {
                         IPCRequestHandshakeMStationCloseDoor = ISubServer.CreatePCRequestHandshake(IDeviceChannel, "MStationCloseDoor");
-                        IPCRequestHandshakeMStationCloseDoor.DeviceActionComplete += new DriverServiceEx.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeMStationCloseDoor_DeviceActionComplete);
+                        IPCRequestHandshakeMStationCloseDoor.DeviceActionComplete += new DeviceService.NetWork.ReceiveEvent.DeviceActionEventArgs(IPCRequestHandshakeMStationCloseDoor_DeviceActionComplete);
                     }
                     catch (Exception ex)
                     {
@@ -1778,7 +1780,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 // Only items of type MST with a matching client handle change;
                                 // other keys are ignored. A null dicParam throws inside the task
                                 // and is logged.
-                                item.Value = int.Parse(Math.Floor(Convert.ToDecimal(dicParam[key]) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                item.Value = int.Parse(Math.Floor(Convert.ToDecimal(dicParam[key]) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                             }
                         }
                         // All MST items are sent, including those not in dicParam, with whatever
@@ -1853,7 +1855,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                     // rounded to an integer first, with halves going to the even
                                     // number (2.5 becomes 2), while a string must hold an integer
                                     // or it throws. Then 12 with DecimalDigit 1 gives 120.
-                                    item.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(item.Name + "-" + item.Value);
                                 }
                                 items[0] = item;
@@ -1874,7 +1876,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 Item stepDeviationItem = ISubGroupMStaionPosit.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1064).FirstOrDefault();
                                 if (stepDeviationItem != null)
                                 {
-                                    stepDeviationItem.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, stepDeviationItem.DecimalDigit)).ToString());
+                                    stepDeviationItem.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, stepDeviationItem.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(stepDeviationItem.Name + "-" + stepDeviationItem.Value);
                                 }
                                 items[1] = stepDeviationItem;
@@ -1895,7 +1897,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 Item startMotorItem = ISubGroupMStaionPosit.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1066).FirstOrDefault();
                                 if (startMotorItem != null)
                                 {
-                                    startMotorItem.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, startMotorItem.DecimalDigit)).ToString());
+                                    startMotorItem.Value = int.Parse(Math.Floor((decimal)Convert.ToInt32(obj) * (decimal)Math.Pow(10, startMotorItem.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(startMotorItem.Name + "-" + startMotorItem.Value);
                                 }
                                 items[1] = startMotorItem;
@@ -1990,20 +1992,20 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             // DecimalDigit 0 gives 5. WriteMStationPosit also writes handle 1066,
                             // through a separate group built from the same MStationManual
                             // definition.
-                            item.Value = int.Parse(Math.Floor((decimal)StationNo * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                            item.Value = int.Parse(Math.Floor((decimal)StationNo * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                         }
                         items[1] = item;
                         item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1072).FirstOrDefault();
                         if (item != null)
                         {
                             // BucketDoor is scaled onto client handle 1072 the same way.
-                            item.Value = int.Parse(Math.Floor((decimal)BucketDoor * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                            item.Value = int.Parse(Math.Floor((decimal)BucketDoor * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                         }
                         items[2] = item;
                         item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1072).FirstOrDefault();
                         if (item != null)
                         {
-                            item.Value = 1;
+                            item.Value = "1";
                         }
                         items[3] = item;
                         ISubGroupMStationFeedin.AsyncWrite(items.ToArray(), ISubGroupMStationFeedin.DeviceGroup.TransactionID);
@@ -2312,7 +2314,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                     // stops at the first matching item. A scaled value beyond the
                                     // int range throws; the error is logged and nothing is
                                     // written.
-                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                     break;
                                 }
                             }

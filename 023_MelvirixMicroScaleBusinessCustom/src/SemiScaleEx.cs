@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using AutoScale.BLL;
 using AutoScale.Model;
 using Common;
-using DriverServiceEx;
-using DriverServiceEx.Device;
-using DriverServiceEx.Handshake;
+using DeviceService; using DeviceService.NetWork;
+using DeviceService.Device;
+using DeviceService.Handshake;
 using Melvirix.MicroScale.Business.Common.SystemManage;
 using System.Collections;
 using LogType = Common.Log.LogType;
@@ -822,10 +821,10 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                             // floored. For example, 3 with DecimalDigit 0 stays 3.
                                             // Items other than SNO and BNO keep the values left by
                                             // ResetDeviceGroupValue.
-                                            ite.Value = int.Parse(Math.Floor((decimal)formulaDetailModel.BucketStation * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString());
+                                            ite.Value = int.Parse(Math.Floor((decimal)formulaDetailModel.BucketStation * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString()).ToString();
                                             break;
                                         case "BNO":
-                                            ite.Value = int.Parse(Math.Floor(Convert.ToDecimal(formulaDetailModel.BucketDoor) * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString());
+                                            ite.Value = int.Parse(Math.Floor(Convert.ToDecimal(formulaDetailModel.BucketDoor) * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString()).ToString();
                                             break;
                                     }
 
@@ -974,7 +973,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 if (ite.Name == "STA_FG")
                                 {
                                     // For example, flag 2 with DecimalDigit 0 is written as 2.
-                                    ite.Value = int.Parse(Math.Floor(Convert.ToDecimal(flag) * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString());
+                                    ite.Value = int.Parse(Math.Floor(Convert.ToDecimal(flag) * (decimal)Math.Pow(10, ite.DecimalDigit)).ToString()).ToString();
                                 }
                             }
                             // The flag is added to TransactionID and sent as the request handle.
@@ -1683,7 +1682,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             item = ISubGroupMStation.DeviceGroup.ListItems.Where(w => w.Type == "MST" && w.ClientHandle == key).FirstOrDefault();
                             if (item != null)
                             {
-                                item.Value = int.Parse(Math.Floor(Convert.ToDecimal(dicParam[key]) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                item.Value = int.Parse(Math.Floor(Convert.ToDecimal(dicParam[key]) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                             }
                         }
                         // All MST items are written, including those not in dicParam, which keep
@@ -1749,7 +1748,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 {
                                     // The input is converted with Convert.ToInt32, so a fractional
                                     // value is rounded to an integer before it is scaled.
-                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(item.Name + "-" + item.Value);
                                 }
                                 // If no item has that ClientHandle, a null still goes into the
@@ -1771,7 +1770,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 item = ISubGroupMStaionPosit.DeviceGroup.ListItems.Where(w => w.ClientHandle == (int)MStationOperationEnum.标记设定).FirstOrDefault();
                                 if (item != null)
                                 {
-                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(item.Name + "-" + item.Value);
                                 }
                                 items[1] = item;
@@ -1792,7 +1791,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 item = ISubGroupMStaionPosit.DeviceGroup.ListItems.Where(w => w.ClientHandle == (int)MStationOperationEnum.工位设定).FirstOrDefault();
                                 if (item != null)
                                 {
-                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(Convert.ToInt32(obj) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                                     arrLog.Add(item.Name + "-" + item.Value);
                                 }
                                 items[1] = item;
@@ -1888,21 +1887,21 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         {
                             // StationNo is an int, so flooring after scaling changes nothing. For
                             // example, 5 with DecimalDigit 1 gives 50.
-                            item.Value = int.Parse(Math.Floor(StationNo* (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                            item.Value = int.Parse(Math.Floor(StationNo* (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                         }
                         items[1] = item;
 
                         item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == (int)MStationOperationEnum.投入设定).FirstOrDefault();
                         if (item != null)
                         {
-                            item.Value = int.Parse(Math.Floor(BucketDoor * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
+                            item.Value = int.Parse(Math.Floor(BucketDoor * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                         }
                         items[2] = item;
 
                         item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == (int)MStationOperationEnum.投入设定).FirstOrDefault();
                         if (item != null)
                         {
-                            item.Value = 1;
+                            item.Value = "1";
                         }
                         items[3] = item;
 
@@ -2198,7 +2197,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                     // DecimalDigit 2 gives 1234. int.Parse throws on results
                                     // outside the int range, which drops the whole save after
                                     // logging.
-                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10.0, item.DecimalDigit)).ToString());
+                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10.0, item.DecimalDigit)).ToString()).ToString();
                                     // Only the first item with a matching ClientHandle is updated.
                                     // Keys with no matching item are ignored silently.
                                     break;

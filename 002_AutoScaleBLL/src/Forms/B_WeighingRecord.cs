@@ -219,11 +219,11 @@ namespace AutoScale.BLL.Forms
         /// <param name="BarcodeType">8 </param>
         /// <param name="WaterCode">1 </param>
         /// <returns></returns>
-        public string GetHostBarcode(string BarcodeHead, string BarcodeType, int WaterCode)
+        public string GetHostBarcode(string BarcodeHead, string BarcodeType, int WaterCode, string TimeType = "YYMMDD")
         {
             try
             {
-                return new AutoScale.DAL.Forms.D_WeighingRecord().GetHostBarcode(BarcodeHead, BarcodeType, WaterCode);
+                return new AutoScale.DAL.Forms.D_WeighingRecord().GetHostBarcode(BarcodeHead, BarcodeType, WaterCode, TimeType);
             }
             catch (Exception e1)
             {

@@ -96,7 +96,7 @@ join t_BAS_Parts t3 on t3.PartNo=t1.MaterialNo and t3.PartClass=5 where t2.Formu
             QueueUploadTask("p_UpdateWorkOrderStateToMES", WorkOrderNo, OrderState.ToString(), true);
         }
 
-        private static bool QueueUploadTask(string TaskCode, string Parameter1, string Parameter2, bool execute)
+        internal static bool QueueUploadTask(string TaskCode, string Parameter1, string Parameter2, bool execute)
         {
             new DB().ExecuteNonQuery("INSERT INTO t_SYS_UploadTasks(TaskCode,Parameter1,Parameter2) VALUES(@TaskCode,@Parameter1,@Parameter2)", CommandType.Text,
                 new SqlParameter[] { new SqlParameter("@TaskCode", TaskCode), new SqlParameter("@Parameter1", (object)Parameter1 ?? DBNull.Value), new SqlParameter("@Parameter2", (object)Parameter2 ?? DBNull.Value) });

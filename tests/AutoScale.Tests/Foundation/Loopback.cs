@@ -33,6 +33,10 @@ namespace AutoScale.Tests.Foundation
 
         public static void MapNative() { var _ = mapped.Value; }
 
+        /// <summary>Maps before any test runs: once Mono has bound a native function, a later mapping no longer counts.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void MapAtLoad() { MapNative(); }
+
         /// <summary>Mono reads serial bytes but never raises SerialPort.DataReceived; this raises
         /// it as .NET on Windows does once bytes are waiting.</summary>
         public static void RaiseDataReceived(SerialPort port)
@@ -98,4 +102,11 @@ namespace AutoScale.Tests.Foundation
             socat.Dispose();
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>net48 lacks this attribute; the compiler only needs its name.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using Common;
 using System.Windows.Threading;
-using SystemManage = CustomScale.Business.Common.SystemManage;
+using SystemManage = VELRINIX.MicroScale.Business.Common.SystemManage;
 //
 // 文件说明：报警
 //
@@ -43,7 +43,7 @@ namespace CustomScale.Business.PropertyUI
         /// <summary>
         /// 重要报警发生消除时通知
         /// </summary>
-        public delegate void ScaleAlarmEventArgs(CustomScale.Business.Common.SystemManage.SystemEnum.AlarmEnum AlarmType,int BucketNo ,int ScaleNo, bool AlarmFlag,
+        public delegate void ScaleAlarmEventArgs(SystemManage.SystemEnum.AlarmEnum AlarmType,int BucketNo ,int ScaleNo, bool AlarmFlag,
         string AlarmNo, object obj);
         public event ScaleAlarmEventArgs ScaleAlarmEvent;
 

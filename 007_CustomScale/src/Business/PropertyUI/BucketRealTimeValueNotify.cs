@@ -3,6 +3,7 @@ using System.ComponentModel;
 using CustomScale.Business.BIZ;
 using System.Windows;
 using CustomScale.Business.Common.SystemManage;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 
 namespace CustomScale.Business.PropertyUI
 {

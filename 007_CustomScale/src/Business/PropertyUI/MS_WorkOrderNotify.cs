@@ -1,4 +1,3 @@
-using AutoScale.BLL.SModelDBProvider;
 using System;
 using System.ComponentModel;
 

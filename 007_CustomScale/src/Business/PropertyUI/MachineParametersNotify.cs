@@ -5,6 +5,7 @@ using System.Windows.Media.Imaging;
 using System.Windows;
 using CustomScale.Business.BIZ;
 using CustomScale.Business.Common.SystemManage;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 
 namespace CustomScale.Business.PropertyUI
 {

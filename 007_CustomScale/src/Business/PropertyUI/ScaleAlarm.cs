@@ -1,4 +1,5 @@
 using CustomScale.Business.Common.SystemManage;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 
 namespace CustomScale.Business.PropertyUI
 {

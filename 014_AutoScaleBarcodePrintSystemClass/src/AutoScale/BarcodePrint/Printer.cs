@@ -1,7 +1,7 @@
 using AutoScale.BarcodePrint.SystemClass;
 using AutoScale.BLL.Forms;
 using AutoScale.BLL.SystemSettings;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 using AutoScale.Model.ManualPC;
 using AutoScale.Model.SystemSettings;
@@ -24,7 +24,7 @@ namespace AutoScale.BarcodePrint
     /// </summary>
     public class Printer
     {
-        PrintBarcode printService;
+        public PrintBarcode printService;
         PrintBarcode printErrorService;
         PrintBarcode printMultiService;
         string StationName = "";
@@ -362,6 +362,14 @@ namespace AutoScale.BarcodePrint
             }
 
 
+        }
+        /// <summary>
+        /// 打印批次条码: the batch label from the model alone, as the stations pass it (product no.
+        /// in the formula field, BatchWeight as the package weight).
+        /// </summary>
+        public void PrintBarcode(WorkOrderCompletionBarcodeModel workOrderCompletionBarcodeModel)
+        {
+            PrintBarcode(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.Batch.ToString(), workOrderCompletionBarcodeModel.ProductNo, (double)workOrderCompletionBarcodeModel.BatchWeight, workOrderCompletionBarcodeModel.Barcode, workOrderCompletionBarcodeModel);
         }
         /// <summary>
         /// 按物料逐条打印标签

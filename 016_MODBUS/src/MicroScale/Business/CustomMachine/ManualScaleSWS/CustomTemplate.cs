@@ -18,6 +18,9 @@ using Common;
 using LogType = Common.Log.LogType;
 
 using MBDeviceService;
+using ModbusProtocol = MBDeviceService.ModbusProtocol_2;
+using PrintBarcode = AutoScale.BarcodePrint.SystemClass.PrintBarcode;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 
 using AutoScale.Model;
 using AutoScale.BLL.Forms;
@@ -50,7 +53,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
         }
 
         /// <summary>
-        /// Returning true allows the second start attempt made from an IDLE click.
+        /// Returning true allows the start from an IDLE click; without a handler the start is refused.
         /// </summary>
         public event CustomActionEventArgs LicenseEvent;
         public delegate bool CustomActionEventArgs(object obj);
@@ -120,7 +123,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
 
         private AutoScale.BLL.Manual.B_WorkOrder b_MWorkOrder = new AutoScale.BLL.Manual.B_WorkOrder();
 
-        private B_WeighingRecord b_WeighingRecord = new B_WeighingRecord();
+        private AutoScale.BLL.Forms.B_WeighingRecord b_WeighingRecord = new AutoScale.BLL.Forms.B_WeighingRecord();
 
         //按钮属性
         RunButtonAttributeNotify RunButtonAttribute = new RunButtonAttributeNotify();
@@ -302,10 +305,11 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
 
                 MpPLCConnectionStatus = new ModbusProtocol();
                 MpPLCConnectionStatus.LoopBackComplete += new ModbusReceiveEvent.MDRespondHandler(MpPLCConnectionStatus_LoopBackComplete);
+                TestPLCState();
 
 
                 MpReadMettlerData = new ModbusProtocol();
-                MpReadMettlerData.ReadMettlerDataComplete2 += new ModbusReceiveEvent.MDRespondHandler(MpReadMettlerData_ReadMettlerDataComplete2);
+                MpReadMettlerData.ReadMettlerDataComplete += new ModbusReceiveEvent.MDRespondHandler(MpReadMettlerData_ReadMettlerDataComplete2);
 
 
                 // Picks the value slot for this machine; codes outside 1 to 10 leave
@@ -393,7 +397,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                         Thread.Sleep(sleepTime);
                         isState = false;
                         GC.Collect();
-                        MpPLCConnectionStatus.LoopBack(deviceService.IP, int.Parse(deviceService.Port), deviceService.StationNo, CommandCode.ReadCoilStatus, "Q0.0");
+                        MpPLCConnectionStatus.LoopBack(deviceService.IP, int.Parse(deviceService.Port), deviceService.StationNo, "Q0.0");
                         sleepTime = 5000;
                         for (int i = 0; i * 100 < 5000; i++)
                         {
@@ -2405,9 +2409,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
         {
             try
             {
-                // WOMeteringStart runs on every click before the state check. If it leaves the
-                // state IDLE and LicenseEvent returns true, the start is tried a second time.
-                WOMeteringStart();
+                // From IDLE a start is tried only when LicenseEvent answers true.
                 switch (runningState)
                 {
                     case SystemEnum.RunningState.IDLE:

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using PrintBarcode = AutoScale.BarcodePrint.SystemClass.PrintBarcode;
 
 namespace MODBUS.MicroScale.Business.Common.SystemManage.SystemClass
 {

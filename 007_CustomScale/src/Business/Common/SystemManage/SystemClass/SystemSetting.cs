@@ -1,0 +1,65 @@
+namespace CustomScale.Business.Common.SystemManage.SystemClass
+{
+    /// <summary>
+    /// 系统设定: what the station hands the scale template when it creates it.
+    /// </summary>
+    public class SystemSetting
+    {
+        /// <summary>
+        /// 机台编号
+        /// </summary>
+        public int MachineID { get; set; }
+
+        public string OperatorID { get; set; }
+
+        /// <summary>
+        /// 通讯方式 0, 1 or 2
+        /// </summary>
+        public int CommType { get; set; }
+
+        /// <summary>
+        /// 防呆: scan material barcodes against the buckets
+        /// </summary>
+        public bool FoolProofing { get; set; }
+
+        /// <summary>
+        /// 扫描枪串口 "port,baud,parity,databits,stopbits", e.g. "COM3,9600,0,8,1"
+        /// </summary>
+        public string ScanBarcodeCOM { get; set; } = "";
+
+        /// <summary>
+        /// 条码分隔符 and the field positions of the material and the lot in a barcode
+        /// </summary>
+        public char SubSplit { get; set; } = ',';
+
+        public int SubMaterialIndex { get; set; }
+
+        public int SubLotIndex { get; set; } = 1;
+
+        /// <summary>
+        /// 在线手工磅类型: 0 or 1 none, 2 weighed after the bucket leaves, 3 when it enters
+        /// </summary>
+        public int OnLineManualScaleType { get; set; }
+
+        /// <summary>
+        /// 异常维护状态
+        /// </summary>
+        public bool RepairState { get; set; }
+    }
+
+    /// <summary>
+    /// OPC连接设定: the connected OPC server of the station.
+    /// </summary>
+    public static class OPCSystemSetting
+    {
+        public static global::DeviceService.IOPCServer IOPCServer { get; set; }
+
+        public static void DisConnectServer()
+        {
+            if (IOPCServer != null)
+            {
+                IOPCServer.DisConnectRemoteServer();
+            }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+namespace Common
+{
+    /// <summary>
+    /// 系统设置类别, shared by the station program (001) and the scale parts (007, 023).
+    /// </summary>
+    public enum SystemSettingTypeEnum
+    {
+        SystemParameter, MachineParam, MachineParm, MScaleParameter, OtherSystemParameter, 当前设备参数, 连线
+    }
+
+    /// <summary>
+    /// 称量指示灯信号, shared by 001 and 023.
+    /// </summary>
+    public enum WeighingLightSignalEnum
+    {
+        Default, Red, Green, Yellow, R, G, Y, In, Out, Under, WgComplete, CancelOut, Complete, Warn, OK, Error,
+        PowerOnStart, BG_Nomal, RedLighting, WhiteLighting, YellowLighting, 全灭, 合格, 不足, 超重, 禁用
+    }
+
+    /// <summary>
+    /// 物料工位操作; the value is the client handle of the item it writes.
+    /// </summary>
+    public enum MStationOperationEnum
+    {
+        MStationUpInit, MStationDownInit, MStationUpRealSubtInit, MStationDownRealSubtInit, MStationUpMidSubtInit,
+        MStationDownMidSubtInit, MStationSwitchingInit, MStationPreFixedInit, BlenderRotateF, BlenderRotateS,
+        BucketBackOutOfSystem, BucketDrop, BucketIntoTheSystem, CloseDoorFailStation, CoordinateReverse, CoordinateRun,
+        DefaultRunDistance, DeviceCloseDoorWaitTime, FeedBytesGet, FeedBytesTiming, FeedGapGet, FeedMinGet,
+        FeedOpenTimeGet, JudgmentCorrectStation, PauseFixRunSpeedFeed, PositFixRunSpeed, PositFixRunSpeedPositive,
+        PositFixRunSpeedReverse, PositRun, RunDistanceTakeover, RunDoDsFirstDistance, RunStationTakeover,
+        StopFixRunSpeedFeed, FB上升OFF, FB下降OFF, 原复归, 原点清除, 回剂位, 工位设定, 投入设定, 搅拌电机启动, 标记清除, 标记设定,
+        清洁吸尘启动, 系统复位, 转桌关门, 转桌转动, 进料位, 进料投入, 操作产品工位_产品工位原点手动回归, 操作产品工位_产品工位吸嘴运转停止,
+        操作产品工位_产品工位吸嘴运转开始, 操作产品工位_产品工位定位, 操作产品工位_产品工位旋转, 操作产品工位_产品工位速度,
+        操作产品工位_工位位置, 操作产品工位_工位位置记忆
+    }
+
+    /// <summary>
+    /// 小称工位操作; the value is the client handle of the item it writes.
+    /// </summary>
+    public enum BStationOperationEnum
+    {
+        BStationCirclePositInit, BStationDown1PositInit, BStationDown2PositInit, CompletedNoSilica, CompletedWithSilica,
+        ReadyCompleted, 前进物料B, 后退物料B, 原复归, 旋转物料, 转加料位, 转搅拌位, 操作小称工位_小称工位停止运转,
+        操作小称工位_小称工位原点手动回归, 操作小称工位_小称工位开始运转
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using AutoScale.BLL.Forms;
+using AutoScale.Model;
+using AutoScale.Tests.Forms;
+using Xunit;
+
+namespace AutoScale.Tests.DAL
+{
+    /// <summary>
+    /// B_WeighingRecord over Forms.D_WeighingRecord, its database calls answered by the SQL peer on 127.0.0.1.
+    /// </summary>
+    [Collection("AutoScale.exe.config")]
+    public class WeighingRecordTests : IDisposable
+    {
+        private readonly SqlPeer peer = new SqlPeer();
+        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
+        private readonly string configBefore;
+
+        public WeighingRecordTests()
+        {
+            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
+            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
+                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
+                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
+        }
+
+        public void Dispose()
+        {
+            peer.Dispose();
+            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
+        }
+
+        [Fact]
+        public void HostBarcodeIsHeadDateAndPaddedSerialOfThatHeadAndDate()
+        {
+            peer.Answer = sql => sql.Contains("t_SYS_BarcodeSerialNumber") ? Table("headTime,serialnumber", "2612", "7") : null;
+
+            Assert.Equal("10126127", new B_WeighingRecord().GetHostBarcode("101", "", 1, "YYMM"));
+            Assert.Equal("P12612007", new B_WeighingRecord().GetHostBarcode("P1", "ABC", 3, "YYMM"));
+
+            string[] asked = peer.Requests.Where(r => r.Contains("t_SYS_BarcodeSerialNumber")).ToArray();
+            Assert.Equal(2, asked.Length);
+            Assert.Contains("@BarcodeType=101", asked[0]);
+            Assert.Contains("@BarcodeType=P1ABC", asked[1]);
+            Assert.Contains("@HeadTime=" + DateTime.Now.ToString("yyMM"), asked[1]);
+        }
+
+        [Fact]
+        public void BatchIsClosedWithItsBarcodeOnlyWhenComplete()
+        {
+            WorkOrderCompletionBarcodeModel batch = new WorkOrderCompletionBarcodeModel
+            {
+                WorkOrderNo = "WO7",
+                Batch = 3,
+                Barcode = "BC0003",
+                listWeighingRecordModels = new List<WeighingRecordModel> { new WeighingRecordModel { Batch = 3, ChannelNo = "C1", WeighingValue = 1.5m } },
+                listOutsideWeighingRecordModels = new List<WeighingRecordModel> { new WeighingRecordModel { Batch = 3, ChannelNo = "", MaterialNo = "M9", WeighingValue = 0.25m } }
+            };
+
+            new B_WeighingRecord().AddWeighingRecord(batch, false);
+            string[] open = peer.Requests;
+            Assert.Equal(2, open.Count(r => r.Contains("[t_MFG_WeighingRecord]") && r.Contains("'WO7'")));
+            Assert.DoesNotContain(open, r => r.Contains("t_MFG_WorkOrderCompletionBarcode") || r.Contains("FinishBatchNum"));
+
+            new B_WeighingRecord().AddWeighingRecord(batch, true);
+            string[] closed = peer.Requests.Skip(open.Length).ToArray();
+            string all = string.Join("\n", closed);
+            Assert.Contains("t_MFG_WorkOrderCompletionBarcode", all);
+            Assert.Contains("'BC0003'", all);
+            Assert.Contains("set [FinishBatchNum]=3", all);
+            Assert.Contains("'M9'", all);
+            Assert.Contains("0.25", all);
+        }
+
+        private static DataTable Table(string columns, params object[] row)
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in columns.Split(','))
+                dt.Columns.Add(c);
+            dt.Rows.Add(row);
+            return dt;
+        }
+    }
+}
