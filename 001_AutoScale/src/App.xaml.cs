@@ -11,7 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
-using DeviceServiceEx;
+using AutoScaleEncryptDogMtd;
 using AutoScale.Business.Common.SystemClass;
 
 namespace AutoScale
@@ -181,11 +181,8 @@ namespace AutoScale
                     EncryptDogMtd.AppEncryptDogCheck(); 
                 }
                 //对不同的设备型号，启动不同的主窗体
-                int functionType = (int)ActionType.自动_流体称测试;
-                // functionType is fixed just above to 自动_流体称测试 rather than read from
-                // Mtd.FunctionType, so this switch always takes that case and opens
-                // AutoFlowMachine.xaml. The configured FunctionType only decides the dongle check
-                // above.
+                int functionType = Mtd.FunctionType;
+                // The configured FunctionType picks the case; a value with no case opens no window.
                 switch (functionType)
                 {
                     case (int)ActionType.自动PLC正常:

@@ -15,7 +15,7 @@ using AutoScale.Business.CustomMachine;
 using AutoScale.Model;
 using System.Threading.Tasks;
 using System.Threading;
-using AutoScale.Common;
+using Common;
 using AutoScale.BLL;
 using CustomControl;
 

@@ -62,7 +62,7 @@ namespace AutoScale.Tests.UserAuthority
             string url = Serve(200, "{\"meta\":{\"success\":true,\"msg\":\"ok\"},\"data\":{\"user\":{\"sapNum\":\"S001\",\"employeeName\":\"Wang\",\"dicName\":\"Line1\"},"
                 + "\"roles\":[{\"code\":\"op\"},{\"code\":\"lead's\"}],\"dataResource\":[{\"code\":\"MC01\",\"typeName\":\"机台\"},{\"code\":\"WS1\",\"typeName\":\"车间\"}]}}", out received);
 
-            IcUserModel ium = await HttpHelper.GetUserByIcNo(url, "12345678");
+            IcUserModel ium = await AutoScale.MESApi.HttpHelper.GetUserByIcNo(url, "12345678");
 
             // An all-digit card goes out as 8 hex digits.
             Assert.Equal("{\"systemId\":\"45\",\"userName\":\"00BC614E\"}", received());
@@ -84,14 +84,14 @@ namespace AutoScale.Tests.UserAuthority
         {
             Func<string> received;
             string url = Serve(200, "{\"meta\":{\"success\":false,\"msg\":\"no such card\"}}", out received);
-            IcUserModel ium = await HttpHelper.GetUserByIcNo(url, "A1B2");
+            IcUserModel ium = await AutoScale.MESApi.HttpHelper.GetUserByIcNo(url, "A1B2");
             Assert.Equal("{\"systemId\":\"45\",\"userName\":\"A1B2\"}", received());
             Assert.False(ium.ResponseIsSuccess);
             Assert.Equal("no such card", ium.ErrMsg);
             Assert.Null(ium.UserID);
 
             url = Serve(500, "", out received);
-            ium = await HttpHelper.GetUserByIcNo(url, "1");
+            ium = await AutoScale.MESApi.HttpHelper.GetUserByIcNo(url, "1");
             received();
             Assert.False(ium.ResponseIsSuccess);
             Assert.Equal("500 (Internal Server Error)", ium.ErrMsg);

@@ -170,7 +170,7 @@ namespace AutoScale.Business.CustomMachine
                 {
                     try
                     {
-                        DataTable datatable = b_MainForm.GetBucketsInfo();
+                        DataTable datatable = new B_ManualScale().GetBucketsInfo();
                         foreach (DataRow row in datatable.Rows)
                         {
                             Type type = TanksRealTime.GetType();

@@ -130,7 +130,7 @@ namespace AutoScale.Business.CustomMachine
                 {
                     try
                     {
-                        DataTable dt = b_MainForm.GetBucketsInfo();
+                        DataTable dt = new BLL.Forms.B_ManualScale().GetBucketsInfo();
                         foreach (DataRow row in dt.Rows)
                         {
                             Type p2Type = TanksRealTime.GetType();

@@ -4,7 +4,7 @@ using AutoScale.Model;
 using Common;
 using DeviceService;
 using DeviceService.Device;
-using DeviceService.NetWork.ReceiveEvent;
+using static DeviceService.NetWork.ReceiveEvent;
 using System;
 using System.Collections;
 using System.Collections.Generic;

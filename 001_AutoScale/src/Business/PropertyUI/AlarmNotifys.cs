@@ -8,7 +8,6 @@ using System.Data;
 using AutoScale.Model;
 using AutoScale.BLL;
 using DeviceService.Device;
-using DeviceService.Device.Item;
 
 namespace AutoScale.Business.PropertyUI
 {
@@ -66,7 +65,7 @@ namespace AutoScale.Business.PropertyUI
                     // The word bank is loaded on first use and then reused by ChangeLanguage.
                     if (Mtd.dtMultiLanguageWordBank == null)
                     {
-                        new B_WordBank().ReadXmlToDtMultiWordBank();
+                        new B_ApiService().IniWordBank(Mtd.filePathWordBank);
                     }
                     //获取此项警报的内容信息
                     var res = from DataRow m in Mtd.dtMultiLanguageWordBank.AsEnumerable()
@@ -120,7 +119,7 @@ namespace AutoScale.Business.PropertyUI
                     {                        
                         if (Mtd.dtMultiLanguageWordBank == null)
                         {
-                            new B_WordBank().ReadXmlToDtMultiWordBank();
+                            new B_ApiService().IniWordBank(Mtd.filePathWordBank);
                         }
                         //获取此项警报的内容信息
                         var result = from DataRow m in Mtd.dtMultiLanguageWordBank.AsEnumerable()

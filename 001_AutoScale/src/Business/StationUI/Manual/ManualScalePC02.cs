@@ -328,7 +328,7 @@ namespace AutoScale.Business.StationUI.Manual
                 int count = -1;
                 // Only counts other than 1 and 2 go on to read Rows[0]. The row must then exist
                 // and carry FormulaCode, Barcode, BatchWeight, Batch and FormulaGUID.
-                DataTable dtBatchInfo = bFormulaRecheck.GetBatchBarcodeInfo(data, out count);
+                DataTable dtBatchInfo = bFormulaRecheck.GetBatchBarcodeInfo(data, ref count);
 
                 switch (count)
                 {

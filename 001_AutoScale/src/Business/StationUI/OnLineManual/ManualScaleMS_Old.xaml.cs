@@ -2,7 +2,7 @@ using AutoScale.BarcodePrint;
 using AutoScale.Business.Common.SystemClass;
 using AutoScale.Business.Print;
 using AutoScale.Business.PropertyUI;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model;
 using Common;
 using DeviceService;

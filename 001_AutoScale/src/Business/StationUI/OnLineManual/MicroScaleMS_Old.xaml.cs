@@ -5,7 +5,7 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using AutoScale.Common;
+using Common;
 using AutoScale.Model.SecureSetting;
 using System.Collections;
 using System.Data;
