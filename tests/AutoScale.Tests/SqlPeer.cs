@@ -190,7 +190,7 @@ namespace AutoScale.Tests.Forms
             return m.ToArray();
         }
 
-        /// <summary>An sp_executesql call as "statement | @name=value, ...": nvarchar and int parameters.</summary>
+        /// <summary>An sp_executesql call as "statement | @name=value, ...": nvarchar, int, decimal and datetime parameters.</summary>
         private static string Rpc(byte[] b, int at)
         {
             at += 6;
@@ -213,6 +213,23 @@ namespace AutoScale.Tests.Forms
                 {
                     int len = b[at + 1];
                     value = len == 0 ? null : (len == 8 ? BitConverter.ToInt64(b, at + 2) : BitConverter.ToInt32(b, at + 2)).ToString();
+                    at += 2 + len;
+                }
+                else if (t == 0x6C || t == 0x6A)
+                {
+                    // decimal: max length, precision, scale; then length, sign and the magnitude (little-endian)
+                    int scale = b[at + 2], len = b[at + 3];
+                    decimal d = 0;
+                    for (int i = len - 1; i >= 1; i--)
+                        d = d * 256 + b[at + 4 + i];
+                    value = len == 0 ? null : ((b[at + 4] == 1 ? d : -d) / (decimal)Math.Pow(10, scale)).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    at += 4 + len;
+                }
+                else if (t == 0x6F)
+                {
+                    // datetime: days since 1900-01-01 and 1/300 seconds
+                    int len = b[at + 1];
+                    value = len == 0 ? null : new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b, at + 2)).AddMilliseconds(BitConverter.ToUInt32(b, at + 6) * 10 / 3.0).ToString("yyyy-MM-dd HH:mm:ss");
                     at += 2 + len;
                 }
                 else

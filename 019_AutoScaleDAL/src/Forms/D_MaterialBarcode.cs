@@ -5,6 +5,7 @@ using AutoScale.Model;
 using dbHelper;
 using System.Collections;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace AutoScale.DAL.Forms
 {
@@ -455,6 +456,90 @@ namespace AutoScale.DAL.Forms
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// 登录时候加载物料数据: the parts list of D_MaterialAndBucket (PartNo, PartName, ValidFlag...).
+        /// </summary>
+        public DataTable GetMaterials()
+        {
+            return new D_MaterialAndBucket().GetMaterials();
+        }
+
+        /// <summary>
+        /// This machine's buckets (BucketNo, PartNo...), as D_MaterialAndBucket lists them.
+        /// </summary>
+        public DataTable GetBuckets()
+        {
+            return new D_MaterialAndBucket().GetBuckets(Common.Mtd.MachineID.ToString());
+        }
+
+        /// <summary>
+        /// The MES database (MESconnstring/MESDBIP settings, as MES.D_Parts reads it).
+        /// </summary>
+        private static DB MesDB()
+        {
+            return new DB(Common.Mtd.MESconnstring, Common.Mtd.MESDBIP);
+        }
+
+        //获取机台的MES物料条码: the barcodes MES issued to the machine and not yet taken.
+        public DataTable GetMESMaterialBarcode(string MachineID)
+        {
+            return MesDB().ExecuteDataTable("select Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate,LotNo from t_BAS_MaterialBarcode where MachineID=@MachineID and BeUsed=0 order by MaterialNo,Barcode",
+                CommandType.Text, new SqlParameter[] { new SqlParameter("@MachineID", MachineID) });
+        }
+
+        /// <summary>
+        /// 添加MES物料条码: the MES barcodes whose material is a valid system part that sits in one of the
+        /// machine's buckets, and that the system does not hold yet, are inserted into t_BAS_MaterialBarcode
+        /// and returned in dtAddMaterialBarcode.
+        /// </summary>
+        public bool AddMESMaterialBarcode(DataTable dtMaterials, DataTable dtBuckets, DataTable dtMaterialBarcode, DataTable dtMESMaterialBarcode, out DataTable dtAddMaterialBarcode)
+        {
+            dtAddMaterialBarcode = dtMESMaterialBarcode.Clone();
+            foreach (DataRow r in dtMESMaterialBarcode.Rows)
+            {
+                string materialNo = r["MaterialNo"].ToString();
+                if (dtMaterials.Select(string.Format("PartNo='{0}' and Convert(ValidFlag,'System.Int32')=1", SqlText(materialNo))).Length == 0
+                    || dtBuckets.Select(string.Format("PartNo='{0}'", SqlText(materialNo))).Length == 0
+                    || dtMaterialBarcode.Select(string.Format("Barcode='{0}'", SqlText(r["Barcode"].ToString()))).Length > 0)
+                {
+                    continue;
+                }
+                dtAddMaterialBarcode.ImportRow(r);
+            }
+
+            DB db = new DB();
+            // A barcode already held (also a used one, which dtMaterialBarcode does not list) is not inserted twice.
+            string sql = string.Format("INSERT INTO {0}t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate,LotNo) select @Barcode,@MaterialNo,@UnitBarcodeWeight,@ExpirationDate,@LotNo where not exists(select 1 from {0}t_BAS_MaterialBarcode where Barcode=@Barcode)",
+                Common.Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty);
+            foreach (DataRow r in dtAddMaterialBarcode.Rows)
+            {
+                db.ExecuteNonQuery(sql, CommandType.Text, new SqlParameter[] { new SqlParameter("@Barcode", r["Barcode"]), new SqlParameter("@MaterialNo", r["MaterialNo"]),
+                    new SqlParameter("@UnitBarcodeWeight", r["UnitBarcodeWeight"]), new SqlParameter("@ExpirationDate", r["ExpirationDate"]), new SqlParameter("@LotNo", r["LotNo"]) });
+            }
+            return true;
+        }
+
+        //根据料仓物料更新MES物料条码: the MES barcodes of the machine that were added to the system are marked taken in MES.
+        public bool UpdateMESMaterialBarcode(string MachineID, DataTable dtAddMaterialBarcode, DataTable dtMESMaterialBarcode)
+        {
+            DB db = MesDB();
+            foreach (DataRow r in dtAddMaterialBarcode.Rows)
+            {
+                if (dtMESMaterialBarcode.Select(string.Format("Barcode='{0}'", SqlText(r["Barcode"].ToString()))).Length == 0) continue;
+                db.ExecuteNonQuery("update t_BAS_MaterialBarcode set BeUsed=1 where MachineID=@MachineID and Barcode=@Barcode",
+                    CommandType.Text, new SqlParameter[] { new SqlParameter("@MachineID", MachineID), new SqlParameter("@Barcode", r["Barcode"]) });
+            }
+            return true;
+        }
+
+        //删除MES物料条码: the MES barcodes of this machine only.
+        public bool DeleteMESMaterialBarcode(string MachineID)
+        {
+            MesDB().ExecuteNonQuery("delete from t_BAS_MaterialBarcode where MachineID=@MachineID",
+                CommandType.Text, new SqlParameter[] { new SqlParameter("@MachineID", MachineID) });
+            return true;
         }
     }
 }
