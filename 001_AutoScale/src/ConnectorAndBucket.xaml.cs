@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using AutoScale.BLL;
 using AutoScale.Model;
 using AutoScale.Business.Common;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 
 namespace AutoScale
 {

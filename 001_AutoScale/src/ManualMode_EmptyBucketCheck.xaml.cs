@@ -28,24 +28,24 @@ namespace AutoScale
 
         public static readonly DependencyProperty ListEmptyScaleRealWeightNotifyProperty
                         = DependencyProperty.Register("ListEmptyScaleRealWeightNotify",
-                        typeof(ObservableCollection<Business.PropertyUI.ScaleRealWeightNotify>), typeof(ManualMode),
-                                                            new PropertyMetadata(new ObservableCollection<Business.PropertyUI.ScaleRealWeightNotify>()));
+                        typeof(ObservableCollection<global::CustomScale.Business.PropertyUI.ScaleRealWeightNotify>), typeof(ManualMode_EmptyBucketCheck),
+                                                            new PropertyMetadata(new ObservableCollection<global::CustomScale.Business.PropertyUI.ScaleRealWeightNotify>()));
 
         /// <summary>
         /// 复秤机态下称重量
         /// </summary>
-        public ObservableCollection<Business.PropertyUI.ScaleRealWeightNotify> ListEmptyScaleRealWeightNotify
+        public ObservableCollection<global::CustomScale.Business.PropertyUI.ScaleRealWeightNotify> ListEmptyScaleRealWeightNotify
         {
-            get { return (ObservableCollection<Business.PropertyUI.ScaleRealWeightNotify>)GetValue(ListEmptyScaleRealWeightNotifyProperty); }
+            get { return (ObservableCollection<global::CustomScale.Business.PropertyUI.ScaleRealWeightNotify>)GetValue(ListEmptyScaleRealWeightNotifyProperty); }
             set { SetValue(ListEmptyScaleRealWeightNotifyProperty, value); }
         }
 
         #endregion
 
 
-        Business.Common.SystemClass.DeviceService ds;
-        Business.Common.SystemClass.Group gg;  //设备工作组
-        Business.Common.SystemClass.Group gRealTimeWeighing;
+        BarcodePrint.SystemClass.DeviceService ds;
+        BarcodePrint.SystemClass.Group gg;  //设备工作组
+        BarcodePrint.SystemClass.Group gRealTimeWeighing;
 
         string StationName = "MMicroScale01";
 
@@ -67,10 +67,10 @@ namespace AutoScale
 
         List<string> ltScaleCheckRealTimeRead = new List<string>();
 
-        Business.Common.SystemClass.Device dHandshakeStart;
-        Business.Common.SystemClass.Device dHandshakeRequest;
-        Business.Common.SystemClass.Device dHandshakeReceive;
-        Business.Common.SystemClass.Device dHandshakeComplete;
+        BarcodePrint.SystemClass.Device dHandshakeStart;
+        BarcodePrint.SystemClass.Device dHandshakeRequest;
+        BarcodePrint.SystemClass.Device dHandshakeReceive;
+        BarcodePrint.SystemClass.Device dHandshakeComplete;
 
         bool _BucketWeightUploadStartSignal;
         /// <summary>
@@ -156,7 +156,7 @@ namespace AutoScale
         /// must contain the handshake, ScaleCheckRun and ScaleNo devices, and gRealTimeWeighing
         /// must contain ScaleValue.
         /// </summary>
-        public ManualMode_EmptyBucketCheck(string StationName,int ScaleNum, Business.Common.SystemClass.DeviceService ds, Business.Common.SystemClass.Group gg, Business.Common.SystemClass.Group gRealTimeWeighing)
+        public ManualMode_EmptyBucketCheck(string StationName,int ScaleNum, BarcodePrint.SystemClass.DeviceService ds, BarcodePrint.SystemClass.Group gg, BarcodePrint.SystemClass.Group gRealTimeWeighing)
         {
             InitializeComponent();
 
@@ -281,7 +281,7 @@ namespace AutoScale
                     // Addresses in the reply that match no device in gg are skipped. When two
                     // devices share an address, the first one in the list decides which signal is
                     // set.
-                    Business.Common.SystemClass.Device d = gg.listDevices.Where(t => t.IO_Address == IO_Address).FirstOrDefault();
+                    BarcodePrint.SystemClass.Device d = gg.listDevices.Where(t => t.IO_Address == IO_Address).FirstOrDefault();
 
                     if (d != null)
                     {
@@ -376,7 +376,7 @@ namespace AutoScale
                 // the wait. FpScaleCheckON_WriteMixedDataComplete sets it back to true.
                 isScaleCheckON = false;
 
-                Business.Common.SystemClass.Device dScaleCheckRun = gg.listDevices.Where(t => t.Title == "ScaleCheckRun").FirstOrDefault();
+                BarcodePrint.SystemClass.Device dScaleCheckRun = gg.listDevices.Where(t => t.Title == "ScaleCheckRun").FirstOrDefault();
 
                 ((DeviceService.FatekProtocolYH)FpScaleCheckON).WriteMixedData(ds.IP, int.Parse(ds.Port), ds.StationNo, DeviceService.CommandCode.Write02H, new string[,]
                 {
@@ -462,7 +462,7 @@ namespace AutoScale
             {
                 isScaleCheckOFF = false;
 
-                Business.Common.SystemClass.Device dScaleCheckRun = gg.listDevices.Where(t => t.Title == "ScaleCheckRun").FirstOrDefault();
+                BarcodePrint.SystemClass.Device dScaleCheckRun = gg.listDevices.Where(t => t.Title == "ScaleCheckRun").FirstOrDefault();
 
                 ((DeviceService.FatekProtocolYH)FpScaleCheckOFF).WriteMixedData(ds.IP, int.Parse(ds.Port), ds.StationNo, DeviceService.CommandCode.Write02H, new string[,]
                 {
@@ -532,7 +532,7 @@ namespace AutoScale
         DeviceService.FatekProtocol FpReadScaleNo;
         DeviceService.FatekProtocol FpReadScaleWeight;
 
-        Business.Common.SystemClass.Device dScaleNo;
+        BarcodePrint.SystemClass.Device dScaleNo;
 
 
         bool isReadScaleNo = true;
@@ -612,7 +612,7 @@ namespace AutoScale
 
                 foreach (string IO_Address in pointValue.Keys)
                 {
-                    Business.Common.SystemClass.Device d = gg.listDevices.Where(t => t.IO_Address == IO_Address).FirstOrDefault();
+                    BarcodePrint.SystemClass.Device d = gg.listDevices.Where(t => t.IO_Address == IO_Address).FirstOrDefault();
 
                     if (d != null)
                     {
@@ -784,7 +784,7 @@ namespace AutoScale
                        StartTime = ScaleCheckStartTime,
                        EndTime = ScaleCheckEndTime
                    };
-                   ListEmptyScaleRealWeightNotify.Add(new Business.PropertyUI.ScaleRealWeightNotify
+                   ListEmptyScaleRealWeightNotify.Add(new global::CustomScale.Business.PropertyUI.ScaleRealWeightNotify
                    {
                        ScaleNO = CurrentScaleNum.ToString(),
                        RealWeight = dBucketRealWeight.ToString(),

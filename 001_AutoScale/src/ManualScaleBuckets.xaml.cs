@@ -16,8 +16,8 @@ using UserAuthority.Common;
 using UserAuthority.Model;
 using System.Collections.Generic;
 using System.ComponentModel;
-using AutoScale.Controllers.Common;
 using AutoScale.UserControls;
+using Mtd = Common.Mtd;
 
 namespace AutoScale
 {
@@ -406,7 +406,7 @@ namespace AutoScale
                 if (!DesignerProperties.GetIsInDesignMode(this))
                 {
                     //user staff the same as master
-                    UserAuthority.Common.Mtd.IsUseFinger = AutoScale.Common.Mtd.IsUseFinger;
+                    UserAuthority.Common.Mtd.IsUseFinger = global::Common.Mtd.IsUseFinger;
                     UserAuthority.Common.Mtd.IsFingerLogin = Mtd.IsFingerLogin;
                     // The same handler serves auth check and auth init, so button states are set
                     // at login and on every later check.

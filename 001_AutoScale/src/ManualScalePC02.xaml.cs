@@ -1,5 +1,6 @@
 using AutoScale.BLL.Forms;
 using AutoScale.Business.Common;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 using AutoScale.Forms;
 using Common;
 using System;

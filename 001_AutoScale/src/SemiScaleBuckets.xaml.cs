@@ -1,4 +1,5 @@
 using System;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -120,7 +121,7 @@ namespace AutoScale
                 GBucketsArea.DataContext = semiAutoScale.TanksRealTime;
                 uRealWeighing.DataContext = semiAutoScale.CurrentWorkOrder;
                 dgWeigtinglist.DataContext = semiAutoScale.CurrentWorkOrder.listFormulaDetails;
-                ErrorMsg.DataContext = semiAutoScale.semiScale.AlarmRealTime;
+                ErrorMsg.DataContext = semiAutoScale.AlarmRealTime;
 
                 // Header texts switch between the two resource sets by weight unit.
                 if (!Mtd.WeightUnitKg)
@@ -322,7 +323,7 @@ namespace AutoScale
                     GBucketsArea.Dispatcher.Invoke(new Action(()=>{semiAutoScale.GetMaterialTank();}));
                     break;
                 case ("BucketStock"):
-                    semiAutoScale.GetMaterialStock(false);
+                    semiAutoScale.GetMaterialStock();
                     break;
                 case ("FactoryParaConf"):
                     GBucketsArea.Dispatcher.Invoke(new Action(() => { semiAutoScale.GetMaterialTank(); }));
@@ -552,7 +553,7 @@ namespace AutoScale
             {
                 // Stores the button state that the reset and auto/manual handlers check before
                 // acting.
-                MachineAttribute.SystemButtonRun = sRun;
+                Business.Common.MachineAttribute.SystemButtonRun = sRun;
             }
             catch (Exception ex)
             {
@@ -609,7 +610,7 @@ namespace AutoScale
                 if (result == MessageBoxResult.Yes)
                 {
                     // Reset is skipped when the state is already Reset or no scale object exists.
-                    if (semiAutoScale != null && MachineAttribute.SystemButtonRun != SRunEnum.Reset)
+                    if (semiAutoScale != null && Business.Common.MachineAttribute.SystemButtonRun != SRunEnum.Reset)
                     {
                         // arrLog is the list created at load, reused for each log entry.
                         arrLog.Clear();
@@ -650,7 +651,7 @@ namespace AutoScale
                 if (semiAutoScale != null)
                 {
                     // Auto/manual switching is accepted only in the Start or Run state.
-                    if (MachineAttribute.SystemButtonRun == SRunEnum.Start || MachineAttribute.SystemButtonRun == SRunEnum.Run)
+                    if (Business.Common.MachineAttribute.SystemButtonRun == SRunEnum.Start || Business.Common.MachineAttribute.SystemButtonRun == SRunEnum.Run)
                         semiAutoScale.ONS_SystemAM(false);
                 }
             }

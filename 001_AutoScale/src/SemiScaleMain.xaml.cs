@@ -10,7 +10,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using AutoScale.Business.CustomMachine;
-using AutoScale.Business.WeighingControl;
 using System.Threading;
 using UserAuthority.BLL;
 using AutoScale.Model;
@@ -22,7 +21,6 @@ using CustomControl;
 using AutoScale.BLL;
 using AutoScale.Business.Common;
 using AutoScale.UserControls;
-using Common.Model;
 
 
 namespace AutoScale

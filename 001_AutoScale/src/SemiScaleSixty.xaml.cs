@@ -9,14 +9,12 @@ using System.Collections;
 using System.Data;
 
 using AutoScale.UserControls;
+using CustomControl;
+using Mtd = Common.Mtd;
 using Common;
 using AutoScale.BLL;
 using PCManualScale;
 
-using AutoScale.BarcodePrint.BLL;
-using AutoScaleBarcodePrint.BarcodePrint.Business;
-using AutoScale.BarcodePrint.BLL.Interface;
-using AutoScale.BarcodePrint.Control;
 using System.Threading;
 using UserAuthority.BLL;
 using UserAuthority.Common;

@@ -92,6 +92,11 @@ namespace AutoScale.Model
         public string BucketNo { get; set; }
 
         /// <summary>
+        /// 原料条码 (the barcode the material was checked with)
+        /// </summary>
+        public string Barcode { get; set; }
+
+        /// <summary>
         /// 꽝鑒긍뵀
         /// </summary>
         public string MaterialNo

@@ -14,7 +14,12 @@ namespace AutoScale.Model
         Measuring,
         WeightCompletion,
         MeasureComplete,
-        MeasurementComplete
+        MeasurementComplete,
+        // the manual station's names for the same states
+        待启动 = Idle,
+        待计量 = AwaitMeasuring,
+        称重中 = Measuring,
+        计量成功 = MeasurementComplete
     }
 
     /// <summary>

@@ -15,6 +15,11 @@ namespace PCManualScale.CustomScale
         public event DelegateEventHandler.StateArgs EWeightInRange;
         public event DelegateEventHandler.StateArgs EWeightOverRange;
         public event DelegateEventHandler.StateArgs EWeightUnderRange;
+        /// <summary>
+        /// 重量确认时间: the weight stayed in range for WeightStableTimes; raised before the scale
+        /// stops itself, so a listener may confirm (and stop) first.
+        /// </summary>
+        public event DelegateEventHandler.CommonArgs EWeightOkTime;
 
         #endregion
         public PlatformScaleModel platformScaleModel = new PlatformScaleModel();
@@ -298,6 +303,8 @@ namespace PCManualScale.CustomScale
                 // result ends the weighing.
                 if ((bool)(StableTimesFlag))
                 {
+                    if (ScaleMetering && EWeightOkTime != null)
+                        EWeightOkTime(StableTimesFlag);
                     if (ScaleMetering)
                     {
                         WeighingStop();

@@ -1,4 +1,5 @@
 using System;
+using CustomControl;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ using System.Timers;
 using DeviceService;
 using DeviceService.NetWork;
 using AutoScale.Business.Common;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 using System.Windows.Media.Animation;
 using Common;
 using AutoScale.BLL;
@@ -68,14 +70,14 @@ namespace AutoScale.UserControls
         #endregion
 
         #region 设备服务 变量
-        SystemClass.Group gRealTimeValue;//实时信息点组
+        BarcodePrint.SystemClass.Group gRealTimeValue;//实时信息点组
         DeviceService.FatekProtocol fpRealTimeValue;//实时信息PLC协议服务
         /// <summary>
         /// Resolved when the control is constructed. It is null when no service named
         /// OfflineManualScale is configured; Loaded then fails on ds.listGroups, logs it, and no
         /// polling starts.
         /// </summary>
-        SystemClass.DeviceService ds = SystemClass.LoadDeviceXml.listDeviceServices.Where(g => g.Name == "OfflineManualScale").FirstOrDefault();//所绑定的设备服务		
+        BarcodePrint.SystemClass.DeviceService ds = SystemClass.LoadDeviceXml.listDeviceServices.Where(g => g.Name == "OfflineManualScale").FirstOrDefault();//所绑定的设备服务		
         /// <summary>
         /// Set true when polling starts. Nothing in this class sets it false, so each read loop
         /// runs for the life of the process.
@@ -137,7 +139,7 @@ namespace AutoScale.UserControls
                     if (gRealTimeValue != null && gRealTimeValue.listDevices.Count > 0)
                     {
                         List<string> pointName = new List<string>();
-                        foreach (SystemClass.Device d in gRealTimeValue.listDevices)
+                        foreach (BarcodePrint.SystemClass.Device d in gRealTimeValue.listDevices)
                         {
                             pointName.Add(d.IO_Address);
                         }
@@ -181,7 +183,7 @@ namespace AutoScale.UserControls
                 // device is ignored, and any value other than "1" counts as unplugged.
                 foreach (string key in pointValue.Keys)
                 {
-                    foreach (SystemClass.Device d in gRealTimeValue.listDevices)
+                    foreach (BarcodePrint.SystemClass.Device d in gRealTimeValue.listDevices)
                     {
                         if (key == d.IO_Address)
                         {

@@ -1,4 +1,4 @@
-using AutoFlow.MicroScale.Business.PropertyUI;
+using CustomScale.Business.PropertyUI;
 using Common;
 using System;
 using System.Collections.Generic;

@@ -11,5 +11,6 @@ namespace PCManualScale.Common
         public delegate void WeightArgs(decimal weight);
         public delegate void DataReceivedArgs(object sender, string data);
         public delegate void StateArgs(bool state);
+        public delegate void CommonArgs(object obj);
     }
 }

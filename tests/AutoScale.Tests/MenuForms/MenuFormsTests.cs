@@ -115,7 +115,7 @@ namespace AutoScale.Tests.MenuForms
         {
             peer.Answer = sql => sql.Contains("t1.BucketGroup<>'MT'")
                 ? Table("BucketNo,MaterialNo,MaterialName,Qty", new object[] { "A01", "M1", "Salt", "20" }, new object[] { "A02", "M2", "Sugar", "5" }) : null;
-            UserAuthority.Common.Mtd.UserName = "op";
+            global::UserAuthority.Common.Mtd.UserName = "op";
             int told = 0;
             using (frm_BucketStockAdjust frm = new frm_BucketStockAdjust())
             {

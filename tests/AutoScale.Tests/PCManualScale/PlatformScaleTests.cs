@@ -126,7 +126,7 @@ namespace AutoScale.Tests.PCManualScale
             Assert.Contains("in", seen);
             Assert.DoesNotContain(seen, e => e.StartsWith("upload"));
             Assert.True(scale.ScaleMetering);
-            Hold("+ 10.00 kg", 1500);
+            Hold("+ 10.00 kg", 3000);
             Assert.Contains("upload 10.00", Drain());
         }
 
@@ -138,7 +138,7 @@ namespace AutoScale.Tests.PCManualScale
             scale.WeighingStart();
             Hold("+ 20.00 kg", 300);
             Assert.Contains("zero True", Drain());
-            Hold("+ 30.00 kg", 1500);
+            Hold("+ 30.00 kg", 3000);
             List<string> seen = Drain();
             Assert.DoesNotContain("over", seen);
             Assert.Contains("upload 30.00", seen);

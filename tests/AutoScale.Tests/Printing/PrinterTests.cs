@@ -51,8 +51,10 @@ namespace AutoScale.Tests.Printing
 
         static PrinterTests()
         {
-            // LoadDeviceXml reads the file once, on first use.
+            // LoadDeviceXml reads the file once, on first use, which another test may already have made:
+            // read it again once this layout is written.
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PrintSettings.xml"), Settings);
+            typeof(LoadDeviceXml).GetMethod("GetPrinterSetting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
         }
 
         readonly string output = Path.Combine(Path.GetTempPath(), "tsclib-" + Guid.NewGuid().ToString("N") + ".txt");

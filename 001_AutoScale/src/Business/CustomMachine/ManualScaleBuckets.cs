@@ -11,7 +11,10 @@ using AutoScale.Model.XML;
 using Common;
 using PCManualScale.CustomScale;
 using PCManualScale.Model;
+using FormulaDetailModel = AutoScale.Model.FormulaDetailModel;
+using VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 using System;
+using CustomControl;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -705,7 +708,7 @@ namespace AutoScale.Business.CustomMachine
                             // writes flag 2 after a weight arrives.
                             mScaleEx.WriteSystemStatusFlag(1);
                             Dictionary<string, int> param_Dic = new Dictionary<string, int>();
-                            param_Dic.Add("BucketNo", fModel.BucketNo);
+                            param_Dic.Add("BucketNo", Convert.ToInt32(fModel.BucketNo));
                             // Opens the bucket for the selected material. When the device reports
                             // the open, saScale_EBucketOpenComplete starts the measurement.
                             mScaleEx.WriteBucketOpen(param_Dic);
@@ -843,7 +846,7 @@ namespace AutoScale.Business.CustomMachine
                             });
                             return;
                         }
-                        if (OpenBucketNo != fModel.BucketNo)
+                        if (OpenBucketNo != Convert.ToInt32(fModel.BucketNo))
                         {
                             arrLog.Clear();
                             arrLog.Add($"开盖桶号与当前计量桶号不一致");
@@ -1360,7 +1363,7 @@ namespace AutoScale.Business.CustomMachine
                                 // prefix. Example: "NO.03" gives 3, and a blank value gives 0. A
                                 // value that is not numeric throws, and the method then returns
                                 // false.
-                                model.BucketNo = Convert.ToInt32(string.IsNullOrWhiteSpace(formulamodel.ConduitNo) ? "0" : formulamodel.ConduitNo.Replace("NO.", ""));
+                                model.BucketNo = Convert.ToInt32(string.IsNullOrWhiteSpace(formulamodel.ConduitNo) ? "0" : formulamodel.ConduitNo.Replace("NO.", "")).ToString();
                                 model.SetValue = formulamodel.SetValue;
                                 model.Tolerance = formulamodel.Tolerance;
                                 // The accepted window is set value ± tolerance, and the lower
@@ -1582,7 +1585,7 @@ namespace AutoScale.Business.CustomMachine
                                 weighingRecordModel.MaterialNo = item.MaterialNo;
                                 weighingRecordModel.MaterialName = item.MaterialName;
                                 weighingRecordModel.ChannelNo = item.ConduitNo;
-                                weighingRecordModel.SetValue = item.SetValue;
+                                weighingRecordModel.SetValue = (decimal)item.SetValue;
                                 weighingRecordModel.WeighingValue = (decimal)item.ActualValue / Mtd.Multiple;//单位是kg
                                 workOrderCompletionBarcodeModel.listWeighingRecordModels.Add(weighingRecordModel);
                             }
@@ -1598,7 +1601,7 @@ namespace AutoScale.Business.CustomMachine
                             // Example: 1.25 kg and 0.5 kg with a multiple of 1000 give 1750.
                             double BatcgWeight = (double)(workOrderCompletionBarcodeModel.listWeighingRecordModels == null ? 0 : workOrderCompletionBarcodeModel.listWeighingRecordModels.Sum(w => w.WeighingValue));
                             BatcgWeight = BatcgWeight * (double)(Mtd.Multiple);
-                            workOrderCompletionBarcodeModel.BatchWeight = BatcgWeight;//打印单批次总数量
+                            workOrderCompletionBarcodeModel.BatchWeight = (decimal)BatcgWeight;//打印单批次总数量
                             // Printing needs both a printer object and the print setting. The
                             // records above are saved either way.
                             if ((barcodePrinter != null) && Mtd.PrintBarcode)

@@ -15,6 +15,7 @@ using AutoScale.Business.CustomScale;
 using AutoScale.Business.PropertyUI;
 using AutoScale.Forms;
 using AutoScale.Model;
+using VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 using AutoScale.Model.XML;
 using Common;
 using AutoScale.BLL;
@@ -1860,7 +1861,7 @@ namespace AutoScale.Business.CustomMachine
                     // Rows are grouped by work order, product, formula, batch count, jump flag,
                     // rank, current batch and BU code. Only the first group is loaded as the
                     // current work order.
-                    List<IGrouping<v<string, string, string, int, bool,long,int,string>, FormulaDetailModel>> listGroupByFormula = ListFormulaDetailModel.GroupBy(w => new v<string, string, string, int, bool,long,int,string>(w.WorkOrderNo, w.ProductNo, w.FormulaNo, w.Batch, w.IsJump,w.DenseRank,w.CurrentBatch,w.BU_Code)).ToList();
+                    var listGroupByFormula = ListFormulaDetailModel.GroupBy(w => new { w.WorkOrderNo, w.ProductNo, w.FormulaNo, w.Batch, w.IsJump, w.DenseRank, w.CurrentBatch, w.BU_Code }).ToList();
                     if (listGroupByFormula.Count > 0)
                     {
                         CurrentWorkOrder.BU_Code = listGroupByFormula.FirstOrDefault().Key.BU_Code;
@@ -2176,7 +2177,7 @@ namespace AutoScale.Business.CustomMachine
                                     weighingRecordModel.MaterialNo = f.MaterialNo;
                                     weighingRecordModel.MaterialName = f.MaterialName;
                                     weighingRecordModel.ChannelNo = f.ConduitNo;
-                                    weighingRecordModel.SetValue = f.SetValue;
+                                    weighingRecordModel.SetValue = (decimal)f.SetValue;
                                     weighingRecordModel.WeighingValue = woBatch.ActualValue;
                                     workOrderCompletionBarcodeModel.listWeighingRecordModels.Add(weighingRecordModel);
                                 }
@@ -2402,6 +2403,22 @@ namespace AutoScale.Business.CustomMachine
                     saScale.MSaveDoubleParameter(SystemSettingType, dicValue);
                 else if (mtbsScale != null)
                     mtbsScale.MSaveDoubleParameter(SystemSettingType, dicValue);
+            }
+            catch (Exception er)
+            {
+                Log.GetIns().WriteErrorLog(er, LogType.TotalLog);
+            }
+        }
+
+        /// <summary>
+        /// 工单批次变更: a changed batch count of the loaded order (other orders are ignored).
+        /// </summary>
+        public void OnS_WorkOrderBatchUpdate(string WorkOrderNo, int Batch)
+        {
+            try
+            {
+                if (CurrentWorkOrder.WorkOrderNo == WorkOrderNo)
+                    CurrentWorkOrder.Batch = Batch;
             }
             catch (Exception er)
             {

@@ -2,7 +2,6 @@ using AutoScale.Business.PropertyUI;
 using AutoScale.Model;
 using AutoScaleEncryptDogMtd;
 using Common;
-using ModbusInterface;
 using System;
 using System.Collections;
 using System.Collections.Generic;

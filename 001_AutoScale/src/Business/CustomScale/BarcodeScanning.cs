@@ -1,4 +1,5 @@
 using System;
+using CustomControl;
 using System.Collections.Generic;
 using System.Linq;
 using DeviceService;

@@ -1,5 +1,6 @@
 using Common;
 using System;
+using CustomControl;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO.Ports;

@@ -1,4 +1,3 @@
-using AutoScale.Business.Common.GroupDevice;
 using AutoScale.Business.Common.SystemClass;
 using AutoScale.Model;
 using Common;
@@ -255,7 +254,7 @@ namespace AutoScale.Business.CustomScale
                 // StationName is set by its field initializer before this body runs, so that
                 // default is the name matched here. When no device has this name, the constructor
                 // returns before InitLoad, every field stays null, and no loops start.
-                deviceService = LoadDeviceXml.listDeviceServices.Where(N => N.Name == StationName).FirstOrDefault();
+                deviceService = LoadDeviceXml.listDeviceServices_1.Where(N => N.Name == StationName).FirstOrDefault();
                 //不存在监控设备名存在则直接返回
                 if (deviceService == null) return;
                 // This must run before the task starts, because both loops use FpConnectionStatus

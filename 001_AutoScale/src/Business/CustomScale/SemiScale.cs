@@ -11,15 +11,9 @@ using AutoScale.Model;
 using DeviceService;
 using System.ComponentModel;
 using DeviceService.NetWork;
-using AutoScale.Business.Common.Alarm;
-using AutoScale.BLL.Log;
 using System.Threading;
 using AutoScale.Business.Common.SystemClass;
-using AutoScale.Business.Common.GroupDevice;
-using AutoScale.Business.Common.WOMetering;
 using System.Windows;
-using AutoScale.Business.Common.Motor;
-using AutoScale.BLL.Formula;
 using LogType = Common.Log.LogType;
 using PLCRespondHandler = DeviceService.NetWork.ReceiveEvent.PLCRespondHandler;
 

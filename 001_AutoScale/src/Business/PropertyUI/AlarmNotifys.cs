@@ -1,3 +1,4 @@
+using AutoScale.Business.Common;
 using Common;
 using System;
 using System.Collections.Generic;

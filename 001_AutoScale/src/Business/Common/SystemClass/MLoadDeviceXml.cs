@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace AutoScale.Business.Common.SystemClass
 {
+    using DeviceService = PCManualScale.Common.DeviceService.DeviceService;
+
     public class MLoadDeviceXml
     {
         public static List<DeviceService> listDeviceServices;

@@ -17,12 +17,11 @@ using AutoScale.Model;
 using Common;
 using CustomControl;
 using VELRINIX.MicroScale;
-using OPC;
-using OPC.Common;
 using RS4In4Out;
 using System.Data;
 using PCManualScale;
 using AutoScale.Business.Common;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 
 
 
@@ -107,7 +106,7 @@ namespace AutoScale.Business.StationUI.Manual
                         netBarcodeA = new NetRs232(array_sScanBarcodeCOM[0], int.Parse(array_sScanBarcodeCOM[1]), (System.IO.Ports.Parity)(int.Parse(array_sScanBarcodeCOM[2])), int.Parse(array_sScanBarcodeCOM[3]), (System.IO.Ports.StopBits)(int.Parse(array_sScanBarcodeCOM[4])));
                         // The handler is attached before Open so that no data arriving right after
                         // opening is missed.
-                        netBarcodeA.DataReceived += new PCManualScale.ReceiveEvent.StringDataReceivedHandler(netBarcode_DataReceivedA);
+                        netBarcodeA.DataReceived += new PCManualScale.Common.DelegateEventHandler.DataReceivedArgs(netBarcode_DataReceivedA);
                         // The result is only logged. A failed open does not stop the constructor.
                         bool res = netBarcodeA.Open();
                         arrLog.Clear();
@@ -131,7 +130,7 @@ namespace AutoScale.Business.StationUI.Manual
                     if (array_sScanBarcodeCOM2.Count() == 5)
                     {
                         netBarcodeB = new NetRs232(array_sScanBarcodeCOM2[0], int.Parse(array_sScanBarcodeCOM2[1]), (System.IO.Ports.Parity)(int.Parse(array_sScanBarcodeCOM2[2])), int.Parse(array_sScanBarcodeCOM2[3]), (System.IO.Ports.StopBits)(int.Parse(array_sScanBarcodeCOM2[4])));
-                        netBarcodeB.DataReceived += new PCManualScale.ReceiveEvent.StringDataReceivedHandler(netBarcode_DataReceivedB);
+                        netBarcodeB.DataReceived += new PCManualScale.Common.DelegateEventHandler.DataReceivedArgs(netBarcode_DataReceivedB);
                         bool res = netBarcodeB.Open();
                         arrLog.Clear();
                         arrLog.Add("B条码扫描RS232端口开启结果:" + res.ToString().ToUpper());
