@@ -1,4 +1,16 @@
+using System.Threading;
 using Xunit;
 
 // Tests open loopback peers, pseudo-terminals and files beside the test assembly: run them one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AutoScale.Tests
+{
+    internal static class TestHost
+    {
+        /// <summary>The drivers and peers answer on pool threads, and the stations leave timers running:
+        /// a pool that starts larger keeps a peer's answer from waiting behind them.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void WidenThreadPool() { ThreadPool.SetMinThreads(64, 64); }
+    }
+}
