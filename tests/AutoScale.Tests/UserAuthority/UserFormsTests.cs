@@ -1,0 +1,71 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AutoScale.Tests.Forms;
+using UserAuthority.FormsStyle2;
+using Xunit;
+
+namespace AutoScale.Tests.UserAuthority
+{
+    /// <summary>
+    /// The user screens M0804_1's menu opens, under Mono and Xvfb, over a SQL peer on 127.0.0.1 that the settings point at.
+    /// </summary>
+    [Collection("AutoScale.exe.config")]
+    public class UserFormsTests : IDisposable
+    {
+        private readonly SqlPeer peer = new SqlPeer();
+        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
+        private readonly string configBefore;
+
+        public UserFormsTests()
+        {
+            Display.Ensure();
+            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
+            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
+                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
+                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
+        }
+
+        public void Dispose()
+        {
+            peer.Dispose();
+            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
+        }
+
+        private static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        [Fact]
+        public void UserScreenListsUsersAndSavesTheTypedOneWithItsPasswordHashed()
+        {
+            peer.Answer = sql =>
+            {
+                if (!sql.Contains("from t_SYS_User order by UserName")) return null;
+                DataTable dt = new DataTable();
+                foreach (string c in "UserNo,UserName,UserNickName,IsValid".Split(','))
+                    dt.Columns.Add(c);
+                dt.Rows.Add("1", "op", "Operator", "1");
+                return dt;
+            };
+            using (frm_User frm = new frm_User())
+            {
+                frm.Show();
+                DataGridView dgv = Field<DataGridView>(frm, "dgvUser");
+                Assert.Equal(new[] { "UserNo", "UserName", "UserNickName", "IsValid" }, dgv.Columns.Cast<DataGridViewColumn>().Select(c => c.DataPropertyName).ToArray());
+                Assert.Equal("op", Field<TextBox>(frm, "txtUserName").Text);
+
+                Field<TextBox>(frm, "txtUserName").Text = "qc";
+                Field<TextBox>(frm, "txtPassword").Text = "123456";
+                Field<Button>(frm, "btnSave").PerformClick();
+                string save = peer.Requests.Single(r => r.Contains("insert into t_SYS_User"));
+                Assert.Contains("@UserName=qc", save);
+                Assert.Contains("@Password=" + new global::Common.Mtd().MD5("123456"), save);
+            }
+        }
+    }
+}
