@@ -243,4 +243,33 @@ namespace AutoScale.Tests.Forms
             return sb.ToString();
         }
     }
+
+    /// <summary>
+    /// A test whose database is a SqlPeer: the program's AutoScale.exe.config points at it while the test runs.
+    /// </summary>
+    public abstract class PeerDatabaseTest : IDisposable
+    {
+        internal readonly SqlPeer peer = new SqlPeer();
+        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
+        private readonly string configBefore;
+
+        protected PeerDatabaseTest()
+        {
+            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
+            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
+                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
+                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
+        }
+
+        public virtual void Dispose()
+        {
+            peer.Dispose();
+            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
+        }
+
+        protected static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+        }
+    }
 }

@@ -14,25 +14,10 @@ namespace AutoScale.Tests.DAL
     /// B_WeighingRecord over Forms.D_WeighingRecord, its database calls answered by the SQL peer on 127.0.0.1.
     /// </summary>
     [Collection("AutoScale.exe.config")]
-    public class WeighingRecordTests : IDisposable
+    public class WeighingRecordTests : PeerDatabaseTest
     {
-        private readonly SqlPeer peer = new SqlPeer();
-        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
-        private readonly string configBefore;
 
-        public WeighingRecordTests()
-        {
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
-        }
 
-        public void Dispose()
-        {
-            peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
-        }
 
         [Fact]
         public void HostBarcodeIsHeadDateAndPaddedSerialOfThatHeadAndDate()

@@ -20,26 +20,14 @@ namespace AutoScale.Tests.MenuForms
     /// peer on 127.0.0.1 that the program's settings point at.
     /// </summary>
     [Collection("AutoScale.exe.config")]
-    public class MenuFormsTests : IDisposable
+    public class MenuFormsTests : PeerDatabaseTest
     {
-        private readonly SqlPeer peer = new SqlPeer();
-        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
-        private readonly string configBefore;
 
         public MenuFormsTests()
         {
             Display.Ensure();
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
         }
 
-        public void Dispose()
-        {
-            peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
-        }
 
         private static DataTable Table(string columns, params object[][] rows)
         {
@@ -51,10 +39,6 @@ namespace AutoScale.Tests.MenuForms
             return dt;
         }
 
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
 
         private static List<string> Call(object o, string name)
         {

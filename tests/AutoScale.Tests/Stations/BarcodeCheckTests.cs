@@ -19,20 +19,13 @@ namespace AutoScale.Tests.Stations
     /// (The alarm box that follows is WPF and does not show under Mono.)
     /// </summary>
     [Collection("AutoScale.exe.config")]
-    public class BarcodeCheckTests : IDisposable
+    public class BarcodeCheckTests : PeerDatabaseTest
     {
-        private readonly SqlPeer peer = new SqlPeer();
-        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
-        private readonly string configBefore;
         private readonly TanksNotify tanks = new TanksNotify();
         private readonly MBarcodeScanning scanner;
 
         public BarcodeCheckTests()
         {
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
             // a customer label: material, lot, weight, expiry
             Mtd.StandardBarcode = false;
             Mtd.SubSplit = ',';
@@ -44,11 +37,6 @@ namespace AutoScale.Tests.Stations
             scanner = new MBarcodeScanning(tanks);
         }
 
-        public void Dispose()
-        {
-            peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
-        }
 
         private static DataTable Value(string value)
         {

@@ -19,30 +19,18 @@ namespace AutoScale.Tests.Stations
     /// absent here, so their writes fail quietly as they do when unplugged.
     /// </summary>
     [Collection("AutoScale.exe.config")]
-    public class SemiAutoScaleTests : IDisposable
+    public class SemiAutoScaleTests : PeerDatabaseTest
     {
-        private readonly SqlPeer peer = new SqlPeer();
-        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
-        private readonly string configBefore;
         private readonly SemiAutoScale machine;
 
         public SemiAutoScaleTests()
         {
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
             Mtd.FactoryCode = "F1";
             Mtd.FoolProofing = false;
             Mtd.CommType = 0;
             machine = new SemiAutoScale(new ScaleModel { PortName = Path.Combine(Path.GetTempPath(), "no_scale_" + Guid.NewGuid().ToString("N")), BaudRate = 9600, DataBits = 8, StopBits = 1 });
         }
 
-        public void Dispose()
-        {
-            peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
-        }
 
         private static FormulaDetailModel Material(string no, string bucket, double set, double down, double up)
         {

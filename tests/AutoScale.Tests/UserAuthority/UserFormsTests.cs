@@ -14,31 +14,15 @@ namespace AutoScale.Tests.UserAuthority
     /// The user screens M0804_1's menu opens, under Mono and Xvfb, over a SQL peer on 127.0.0.1 that the settings point at.
     /// </summary>
     [Collection("AutoScale.exe.config")]
-    public class UserFormsTests : IDisposable
+    public class UserFormsTests : PeerDatabaseTest
     {
-        private readonly SqlPeer peer = new SqlPeer();
-        private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
-        private readonly string configBefore;
 
         public UserFormsTests()
         {
             Display.Ensure();
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
         }
 
-        public void Dispose()
-        {
-            peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
-        }
 
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
 
         [Fact]
         public void UserScreenListsUsersAndSavesTheTypedOneWithItsPasswordHashed()
