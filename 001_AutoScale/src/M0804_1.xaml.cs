@@ -15,16 +15,17 @@ using AutoScale.Business.Common.SystemClass;
 
 using UserAuthority.Model;
 
-using OPC.MicroScale.Business.Common.SystemManage.SystemClass;
-using OPC.MicroScale.Business.Device;
-using OPC.MicroScale.Business.CustomModel;
-using OPC.MicroScale.Business.Common.SystemManage.SystemEnum;
+using CustomScale.Business.Common.SystemManage.SystemClass;
+using CustomScale;
+using CustomControl;
+using FormulaDetailModel = CustomScale.Business.CustomModel.FormulaDetailModel;
+using VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 using OPC.MicroScale.Business.CustomMachine;
 
 namespace AutoScale
 {
     /// <summary> 単称カスタマイズ画面JD-P8145のタイプ1の「4缶×2台×2斗」TwoマシンMicroScale_IRC-HP_4缶 </summary>
-    public partial class M0804_1 : Window
+    public partial class M0804_1 : BaseWindow
     {
         #region インスタンス変数
 
@@ -32,20 +33,14 @@ namespace AutoScale
         /// This is the PLC control template. It is created in Window_Loaded and is null until then,
         /// so the handlers check it before use.
         /// </summary>
-        private CustomTemplate m_ctPlc;
+        private AScaleForTwoBarrels m_ctPlc;
 
         #region 設定フォーム
-
-        /// <summary> 設定フォーム </summary>
-        private OPC.MicroScale.Business.SystemConfig.frm_SystemConfig m_fsSystemConfig;
-
-        /// <summary> 設定フォーム </summary>
-        private OPC.MicroScale.Business.SystemConfig.frm_FactoryConfig m_ffFactoryConfig;
 
         #endregion
 
         /// <summary>設定値クラス </summary>
-        private OPC.MicroScale.Business.Common.SystemManage.SystemClass.SystemSetting m_sysSetting;
+        private SystemSetting m_sysSetting;
         //変数
 
         private TcpTxRx.DR drRefreshAlarm;
@@ -154,11 +149,11 @@ namespace AutoScale
                 refreshWO.Start();
 
                 //ＰＬＣ　ＸＭＬファイルにより、特殊機種につけた描く
-                m_sysSetting = new OPC.MicroScale.Business.Common.SystemManage.SystemClass.SystemSetting()
+                m_sysSetting = new SystemSetting()
                 {
                     ScaleNum = 4,//秤数
                     EachScaleBucketNum = 2,//秤ﾄﾞ-ﾑ数
-                    BU_Code = UserAuthority.Api.Mtd.LoginUserBU,
+                    BU_Code = Business.Common.SystemClass.SysteSetting.BU_Code,
                     BucketLowGaugeValue = Business.Common.SystemClass.SysteSetting.BucketLowGaugeValue,
                     ContinuousProduction = AutoScale.Business.Common.SystemClass.SysteSetting.ContinuousProduction,
                     CreateBarcode = Business.Common.SystemClass.SysteSetting.CreateBarcode,
@@ -171,7 +166,7 @@ namespace AutoScale
                 // m_ctPlc is also a FrameworkElement. The cast for Margin and the Children.Add
                 // into PLCStateGrid both rely on that.
                 m_ctPlc = new AScaleForTwoBarrels(
-                    OPCSystemSetting.OPCServer,
+                    OPCSystemSetting.IOPCServer,
                     OPCSystemSetting.deviceService,
                     OPCSystemSetting.printBarcode,
                     OPCSystemSetting.printErrorBarcode,
@@ -200,7 +195,7 @@ namespace AutoScale
                                 _model =>
                                 {
                                     //frm_ManualChooseFormualに選択情報を設定します
-                                    OPC.MicroScale.Business.CustomModel.FormulaDetailModel model = new OPC.MicroScale.Business.CustomModel.FormulaDetailModel();
+                                    FormulaDetailModel model = new FormulaDetailModel();
                                     model.ID = _model.ParamID;
                                     model.FormulaNo = _model.FormulaCode;
                                     model.BucketNo = _model.BucketNo;
@@ -222,7 +217,7 @@ namespace AutoScale
                                     model.ConduitSerialNo = int.Parse(string.IsNullOrEmpty(model.BucketNo) ? "0" : Math.Ceiling(decimal.Parse(model.BucketNo.Substring(model.BucketNo.Length - 2))).ToString());
                                     if (m_ctPlc != null)
                                     {
-                                        m_ctPlc.ONFormulaWrite(model);
+                                        m_ctPlc.ON_CM_FormulaWrite(model);
                                     }
                                 }
                             );
@@ -287,7 +282,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
 
@@ -328,9 +323,8 @@ namespace AutoScale
                 // of the buckets.
                 for (int i = 0; i < (isTwoBucket ? 2 : 1); i++)
                 {
-                    AutoScale.UserControls.ccBucket ccTitle = new AutoScale.UserControls.ccBucket();
-                    ccTitle.showBucket = Visibility.Hidden;
-                    ccTitle.NotshowBucket = Visibility.Visible;
+                    CustomControl.ccBucket ccTitle = new CustomControl.ccBucket();
+                    ccTitle.BucketTitle = true;
                     ccTitle.OutsideThickness = new Thickness(2, 2, 0, 2);
                     ccTitle.OutsideCornerRadius = new CornerRadius(3, 3, 0, 3);
                     ccTitle.InsideThickness = new Thickness(2, 2, 1, 2);
@@ -348,7 +342,7 @@ namespace AutoScale
                 for (int i = 1; i <= num; i++)
                 //各秤ﾄﾞ-ﾑに割当
                 {
-                    AutoScale.UserControls.ccBucket ccBucket = new AutoScale.UserControls.ccBucket();
+                    CustomControl.ccBucket ccBucket = new CustomControl.ccBucket();
 
                     this.BucketGrid.Children.Add(ccBucket);
                     //表示位置を設定
@@ -367,8 +361,7 @@ namespace AutoScale
                     }
 
                     //各備品の可視性
-                    ccBucket.showBucket = Visibility.Visible;
-                    ccBucket.NotshowBucket = Visibility.Hidden;
+                    ccBucket.BucketTitle = false;
                     ccBucket.OutsideCornerRadius = new CornerRadius(3, 3, 3, 3);
                     ccBucket.InsideThickness = new Thickness(1, 2, 1, 2);
                     ccBucket.InsideCornerRadius = new CornerRadius(1.5);
@@ -383,25 +376,25 @@ namespace AutoScale
                     {
                         ccBucket.OutsideThickness = new Thickness(0, 2, 2, 2);
                     }
-                    ccBucket.BucketNO = (i).ToString();
+                    ccBucket.TankNo = (i).ToString();
 
                     //秤ﾄﾞ-ﾑのﾃﾞ-ﾀﾊﾞｲﾝﾄﾞ
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xLowLevel, string.Format("LevelLowValue{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xMaterialNO, string.Format("MaterialNo{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xMeasurement, string.Format("Weight{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xshowBucketLock, string.Format("NoUse{0}", i));//備品状態を決定する
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xBucketLock, string.Format("NoUse{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xMaterialStock, string.Format("Stock{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xBucketType, string.Format("TargetType{0}", i));
-                    ccBucket.SetBinding(AutoScale.UserControls.ccBucket.xWorkOrderNO, string.Format("WorkOrderNo{0}", i));
-                    ccBucket.ccClick += new AutoScale.UserControls.ccBucket.OnClickEventArgs(CcBucket_Click);
+                    ccBucket.SetBinding(CustomControl.ccBucket.LowLevelProperty, string.Format("Bucket{0}.LowLevel", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.MaterialNoProperty, string.Format("Bucket{0}.MaterialNo", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.MeasurementProperty, string.Format("Bucket{0}.MeasuringFlag", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.ShowBucketLockProperty, string.Format("Bucket{0}.showBucketLock", i));//備品状態を決定する
+                    ccBucket.SetBinding(CustomControl.ccBucket.BucketUnLockProperty, string.Format("Bucket{0}.BucketNoLock", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.MaterialStockProperty, string.Format("Bucket{0}.BucketNoStock", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.BucketTypeProperty, string.Format("Bucket{0}.BucketType", i));
+                    ccBucket.SetBinding(CustomControl.ccBucket.WorkOrderNOProperty, string.Format("Bucket{0}.WorkOrderNO", i));
+                    ccBucket.ccClick += new CustomControl.ccBucket.OnClickEventArgs(CcBucket_Click);
                 }
 
                 #endregion 秤ﾄﾞ-ﾑパラ設定
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
 
@@ -415,51 +408,45 @@ namespace AutoScale
             {
                 for (int i = 1; i <= num; i++)
                 {
-                    AutoScale.UserControls.ccWorkOrderBatch ccwob = new AutoScale.UserControls.ccWorkOrderBatch();
+                    CustomControl.ccWoABatch ccwob = new CustomControl.ccWoABatch();
                     // There is one column per scale, and scale i goes into column i - 1.
                     ScaleGrid.ColumnDefinitions.Add(new ColumnDefinition());
 
                     ScaleGrid.Children.Add(ccwob);
-                    ccwob.showScale = Visibility.Visible;
-                    ccwob.NotshowScale = Visibility.Hidden;
+                    ccwob.TitleScale = false;
 
-                    ccwob.OutsideTopCornerRadius = new CornerRadius(3);
-                    ccwob.InsideTopThickness = new Thickness(1, 2, 1, 2);
-                    ccwob.InsideTopCornerRadius = new CornerRadius(1.5);
-                    ccwob.OutsideBottomCornerRadius = new CornerRadius(3);
-                    ccwob.InsideBottomThickness = new Thickness(1.2);
-                    ccwob.InsideBottomCornerRadius = new CornerRadius(1.5);
+                    ccwob.OutsideCornerRadius = new CornerRadius(3);
+                    ccwob.InsideThickness = new Thickness(1, 2, 1, 2);
+                    ccwob.InsideCornerRadius = new CornerRadius(1.5);
                     // Only the last scale gets a right border. The others leave it out so that
                     // adjacent cells do not draw two lines.
                     if (i != num)
                     {
-                        ccwob.OutsideTopThickness = new Thickness(0, 2, 0, 2);
-                        ccwob.OutsideBottomThickness = new Thickness(0, 2, 0, 2);
+                        ccwob.OutsideThickness = new Thickness(0, 2, 0, 2);
                     }
                     else
                     {
-                        ccwob.OutsideBottomThickness = new Thickness(0, 2, 2, 2);
-                        ccwob.OutsideTopThickness = new Thickness(0, 2, 2, 2);
+                        ccwob.OutsideThickness = new Thickness(0, 2, 2, 2);
                     }
                     // Scale bindings use the suffix 1..num, for example "ScaleRealValue2" or
                     // "scale2_alarm". They resolve against m_ctPlc.MeasuringRealValue, which
                     // ScaleGrid inherits from workOrderBatchGrid.
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xWorkOrderNo, "WorkOrderNo" + i);
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xBatch, "Batch" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.WorkOrderNoProperty, "WorkOrderNo" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.BatchProperty, "Batch" + i);
 
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xSetTotalValue, "SetTotalValue" + i);
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xActualTotalValue, "ActualTotalValue" + i);
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xScaleRealValue, "ScaleRealValue" + i);
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xSetWeightingValue, "ScaleSetValue" + i);
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xScaleAlarm, "scale" + i + "_alarm");
-                    ccwob.SetBinding(AutoScale.UserControls.ccWorkOrderBatch.xBatchAlarm, "batch" + i + "_alarm");
+                    ccwob.SetBinding(CustomControl.ccWoABatch.SetTotalValueProperty, "SetTotalValue" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.ActualTotalValueProperty, "ActualTotalValue" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.ScaleRealValueProperty, "ScaleRealValue" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.SettingValueProperty, "ScaleSetValue" + i);
+                    ccwob.SetBinding(CustomControl.ccWoABatch.ScaleAlarmProperty, "scale" + i + "_alarm");
+                    ccwob.SetBinding(CustomControl.ccWoABatch.BatchAlarmProperty, "batch" + i + "_alarm");
                     Grid.SetRow(ccwob, 0);
                     Grid.SetColumn(ccwob, (int)i - 1);
                 }
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
 
@@ -549,7 +536,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.MACHINE);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.MACHINE);
             }
         }
 
@@ -585,9 +572,10 @@ namespace AutoScale
                 //菜単②計量工程画面を開く
                 case "methods.MeasuringSections":
                     // A new dialog is built on every click, using the current m_sysSetting.
-                    this.m_ffFactoryConfig = new OPC.MicroScale.Business.SystemConfig.frm_FactoryConfig(
-                        OPCSystemSetting.OPCServer, OPCSystemSetting.deviceService, m_sysSetting);
-                    this.m_ffFactoryConfig.ShowDialog();
+                    if (m_ctPlc != null)
+                    {
+                        m_ctPlc.OnShowFactoryConfig(Common.Mtd.Language);
+                    }
                     break;
 
                 //菜単③原料在庫を手動リフレッシュする
@@ -604,9 +592,10 @@ namespace AutoScale
 
                 //菜単④システムパラ
                 case "methods.SysPara":
-                    this.m_fsSystemConfig = new OPC.MicroScale.Business.SystemConfig.frm_SystemConfig(
-                        OPCSystemSetting.OPCServer, OPCSystemSetting.deviceService, m_sysSetting);
-                    this.m_fsSystemConfig.ShowDialog();
+                    if (m_ctPlc != null)
+                    {
+                        m_ctPlc.OnShowSystemConfig(Common.Mtd.Language);
+                    }
                     break;
             }
         }
@@ -639,8 +628,8 @@ namespace AutoScale
                      == MessageBoxResult.Yes)
                 {
                     // Reset is skipped silently when there is no PLC object or when the PLC is in
-                    // Fault.
-                    if (this.m_ctPlc != null && this.m_ctPlc.runningState != RunningState.Fault)
+                    // Error.
+                    if (this.m_ctPlc != null && this.m_ctPlc.runningState != RunningState.Error)
                     {
                         this.m_ctPlc.PCControlReset();
                     }
@@ -648,7 +637,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.MACHINE);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.MACHINE);
             }
         }
 
@@ -657,8 +646,8 @@ namespace AutoScale
         /// </summary>
         private void FunBtn_AutoManualMode()
         {
-            // Like Reset, the mode switch is ignored while the PLC is in Fault.
-            if (this.m_ctPlc != null && this.m_ctPlc.runningState != RunningState.Fault)
+            // Like Reset, the mode switch is ignored while the PLC is in Error.
+            if (this.m_ctPlc != null && this.m_ctPlc.runningState != RunningState.Error)
             {
                 this.m_ctPlc.AutoManualMode();
             }
@@ -676,6 +665,13 @@ namespace AutoScale
                 int batch = 0;
                 switch (obj.ToString())
                 {
+                    // ucFuncButton's reset and auto/manual buttons
+                    case "RESET":
+                        FunBtn_ClickReset();
+                        break;
+                    case "AM":
+                        FunBtn_AutoManualMode();
+                        break;
                     case "button.ChaDan":
                         B_MainForm bll = new B_MainForm();
                         //順序ｷｭ-で上へ/下へ移動するか
@@ -733,7 +729,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
 
@@ -763,10 +759,10 @@ namespace AutoScale
             {
                 if (this.m_ctPlc != null)
                 {
-                    // Closing is allowed only while the PLC is Resetting or in ManualOperation. In
+                    // Closing is allowed only while the PLC is IDLE (reset) or MANUAL. In
                     // any other state the close is cancelled after a message. If there is no PLC
                     // object, the window closes with no prompt.
-                    if (this.m_ctPlc.MState != RunningState.Resetting && this.m_ctPlc.MState != RunningState.ManualOperation)
+                    if (this.m_ctPlc.MState != RunningState.IDLE && this.m_ctPlc.MState != RunningState.MANUAL)
                     {
                         System.Windows.MessageBox.Show(System.Windows.Application.Current.FindResource("Error.FinishedWo").ToString());
                         e.Cancel = true;
@@ -785,7 +781,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
         #endregion
@@ -821,7 +817,7 @@ namespace AutoScale
             }
             catch (Exception ex)
             {
-                AutoScale.Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.UI);
             }
         }
         #endregion 備品重量ク-リック関係
@@ -941,6 +937,14 @@ namespace AutoScale
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The menu's click (ucMenu3 through BaseWindow) goes to this window's own dispatch.
+        /// </summary>
+        protected override void OnMenuClickEvent(string pMenuNo, List<AuthModel> pListAuth)
+        {
+            MenuClickEvent(pMenuNo, pListAuth);
         }
 
         /// <summary>

@@ -14,6 +14,10 @@ namespace AutoScale.Model
         public string FormulaCode { get; set; }
         public string FormulaName { get; set; }
         public string FormulaVersion { get; set; }
+        /// <summary>
+        /// 配方组编号 (t_SYS_FormulaGroup.GroupNo)
+        /// </summary>
+        public string GroupNo { get; set; }
         public string FormulaEntrys { get; set; }
         public List<FormulaEntryModel> FormulaEntryList { get; set; }
         public int FunctionType { get; set; }

@@ -8,7 +8,7 @@ using CustomScale.Business.CustomScale;
 using CustomScale.Business.PropertyUI;
 using CustomScale.Business.BIZ;
 using CustomScale.Business.SystemConfig;
-using FormulaDetailModel = AutoScale.Model.FormulaDetailModel;
+using FormulaDetailModel = CustomScale.Business.CustomModel.FormulaDetailModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -249,6 +249,24 @@ namespace AutoScale.Tests.Forms
     /// </summary>
     public abstract class PeerDatabaseTest : IDisposable
     {
+        protected static DataTable Table(string columns, params object[][] rows)
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in columns.Split(','))
+                dt.Columns.Add(c);
+            foreach (object[] r in rows)
+                dt.Rows.Add(r);
+            return dt;
+        }
+
+        /// <summary>
+        /// Runs a form's click handler; the message boxes it shows are returned.
+        /// </summary>
+        protected static List<string> Click(object o, string name)
+        {
+            return Dialogs.Catch(() => o.GetType().GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(o, new object[] { null, EventArgs.Empty }));
+        }
+
         internal readonly SqlPeer peer = new SqlPeer();
         private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
         private readonly string configBefore;

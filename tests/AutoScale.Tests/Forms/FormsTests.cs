@@ -35,15 +35,6 @@ namespace AutoScale.Tests.Forms
             return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
         }
 
-        private static DataTable Table(string columns, params object[][] rows)
-        {
-            DataTable dt = new DataTable();
-            foreach (string c in columns.Split(','))
-                dt.Columns.Add(c);
-            foreach (object[] r in rows)
-                dt.Rows.Add(r);
-            return dt;
-        }
 
         [Fact]
         public void FormulaFilterGivesTheChosenCodeOnceTheLineTakesIt()

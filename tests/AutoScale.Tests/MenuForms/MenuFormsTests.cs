@@ -29,21 +29,8 @@ namespace AutoScale.Tests.MenuForms
         }
 
 
-        private static DataTable Table(string columns, params object[][] rows)
-        {
-            DataTable dt = new DataTable();
-            foreach (string c in columns.Split(','))
-                dt.Columns.Add(c);
-            foreach (object[] r in rows)
-                dt.Rows.Add(r);
-            return dt;
-        }
 
 
-        private static List<string> Call(object o, string name)
-        {
-            return Dialogs.Catch(() => o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new object[] { null, EventArgs.Empty }));
-        }
 
         private static IEnumerable<DataGridView> Grids(Control c)
         {
@@ -88,7 +75,7 @@ namespace AutoScale.Tests.MenuForms
             {
                 Assert.Empty(Dialogs.Catch(frm.Show));
                 if (!peer.Requests.Any(r => r.Contains(query)))
-                    Assert.Empty(Call(frm, "btnSearch_Click"));
+                    Assert.Empty(Click(frm, "btnSearch_Click"));
                 DataGridView dgv = Grids(frm).Single(g => g.Rows.Count > 0);
                 Assert.Equal(columns.Split(','), Bound(dgv));
             }
@@ -111,12 +98,12 @@ namespace AutoScale.Tests.MenuForms
 
                 // nothing typed: nothing is written
                 int n = peer.Requests.Length;
-                Assert.Empty(Call(frm, "btnSave_Click"));
+                Assert.Empty(Click(frm, "btnSave_Click"));
                 Assert.Equal(n, peer.Requests.Length);
                 Assert.Equal(0, told);
 
                 dgv.Rows[1].Cells["AdjustQty"].Value = "12.5";
-                Assert.Empty(Call(frm, "btnSave_Click"));
+                Assert.Empty(Click(frm, "btnSave_Click"));
                 string save = peer.Requests[n];
                 Assert.Contains("update t_BAS_BucketStock set Validflag=0 where BucketNo=@BucketNo0", save);
                 Assert.DoesNotContain("@BucketNo1", save);
@@ -141,7 +128,7 @@ namespace AutoScale.Tests.MenuForms
                 DataGridView dgv = Field<DataGridView>(frm, "dgvParameter");
                 Assert.True(dgv.Columns["MaterialWeight"].ReadOnly);
                 dgv.Rows[0].Cells["Speed2"].Value = "250";
-                Assert.Empty(Call(frm, "btnSave_Click"));
+                Assert.Empty(Click(frm, "btnSave_Click"));
                 string update = peer.Requests.Single(r => r.Contains("update t_MFG_WorkOrderFormula"));
                 Assert.Contains("set Speed2=0.25,Speed3=0.1,Inching=0.005,DropDiff=0.015,Tolerance=0.02", update);
                 Assert.Contains("where WorkOrderNo='WO1' and CAST(RIGHT(ChannelNo,2) AS int)=3", update);
@@ -182,7 +169,7 @@ namespace AutoScale.Tests.MenuForms
 
                 // only values that read as numbers go back to the scale
                 dgv.Rows[0].Cells["Value"].Value = "x";
-                Assert.Empty(Call(frm, "btnSave_Click"));
+                Assert.Empty(Click(frm, "btnSave_Click"));
                 Assert.Equal(new Dictionary<int, double> { { 12, 1.5 } }, saved.Single());
                 Assert.Equal(1, modified);
                 Assert.Empty(peer.Requests);
@@ -198,10 +185,10 @@ namespace AutoScale.Tests.MenuForms
             using (frm_FinishWorkOrder frm = new frm_FinishWorkOrder())
             {
                 Assert.Empty(Dialogs.Catch(frm.Show));
-                Assert.Equal(new[] { "工单WO7不能结束" }, Call(frm, "btnFinish_Click"));
+                Assert.Equal(new[] { "工单WO7不能结束" }, Click(frm, "btnFinish_Click"));
                 Assert.DoesNotContain(peer.Requests, r => r.Contains("OrderState=3"));
                 canEnd = true;
-                Assert.Empty(Call(frm, "btnFinish_Click"));
+                Assert.Empty(Click(frm, "btnFinish_Click"));
                 Assert.Contains(peer.Requests, r => r.Contains("Update t_MFG_WorkOrder set OrderState=3 where WorkOrderNo='WO7'"));
             }
         }
@@ -214,7 +201,7 @@ namespace AutoScale.Tests.MenuForms
             using (frm_WorkOrder frm = new frm_WorkOrder())
             {
                 Assert.Empty(Dialogs.Catch(frm.Show));
-                Assert.Equal(new[] { "工单WO8已开始生产，不能删除" }, Call(frm, "btnDelete_Click"));
+                Assert.Equal(new[] { "工单WO8已开始生产，不能删除" }, Click(frm, "btnDelete_Click"));
                 Assert.DoesNotContain(peer.Requests, r => r.Contains("DELETE"));
             }
         }

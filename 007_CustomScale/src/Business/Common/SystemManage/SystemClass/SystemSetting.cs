@@ -1,3 +1,7 @@
+using System;
+using System.Linq;
+using AutoScale.BarcodePrint.SystemClass;
+
 namespace CustomScale.Business.Common.SystemManage.SystemClass
 {
     /// <summary>
@@ -45,6 +49,31 @@ namespace CustomScale.Business.Common.SystemManage.SystemClass
         /// 异常维护状态
         /// </summary>
         public bool RepairState { get; set; }
+
+        /// <summary>
+        /// 秤数 and 每秤料斗数
+        /// </summary>
+        public int ScaleNum { get; set; }
+
+        public int EachScaleBucketNum { get; set; }
+
+        public string BU_Code { get; set; }
+
+        /// <summary>
+        /// 料斗低位警戒值
+        /// </summary>
+        public decimal BucketLowGaugeValue { get; set; }
+
+        /// <summary>
+        /// 连续生产, 生成条码, 列印条码, 有MES
+        /// </summary>
+        public bool ContinuousProduction { get; set; }
+
+        public bool CreateBarcode { get; set; }
+
+        public bool PrintBarcode { get; set; }
+
+        public bool MESExist { get; set; }
     }
 
     /// <summary>
@@ -53,6 +82,30 @@ namespace CustomScale.Business.Common.SystemManage.SystemClass
     public static class OPCSystemSetting
     {
         public static global::DeviceService.IOPCServer IOPCServer { get; set; }
+
+        /// <summary>
+        /// The OPC server's channels (one per line) and their groups of points
+        /// </summary>
+        public static global::DeviceService.Device.DeviceServer deviceService { get; set; }
+
+        /// <summary>
+        /// The label layouts of the station (Scale01) and of its error labels (Scale01Error)
+        /// </summary>
+        public static PrintBarcode printBarcode;
+        public static PrintBarcode printErrorBarcode;
+
+        static OPCSystemSetting()
+        {
+            try
+            {
+                printBarcode = LoadDeviceXml.printBarcodes.Where(n => n.StationName == "Scale01").FirstOrDefault();
+                printErrorBarcode = LoadDeviceXml.printBarcodes.Where(n => n.StationName == "Scale01Error").FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                global::Common.Log.GetIns().WriteErrorLog(ex);
+            }
+        }
 
         public static void DisConnectServer()
         {
