@@ -31,8 +31,14 @@ namespace AutoScale.UserControls
         public Button btnSetting { get; private set; }
         public Button btnAM { get; private set; }
         public Button ImgReset { get { return btnReset; } }
-        public Button ImgChaDan { get { return btnSetting; } }
-        public Button ImgEnd { get { return btnAM; } }
+        /// <summary>
+        /// 插单 and 完成 (insert order, finish): added to the row when a window first asks for them,
+        /// and raised as "button.ChaDan" / "button.Finished".
+        /// </summary>
+        public Button ImgChaDan { get { return btnChaDan ?? (btnChaDan = Add(panel, "插单", "button.ChaDan")); } }
+        public Button ImgEnd { get { return btnEnd ?? (btnEnd = Add(panel, "完成", "button.Finished")); } }
+        private Button btnChaDan, btnEnd;
+        private readonly StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
 
         /// <summary>
         /// 运行状态
@@ -42,7 +48,6 @@ namespace AutoScale.UserControls
         public ucFuncButton()
         {
             runningState = RunState.INITIALIZING;
-            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
             btnStart = Add(panel, "启动", FunctionType.START);
             btnReset = Add(panel, "复位", FunctionType.RESET);
             btnSetting = Add(panel, "参数", FunctionType.PARAM);
@@ -58,7 +63,7 @@ namespace AutoScale.UserControls
             };
         }
 
-        private Button Add(StackPanel panel, string text, FunctionType type)
+        private Button Add(StackPanel panel, string text, object type)
         {
             Button b = new Button { Content = text, Margin = new Thickness(4), Padding = new Thickness(8, 2, 8, 2) };
             b.Click += (s, e) => { if (FuntionButtonClick != null) FuntionButtonClick(type); };
