@@ -265,6 +265,14 @@ namespace Common
         }
 
         /// <summary>
+        /// 写日志信息：Readme信息, as a system entry
+        /// </summary>
+        public void WriteReadmeLog(ArrayList arrMsg)
+        {
+            WriteReadmeLog(arrMsg, Log.LogType.System);
+        }
+
+        /// <summary>
         /// 写日志信息：Readme信息
         /// </summary>
         /// <param name="ltMsg">日志ARLIST</param>

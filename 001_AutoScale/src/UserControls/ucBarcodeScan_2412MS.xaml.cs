@@ -13,6 +13,9 @@ using AutoScale.Model;
 using AutoScale.BLL;
 using AutoScale.Business.Common.SystemClass;
 using Common;
+using CustomControl;
+using Group = AutoScale.BarcodePrint.SystemClass.Group;
+using Device = AutoScale.BarcodePrint.SystemClass.Device;
 
 namespace AutoScale.UserControls
 {
@@ -33,7 +36,7 @@ namespace AutoScale.UserControls
         /// The device entry is found once, when the control is created. If no service is named
         /// MMicroScale2412, ds is null and Loaded fails at its first use.
         /// </summary>
-        AutoScale.Business.Common.SystemClass.DeviceService ds = LoadDeviceXml.listDeviceServices.Where(g=>g.Name== "MMicroScale2412").FirstOrDefault();
+        AutoScale.BarcodePrint.SystemClass.DeviceService ds = LoadDeviceXml.listDeviceServices.Where(g=>g.Name== "MMicroScale2412").FirstOrDefault();
 
         // 从头料仓加料
         public delegate void FeedinTanks();
@@ -629,8 +632,8 @@ namespace AutoScale.UserControls
             {
                 // If either device title is missing from the group, the lookup returns null, and
                 // the exception is logged here, so no write is sent.
-                AutoScale.Business.Common.SystemClass.Device deviceBarcodeScanComplete = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
-                AutoScale.Business.Common.SystemClass.Device deviceBucketOpenNo = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
+                AutoScale.BarcodePrint.SystemClass.Device deviceBarcodeScanComplete = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
+                AutoScale.BarcodePrint.SystemClass.Device deviceBucketOpenNo = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
 
                 // The scan-complete flag is set to "1" and the result is sent as a four-digit hex
                 // word. For example, 95 is sent as "005F" and 7 as "0007".
@@ -692,8 +695,8 @@ namespace AutoScale.UserControls
                     if (WaitingScan)
                     {
                         //清空扫描完成信号和斗门号
-                        AutoScale.Business.Common.SystemClass.Device deviceBarcodeScanComplete = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
-                        AutoScale.Business.Common.SystemClass.Device deviceBucketOpenNo = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
+                        AutoScale.BarcodePrint.SystemClass.Device deviceBarcodeScanComplete = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
+                        AutoScale.BarcodePrint.SystemClass.Device deviceBucketOpenNo = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
 
                         string[,] strWriteValue ={ 
                                   {deviceBarcodeScanComplete.IO_Address,"0"}  

@@ -44,9 +44,9 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 
 	private bool _Flag;
 
-	private StateModel _CurrentState;
+	private StateModel _CurrentState = new StateModel();
 
-	public ObservableCollection<FormulaDetail> _listFormulaDetails;
+	public ObservableCollection<FormulaDetail> _listFormulaDetails = new ObservableCollection<FormulaDetail>();
 
 	private string _ChannelNo;
 

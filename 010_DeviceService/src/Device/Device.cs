@@ -3,6 +3,13 @@ using System.Collections.Generic;
 
 namespace DeviceService.Device
 {
+    public enum CommunicationService
+    {
+        ETHERNET = 0,
+        SERIALPORT = 1,
+        OPC = 2
+    }
+
     /// <summary>
     /// 设备连接信息类 (one PLC of DeviceSettings.xml: where it is and its groups of points)
     /// </summary>
@@ -50,6 +57,8 @@ namespace DeviceService.Device
         public int ClientHandle { get; set; }
         public string LanguageCode { get; set; }
         public int Type { get; set; }
+        /// <summary>how the point is reached (MicroScaleMS_Old's real-time weighing asks it)</summary>
+        public CommunicationService CommunicationService { get; set; }
         /// <summary>
         /// Last values read for this point, keyed by address
         /// </summary>

@@ -73,7 +73,7 @@ namespace AutoScale.Tests.DeviceService
 
         private static int AddressLength(string s)
         {
-            return s.StartsWith("DR") ? 7 : (s[0] == 'R' || s[0] == 'D' ? 6 : 5);
+            return s.StartsWith("DR") || s.StartsWith("DD") ? 7 : (s[0] == 'R' || s[0] == 'D' ? 6 : 5);
         }
 
         private static int Width(string address)

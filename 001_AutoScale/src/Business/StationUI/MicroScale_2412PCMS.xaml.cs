@@ -13,7 +13,9 @@ using AutoScale.Business.Common;
 using AutoScale.Model.ManualPC;
 using AutoScale.BLL.Forms;
 using ManualScaleMS;
-using AutoScale.Business.Common.OpcDaHDA;
+using SystemClass = AutoScale.Business.Common.SystemClass;
+using WorkOrderModel = AutoScale.Model.ManualPC.WorkOrderModel;
+using MSWorkOrderNotify = CustomScale.Business.PropertyUI.MS_WorkOrderNotify;
 
 namespace AutoScale.Business.StationUI
 {
@@ -634,7 +636,7 @@ namespace AutoScale.Business.StationUI
                         printService.printCodes.ForEach(m =>
                         {
                             // Every barcode field on the label receives the same barcode string.
-                            m.Value = barcode;
+                            m.Code = barcode;
                         });
                     }
                     // The label is sent to the printer even when printWords is null.

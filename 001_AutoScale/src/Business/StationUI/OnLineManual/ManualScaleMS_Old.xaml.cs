@@ -1,6 +1,5 @@
 using AutoScale.BarcodePrint;
 using AutoScale.Business.Common.SystemClass;
-using AutoScale.Business.Print;
 using AutoScale.Business.PropertyUI;
 using Common;
 using AutoScale.Model;
@@ -83,7 +82,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
 
                 // Station lookup is by exact name. With no match the constructor returns early,
                 // leaving every protocol object and handshake null, and no polling is started.
-                deviceService = LoadDeviceXmlMS.listDeviceServicesMS.Where(N => N.Name == StationName).FirstOrDefault();
+                deviceService = LoadDeviceXml.listDeviceServices_1.Where(N => N.Name == StationName).FirstOrDefault();
 
                 if (deviceService == null)
                 {
@@ -177,16 +176,16 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 {
                     // Devices are copied so the real-time reader works on its own list and does
                     // not fill AddressValue on the configured group entries.
-                    listMoreRealTimes = new List<DeviceService.Device.Device>();
+                    listMoreRealTimes = new List<MoreDeviceValue>();
                     foreach (var device in realTime.listDevices)
                     {
-                        listMoreRealTimes.Add(new DeviceService.Device.Device
+                        listMoreRealTimes.Add(new MoreDeviceValue
                         {
                             Byte = device.Byte,
                             DataType = device.DataType,
                             DecimalDigit = device.DecimalDigit,
                             IO_Address = device.IO_Address,
-                            IsComplete = device.IsComplete,
+                            IsComplete = false,
                             Length = device.Length,
                             Step = device.Step,
                             Title = device.Title
@@ -1551,7 +1550,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
 
 
         MoreDeviceRead MoreRealTimeValue;
-        List<DeviceService.Device.Device> listMoreRealTimes;
+        List<MoreDeviceValue> listMoreRealTimes;
 
         Group gScaleRealValue;
         Group gHandshake;
@@ -1589,11 +1588,11 @@ namespace AutoScale.Business.StationUI.OnLineManual
             }
         }
 
-        void MoreRealTimeValue_DeviceActionComplete(List<DeviceService.Device.Device> moreDeviceValue)
+        void MoreRealTimeValue_DeviceActionComplete(List<MoreDeviceValue> moreDeviceValue)
         {
             try
             {
-                foreach (DeviceService.Device.Device device in moreDeviceValue)
+                foreach (MoreDeviceValue device in moreDeviceValue)
                 {
                     // Points without a value in this read are skipped, so the previous UI and
                     // handshake states stay as they were.

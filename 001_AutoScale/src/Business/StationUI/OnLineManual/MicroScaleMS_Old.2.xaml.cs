@@ -2,7 +2,9 @@ using AutoScale.Business.Common.SystemClass;
 using AutoScale.Business.PropertyUI;
 using AutoScale.Model;
 using AutoScale.Model.ManualPC;
+using MSWorkOrderNotify = CustomScale.Business.PropertyUI.MS_WorkOrderNotify;
 using Common;
+using DeviceService.Device;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -39,7 +41,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 // it enters. In BatchCompleteMetering mode AddMSScaleSchedulingModelsOut does this
                 // when the bucket exits, so each mode enqueues a bucket at only one of the two
                 // points.
-                if (Convert.ToInt32(SysteSetting.OnLineManualScaleType) == OnLineManualScaleType.BatchStartMetering)
+                if (Convert.ToInt32(SysteSetting.OnLineManualScaleType) == (int)OnLineManualScaleType.BatchStartMetering)
                 {
 
                     arrLog.Clear();
@@ -77,7 +79,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 arrLog.Clear();
                 arrLog.Add(string.Format("工单【{0}】出桶，开始添加手工磅计量队列", scaleStart.WorkOrderNo));
                 Log.GetIns().WriteReadmeLog(arrLog);
-                if (Convert.ToInt32(SysteSetting.OnLineManualScaleType) == OnLineManualScaleType.BatchCompleteMetering)
+                if (Convert.ToInt32(SysteSetting.OnLineManualScaleType) == (int)OnLineManualScaleType.BatchCompleteMetering)
                 {
                     arrLog.Clear();
                     arrLog.Add(string.Format("手工磅在出桶后可计量，工单【{0}】出桶，当前桶是否为计量桶:{1}", scaleStart.WorkOrderNo, scaleStart.isWeighing.ToString()));
@@ -118,12 +120,12 @@ namespace AutoScale.Business.StationUI.OnLineManual
                     // MSScaleBatchComplete dequeues it, so the same bucket is re-evaluated on
                     // every call until its weighing finishes.
                     ScaleSchedulingNotify msScaleStart = qMSScaleSchedulingModels.ElementAt(0);
-                    // Weighing may start only when no ingredient of this bucket is still WaitFeed
+                    // Weighing may start only when no ingredient of this bucket is being weighed (Metering)
                     // and the manual scale is not already weighing. Otherwise the else branch just
                     // logs the reason and the bucket stays at the head.
                     if ((msScaleStart.listOutsideFormulaModels != null
                         && msScaleStart.listOutsideFormulaModels.Count > 0
-                        && msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.WaitFeed).FirstOrDefault() == null)
+                        && msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.Metering).FirstOrDefault() == null)
                         && !manualScaleMS.isWeighting)
                     {
                         arrLog.Clear();
@@ -132,10 +134,10 @@ namespace AutoScale.Business.StationUI.OnLineManual
 
                         #region 手工磅上位机计量中
 
-                        // The ingredient to weigh is the first one in Opening state in MaterialNo
-                        // order. If none is Opening, formulaModel is null, the assignments below
+                        // The ingredient to weigh is the first one still to download in MaterialNo
+                        // order. If none is left, formulaModel is null, the assignments below
                         // throw, and the catch only logs it.
-                        FormulaModel formulaModel = msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.Opening).FirstOrDefault();
+                        FormulaModel formulaModel = msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.DownLoad).FirstOrDefault();
                         // The display values and the ready signal are sent only once per start.
                         // While isStartWeighting is set, repeated calls change nothing.
                         if (!manualScaleMS.isStartWeighting)
@@ -178,7 +180,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             arrLog.Add("******手工磅不可计量，msScaleStart.listOutsideFormulaModels == null******");
                             Log.GetIns().WriteReadmeLog(arrLog);
                         }
-                        else if (msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.WaitFeed).FirstOrDefault() != null
+                        else if (msScaleStart.listOutsideFormulaModels.OrderBy(ob => ob.MaterialNo).Where(w => w.MaterialMeteringState == MaterialMeteringStateEnum.Metering).FirstOrDefault() != null
                             )
                         {
                             arrLog.Clear();
@@ -300,7 +302,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             if (msScaleStart.Batch == msScaleStart.CurrentBatch)
                             {
                                 //更新工单状态
-                                bool isSuccess = b_WorkOrder.UpdateWorkOrderState(msScaleStart.WorkOrderNo, msScaleStart.isComplete ? (int)WorkOrderStatus.Completed : (int)WorkOrderStatus.Executing);
+                                bool isSuccess = b_WorkOrder.UpdateWorkOrderState(msScaleStart.WorkOrderNo, msScaleStart.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.InProduction);
                                 // Frozen stock is released only when the order is marked complete.
                                 if (msScaleStart.isComplete)
                                 {

@@ -6,15 +6,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Common;
-using AutoScale.Model.SecureSetting;
+using MSWorkOrderNotify = CustomScale.Business.PropertyUI.MS_WorkOrderNotify;
 using System.Collections;
 using System.Data;
 using UserAuthority.Common;
 using AutoScale.Model;
 using AutoScale.Business.Common;
-using AutoScale.Common.LangResources;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 using AutoScale.BLL.Forms;
-using AutoScale.IBLL.Forms;
 using AutoScale.Business.PropertyUI;
 
 namespace AutoScale.Business.StationUI.OnLineManual
@@ -249,7 +248,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             workOrderCompletionBarcodeModel.WorkOrderNo = tempScaleStart.WorkOrderNo;
                             //工单上保存的批次
                             workOrderCompletionBarcodeModel.Batch = tempScaleStart.CurrentBatch;
-                            workOrderCompletionBarcodeModel.OperatorID = Mtd.UserName;
+                            workOrderCompletionBarcodeModel.OperatorID = UserAuthority.Common.Mtd.UserName;
                             if (SystemClass.SysteSetting.MESExist)
                             {
                                 // The composed barcode is work order number + machine ID + batch
@@ -676,12 +675,12 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                 arrLog.Add(string.Format("工单【{0}】出桶，插入称量记录", workOrderCompletionBarcodeModel.WorkOrderNo));
                                 global::Common.Log.GetIns().WriteReadmeLog(arrLog, global::Common.Log.LogType.Weighing);
 
-                                // The order state changes only on its last batch. It becomes End
-                                // when complete, or PauseAuto otherwise. Container stock is booked
+                                // The order state changes only on its last batch. It becomes Complete
+                                // when complete, or Ready otherwise. Container stock is booked
                                 // only when it ends.
                                 if (tempScaleStart.Batch == tempScaleStart.CurrentBatch)
                                 {
-                                    bool result = b_WorkOrder.UpdateWorkOrderState(tempScaleStart.WorkOrderNo, tempScaleStart.isComplete ? (int)WorkOrderState.End : (int)WorkOrderState.PauseAuto);
+                                    bool result = b_WorkOrder.UpdateWorkOrderState(tempScaleStart.WorkOrderNo, tempScaleStart.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.Ready);
                                     if (tempScaleStart.isComplete)
                                     {
                                         b_WorkOrder.BucketStockWorkOrder(tempScaleStart.WorkOrderNo, 1);
@@ -780,7 +779,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             //更新工单状态
                                             if (tempScaleStart.Batch == tempScaleStart.CurrentBatch)
                                             {
-                                                bool result = b_WorkOrder.UpdateWorkOrderState(tempScaleStart.WorkOrderNo, tempScaleStart.isComplete ? (int)WorkOrderState.End : (int)WorkOrderState.PauseAuto);
+                                                bool result = b_WorkOrder.UpdateWorkOrderState(tempScaleStart.WorkOrderNo, tempScaleStart.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.Ready);
                                                 if (tempScaleStart.isComplete)
                                                 {
                                                     b_WorkOrder.BucketStockWorkOrder(tempScaleStart.WorkOrderNo, 1);
