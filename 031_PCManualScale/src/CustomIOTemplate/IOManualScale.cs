@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using MBDeviceService;
-using PCManualScale.Common.DeviceService;
+using DeviceService.Device;
 using PCManualScale.Model;
 
 namespace PCManualScale.CustomIOTemplate
 {
+    using DeviceService = global::DeviceService.Device.DeviceService;
+
     /// <summary>
     /// 手工称IO模块: lights and confirm input on a Modbus TCP IO module (deviceService IP, Port,
     /// StationNo; coil and input points in IO_Address).

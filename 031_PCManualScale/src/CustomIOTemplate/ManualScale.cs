@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PCManualScale.Common;
-using PCManualScale.Common.DeviceService;
+using DeviceService.Device;
 using PCManualScale.Model;
 
 namespace PCManualScale.CustomIOTemplate
 {
+    using DeviceService = global::DeviceService.Device.DeviceService;
+
     /// <summary>
     /// 手工称IO模板: the lights and the weight-confirm button of a manual scale station. The
     /// device group holds one device per light, titled as its WeighingLightSignalEnum value

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using FatekRS232DeviceService;
 using MBDeviceService.Operation.NetWork;
-using PCManualScale.Common.DeviceService;
+using DeviceService.Device;
 using PCManualScale.Model;
 
 namespace PCManualScale.CustomIOTemplate
 {
+    using DeviceService = global::DeviceService.Device.DeviceService;
+
     /// <summary>
     /// 手工称PLC: lights and confirm input on a Fatek PLC over the PLC serial port (station
     /// from deviceService.StationNo; points such as Y0001 and X0001 in IO_Address).

@@ -1,5 +1,5 @@
 using PCManualScale.Common;
-using PCManualScale.Common.DeviceService;
+using DeviceService.Device;
 using PCManualScale.CustomIOTemplate;
 using PCManualScale.CustomScale;
 using PCManualScale.Model;
@@ -13,6 +13,8 @@ using TypeHelper = global::Common.TypeHelper;
 
 namespace PCManualScale.CustomScaleTemplate
 {
+    using DeviceService = global::DeviceService.Device.DeviceService;
+
     public class PCManualScaleTemplate
     {
         private ArrayList arrLog = new ArrayList();

@@ -1,11 +1,11 @@
 using System.IO;
 using System.Xml;
-using PCManualScale.Common.DeviceService;
+using DeviceService.Device;
 using System.Collections.Generic;
 
 namespace AutoScale.Business.Common.SystemClass
 {
-    using DeviceService = PCManualScale.Common.DeviceService.DeviceService;
+    using DeviceService = global::DeviceService.Device.DeviceService;
 
     public class MLoadDeviceXml
     {
