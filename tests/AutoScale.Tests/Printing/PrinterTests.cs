@@ -12,8 +12,10 @@ namespace AutoScale.Tests.Printing
 {
     /// <summary>
     /// Labels printed through 014's Printer with the layouts of a PrintSettings.xml written here, read
-    /// back from the TSC printer stand-in (stubs/TSCLib), which appends each call to $TSCLIB_OUT.
+    /// back from the TSC printer stand-in (stubs/TSCLib), which appends each call to $TSCLIB_OUT. Both are
+    /// the process's, shared with the stations' tests, hence the collection.
     /// </summary>
+    [Collection("AutoScale.exe.config")]
     public class PrinterTests
     {
         const string Settings = @"<?xml version=""1.0"" encoding=""utf-8""?>

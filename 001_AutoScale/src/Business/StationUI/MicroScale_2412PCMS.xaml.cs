@@ -22,7 +22,7 @@ namespace AutoScale.Business.StationUI
     /// <summary>
     /// MicroScale_2412PCMS.xaml 的交互逻辑
     /// </summary>
-    public partial class MicroScale_2412PCMS : UserControl
+    public partial class MicroScale_2412PCMS
     {
         #region 联机手工磅相关定义
 

@@ -108,15 +108,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 link.FpUpLoad.ReadMixedDataComplete += FpUpLoad_ReadMixedDataComplete;
                 link.FpRealTimeWeighing.ReadSeriesDataComplete += FpRealTimeWeighing_ReadSeriesDataComplete;
                 GetRealTimeWeighing();
-                Task.Run(() =>
-                {
-                    WriteSysteReady("0");
-                    while (true)
-                    {
-                        link.Poll();
-                        Thread.Sleep(500);
-                    }
-                });
+                Task.Run(link.Run);
             }
             catch (Exception ex)
             {
@@ -138,7 +130,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
         private void WriteFormula()
         {
             if (link != null)
-                link.WriteFormula((int)meteringControl, channelNo => ScaleModel.isWeighing ? ScaleModel.listFormulaModels.Where(f => f.ChannelNo == channelNo).Sum(f => f.SetValue) : 0);
+                link.WriteFormula((int)meteringControl, ScaleModel);
         }
 
         private void WriteSysteReady(string value)
@@ -177,13 +169,11 @@ namespace AutoScale.Business.StationUI.OnLineManual
         /// <summary>读取工单: the next ready work order of this machine becomes the one fed into the containers</summary>
         private bool GetFormulaDetail()
         {
-            DataSet ds = b_WorkOrder.GetWorkOrder((object)0);
-            WorkCommandModel workCommand = ds == null || ds.Tables.Count == 0 ? null : WorkCommandModel.FromWorkOrder(ds.Tables[0]);
+            WorkCommandModel workCommand = WorkCommandModel.Next(b_WorkOrder);
             listWorkCommandModels.Clear();
             if (workCommand == null)
                 return false;
             listWorkCommandModels.Add(workCommand);
-            b_WorkOrder.UpdateWorkOrderState(workCommand.WorkOrderNo, (int)WorkOrderStateEnum.InProduction);
             return true;
         }
 
@@ -210,17 +200,8 @@ namespace AutoScale.Business.StationUI.OnLineManual
         {
             if (listWorkCommandModels.Count == 0 || qScaleSchedulingModels.Count == 0)
                 return false;
-            WorkCommandModel workCommand = listWorkCommandModels[0];
             ScaleModel = qScaleSchedulingModels.Last();
-            ScaleModel.WorkOrderNo = workCommand.WorkOrderNo;
-            ScaleModel.ProductNo = workCommand.ProductNo;
-            ScaleModel.Batch = workCommand.Batch;
-            ScaleModel.CurrentBatch = workCommand.CurrentBatch;
-            ScaleModel.isComplete = workCommand.CurrentBatch >= workCommand.Batch;
-            ScaleModel.isWeighing = true;
-            ScaleModel.isEmptyBarrel = false;
-            ScaleModel.listFormulaModels = workCommand.Lines(workCommand.listFormulaModels);
-            ScaleModel.listOutsideFormulaModels = workCommand.Lines(workCommand.listOutsideFormulaModels);
+            listWorkCommandModels[0].Fill(ScaleModel);
             return true;
         }
 
@@ -262,7 +243,8 @@ namespace AutoScale.Business.StationUI.OnLineManual
 
     /// <summary>
     /// 工单: the work order fed into the containers, read from its work-order rows (GetWorkOrder): lines on a
-    /// micro-scale channel ("NO.01".."NO.20") are metered on the line, the others on the manual scale.
+    /// micro-scale channel ("NO.01".."NO.20", up to "NO.24" on the 2412 station) are metered on the line, the others
+    /// on the manual scale.
     /// </summary>
     public class WorkCommandModel
     {
@@ -276,7 +258,18 @@ namespace AutoScale.Business.StationUI.OnLineManual
         public List<FormulaModel> listFormulaModels { get; set; }
         public List<FormulaModel> listOutsideFormulaModels { get; set; }
 
-        public static WorkCommandModel FromWorkOrder(DataTable dt)
+        /// <summary>读取工单: the next ready work order of this machine (now in production), null when there is none</summary>
+        public static WorkCommandModel Next(B_WorkOrder b_WorkOrder, int channels = 20)
+        {
+            DataSet ds = b_WorkOrder.GetWorkOrder((object)0);
+            WorkCommandModel workCommand = ds == null || ds.Tables.Count == 0 ? null : FromWorkOrder(ds.Tables[0], channels);
+            if (workCommand != null)
+                b_WorkOrder.UpdateWorkOrderState(workCommand.WorkOrderNo, (int)WorkOrderStateEnum.InProduction);
+            return workCommand;
+        }
+
+        /// <param name="channels">the micro-scale channels of the line; lines on another channel go to the manual scale</param>
+        public static WorkCommandModel FromWorkOrder(DataTable dt, int channels = 20)
         {
             if (dt == null || dt.Rows.Count == 0)
                 return null;
@@ -293,7 +286,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
             };
             foreach (DataRow row in dt.Rows.Cast<DataRow>().Where(r => r["WorkOrderNo"].ToString() == model.WorkOrderNo && r["MaterialNo"] != DBNull.Value))
             {
-                int sort = Channel(row["ChannelNo"].ToString());
+                int sort = Channel(row["ChannelNo"].ToString(), channels);
                 decimal setValue = Convert.ToDecimal(row["SetValue"]);
                 decimal tolerance = row["Tolerance"] == DBNull.Value ? 0 : Convert.ToDecimal(row["Tolerance"]);
                 FormulaModel line = new FormulaModel()
@@ -318,10 +311,24 @@ namespace AutoScale.Business.StationUI.OnLineManual
         }
 
         /// <summary>the micro-scale channel of a formula line (3 or "NO.03"), 0 for none</summary>
-        public static int Channel(string channelNo)
+        public static int Channel(string channelNo, int channels = 20)
         {
             int sort;
-            return int.TryParse(channelNo.StartsWith("NO.") ? channelNo.Substring(3) : channelNo, out sort) && sort > 0 && sort <= 20 ? sort : 0;
+            return int.TryParse(channelNo.StartsWith("NO.") ? channelNo.Substring(3) : channelNo, out sort) && sort > 0 && sort <= channels ? sort : 0;
+        }
+
+        /// <summary>进桶: the container that enters carries the current batch of this work order</summary>
+        public void Fill(ScaleSchedulingNotify container)
+        {
+            container.WorkOrderNo = WorkOrderNo;
+            container.ProductNo = ProductNo;
+            container.Batch = Batch;
+            container.CurrentBatch = CurrentBatch;
+            container.isComplete = CurrentBatch >= Batch;
+            container.isWeighing = true;
+            container.isEmptyBarrel = false;
+            container.listFormulaModels = Lines(listFormulaModels);
+            container.listOutsideFormulaModels = Lines(listOutsideFormulaModels);
         }
 
         /// <summary>the lines of one container: a copy of the formula lines for the current batch</summary>
@@ -336,7 +343,8 @@ namespace AutoScale.Business.StationUI.OnLineManual
     }
 
     /// <summary>
-    /// 微量秤PLC: the micro-scale PLC (Fatek, device service MicroScaleMS) as MicroScaleMS_Old drives it. Poll
+    /// 微量秤PLC: the micro-scale PLC (Fatek) as MicroScaleMS_Old (device service MicroScaleMS) and
+    /// MicroScale_2412PCMS (MMicroScale2412) drive it. Poll
     /// reads the handshake bits (group RealTime, mapped by their addresses in group Handshake) and the live
     /// scale weights (RealTimeWeighing/ScaleValue, raised by FpRealTimeWeighing). When the PLC sets
     /// DataUpLoadStart and DataUpLoadRequest the link answers DataUpLoad/Receive ON and reads the channel
@@ -369,6 +377,17 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 MoreRealTimeValue = new MoreDeviceRead(realTime.listDevices.Select(d => new MoreDeviceValue { IO_Address = d.IO_Address, Length = d.Length, Title = d.Title, Step = d.Step, DataType = d.DataType, Byte = d.Byte, DecimalDigit = d.DecimalDigit }).ToList(),
                     deviceService.IP, deviceService.Port, deviceService.StationNo);
                 MoreRealTimeValue.DeviceActionComplete += MoreRealTimeValue_DeviceActionComplete;
+            }
+        }
+
+        /// <summary>the PLC is told the station is not ready, then polled twice a second for as long as the program runs</summary>
+        public void Run()
+        {
+            WriteSystemReady("0");
+            while (true)
+            {
+                Poll();
+                Thread.Sleep(500);
             }
         }
 
@@ -429,6 +448,21 @@ namespace AutoScale.Business.StationUI.OnLineManual
             DeviceService.Device.Group weighings = GetGroup("GetWeighings");
             if (H_DataUpLoad.Start && H_DataUpLoad.Request && weighings != null)
                 FpUpLoad.ReadMixedData(deviceService.IP, deviceService.Port, deviceService.StationNo, CommandCode.Read, weighings.listDevices.Select(d => d.IO_Address).ToArray());
+        }
+
+        /// <summary>the channels of the line (group GetWeighings)</summary>
+        public int Channels { get { DeviceService.Device.Group weighings = GetGroup("GetWeighings"); return weighings == null ? 0 : weighings.listDevices.Count; } }
+
+        /// <summary>the weights read (FpUpLoad) by channel, in group GetWeighings' order, in the PLC's unit over 10 (g)</summary>
+        public decimal[] Weighings(Dictionary<string, string> pointValue)
+        {
+            return GetGroup("GetWeighings").listDevices.Select(d => decimal.Parse(Function.GetIns().Convert16To10(pointValue[d.IO_Address]).ToString()) / 10).ToArray();
+        }
+
+        /// <summary>how the container that entered last is metered, and its set value by channel (none for a container that carries nothing)</summary>
+        public void WriteFormula(int meteringControl, ScaleSchedulingNotify container)
+        {
+            WriteFormula(meteringControl, channelNo => container.isWeighing ? container.listFormulaModels.Where(f => f.ChannelNo == channelNo).Sum(f => f.SetValue) : 0);
         }
 
         /// <param name="setValue">the set value (kg) of a channel ("NO.01"); written in g with the device's decimals</param>
