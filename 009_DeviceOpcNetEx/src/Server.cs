@@ -1,8 +1,8 @@
 using DeviceOpcNet;
-using DeviceServiceEx;
-using DeviceServiceEx.Device;
-using DeviceServiceEx.NetWork.ReceiveEvent;
-using DeviceServiceEx.Handshake;
+using DeviceService;
+using DeviceService.Device;
+using static DeviceService.NetWork.ReceiveEvent;
+using DeviceService.Handshake;
 
 namespace DeviceOpcNetEx
 {

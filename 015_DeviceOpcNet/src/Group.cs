@@ -2,15 +2,15 @@ using System;
 using System.Collections;
 using Opc.Da;
 using Opc;
-using DeviceCommon.Log;
-using DeviceServiceEx.NetWork.ReceiveEvent;
+using Common;
+using static DeviceService.NetWork.ReceiveEvent;
 using System.Linq;
 namespace DeviceOpcNet
 {
     /// <summary>
     /// 组；一个组对应一个Subscription
     /// </summary>
-    public class Group : DeviceServiceEx.IOPCGroup, IDisposable
+    public class Group : DeviceService.IOPCGroup, IDisposable
     {
         #region IOPCGroup Members
         #region 成员变量
@@ -55,7 +55,7 @@ namespace DeviceOpcNet
         ///<summary>
         ///组对象
         ///</summary>
-        DeviceServiceEx.Device.Group<DeviceServiceEx.Device.Item> deviceGroup;
+        DeviceService.Device.Group<DeviceService.Device.Item> deviceGroup;
 
         /// <summary>
         /// 注册客户端Subscription对象
@@ -64,7 +64,7 @@ namespace DeviceOpcNet
 
         private string groupName;
 
-        public DeviceServiceEx.Device.Group<DeviceServiceEx.Device.Item> DeviceGroup
+        public DeviceService.Device.Group<DeviceService.Device.Item> DeviceGroup
         {
             get { return deviceGroup; }
             set { deviceGroup = value; }
@@ -95,7 +95,7 @@ namespace DeviceOpcNet
         /// </summary>
         /// <param name="ItemValues">写的项目集合</param>
         /// <returns>写的Item结果集，只返回ResultID和ClientHandle等属性</returns>
-        public DeviceServiceEx.Device.Item[] SyncWrite(DeviceServiceEx.Device.Item[] ItemValues)
+        public DeviceService.Device.Item[] SyncWrite(DeviceService.Device.Item[] ItemValues)
         {
             try
             {
@@ -129,7 +129,7 @@ namespace DeviceOpcNet
                             }
                         }
                     }
-                    DeviceServiceEx.Device.Item[] results = null;
+                    DeviceService.Device.Item[] results = null;
                     if (subscription != null)
                     {
                         // When any requested handle has no item in this group, nothing is written
@@ -154,10 +154,10 @@ namespace DeviceOpcNet
                             IdentifiedResult[] resultsTemp = subscription.Write(ItemVal);
                             if (resultsTemp != null)
                             {
-                                results = new DeviceServiceEx.Device.Item[resultsTemp.Count()];
+                                results = new DeviceService.Device.Item[resultsTemp.Count()];
                                 for (int i = 0; i < results.Length; i++)
                                 {
-                                    results[i] = new DeviceServiceEx.Device.Item();
+                                    results[i] = new DeviceService.Device.Item();
                                     if (resultsTemp.Length > i)
                                     {
                                         results[i].ResultID = resultsTemp[i].ResultID.Succeeded();
@@ -204,7 +204,7 @@ namespace DeviceOpcNet
         /// </summary>
         /// <param name="ItemValues">写的项目集合</param>
         /// <param name="requestHandle">请求句柄</param>
-        public void AsyncWrite(DeviceServiceEx.Device.Item[] ItemValues, Object requestHandle)
+        public void AsyncWrite(DeviceService.Device.Item[] ItemValues, Object requestHandle)
         {
             try
             {
@@ -283,13 +283,13 @@ namespace DeviceOpcNet
                 arrLog = new ArrayList();
                 arrLog.Add("异步写返回值");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.FROG, GroupName != null ? GroupName : "");
-                DeviceServiceEx.Device.Item[] results = null;
+                DeviceService.Device.Item[] results = null;
                 if (values != null)
                 {
-                    results = new DeviceServiceEx.Device.Item[values.Count()];
+                    results = new DeviceService.Device.Item[values.Count()];
                     for (int i = 0; i < results.Length; i++)
                     {
-                        results[i] = new DeviceServiceEx.Device.Item();
+                        results[i] = new DeviceService.Device.Item();
                         if (values.Length > i)
                         {
                             results[i].ResultID = values[i].ResultID.Succeeded();
@@ -330,7 +330,7 @@ namespace DeviceOpcNet
         /// </summary>
         /// <param name="ItemValues">读的项目集合</param>
         /// <returns>读的Item结果集</returns>
-        public DeviceServiceEx.Device.Item[] SyncRead(DeviceServiceEx.Device.Item[] ItemValues)
+        public DeviceService.Device.Item[] SyncRead(DeviceService.Device.Item[] ItemValues)
         {
             try
             {
@@ -368,13 +368,13 @@ namespace DeviceOpcNet
                         // A null ItemValues means every item in the subscription is read.
                         results = subscription.Read(subscription.Items);
                     }
-                    DeviceServiceEx.Device.Item[] Items = null;
+                    DeviceService.Device.Item[] Items = null;
                     if (results != null)
                     {
-                        Items = new DeviceServiceEx.Device.Item[results.Count()];
+                        Items = new DeviceService.Device.Item[results.Count()];
                         for (int i = 0; i < results.Length; i++)
                         {
-                            Items[i] = new DeviceServiceEx.Device.Item();
+                            Items[i] = new DeviceService.Device.Item();
                             if (results.Length > i)
                             {
 
@@ -439,7 +439,7 @@ namespace DeviceOpcNet
         /// </summary>
         /// <param name="ItemValues">读的项目集合</param>
         /// <param name="requestHandle">请求句柄</param>
-        public void AsyncRead(DeviceServiceEx.Device.Item[] ItemValues, Object requestHandle)
+        public void AsyncRead(DeviceService.Device.Item[] ItemValues, Object requestHandle)
         {
             try
             {
@@ -505,16 +505,16 @@ namespace DeviceOpcNet
                 arrLog = new ArrayList();
                 arrLog.Add("异步读返回值");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.FROG, GroupName != null ? GroupName : "");
-                DeviceServiceEx.Device.Item[] Items = null;
+                DeviceService.Device.Item[] Items = null;
                 if (results != null)
                 {
                     // This conversion is the same as the one in SyncRead, so the two must be kept
                     // in step. A bad value in one item drops every item of the callback, and the
                     // event then does not fire.
-                    Items = new DeviceServiceEx.Device.Item[results.Count()];
+                    Items = new DeviceService.Device.Item[results.Count()];
                     for (int i = 0; i < results.Length; i++)
                     {
-                        Items[i] = new DeviceServiceEx.Device.Item();
+                        Items[i] = new DeviceService.Device.Item();
                         if (results.Length > i)
                         {
 
@@ -650,11 +650,10 @@ namespace DeviceOpcNet
                 if (DeviceGroup != null)
                 {
                     // Only the cached values in DeviceGroup are cleared, and nothing is written to
-                    // the server. Value is reset to 0 here, while the read paths store it as a
-                    // string.
+                    // the server. Value is reset to "0", the text the read paths store.
                     DeviceGroup.ListItems.ForEach(v =>
                     {
-                        v.Value = 0;
+                        v.Value = "0";
                         v.BinaryValue = null;
                         v.BooleanValue = false;
                         v.DecimalValue = 0;

@@ -1,16 +1,16 @@
 using Opc;
 using Opc.Da;
 using OpcCom;
-using DeviceCommon.Log;
-using DeviceServiceEx;
-using DeviceServiceEx.Device;
-using DeviceServiceEx.NetWork.ReceiveEvent;
+using Common;
+using DeviceService;
+using DeviceService.Device;
+using static DeviceService.NetWork.ReceiveEvent;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Item = DeviceServiceEx.Device.Item;
-using LogType = DeviceCommon.Log.Log.LogType;
+using Item = DeviceService.Device.Item;
+using LogType = Common.Log.LogType;
 
 namespace DeviceOpcNet {
     /// <summary>
@@ -163,9 +163,9 @@ namespace DeviceOpcNet {
                         subscription.DataChanged += delegate(object subscriptionHandle, object requestHandle, ItemValueResult[] values) {
                             try {
                                 if (DataChange != null) {
-                                    DeviceServiceEx.Device.Item[] items = new DeviceServiceEx.Device.Item[values.Length];
+                                    DeviceService.Device.Item[] items = new DeviceService.Device.Item[values.Length];
                                     for (int i = 0; i < values.Length; i++) {
-                                        items[i] = new DeviceServiceEx.Device.Item();
+                                        items[i] = new DeviceService.Device.Item();
                                         // ClientHandle comes back as an object and is unboxed to
                                         // int here. It must stay the int that was set on the item
                                         // above.
@@ -176,7 +176,7 @@ namespace DeviceOpcNet {
                                         items[i].Byte = values[i].DeviceByte;
                                         // DeviceByte selects the conversion: 0 is read as a
                                         // boolean, 1 and 2 as an integer, 99 passes the raw value
-                                        // through unchanged, and any other code is turned into a
+                                        // through as its text, and any other code is turned into a
                                         // string. A null value becomes false or "0" so downstream
                                         // code always receives a value.
                                         if (values[i].DeviceByte == 0) {
@@ -192,7 +192,7 @@ namespace DeviceOpcNet {
                                             // dropped, not just that item.
                                             items[i].DecimalValue = int.Parse(items[i].Value.ToString());
                                         } else if (values[i].DeviceByte == 99) {
-                                            items[i].Value = values[i].Value;
+                                            items[i].Value = Convert.ToString(values[i].Value);
                                         } else {
                                             items[i].Value = values[i].Value == null ? "0" : values[i].Value.ToString();
                                         }
@@ -292,9 +292,9 @@ namespace DeviceOpcNet {
             get; set;
         }
 
-        public DeviceServiceEx.Handshake.IMonitorDevice CreateMonitor(string LogName) {
+        public DeviceService.Handshake.IMonitorDevice CreateMonitor(string LogName) {
             try {
-                DeviceServiceEx.Handshake.IMonitorDevice MonitorDevice = new DeviceOpcNet.Handshake.MonitorDevice(LogName);
+                DeviceService.Handshake.IMonitorDevice MonitorDevice = new DeviceOpcNet.Handshake.MonitorDevice(LogName);
                 return MonitorDevice;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
@@ -302,11 +302,11 @@ namespace DeviceOpcNet {
             }
         }
 
-        public DeviceServiceEx.Handshake.IPCRequestHandshake CreatePCRequestHandshake(Group<Item> Group) {
+        public DeviceService.Handshake.IPCRequestHandshake CreatePCRequestHandshake(Group<Item> Group) {
             try {
                 // The handshake helpers get this server instance, so they depend on its connection
                 // and groups.
-                DeviceServiceEx.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Group);
+                DeviceService.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Group);
                 return pcRequestHandshake;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
@@ -314,9 +314,9 @@ namespace DeviceOpcNet {
             }
         }
 
-        public DeviceServiceEx.Handshake.IPCRequestHandshake CreatePCRequestHandshake(Channel<Group<Item>> Channel, string GroupName) {
+        public DeviceService.Handshake.IPCRequestHandshake CreatePCRequestHandshake(Channel<Group<Item>> Channel, string GroupName) {
             try {
-                DeviceServiceEx.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Channel, GroupName);
+                DeviceService.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Channel, GroupName);
                 return pcRequestHandshake;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
@@ -324,9 +324,9 @@ namespace DeviceOpcNet {
             }
         }
 
-        public DeviceServiceEx.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Group<Item> Group) {
+        public DeviceService.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Group<Item> Group) {
             try {
-                DeviceServiceEx.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Group);
+                DeviceService.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Group);
                 return plcRepuestHandshake;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
@@ -334,9 +334,9 @@ namespace DeviceOpcNet {
             }
         }
 
-        public DeviceServiceEx.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Channel<Group<Item>> Channel, string GroupName) {
+        public DeviceService.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Channel<Group<Item>> Channel, string GroupName) {
             try {
-                DeviceServiceEx.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Channel, GroupName);
+                DeviceService.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Channel, GroupName);
                 return plcRepuestHandshake;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);

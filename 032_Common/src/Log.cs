@@ -354,7 +354,7 @@ namespace Common
             CHANGE, COMMUNICATION, DBOperation, DBugLog, DataCommunication, Database, DateTime, E, ERROR, ErrorInfo, Event,
             FastForRec, INFO, INFO_BUTTON_CLICK, INTERFACE, IWorkLog, LOGERROR, LOGREAD, MAIN, Notice, PLC, READ, REMARK, Read,
             Readme, RollBackLog, SearchData, SysError, SystemInfo, UI_SCALE, WebServiceInfo, WebSvr, _Custom, _条码扫描仪,
-            业务UI异常, 称重服务
+            业务UI异常, 称重服务, ALL, BUG, EXP, FROG, MESSAGE, ProConfig, ReadWrite
         }
         #endregion 内部类
     }

@@ -85,9 +85,16 @@ namespace DeviceService.Device
         public string Type { get; set; }
         public string WordCode { get; set; }
 
+        /// <summary>as the OPC server reported them (015)</summary>
+        public string Quality { get; set; }
+        public int ServerHandle { get; set; }
+        public byte[] BinaryValue { get; set; }
+
+        /// <summary>a bit point's value; setting it sets Value to "1" or "0"</summary>
         public bool BooleanValue
         {
             get { return Value == "1" || string.Equals(Value, "true", StringComparison.OrdinalIgnoreCase); }
+            set { Value = value ? "1" : "0"; }
         }
 
         /// <summary>
@@ -101,6 +108,7 @@ namespace DeviceService.Device
                 double.TryParse(Value, out d);
                 return d;
             }
+            set { Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         public void Dispose()

@@ -1,17 +1,15 @@
 using System.Collections;
 using System;
 using DeviceOpcNet;
-using DeviceCommon.Log;
-using DeviceCommon.ParseMethod;
-using DeviceOpcNet.DeviceData;
-using DeviceServiceEx.NetWork.ReceiveEvent;
+using Common;
+using static DeviceService.NetWork.ReceiveEvent;
 
 namespace DeviceOpcNet.Handshake
 {
     /// <summary>
     /// 点击监控类,可以监控设定信号的变化情况,如果有变化则触发事件消息
     /// </summary>
-    public class MonitorDevice : DeviceServiceEx.Handshake.IMonitorDevice, IDisposable
+    public class MonitorDevice : DeviceService.Handshake.IMonitorDevice, IDisposable
     {
 
         /// <summary>

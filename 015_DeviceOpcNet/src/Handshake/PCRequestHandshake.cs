@@ -1,16 +1,17 @@
 namespace DeviceOpcNet.Handshake
 {
-    using DeviceCommon.Log;
-    using DeviceServiceEx;
-    using DeviceServiceEx.Device;
-    using DeviceServiceEx.Handshake;
-    using DeviceServiceEx.NetWork.ReceiveEvent;
+    using Common;
+    using DeviceService;
+    using DeviceService.Device;
+    using DeviceService.Handshake;
+    using static DeviceService.NetWork.ReceiveEvent;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using DountdownEventArgs = NetModule.Operation.Dountdown.DountdownEventArgs;
 
     /// <summary>
     /// PC请求握手

@@ -1,9 +1,9 @@
-using DeviceCommon.Log;
-using DeviceServiceEx;
-using DeviceServiceEx.Device;
-using DeviceServiceEx.Handshake;
-using DeviceServiceEx.NetWork;
-using DeviceServiceEx.NetWork.ReceiveEvent;
+using Common;
+using DeviceService;
+using DeviceService.Device;
+using DeviceService.Handshake;
+using DeviceService.NetWork;
+using static DeviceService.NetWork.ReceiveEvent;
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -5,7 +5,7 @@ namespace CustomScale.Business.PropertyUI
     /// <summary>
     /// 称量实时数据通知
     /// </summary>
-    public class MeasuringRealValueNotify
+    public class MeasuringRealValueNotify : MeasuringScaleRealValueNotify
     {
         /// <summary>
         /// The 24 scales are kept in separate fields rather than a collection, so code that needs
@@ -88,9 +88,8 @@ namespace CustomScale.Business.PropertyUI
             }
             set
             {
-                // This class does not implement INotifyPropertyChanged, so replacing a scale
-                // object is not announced. Bindings keep showing the old instance, and updates
-                // should go into the existing object instead.
+                // Replacing a scale object is not announced. Bindings keep showing the old
+                // instance, and updates should go into the existing object instead.
                 MI_MeasuringScaleRealValue_NO_01 = value;
             }
         }

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
 using AutoScale.BarcodePrint.SystemClass;
+using Item = global::DeviceService.Device.Item;
+using Channel = global::DeviceService.Device.Channel<global::DeviceService.Device.Group<global::DeviceService.Device.Item>>;
 
 namespace CustomScale.Business.Common.SystemManage.SystemClass
 {
@@ -77,7 +81,9 @@ namespace CustomScale.Business.Common.SystemManage.SystemClass
     }
 
     /// <summary>
-    /// OPC连接设定: the connected OPC server of the station.
+    /// OPC连接设定: the connected OPC server of the station. On first use it loads the server, its
+    /// channels and their groups of points from OPCSettings.xml beside the program and connects to it
+    /// through 009's Server.
     /// </summary>
     public static class OPCSystemSetting
     {
@@ -105,6 +111,51 @@ namespace CustomScale.Business.Common.SystemManage.SystemClass
             {
                 global::Common.Log.GetIns().WriteErrorLog(ex);
             }
+            try
+            {
+                deviceService = LoadDeviceServer(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OPCSettings.xml"));
+                IOPCServer = new DeviceOpcNetEx.Server();
+                IOPCServer.ConnectionStatus = IOPCServer.ConnectRemoteServer(deviceService);
+            }
+            catch (Exception ex)
+            {
+                global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.OPCDrive);
+            }
+        }
+
+        /// <summary>
+        /// DeviceServer (ServerName, RemoteIP) > Channel (Name, LineNo) > Group (Name, TransactionID,
+        /// UpdateRate, DataChange) > Item (ItemID, ClientHandle, Name, DecimalDigit, Byte)
+        /// </summary>
+        private static global::DeviceService.Device.DeviceServer LoadDeviceServer(string file)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.Load(file);
+            XmlElement s = (XmlElement)doc.DocumentElement.GetElementsByTagName("DeviceServer")[0];
+            var server = new global::DeviceService.Device.DeviceServer { ServerName = s.GetAttribute("ServerName"), RemoteIP = s.GetAttribute("RemoteIP"), ListItems = new List<Channel>() };
+            foreach (XmlElement c in s.GetElementsByTagName("Channel"))
+            {
+                Channel channel = new Channel { Name = c.GetAttribute("Name"), LineNo = c.GetAttribute("LineNo"), ListItems = new List<global::DeviceService.Device.Group<Item>>() };
+                foreach (XmlElement g in c.GetElementsByTagName("Group"))
+                {
+                    channel.ListItems.Add(new global::DeviceService.Device.Group<Item>
+                    {
+                        Name = g.GetAttribute("Name"),
+                        TransactionID = Number(g, "TransactionID"),
+                        UpdateRate = Number(g, "UpdateRate"),
+                        DataChange = g.GetAttribute("DataChange") == "true",
+                        ListItems = g.GetElementsByTagName("Item").Cast<XmlElement>().Select(i => new Item { ItemID = i.GetAttribute("ItemID"), ClientHandle = Number(i, "ClientHandle"), Name = i.GetAttribute("Name"), DecimalDigit = Number(i, "DecimalDigit"), Byte = Number(i, "Byte") }).ToList()
+                    });
+                }
+                server.ListItems.Add(channel);
+            }
+            return server;
+        }
+
+        private static int Number(XmlElement element, string attribute)
+        {
+            return element.HasAttribute(attribute) ? int.Parse(element.GetAttribute(attribute)) : 0;
         }
 
         public static void DisConnectServer()
