@@ -43,9 +43,9 @@ namespace Opc
 
     public struct ResultID
     {
-        public static readonly ResultID S_OK = new ResultID("S_OK", true);
-        public static readonly ResultID E_BADTYPE = new ResultID("E_BADTYPE", false);
-        public static readonly ResultID E_UNKNOWNITEMID = new ResultID("E_UNKNOWNITEMID", false);
+        internal static readonly ResultID S_OK = new ResultID("S_OK", true);
+        internal static readonly ResultID E_BADTYPE = new ResultID("E_BADTYPE", false);
+        internal static readonly ResultID E_UNKNOWNITEMID = new ResultID("E_UNKNOWNITEMID", false);
 
         private readonly string name;
         private readonly bool succeeded;
@@ -85,7 +85,7 @@ namespace Opc
 
     public class IdentifiedResult : ItemIdentifier
     {
-        public IdentifiedResult(ItemIdentifier item, ResultID result) : base(item) { ResultID = result; }
+        internal IdentifiedResult(ItemIdentifier item, ResultID result) : base(item) { ResultID = result; }
 
         public ResultID ResultID { get; set; }
     }
@@ -99,8 +99,8 @@ namespace Opc.Da
 
     public struct Quality
     {
-        public static readonly Quality Good = new Quality("good");
-        public static readonly Quality Bad = new Quality("bad");
+        internal static readonly Quality Good = new Quality("good");
+        internal static readonly Quality Bad = new Quality("bad");
 
         private readonly string name;
 
@@ -119,7 +119,7 @@ namespace Opc.Da
 
     public class ItemValueResult : ItemValue
     {
-        public ItemValueResult(ItemIdentifier item) : base(item) { }
+        internal ItemValueResult(ItemIdentifier item) : base(item) { }
 
         public ResultID ResultID { get; set; }
     }
@@ -147,7 +147,7 @@ namespace Opc.Da
         /// <summary>item values by server name, then item name</summary>
         private static readonly Dictionary<string, Dictionary<string, object>> values = new Dictionary<string, Dictionary<string, object>>(StringComparer.OrdinalIgnoreCase);
         private static readonly List<Subscription> subscribed = new List<Subscription>();
-        internal static readonly object Gate = new object();
+        private static readonly object Gate = new object();
 
         internal bool Connected;
 

@@ -46,7 +46,7 @@ namespace AutoScale.Tests.M0804
             {
                 string s;
                 while (seen.TryTake(out s, 5000)) if (s == expected) return;
-                Assert.True(false, "not raised: " + expected);
+                Assert.Fail("not raised: " + expected);
             };
             Action<Func<bool>> until = done =>
             {
