@@ -134,6 +134,33 @@ namespace AutoScale
                     case "IFS.Submenu.ShuntDown":
                         OnMenuAfterMenuClick("MainWindowClose");
                         break;
+                    case "methods.formulation":
+                        new frm_Formula().ShowDialog();
+                        break;
+                    case "FormulaGroup.Maint":
+                        new frm_FormulaGroup().ShowDialog();
+                        break;
+                    case "IFS.Submenu.DataBackupRestore":
+                        new DataBackupRestore.PCDataBackRestore(Common.Mtd.Language).ShowDialog();
+                        break;
+                    case "IFS.Submenu.Initialize":
+                        new UserAuthority.FormsStyle2.frm_Init().ShowDialog();
+                        break;
+                    case "methods.modifypassword":
+                        new UserAuthority.FormsStyle2.frm_UserChangePassword().ShowDialog();
+                        break;
+                    case "methods.UserRights":
+                        new UserAuthority.FormsStyle2.frm_UserGroup().ShowDialog();
+                        break;
+                    case "methods.UserGroupAssignment":
+                        new UserAuthority.FormsStyle2.frm_GroupAuthUserWinform().ShowDialog();
+                        break;
+                    case "methods.UserInformation":
+                        new UserAuthority.FormsStyle2.frm_User().ShowDialog();
+                        break;
+                    case "methods.UserGroupMaintenance":
+                        new UserAuthority.FormsStyle2.frm_UserGroupMapping().ShowDialog();
+                        break;
                 }
             }
             catch (Exception ex)

@@ -254,9 +254,9 @@ namespace DBDataClear
                     dt.Rows.Add(dr);
                 }
 
-                cbo_month.DataSource = dt;
                 cbo_month.ValueMember = "Text";
                 cbo_month.DisplayMember = "Text";
+                cbo_month.DataSource = dt;
                 //设置默认值为“年月”
                 cbo_month.SelectedValue = "年月";
             }
@@ -362,7 +362,8 @@ namespace DBDataClear
                 if (arrDBName.Count > 0)
                 {
                     //1数据库备份
-                    string destDir = strBackFilePath + "RecordFile\\";
+                    // strBackFilePath is the data folder without its separator, e.g. "D:\Data".
+                    string destDir = strBackFilePath + "\\RecordFile\\";
                     // This creates the folder if needed and returns it ending in a separator.
                     destDir = CreateDestDir(destDir);
                     blnBackup = m_DBDataClear.DBBackup(arrDBName, destDir);

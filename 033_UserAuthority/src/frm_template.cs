@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using UserAuthority.Common;
 using UserAuthority.DAL;
@@ -8,7 +10,7 @@ namespace UserAuthority
 {
     /// <summary>
     /// Base of the WinForms dialogs: dtLang holds the form's texts (ControlName, ControlText; Text is the same) in
-    /// Language, read from the word bank when the form loads and put on the controls of those names.
+    /// Language, read from the word bank when the form loads and put on the form, controls and grid columns of those names.
     /// </summary>
     public class frm_template : Form
     {
@@ -33,13 +35,28 @@ namespace UserAuthority
             dtLang.Columns.Add("Text", typeof(string), "ControlText");
         }
 
+        /// <summary>
+        /// A row names the form itself (its title), a control, or a grid column (its header).
+        /// </summary>
         protected override void OnLoad(EventArgs e)
         {
             new D_Common().ReadLangWords(Name, Language, dtLang);
             foreach (DataRow dr in dtLang.Rows)
-                foreach (Control c in Controls.Find(dr["ControlName"].ToString(), true))
-                    c.Text = dr["ControlText"].ToString();
+            {
+                string name = dr["ControlName"].ToString(), text = dr["ControlText"].ToString();
+                if (name == Name)
+                    Text = text;
+                foreach (Control c in Controls.Find(name, true))
+                    c.Text = text;
+                foreach (DataGridView dgv in AllControls(this).OfType<DataGridView>().Where(g => g.Columns.Contains(name)))
+                    dgv.Columns[name].HeaderText = text;
+            }
             base.OnLoad(e);
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
         }
     }
 }

@@ -271,18 +271,17 @@ namespace AutoScale.Tests.Forms
         private readonly string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoScale.exe.config");
         private readonly string configBefore;
 
+        /// <summary>The shipped settings (001's App.config), only DBIP pointed at the peer.</summary>
         protected PeerDatabaseTest()
         {
-            configBefore = File.Exists(config) ? File.ReadAllText(config) : null;
-            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>"
-                + "<add key=\"connstring\" value=\"" + global::Common.Mtd.Encrypt("DECRYPTION_KEY_PLACEHOLDER", "Data Source={0};User ID=sa;Password=x;Pooling=false;Connect Timeout={1}") + "\"/>"
-                + "<add key=\"DBIP\" value=\"" + peer.Address + "\"/></appSettings></configuration>");
+            configBefore = File.ReadAllText(config);
+            File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(configBefore, "key=\"DBIP\" value=\"[^\"]*\"", "key=\"DBIP\" value=\"" + peer.Address + "\""));
         }
 
         public virtual void Dispose()
         {
             peer.Dispose();
-            if (configBefore == null) File.Delete(config); else File.WriteAllText(config, configBefore);
+            File.WriteAllText(config, configBefore);
         }
 
         protected static T Field<T>(object o, string name)

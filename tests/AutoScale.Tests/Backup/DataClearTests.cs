@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -50,22 +51,49 @@ namespace AutoScale.Tests.Backup
         }
 
         [Fact]
-        public void MonthListOffersTwelveMonthsAndTheLabelNamesTheChosenOne()
+        public void TextsComeFromTheShippedWordBankAndTheLabelNamesTheChosenMonth()
         {
             ClearDisplay.Ensure();
             using (DBDataClear.DBDataClear frm = new DBDataClear.DBDataClear())
             {
-                Label lblDel = (Label)Get(frm, "lblDel");
-                // the template text the word bank gives the label
-                lblDel.Text = "Clear data older than {0} months";
                 frm.Show();
+                Assert.Equal("数据清除", frm.Text);
+                DataGridView dgv = (DataGridView)Get(frm, "dgv_DBlist");
+                Assert.Equal(new[] { "选择", "数据库名称", "数据文件路径" }, dgv.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText).ToArray());
+                Assert.Equal("清除", ((Button)Get(frm, "btn_Del")).Text);
+
                 ComboBox cbo = (ComboBox)Get(frm, "cbo_month");
+                Label lblDel = (Label)Get(frm, "lblDel");
                 Assert.Equal(14, cbo.Items.Count);
                 Assert.Equal("年月", cbo.SelectedValue);
-
+                Assert.Equal("清除年月个月以前的数据", lblDel.Text);
                 cbo.SelectedValue = "06";
-                Assert.Equal("Clear data older than 06 months", lblDel.Text);
+                Assert.Equal("清除06个月以前的数据", lblDel.Text);
             }
+        }
+
+        [Fact]
+        public void BackupGoesIntoRecordFileInTheDataFolder()
+        {
+            ClearDisplay.Ensure();
+            string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            using (DBDataClear.DBDataClear frm = new DBDataClear.DBDataClear())
+            {
+                frm.Show();
+                DataTable dbs = new DataTable();
+                dbs.Columns.Add("DBName");
+                dbs.Columns.Add("DBPath");
+                dbs.Rows.Add("Shop", data + @"\Shop.mdf");
+                DataGridView dgv = (DataGridView)Get(frm, "dgv_DBlist");
+                dgv.DataSource = dbs;
+                Call(frm, "dgv_DBlist_CellClick", dgv, new DataGridViewCellEventArgs(0, 0));
+
+                // the folder is made, then the backup itself fails: no SQL Server (Windows sign-in) answers here
+                DBDataClear.SqlDatabase.DBIP = "127.0.0.1,1";
+                Assert.False((bool)Call(frm, "SuccessOrFail", new ArrayList { "Shop" }));
+                Assert.True(Directory.Exists(Path.Combine(data, "RecordFile")));
+            }
+            Directory.Delete(data, true);
         }
     }
 

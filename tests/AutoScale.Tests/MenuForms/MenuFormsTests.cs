@@ -82,6 +82,19 @@ namespace AutoScale.Tests.MenuForms
         }
 
         [Fact]
+        public void AlarmReportNamesThePeersAlarmGroupsFromTheShippedWordBank()
+        {
+            peer.Answer = sql => sql.Contains("WordGroup='AlarmGroup'")
+                ? Table("AlarmGroup,GroupDescription,LanguageWordCode", new object[] { "E1", "PLC", "E1" }, new object[] { "E9", "Other", "E9" }) : null;
+            using (frm_Rpt_ErrorLog frm = new frm_Rpt_ErrorLog())
+            {
+                Assert.Empty(Dialogs.Catch(frm.Show));
+                DataTable groups = (DataTable)Field<ComboBox>(frm, "cboAlarmGroup").DataSource;
+                Assert.Equal(new[] { "设备报警", "Other" }, groups.AsEnumerable().Select(r => r["GroupDescription"].ToString()).ToArray());
+            }
+        }
+
+        [Fact]
         public void StockAdjustmentSetsOnlyTheTypedBucketsAndTellsTheStation()
         {
             peer.Answer = sql => sql.Contains("t1.BucketGroup<>'MT'")

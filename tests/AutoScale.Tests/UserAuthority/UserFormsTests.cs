@@ -25,6 +25,23 @@ namespace AutoScale.Tests.UserAuthority
 
 
         [Fact]
+        public void LoginDialogListsThePeersUsersAndLogsInWithTheRightPassword()
+        {
+            peer.Answer = sql => sql.Contains("select distinct t1.UserName") ? Table("UserName", new object[] { "op" })
+                : sql.Contains("where t1.UserName='op' and t1.IsValid=1")
+                    ? Table("UserNo,UserName,Password,UserNickName,UserGroupNo", new object[] { "7", "op", new global::Common.Mtd().MD5("123456"), "Operator", "line" })
+                : sql.Contains("select distinct MenuNo") ? Table("MenuNo", new object[] { "M005" }, new object[] { "M031" }, new object[] { "M032" }) : null;
+            using (frm_LoginComboBox frm = new frm_LoginComboBox())
+            {
+                Assert.Empty(Dialogs.Catch(frm.Show));
+                Assert.Equal("op", Field<ComboBox>(frm, "cbUsers").Text);
+                Field<TextBox>(frm, "txtPassword").Text = "123456";
+                Assert.Empty(Click(frm, "btn_Login_Click"));
+                Assert.Equal(DialogResult.OK, frm.DialogResult);
+            }
+        }
+
+        [Fact]
         public void UserScreenListsUsersAndSavesTheTypedOneWithItsPasswordHashed()
         {
             peer.Answer = sql =>
