@@ -971,6 +971,11 @@ namespace AutoScale
                             });
                         farm.ShowDialog();
                         break;
+                    //配合メンテナンス画面を開く
+                    case "methods.formulation":
+                        frm_Formula frm = new frm_Formula();
+                        frm.ShowDialog();
+                        break;
                     //シャットダウンを行います
                     case "IFS.Submenu.ShuntDown":
                         // Closing the main window goes through Window_Closing, so the PLC state
@@ -1051,6 +1056,11 @@ namespace AutoScale
                     //件数報告
                     case "methods.NumberReport":
                         break;
+                    //パスワード修正
+                    case "methods.modifypassword":
+                        UserAuthority.FormsStyle2.frm_UserChangePassword frmpassword = new UserAuthority.FormsStyle2.frm_UserChangePassword();
+                        frmpassword.ShowDialog();
+                        break;
                     //言語-日本語
                     case "methods.language.jpn":
                         break;
@@ -1124,11 +1134,31 @@ namespace AutoScale
                     //柱ﾒﾆｭ-
                     case "methods.Root":
                         break;
+                    //ユーザー権限保守を参照します
+                    case "methods.UserRights":
+                        UserAuthority.FormsStyle2.frm_UserGroup frm_UserGroup = new UserAuthority.FormsStyle2.frm_UserGroup();
+                        frm_UserGroup.ShowDialog();
+                        break;
+                    //ﾕ-ｻﾞ-ｸﾞﾙ-ﾌﾟ割付を参照します
+                    case "methods.UserGroupAssignment":
+                        UserAuthority.FormsStyle2.frm_GroupAuthUserWinform fgau = new UserAuthority.FormsStyle2.frm_GroupAuthUserWinform();
+                        fgau.ShowDialog();
+                        break;                    
                     //転送
                     case "methods.ManuallyTransferring":
                         break;
                     //FTPｺﾏﾝﾄﾞ
                     case "methods.FTP":
+                        break;
+                    //ﾕ-ｻﾞ-情報を参照します
+                    case "methods.UserInformation":
+                        UserAuthority.FormsStyle2.frm_User frm_User = new UserAuthority.FormsStyle2.frm_User();
+                        frm_User.ShowDialog();
+                        break;
+                    //ﾕ-ｻﾞ-ｸﾞﾙ-ﾌﾟ保守を参照します
+                    case "methods.UserGroupMaintenance":
+                        UserAuthority.FormsStyle2.frm_UserGroupMapping UserGroup = new UserAuthority.FormsStyle2.frm_UserGroupMapping();
+                        UserGroup.ShowDialog();
                         break;
                     //バッチ情報を参照します
                     case "methods.BatchInformation":
@@ -1144,14 +1174,25 @@ namespace AutoScale
                             });
                         frmtank.ShowDialog();
                         break;
+                    //IFS.Submenu.Initialize
+                    case "IFS.Submenu.Initialize":
+                        UserAuthority.FormsStyle2.frm_Init formInit = new UserAuthority.FormsStyle2.frm_Init();
+                        formInit.ShowDialog();
+                        break;
+                    //FormulaGroup.Maint
+                    case "FormulaGroup.Maint":
+                        AutoScale.Forms.frm_FormulaGroup frmFormulaGroup = new AutoScale.Forms.frm_FormulaGroup();
+                        frmFormulaGroup.ShowDialog();
+                        break;
                     //IFS.MFG.InterfaceLog
                     case "IFS.MFG.InterfaceLog":
                         AutoScale.Forms.frm_MFG_InterfaceLog frmMFGInterfaceLog = new AutoScale.Forms.frm_MFG_InterfaceLog();
                         frmMFGInterfaceLog.ShowDialog();
                         break;
-                    // the formula, user and backup screens open from BaseWindow's dispatch
-                    default:
-                        base.OnMenuClickEvent(pMenuNo, pListAuth);
+                    //データーバックアップ/リストア
+                    case "IFS.Submenu.DataBackupRestore":
+                        DataBackupRestore.PCDataBackRestore frmBackup = new DataBackupRestore.PCDataBackRestore(Common.Mtd.Language);
+                        frmBackup.ShowDialog();
                         break;
                 }
             }

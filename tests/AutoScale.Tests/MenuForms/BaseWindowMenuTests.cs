@@ -33,11 +33,6 @@ namespace AutoScale.Tests.MenuForms
                     opens = opens.Next;
                 Assert.Equal(form, ((MethodReference)opens.Operand).DeclaringType.FullName);
                 Assert.Equal("ShowDialog", ((MethodReference)opens.Next.Operand).Name);
-
-                // M0804_1 hands the item to BaseWindow's dispatch
-                MethodDefinition m0804 = exe.MainModule.GetType("AutoScale.M0804_1").Methods.Single(m => m.Name == "MenuClickEvent");
-                Assert.DoesNotContain(m0804.Body.Instructions, i => i.OpCode == OpCodes.Ldstr && (string)i.Operand == menuNo);
-                Assert.Contains(m0804.Body.Instructions, i => i.OpCode == OpCodes.Call && ((MethodReference)i.Operand).FullName.Contains("AutoScale.BaseWindow::OnMenuClickEvent"));
             }
         }
     }
