@@ -70,6 +70,10 @@ namespace AutoScale
                 Mtd.IntegratedDbMode = ConfigurationManager.AppSettings["IntegratedDbMode"].ToString() == "Y";
                 Mtd.EmptyBucketCheckScaleMode = ConfigurationManager.AppSettings["EmptyBucketCheckScaleMode"].ToString();
                 Mtd.ManualScaleConfig = ConfigurationManager.AppSettings["ManualScaleConfig"].ToString();
+                Mtd.ScaleCOM = ConfigurationManager.AppSettings["ScaleCOM"].ToString();
+                Mtd.FoolProofingCOM = ConfigurationManager.AppSettings["FoolProofingCOM"].ToString();
+                Mtd.BStationNum = int.Parse(ConfigurationManager.AppSettings["BStationNum"].ToString());
+                Mtd.MSCommType = int.Parse(ConfigurationManager.AppSettings["MSCommType"].ToString());
                 if (ConfigurationManager.AppSettings["UseModbusInterface"] != null)
                 {
                     Mtd.UseModbusInterface = ConfigurationManager.AppSettings["UseModbusInterface"].ToString() == "Y";

@@ -10,12 +10,12 @@ namespace AutoScale.Model
         WaitDownLoadFormula,
         Preparation,
         Waiting,
-        AwaitMeasuring,
         Measuring,
-        WeightCompletion,
         MeasureComplete,
         MeasurementComplete,
-        // the manual station's names for the same states
+        // the other stations' names for the same states
+        AwaitMeasuring = Waiting,
+        WeightCompletion = MeasurementComplete,
         待启动 = Idle,
         待计量 = AwaitMeasuring,
         称重中 = Measuring,

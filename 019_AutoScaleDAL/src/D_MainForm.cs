@@ -20,9 +20,14 @@ namespace AutoScale.DAL
             get { return Common.Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty; }
         }
 
+        /// <summary>
+        /// Throws when the database cannot be opened; Mtd.DatabaseConnectionOK tells the windows the result.
+        /// </summary>
         public void TestDBConn()
         {
+            Common.Mtd.DatabaseConnectionOK = false;
             new DB().TestDBConn();
+            Common.Mtd.DatabaseConnectionOK = true;
         }
 
         public void AddAlarmLog(AlarmModel am)
@@ -130,13 +135,24 @@ commit tran;", Prefix);
         }
 
         /// <summary>
-        /// Books a label barcode into the stock of the bucket that holds its material, with the label's weight.
+        /// The weight field (Mtd.SubWgIndex, 0 for none) of a label read by the customer's rule; 0 when it has none.
+        /// </summary>
+        private static decimal LabelWeight(string barcode)
+        {
+            string[] fields = (barcode ?? string.Empty).Split(Common.Mtd.SubSplit);
+            decimal weight;
+            return Common.Mtd.SubWgIndex > 0 && fields.Length > Common.Mtd.SubWgIndex && decimal.TryParse(fields[Common.Mtd.SubWgIndex], out weight) ? weight : 0;
+        }
+
+        /// <summary>
+        /// Books a label barcode into the stock of the bucket that holds its material, with the label's weight
+        /// (the one the scanner parsed, else the label's weight field).
         /// </summary>
         public void AddBarcodeToBucket2(MaterialBarcodeModel mbm)
         {
             new DB().ExecuteNonQuery(string.Format(@"insert into {0}t_BAS_BucketStock(MaterialNo,BucketNo,Qty,SignedQty,Barcode,LotNo)
 select top 1 @MaterialNo,BucketNo,@Qty,@Qty,@Barcode,@LotNo from {0}t_BAS_Buckets where PartNo=@MaterialNo and MachineID=@MachineID order by BucketNo", Prefix), CommandType.Text,
-                new SqlParameter[] { new SqlParameter("@MaterialNo", mbm.MaterialNo ?? string.Empty), new SqlParameter("@Qty", mbm.UnitBarcodeWeight ?? 0),
+                new SqlParameter[] { new SqlParameter("@MaterialNo", mbm.MaterialNo ?? string.Empty), new SqlParameter("@Qty", mbm.UnitBarcodeWeight ?? LabelWeight(mbm.Barcode)),
                 new SqlParameter("@Barcode", mbm.Barcode ?? string.Empty), new SqlParameter("@LotNo", (object)mbm.LotNo ?? DBNull.Value), new SqlParameter("@MachineID", Common.Mtd.MachineID) });
         }
 

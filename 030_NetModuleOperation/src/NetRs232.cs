@@ -136,11 +136,8 @@ namespace NetModule.Operation
             try
             {
                 SerialPort serialport = (SerialPort)sender;
-                byte[] data = new byte[serialport.BytesToRead];
-                serialport.Read(data, 0, data.Length);
                 if (DataReceived != null)
                 {                
-                    string aa = Encoding.Default.GetString(data);
                     string ss = serialport.ReadLine();
                     // BeginInvoke runs the subscriber on the thread pool so the serial event
                     // thread is not held. It allows only one subscriber, because BeginInvoke on a

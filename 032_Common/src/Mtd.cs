@@ -54,8 +54,11 @@ namespace Common
         public static bool IsFingerLogin;
         public static string FactoryCode = "";
         public static string FactoryCode2DBarcode;
-        public static bool CreateBarcode;
-        public static bool PrintBarcode;
+        /// <summary>
+        /// App.config's CreateBarcode/PrintBarcode, "Y" in any case, as 014's SysteSetting reads them.
+        /// </summary>
+        public static bool CreateBarcode = (ConfigurationManager.AppSettings["CreateBarcode"] ?? "").ToUpper() == "Y";
+        public static bool PrintBarcode = (ConfigurationManager.AppSettings["PrintBarcode"] ?? "").ToUpper() == "Y";
         public static bool StandardBarcode = true;
         public static ScanBarcodeCheckModel BarcodeCheckModel = new ScanBarcodeCheckModel();
         public static char SubSplit = ',';
@@ -159,13 +162,22 @@ namespace Common
         public static string PreDbName { get { return getPreDbName(DateTime.Now); } }
 
         /// <summary>
-        /// Throws when the database of DBIP/connstring cannot be opened.
+        /// Sets DatabaseConnectionOK to whether the database of DBIP/connstring can be opened.
         /// </summary>
         public static void TestDBConn()
         {
-            using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(string.Format(Decrypt("DECRYPTION_KEY_PLACEHOLDER", GetAppConfigValue("connstring")), GetAppConfigValue("DBIP"), 3)))
+            try
             {
-                conn.Open();
+                using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(string.Format(Decrypt("DECRYPTION_KEY_PLACEHOLDER", GetAppConfigValue("connstring")), GetAppConfigValue("DBIP"), 3)))
+                {
+                    conn.Open();
+                }
+                DatabaseConnectionOK = true;
+            }
+            catch (Exception ex)
+            {
+                DatabaseConnectionOK = false;
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.Error);
             }
         }
         #endregion

@@ -146,11 +146,8 @@ namespace MBDeviceService.Operation.NetWork
             {
                 SerialPort sp = (SerialPort)sender;
 
-                byte[] data = new byte[sp.BytesToRead];
-                sp.Read(data, 0, data.Length);
                 if (DataReceived != null)
                 {
-                    string HexSpaceString = System.Text.Encoding.Default.GetString(data);
                     string OriginalString = sp.ReadLine();
                     // Delegate BeginInvoke runs the handler on a thread-pool thread and allows
                     // only one subscriber; with more than one it throws, and the catch below

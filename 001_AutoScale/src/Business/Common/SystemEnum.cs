@@ -85,7 +85,7 @@ namespace Common
     /// </summary>
     public enum FormulaFunctionTypeEnum
     {
-        SmallB = 0,
-        SixtyDozen = 1,
+        SmallB = 6,
+        SixtyDozen = 60,
     }
 }
