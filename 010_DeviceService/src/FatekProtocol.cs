@@ -38,8 +38,9 @@ namespace DeviceService
     /// <summary>
     /// Fatek协议 over TCP: the frames of FatekRS232Protocol ([STX][ID][CMD][DAT][LRC][ETX], ASCII),
     /// one exchange at a time, each on a connection to the (ip, port) the call names. A reply raises
-    /// the matching Complete event on a pool thread; a call that gets no reply within Timeout raises
-    /// nothing, and callers retry on their own wait.
+    /// the matching Complete event on the exchange's own thread (the stations' polling loops hold pool
+    /// threads, and an exchange queued behind them would miss its callers' waits); a call that gets no
+    /// reply within Timeout raises nothing, and callers retry on their own wait.
     /// </summary>
     public class FatekProtocol : FatekProtocolYH
     {
@@ -197,17 +198,25 @@ namespace DeviceService
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
                 return;
             }
-            Task.Run(() =>
+            new System.Threading.Thread(() =>
             {
                 string receive = null;
-                lock (lockSend)
+                // one exchange at a time; one that cannot start within Timeout (the PLC is silent) gets no reply
+                if (!System.Threading.Monitor.TryEnter(lockSend, Timeout))
+                    return;
+                try
                 {
                     try
                     {
                         using (TcpClient client = new TcpClient())
                         {
-                            if (!client.ConnectAsync(ip, port).Wait(Timeout))
+                            // connected on this thread: Mono completes an asynchronous connect on a pool thread
+                            client.Client.Blocking = false;
+                            try { client.Client.Connect(System.Net.IPAddress.Parse(ip), port); }
+                            catch (SocketException ex) when (ex.SocketErrorCode == SocketError.WouldBlock || ex.SocketErrorCode == SocketError.InProgress) { }
+                            if (!client.Client.Poll(Timeout * 1000, SelectMode.SelectWrite) || !client.Client.Connected)
                                 throw new TimeoutException(ip + ":" + port + " 连接超时");
+                            client.Client.Blocking = true;
                             client.ReceiveTimeout = Timeout;
                             NetworkStream stream = client.GetStream();
                             stream.Write(send, 0, send.Length);
@@ -231,6 +240,10 @@ namespace DeviceService
                         Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
                     }
                 }
+                finally
+                {
+                    System.Threading.Monitor.Exit(lockSend);
+                }
                 // raised outside the lock, so a handler may call this protocol again
                 try
                 {
@@ -241,7 +254,7 @@ namespace DeviceService
                 {
                     Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
                 }
-            });
+            }) { IsBackground = true }.Start();
         }
     }
 }
