@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AutoScale.Business.StationUI;
 using AutoScale.Tests.DeviceService;
@@ -58,16 +59,6 @@ namespace AutoScale.Tests.MS2412
             }
         }
 
-        const string Layout = @"<?xml version=""1.0"" encoding=""utf-8""?>
-<PrintSettings><PrintSetting>
-  <Barcode StationName=""MMicroScale2412"" PrintName=""TSC TTP-244"" PrintQty=""1"">
-    <PrintSetup Width=""76"" Height=""38"" Speed=""4"" Density=""8"" Sensor=""0"" Vertical=""3"" Pchar=""0"" />
-    <PrintWord X=""10"" Y=""10"" FontHeight=""24"" Rotation=""0"" FontStype=""0"" FontUnderLine=""0"" FaceName=""Arial"" Content="""" Text=""WO:"" Key=""WorkCommand"" />
-    <PrintWord X=""10"" Y=""40"" FontHeight=""24"" Rotation=""0"" FontStype=""0"" FontUnderLine=""0"" FaceName=""Arial"" Content="""" Text=""Batch:"" Key=""Batch"" />
-    <PrintWord X=""10"" Y=""70"" FontHeight=""24"" Rotation=""0"" FontStype=""0"" FontUnderLine=""0"" FaceName=""Arial"" Content="""" Text=""Weight:"" Key=""MaterialPackageWeight"" />
-  </Barcode>
-</PrintSetting></PrintSettings>";
-
         private readonly FatekPeer plc = new FatekPeer();
         private readonly PtyPair pty = new PtyPair();
         private readonly string label = Path.Combine(Path.GetTempPath(), "tsclib-" + Guid.NewGuid().ToString("N") + ".txt");
@@ -80,15 +71,14 @@ namespace AutoScale.Tests.MS2412
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             string config = Path.Combine(bin, "AutoScale.exe.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("</appSettings>", "<add key=\"ScaleCOM\" value=\"" + pty.A + ",9600,0,8,1\"/></appSettings>"));
+            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "key=\"ScaleCOM\" value=\"[^,]*", "key=\"ScaleCOM\" value=\"" + pty.A));
             string repo = bin;
             while (!File.Exists(Path.Combine(repo, "001_AutoScale", "DeviceSettings.xml")))
                 repo = Path.GetDirectoryName(repo.TrimEnd('/'));
             filesBefore = files.Select(f => File.Exists(Path.Combine(bin, f)) ? File.ReadAllText(Path.Combine(bin, f)) : null).ToArray();
             File.WriteAllText(Path.Combine(bin, files[0]), File.ReadAllText(Path.Combine(repo, "001_AutoScale", "DeviceSettings.xml")).Replace("Port=\"500\"", "Port=\"" + plc.Port + "\""));
-            File.WriteAllText(Path.Combine(bin, files[1]), Layout);
-            File.WriteAllText(Path.Combine(bin, files[2]), "<ScaleParam><Param><ZeroUpperlimit>0</ZeroUpperlimit><ZeroLowerlimit>0</ZeroLowerlimit><ZeroStableTimes>0</ZeroStableTimes>"
-                + "<WeightStableTimes>1</WeightStableTimes><IsManualTare>N</IsManualTare><BucketAutoCloseTime>0</BucketAutoCloseTime><RotateTime>0</RotateTime></Param></ScaleParam>");
+            for (int i = 1; i < files.Length; i++)
+                File.Copy(Path.Combine(repo, "001_AutoScale", files[i]), Path.Combine(bin, files[i]), true);
             Environment.SetEnvironmentVariable("TSCLIB_OUT", label);
             peer.Answer = sql => sql.Contains("DENSE_RANK") ? Table("DenseRank,WorkOrderNo,ProductNo,Batch,CurrentBatch,IsJump,ChannelNo,MaterialNo,MaterialName,SetValue,Tolerance",
                 new object[] { "1", "WO1", "P1", "2", "1", "False", "1", "M1", "Pigment", "0.25", "0.01" },
@@ -149,15 +139,15 @@ namespace AutoScale.Tests.MS2412
             Assert.True(SpinWait.SpinUntil(() => station.OnManualScale() == "WO1/1 weighing", 5000));
             Upload();
 
-            Hold("+  0.30 kg", 2000);
+            Hold("+  0.30 kg", 3500);
             Assert.True(SpinWait.SpinUntil(() => station.OnManualScale() == "WO1/2 weighing", 5000));
             string closed = string.Join("\n", peer.Requests.Where(r => r.Contains("t_MFG_WorkOrderCompletionBarcode") || r.Contains("'M9'")));
             Assert.Contains("'WO1'", closed);
             Assert.Contains("0.3", closed);
             string[] printed = File.ReadAllLines(label);
-            Assert.Contains(printed, l => l.Contains("WO:WO1"));
-            Assert.Contains(printed, l => l.Contains("Batch:1"));
-            Assert.Contains(printed, l => l.Contains("Weight:550 g"));
+            Assert.Contains(printed, l => l.Contains("WO: WO1"));
+            Assert.Contains(printed, l => l.Contains("Batch: 1"));
+            Assert.Contains(printed, l => l.Contains("Weight: 550 g"));
         }
     }
 }
