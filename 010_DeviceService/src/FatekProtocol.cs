@@ -37,14 +37,29 @@ namespace DeviceService
 
     /// <summary>
     /// Fatek协议 over TCP: the frames of FatekRS232Protocol ([STX][ID][CMD][DAT][LRC][ETX], ASCII),
-    /// one exchange at a time, each on a connection to the (ip, port) the call names. A reply raises
-    /// the matching Complete event on the exchange's own thread (the stations' polling loops hold pool
-    /// threads, and an exchange queued behind them would miss its callers' waits); a call that gets no
-    /// reply within Timeout raises nothing, and callers retry on their own wait.
+    /// each exchange on a connection to the (ip, port) the call names. The exchanges with one PLC
+    /// (ip, port, station) go one at a time across all instances, as over one link, in the order they
+    /// were asked, and each reply raises the matching Complete event before the next exchange starts.
+    /// Each exchange runs on its own thread (the stations' polling loops hold pool threads, and an
+    /// exchange queued behind them would miss its callers' waits). The reply is raised once the thread
+    /// that asked has done asking (it waits or has ended); a handler that waits, as one does for another
+    /// exchange of the same PLC, lets the link go on. A call that gets no reply within Timeout, or
+    /// whose turn does not come within it, raises nothing, and callers retry on their own wait.
     /// </summary>
     public class FatekProtocol : FatekProtocolYH
     {
-        private readonly object lockSend = new object();
+        /// <summary>
+        /// 一个PLC的链路: tickets in the order the exchanges were asked, the one whose turn it is, and
+        /// the thread raising that turn's reply
+        /// </summary>
+        private class Link
+        {
+            public long Asked = -1;
+            public long Turn;
+            public System.Threading.Thread Handler;
+        }
+
+        private static readonly Dictionary<string, Link> links = new Dictionary<string, Link>();
         private string logName = "FatekProtocol";
 
         /// <summary>
@@ -189,64 +204,55 @@ namespace DeviceService
         private void Send(string ip, int port, string stationNo, string command, string data, Action<string> reply)
         {
             byte[] send;
+            Link link;
             try
             {
                 send = BuildFrame(int.Parse(stationNo).ToString("X2") + command + data);
+                lock (links)
+                {
+                    string key = ip + ":" + port + ":" + int.Parse(stationNo);
+                    if (!links.TryGetValue(key, out link))
+                        links[key] = link = new Link();
+                }
             }
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
                 return;
             }
+            long ticket = System.Threading.Interlocked.Increment(ref link.Asked);
+            System.Threading.Thread asker = System.Threading.Thread.CurrentThread;
+            DateTime asked = DateTime.Now;
             new System.Threading.Thread(() =>
             {
                 string receive = null;
-                // one exchange at a time; one that cannot start within Timeout (the PLC is silent) gets no reply
-                if (!System.Threading.Monitor.TryEnter(lockSend, Timeout))
-                    return;
-                try
+                lock (link)
                 {
-                    try
+                    // the turn before ends when its handler returns, or waits
+                    while (link.Turn != ticket)
                     {
-                        using (TcpClient client = new TcpClient())
+                        if (link.Turn == ticket - 1 && Waiting(link, link.Handler))
                         {
-                            // connected on this thread: Mono completes an asynchronous connect on a pool thread
-                            client.Client.Blocking = false;
-                            try { client.Client.Connect(System.Net.IPAddress.Parse(ip), port); }
-                            catch (SocketException ex) when (ex.SocketErrorCode == SocketError.WouldBlock || ex.SocketErrorCode == SocketError.InProgress) { }
-                            if (!client.Client.Poll(Timeout * 1000, SelectMode.SelectWrite) || !client.Client.Connected)
-                                throw new TimeoutException(ip + ":" + port + " 连接超时");
-                            client.Client.Blocking = true;
-                            client.ReceiveTimeout = Timeout;
-                            NetworkStream stream = client.GetStream();
-                            stream.Write(send, 0, send.Length);
-                            StringBuilder sb = new StringBuilder();
-                            int b;
-                            while ((b = stream.ReadByte()) != -1)
-                            {
-                                sb.Append((char)b);
-                                if (b == 0x03)
-                                    break;
-                            }
-                            receive = sb.ToString();
+                            link.Turn = ticket;
+                            link.Handler = null;
                         }
-                        // [STX][ID][CMD][ERR] ... [LRC][ETX]: anything shorter or unterminated is no reply
-                        if (!(receive.Length >= 9 && receive[0] == '\x02' && receive.EndsWith("\x03")))
-                            throw new TimeoutException(ip + ":" + port + " 无回复 " + receive);
-                    }
-                    catch (Exception ex)
-                    {
-                        receive = null;
-                        Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
+                        else
+                            System.Threading.Monitor.Wait(link, 10);
                     }
                 }
-                finally
-                {
-                    System.Threading.Monitor.Exit(lockSend);
-                }
-                // raised outside the lock, so a handler may call this protocol again
                 try
                 {
+                    // one whose turn came after Timeout (the PLC is silent, or busy) gets no reply
+                    if ((DateTime.Now - asked).TotalMilliseconds < Timeout)
+                        receive = Exchange(ip, port, send);
+                    lock (link)
+                    {
+                        // raised once the caller has done asking (or has gone on for 100 ms), as a reply
+                        // over a link comes after it
+                        for (int look = 0; receive != null && look < 10 && !Waiting(link, asker); look++)
+                            System.Threading.Monitor.Wait(link, 10);
+                        link.Handler = System.Threading.Thread.CurrentThread;
+                    }
                     if (receive != null)
                         reply(receive);
                 }
@@ -254,7 +260,77 @@ namespace DeviceService
                 {
                     Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
                 }
+                finally
+                {
+                    lock (link)
+                    {
+                        if (link.Turn == ticket)
+                            link.Turn++;
+                        if (link.Handler == System.Threading.Thread.CurrentThread)
+                            link.Handler = null;
+                        System.Threading.Monitor.PulseAll(link);
+                    }
+                }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// A thread waits (Sleep, Wait, Join, a lock) at two looks 10 ms apart, or has ended
+        /// </summary>
+        private static bool Waiting(Link link, System.Threading.Thread thread)
+        {
+            for (int look = 0; thread != null; look++)
+            {
+                if ((thread.ThreadState & (System.Threading.ThreadState.WaitSleepJoin | System.Threading.ThreadState.Stopped)) == 0)
+                    return false;
+                if (look == 1)
+                    return true;
+                for (DateTime next = DateTime.Now.AddMilliseconds(10); DateTime.Now < next; )
+                    System.Threading.Monitor.Wait(link, Math.Max(1, (int)(next - DateTime.Now).TotalMilliseconds));
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// One frame sent and its reply read, on a connection of its own; null for no reply
+        /// </summary>
+        private string Exchange(string ip, int port, byte[] send)
+        {
+            try
+            {
+                string receive;
+                using (TcpClient client = new TcpClient())
+                {
+                    // connected on this thread: Mono completes an asynchronous connect on a pool thread
+                    client.Client.Blocking = false;
+                    try { client.Client.Connect(System.Net.IPAddress.Parse(ip), port); }
+                    catch (SocketException ex) when (ex.SocketErrorCode == SocketError.WouldBlock || ex.SocketErrorCode == SocketError.InProgress) { }
+                    if (!client.Client.Poll(Timeout * 1000, SelectMode.SelectWrite) || !client.Client.Connected)
+                        throw new TimeoutException(ip + ":" + port + " 连接超时");
+                    client.Client.Blocking = true;
+                    client.ReceiveTimeout = Timeout;
+                    NetworkStream stream = client.GetStream();
+                    stream.Write(send, 0, send.Length);
+                    StringBuilder sb = new StringBuilder();
+                    int b;
+                    while ((b = stream.ReadByte()) != -1)
+                    {
+                        sb.Append((char)b);
+                        if (b == 0x03)
+                            break;
+                    }
+                    receive = sb.ToString();
+                }
+                // [STX][ID][CMD][ERR] ... [LRC][ETX]: anything shorter or unterminated is no reply
+                if (!(receive.Length >= 9 && receive[0] == '\x02' && receive.EndsWith("\x03")))
+                    throw new TimeoutException(ip + ":" + port + " 无回复 " + receive);
+                return receive;
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.DtuLog, logName);
+                return null;
+            }
         }
     }
 }
