@@ -101,14 +101,14 @@ commit tran;", Prefix);
         }
 
         /// <summary>
-        /// A barcode read by the customer's label rule (it need not be in t_BAS_MaterialBarcode): 0 when
-        /// barcode or material is missing, 92 when the barcode was already fed, 99 when no bucket of this
+        /// A barcode read by the customer's label rule (it need not be in t_BAS_MaterialBarcode): 91 (unreadable
+        /// label) when barcode or material is missing, 92 when the barcode was already fed, 99 when no bucket of this
         /// machine holds the material, else the bucket number (BucketNo gets the bucket's code).
         /// </summary>
         public int IsValidBarcode2(string BarcodeNO, string MaterialNo, ref string BucketNo)
         {
             if (string.IsNullOrWhiteSpace(BarcodeNO) || string.IsNullOrWhiteSpace(MaterialNo))
-                return 0;
+                return 91;
             DB db = new DB();
             if (Convert.ToInt32(db.ExecuteScalar(string.Format("select COUNT(1) from {0}t_BAS_BucketStock where Barcode=@Barcode", Prefix), CommandType.Text,
                 new SqlParameter[] { new SqlParameter("@Barcode", BarcodeNO) })) > 0)
@@ -123,7 +123,7 @@ commit tran;", Prefix);
 
         /// <summary>
         /// The same check for a label already split into material and expiry date, with the codes of
-        /// IsValidBarcode: 92 already fed, 93 expired, 94 no bucket holds the material, else the bucket number.
+        /// IsValidBarcode: 91 no material, 92 already fed, 93 expired, 94 no bucket holds the material, else the bucket number.
         /// </summary>
         public int IsValidBarcode2(string MaterialNo, string BarcodeNO, DateTime ExpDate)
         {

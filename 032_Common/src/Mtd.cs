@@ -59,13 +59,18 @@ namespace Common
         /// </summary>
         public static bool CreateBarcode = (ConfigurationManager.AppSettings["CreateBarcode"] ?? "").ToUpper() == "Y";
         public static bool PrintBarcode = (ConfigurationManager.AppSettings["PrintBarcode"] ?? "").ToUpper() == "Y";
-        public static bool StandardBarcode = true;
+        /// <summary>
+        /// App.config's StandardBarcode ("Y": the barcode is the label's first comma field, looked up in
+        /// t_BAS_MaterialBarcode) and the customer label's fields: SubSplit, the separator, and the indexes of
+        /// material, lot, weight and expiry date (0 for weight or date: the label has none).
+        /// </summary>
+        public static bool StandardBarcode = (ConfigurationManager.AppSettings["StandardBarcode"] ?? "Y").ToUpper() == "Y";
         public static ScanBarcodeCheckModel BarcodeCheckModel = new ScanBarcodeCheckModel();
-        public static char SubSplit = ',';
-        public static int SubMaterialIndex;
-        public static int SubLotIndex = 1;
-        public static int SubWgIndex;
-        public static int SubExpDateIndex;
+        public static char SubSplit = ((ConfigurationManager.AppSettings["SubSplit"] ?? "") + ",")[0];
+        public static int SubMaterialIndex = int.Parse(ConfigurationManager.AppSettings["SubMaterialIndex"] ?? "0");
+        public static int SubLotIndex = int.Parse(ConfigurationManager.AppSettings["SubLotIndex"] ?? "1");
+        public static int SubWgIndex = int.Parse(ConfigurationManager.AppSettings["SubWgIndex"] ?? "0");
+        public static int SubExpDateIndex = int.Parse(ConfigurationManager.AppSettings["SubExpDateIndex"] ?? "0");
         /// <summary>
         /// Scale values are kept in grams: dividing by Multiple gives kilograms.
         /// </summary>

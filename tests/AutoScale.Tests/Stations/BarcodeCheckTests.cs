@@ -26,13 +26,7 @@ namespace AutoScale.Tests.Stations
 
         public BarcodeCheckTests()
         {
-            // a customer label: material, lot, weight, expiry
-            Mtd.StandardBarcode = false;
-            Mtd.SubSplit = ',';
-            Mtd.SubMaterialIndex = 0;
-            Mtd.SubLotIndex = 1;
-            Mtd.SubWgIndex = 2;
-            Mtd.SubExpDateIndex = 3;
+            // the shipped customer label: material, lot, weight, expiry
             Mtd.FoolProofingCOM = "";
             scanner = new MBarcodeScanning(tanks);
         }

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data;
 using System.IO.Ports;
 using System.Linq;
@@ -23,11 +24,6 @@ namespace AutoScale.Tests.Stations
         [Fact]
         public void EachScannedLineArrivesWholeAndIsBookedWithTheLabelsWeight()
         {
-            Mtd.StandardBarcode = false;
-            Mtd.SubSplit = ',';
-            Mtd.SubMaterialIndex = 0;
-            Mtd.SubLotIndex = 1;
-            Mtd.SubWgIndex = 2;
             peer.Answer = sql => sql.Contains("select COUNT(1)") ? Table("v", new object[] { "0" }) : sql.Contains("select top 1 BucketNo") ? Table("v", new object[] { "3" }) : null;
             using (PtyPair scanner = new PtyPair())
             using (PtyPair modbusScanner = new PtyPair())
@@ -54,6 +50,37 @@ namespace AutoScale.Tests.Stations
                 Assert.True(lines.TryTake(out first, 3000) && lines.TryTake(out second, 3000));
                 Assert.Equal(new[] { "BC-001", "BC-002" }, new[] { first, second }.OrderBy(l => l));
                 net.Close();
+            }
+        }
+
+        [Fact]
+        public void AnEmptyLineOrOneWithoutMaterialIsRefusedAndNothingIsBooked()
+        {
+            peer.Answer = sql => sql.Contains("select COUNT(1)") ? Table("v", new object[] { "0" }) : sql.Contains("select top 1 BucketNo") ? Table("v", new object[] { "3" }) : null;
+            using (PtyPair scanner = new PtyPair())
+            {
+                Mtd.FoolProofingCOM = scanner.A + ",9600,0,8,1";
+                BarcodeScanning scanning = new BarcodeScanning(new TanksNotify());
+                var lamps = new BlockingCollection<Dictionary<string, int>>();
+                scanning.ScanBarcodeComplete += (dic, o) => lamps.Add(dic);
+                SerialPort port = StationTest.PortOf(scanning, "netBarcode");
+                scanner.Device.Write("\r,LOT3,30\r");
+                Loopback.RaiseDataReceived(port);
+                Loopback.RaiseDataReceived(port);
+                for (int i = 0; i < 2; i++)
+                {
+                    Dictionary<string, int> lamp;
+                    Assert.True(lamps.TryTake(out lamp, 5000));
+                    Assert.Equal(0, lamp["ScanningOK"]);     // red lamp, no bucket
+                    Assert.False(lamp.ContainsKey("BucketNo"));
+                }
+
+                // the manual station's scanner gives the same label code 91 (条码转换有误,请重新扫码)
+                Mtd.FoolProofingCOM = "";
+                MBarcodeScanning check = new MBarcodeScanning(new TanksNotify());
+                check.netBarcode_DataReceived(null, ",LOT3,30,2099-01-01");
+                Assert.Equal(91, check.WriteBucketNo);
+                Assert.DoesNotContain(peer.Requests, r => r.Contains("insert into"));
             }
         }
 
