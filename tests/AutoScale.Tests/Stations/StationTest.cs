@@ -30,8 +30,8 @@ namespace AutoScale.Tests.Stations
         protected readonly PtyPair scale = new PtyPair();
         protected readonly string Labels = Path.GetTempFileName();
         private readonly AppDomain domain;
-        private volatile bool stop;
-        private volatile string reading = "";
+        private volatile bool stop, weighing;
+        private volatile int grams, tare;
 
         protected StationTest()
         {
@@ -52,9 +52,13 @@ namespace AutoScale.Tests.Stations
                 while (!stop)
                 {
                     Station s = station as Station;
-                    if (reading != "" && s != null)
+                    if (weighing && s != null)
                     {
-                        scale.Device.Write(reading + "\r");
+                        // a "T" from the station tares: later readings are net of the weight on the scale now
+                        if (scale.Device.BytesToRead > 0 && scale.Device.ReadExisting().Contains("T"))
+                            tare = grams;
+                        int net = grams - tare;
+                        scale.Device.Write((net < 0 ? "- " : "+ ") + Math.Abs(net) + " g\r");
                         s.Raise();
                     }
                     Thread.Sleep(100);
@@ -85,10 +89,11 @@ namespace AutoScale.Tests.Stations
             return (T)station;
         }
 
-        /// <summary>The scale reads this weight (g) every 100 ms from now on.</summary>
+        /// <summary>The scale holds this weight (g) from now on and reads it, less its tare, every 100 ms.</summary>
         protected void Weigh(int grams, int holdMs)
         {
-            reading = (grams < 0 ? "- " : "+ ") + Math.Abs(grams) + " g";
+            this.grams = grams;
+            weighing = true;
             Thread.Sleep(holdMs);
         }
 
