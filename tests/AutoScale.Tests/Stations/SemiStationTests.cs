@@ -64,6 +64,19 @@ namespace AutoScale.Tests.Stations
                 scale.WriteMStationPosit(m, value);
                 scale.WriteBStationPosit(b, null);
             }
+
+            /// <summary>A rotation or speed button of SemiScaleManual, as SemiAutoScale hands it on.</summary>
+            public void Operate(MStationOperationEnum m, object value)
+            {
+                typeof(SemiAutoScale).GetMethod("semiScaleManual_EMStationOperation", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(machine, new[] { m, value });
+            }
+
+            /// <summary>The direction and speed the manual screen's indicators show.</summary>
+            public string Shown()
+            {
+                var n = machine.MStationsRealTime.mStationMachineNotify;
+                return (n.Positive ? "forward" : n.Reverse ? "reverse" : "-") + "," + (n.HighSpeed ? "high" : n.MiddleSpeed ? "middle" : n.LowSpeed ? "low" : "-");
+            }
         }
 
         /// <summary>Work order WO1, one batch, of the materials (no, conduit, station, set value g, tolerance g).</summary>
@@ -149,6 +162,21 @@ namespace AutoScale.Tests.Stations
             station.Button(MStationOperationEnum.操作产品工位_工位位置, BStationOperationEnum.操作小称工位_小称工位开始运转, 7m);
 
             Assert.True(Until(() => Point("M0301") == "1" && Point("R00144") == "0007" && Point("M0311") == "1", 5000));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ManualWindowDirectionAndSpeedAreReadBackAsTheStations(bool sixty)
+        {
+            Semi station = InDomain<Semi>();
+            station.Build(scale.A, sixty);
+            Assert.True(Until(() => station.Shown() == "forward,low", 5000));
+
+            station.Operate(MStationOperationEnum.操作产品工位_产品工位旋转, StationRotateEnum.REVERSE);
+            Assert.True(Until(() => station.Shown() == "reverse,low", 5000));
+            station.Operate(MStationOperationEnum.操作产品工位_产品工位速度, StationSpeedEnum.HIGH);
+            Assert.True(Until(() => station.Shown() == "reverse,high", 5000));
         }
     }
 }

@@ -62,22 +62,22 @@ namespace Common
     }
 
     /// <summary>
-    /// 产品工位速度
+    /// 产品工位速度, the code the station reads back as its speed (0 low, 1 middle, 2 high)
     /// </summary>
     public enum StationSpeedEnum
     {
-        HIGH = 1,
-        MIDDLE = 2,
-        LOW = 3,
+        HIGH = 2,
+        MIDDLE = 1,
+        LOW = 0,
     }
 
     /// <summary>
-    /// 产品工位旋转方向
+    /// 产品工位旋转方向, the code the station reads back as its direction (0 forward, 1 reverse)
     /// </summary>
     public enum StationRotateEnum
     {
-        POSITIVE = 1,
-        REVERSE = 2,
+        POSITIVE = 0,
+        REVERSE = 1,
     }
 
     /// <summary>
