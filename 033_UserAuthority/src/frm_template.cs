@@ -36,7 +36,9 @@ namespace UserAuthority
         }
 
         /// <summary>
-        /// A row names the form itself (its title), a control, or a grid column (its header).
+        /// A row names the form itself (its title), a control, or a grid column (its header). The title and the
+        /// controls get their texts before Load, whose handlers read them (a report's title, a label's template);
+        /// the grid columns get theirs once the form has loaded, as the Load handlers bind the grids.
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
@@ -48,10 +50,14 @@ namespace UserAuthority
                     Text = text;
                 foreach (Control c in Controls.Find(name, true))
                     c.Text = text;
-                foreach (DataGridView dgv in AllControls(this).OfType<DataGridView>().Where(g => g.Columns.Contains(name)))
-                    dgv.Columns[name].HeaderText = text;
             }
             base.OnLoad(e);
+            foreach (DataRow dr in dtLang.Rows)
+            {
+                string name = dr["ControlName"].ToString();
+                foreach (DataGridView dgv in AllControls(this).OfType<DataGridView>().Where(g => g.Columns.Contains(name)))
+                    dgv.Columns[name].HeaderText = dr["ControlText"].ToString();
+            }
         }
 
         private static IEnumerable<Control> AllControls(Control parent)

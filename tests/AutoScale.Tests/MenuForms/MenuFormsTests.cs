@@ -12,6 +12,7 @@ using AutoScale.Tests.Forms;
 using Common;
 using UserAuthority.Model;
 using Xunit;
+using WordBank = MultiLanguage.Common.Mtd;
 
 namespace AutoScale.Tests.MenuForms
 {
@@ -71,13 +72,29 @@ namespace AutoScale.Tests.MenuForms
             peer.Answer = sql => sql.Contains(query) ? Table(columns, columns.Split(',').Select(c => (object)(c + "1")).ToArray())
                 : sql.Contains("as IsExist") ? Table("IsExist", new object[] { "1" }) : null;
             Type type = typeof(frm_WorkOrder).Assembly.GetType("AutoScale.Forms." + form);
-            using (Form frm = (Form)Activator.CreateInstance(type))
+            string first = columns.Split(',')[0];
+            DataTable before = WordBank.dtMultiLanguageWordBank;
+            WordBank.dtMultiLanguageWordBank = Table("FormName,Language,CtrlName,Text",
+                new object[] { form, "CHS", form, "Title of " + form }, new object[] { form, "CHS", first, "Header of " + first });
+            try
             {
-                Assert.Empty(Dialogs.Catch(frm.Show));
-                if (!peer.Requests.Any(r => r.Contains(query)))
-                    Assert.Empty(Click(frm, "btnSearch_Click"));
-                DataGridView dgv = Grids(frm).Single(g => g.Rows.Count > 0);
-                Assert.Equal(columns.Split(','), Bound(dgv));
+                using (Form frm = (Form)Activator.CreateInstance(type))
+                {
+                    Assert.Empty(Dialogs.Catch(frm.Show));
+                    bool boundOnLoad = peer.Requests.Any(r => r.Contains(query));
+                    if (!boundOnLoad)
+                        Assert.Empty(Click(frm, "btnSearch_Click"));
+                    DataGridView dgv = Grids(frm).Single(g => g.Rows.Count > 0);
+                    Assert.Equal(columns.Split(','), Bound(dgv));
+                    Assert.Equal("Title of " + form, frm.Text);
+                    // the word bank names the columns of the grids the form binds as it loads
+                    if (boundOnLoad)
+                        Assert.Equal("Header of " + first, dgv.Columns[first].HeaderText);
+                }
+            }
+            finally
+            {
+                WordBank.dtMultiLanguageWordBank = before;
             }
         }
 

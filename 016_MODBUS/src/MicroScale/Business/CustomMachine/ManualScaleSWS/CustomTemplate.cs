@@ -53,7 +53,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
         }
 
         /// <summary>
-        /// Returning true allows the start from an IDLE click; without a handler the start is refused.
+        /// Returning true allows the second start attempt made from an IDLE click.
         /// </summary>
         public event CustomActionEventArgs LicenseEvent;
         public delegate bool CustomActionEventArgs(object obj);
@@ -2409,7 +2409,9 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
         {
             try
             {
-                // From IDLE a start is tried only when LicenseEvent answers true.
+                // WOMeteringStart runs on every click before the state check. If it leaves the
+                // state IDLE and LicenseEvent returns true, the start is tried a second time.
+                WOMeteringStart();
                 switch (runningState)
                 {
                     case SystemEnum.RunningState.IDLE:
