@@ -26,7 +26,10 @@ namespace AutoScale.Tests.Stations
 
         public BarcodeCheckTests()
         {
-            // the shipped customer label: material, lot, weight, expiry
+            // a plant's customer label (App.config's StandardBarcode N, SubWgIndex 2, SubExpDateIndex 3): material, lot, weight, expiry
+            Mtd.StandardBarcode = false;
+            Mtd.SubWgIndex = 2;
+            Mtd.SubExpDateIndex = 3;
             Mtd.FoolProofingCOM = "";
             scanner = new MBarcodeScanning(tanks);
         }

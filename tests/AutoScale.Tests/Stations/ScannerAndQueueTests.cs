@@ -24,6 +24,8 @@ namespace AutoScale.Tests.Stations
         [Fact]
         public void EachScannedLineArrivesWholeAndIsBookedWithTheLabelsWeight()
         {
+            Mtd.StandardBarcode = false;
+            Mtd.SubWgIndex = 2;
             peer.Answer = sql => sql.Contains("select COUNT(1)") ? Table("v", new object[] { "0" }) : sql.Contains("select top 1 BucketNo") ? Table("v", new object[] { "3" }) : null;
             using (PtyPair scanner = new PtyPair())
             using (PtyPair modbusScanner = new PtyPair())
@@ -77,6 +79,7 @@ namespace AutoScale.Tests.Stations
 
                 // the manual station's scanner gives the same label code 91 (条码转换有误,请重新扫码)
                 Mtd.FoolProofingCOM = "";
+                Mtd.StandardBarcode = false;
                 MBarcodeScanning check = new MBarcodeScanning(new TanksNotify());
                 check.netBarcode_DataReceived(null, ",LOT3,30,2099-01-01");
                 Assert.Equal(91, check.WriteBucketNo);
