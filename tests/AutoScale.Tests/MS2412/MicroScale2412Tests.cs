@@ -89,7 +89,7 @@ namespace AutoScale.Tests.MS2412
 
         public override void Dispose()
         {
-            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+            Stations.StationTest.Unload(domain);
             for (int i = 0; i < files.Length; i++)
             {
                 string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, files[i]);

@@ -158,7 +158,8 @@ namespace AutoScale.Tests.MSOld
                 finally
                 {
                     Environment.SetEnvironmentVariable("TSCLIB_OUT", null);
-                    try { AppDomain.Unload(domain); Directory.Delete(dir, true); } catch (Exception) { }
+                    AutoScale.Tests.Stations.StationTest.Unload(domain);
+                    try { Directory.Delete(dir, true); } catch (Exception) { }
                 }
             }
         }

@@ -46,10 +46,11 @@ namespace AutoScale.Tests.Stations
         }
 
         [Fact]
-        public void MaterialOpensItsBucketWeighsOnTheComScaleCompletesOnAStableWeightAndPrints()
+        public void MaterialOpensItsBucketWeighsOnTheComScaleCompletesOnAStableWeightThenTheNextIsWeighedAfterTheTare()
         {
             peer.Answer = sql => sql.Contains("DENSE_RANK") ? Table("DenseRank,BU_Code,WorkOrderNo,ProductNo,FormulaNo,Batch,CurrentBatch,IsJump,MaterialNo,MaterialName,ConduitNo,SetValue,Tolerance",
-                new object[] { "1", "A1", "WO1", "P100", "F1", "1", "1", "False", "MA", "Resin", "NO.03", "500", "10" }) : null;
+                new object[] { "1", "A1", "WO1", "P100", "F1", "1", "1", "False", "MA", "Resin", "NO.03", "500", "10" },
+                new object[] { "1", "A1", "WO1", "P100", "F1", "1", "1", "False", "MB", "Filler", "NO.05", "200", "10" }) : null;
             Buckets station = InDomain<Buckets>();
             station.Build(scale.A);
             Weigh(0, 500);
@@ -59,33 +60,15 @@ namespace AutoScale.Tests.Stations
             Assert.True(Until(() => Point("R00001") == "0003" && Point("M0021") == "1", 10000));
             Weigh(0, 1500);
             Weigh(505, 0);
-            Assert.True(Until(() => Printed().Any(l => l.Contains("WO: WO1")), 15000));
-
-            // in tolerance the first lamp; the weight recorded in kg
-            Assert.Contains(plc.Frames, f => f.Contains("4503M0010100"));
-            Assert.Contains(peer.Requests, r => r.Contains("INSERT INTO [dbo].[t_MFG_WeighingRecord]") && r.Contains("0.505"));
-            Assert.Contains(Printed(), l => l.Contains("Weight: 505"));
-        }
-
-        [Fact]
-        public void SecondMaterialIsWeighedFromZeroAfterTheScaleTares()
-        {
-            peer.Answer = sql => sql.Contains("DENSE_RANK") ? Table("DenseRank,BU_Code,WorkOrderNo,ProductNo,FormulaNo,Batch,CurrentBatch,IsJump,MaterialNo,MaterialName,ConduitNo,SetValue,Tolerance",
-                new object[] { "1", "A1", "WO1", "P100", "F1", "1", "1", "False", "MA", "Resin", "NO.03", "500", "10" },
-                new object[] { "1", "A1", "WO1", "P100", "F1", "1", "1", "False", "MB", "Filler", "NO.05", "200", "10" }) : null;
-            Buckets station = InDomain<Buckets>();
-            station.Build(scale.A);
-            Weigh(0, 500);
-            station.Start();
-            Assert.True(Until(() => Point("R00001") == "0003" && Point("M0021") == "1", 10000));
-            Weigh(0, 1500);
-            Weigh(505, 0);
 
             // the station sends T with the 505 g still on the scale, and the next bucket's weighing starts from 0
             Assert.True(Until(() => Point("R00001") == "0005", 15000));
             Weigh(505, 1500);
             Weigh(705, 0);
             Assert.True(Until(() => Printed().Any(l => l.Contains("WO: WO1")), 15000));
+
+            // in tolerance the first lamp; each weight recorded in kg, the label with the total
+            Assert.Contains(plc.Frames, f => f.Contains("4503M0010100"));
             Assert.Contains(peer.Requests, r => r.Contains("INSERT INTO [dbo].[t_MFG_WeighingRecord]") && r.Contains("'NO.03'") && r.Contains("0.505"));
             Assert.Contains(peer.Requests, r => r.Contains("INSERT INTO [dbo].[t_MFG_WeighingRecord]") && r.Contains("'NO.05'") && r.Contains("0.2"));
             Assert.Contains(Printed(), l => l.Contains("Weight: 705"));

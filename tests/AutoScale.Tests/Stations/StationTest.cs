@@ -72,11 +72,22 @@ namespace AutoScale.Tests.Stations
             Thread.Sleep(200);
             plc.Dispose();
             scale.Dispose();
-            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+            Unload(domain);
             File.Delete(Path.Combine(Bin, "DeviceSettings.xml"));
             File.Delete(Labels);
             Environment.SetEnvironmentVariable("TSCLIB_OUT", null);
             base.Dispose();
+        }
+
+        /// <summary>
+        /// Unloads a station's domain, waiting at most 10 s: Mono's unload waits for the domain's queued pool
+        /// work, which a pool held by the stations' polling loops may never run.
+        /// </summary>
+        internal static void Unload(AppDomain domain)
+        {
+            Thread unload = new Thread(() => { try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { } }) { IsBackground = true };
+            unload.Start();
+            unload.Join(10000);
         }
 
         private object station;

@@ -68,7 +68,7 @@ namespace AutoScale.Tests.Stations
         {
             plc.Dispose();
             File.Delete(devices);
-            try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+            StationTest.Unload(domain);
         }
 
         [Fact]
