@@ -709,7 +709,7 @@ namespace AutoScale.Business.CustomMachine
                                                     case "WeightCode":
                                                         if (data.ValidFlag)
                                                         {
-                                                            int weight = (int)Math.Ceiling(workOrderCompletionBarcodeModel.listWeighingRecordModels.Sum(av => (double)av.WeighingValue) * 10000);
+                                                            int weight = (int)Math.Ceiling(workOrder.listFormulaDetails.Sum(av => (double)((decimal)av.ActualValue / Mtd.Multiple)) * 10000);
                                                             // The value is left-padded with zeros to Length, or
                                                             // cut to its first Length digits when longer.
                                                             data.Text = weight.ToString().Length <= data.Length ? weight.ToString().PadLeft(data.Length, '0') : weight.ToString().Substring(0, data.Length);
@@ -779,7 +779,7 @@ namespace AutoScale.Business.CustomMachine
                                 listWeighingRecordModels.Batch = workOrderCompletionBarcodeModel.Batch;
                                 listWeighingRecordModels.MaterialNo = dr.MaterialNo;
                                 listWeighingRecordModels.MaterialName = dr.MaterialName;
-                                listWeighingRecordModels.ChannelNo = dr.MaterialNo;
+                                listWeighingRecordModels.ChannelNo = dr.ConduitNo;
                                 listWeighingRecordModels.SetValue = dr.SetValue;
 
                                 listWeighingRecordModels.WeighingValue = (decimal)dr.ActualValue / Mtd.Multiple;
