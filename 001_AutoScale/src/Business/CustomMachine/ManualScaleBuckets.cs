@@ -1534,7 +1534,7 @@ namespace AutoScale.Business.CustomMachine
                                                         continue;
                                                     case "WeightCode":
                                                         if (!item.ValidFlag) continue;
-                                                        int valueInt = (int)Math.Ceiling(workOrderCompletionBarcodeModel.listWeighingRecordModels.Sum(av => (double)av.WeighingValue) * 10000);
+                                                        int valueInt = (int)Math.Ceiling(CompalteWorkOrder.listFormulaDetails.Sum(av => (double)((decimal)av.ActualValue / Mtd.Multiple)) * 10000);
                                                         item.Text = valueInt.ToString().Length <= item.Length ? valueInt.ToString().PadLeft(item.Length, '0') : valueInt.ToString().Substring(0, item.Length);
                                                         continue;
                                                 }
