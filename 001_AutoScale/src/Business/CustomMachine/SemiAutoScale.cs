@@ -2100,7 +2100,7 @@ namespace AutoScale.Business.CustomMachine
                                                     case "WeightCode":
                                                         if (p4.ValidFlag)
                                                         {
-                                                            int weight = (int)Math.Ceiling(workOrderCompletionBarcodeModel.listWeighingRecordModels.Sum(av => (double)av.WeighingValue) * 10000);
+                                                            int weight = (int)Math.Ceiling(CurrentWorkOrder.listBucketFormulas.Sum(f => (double)f.listWOBatchs.Where(w => w.Batch == woBatchModel.Batch).Sum(w => w.ActualValue)) * 10000);
                                                             p4.Text = weight.ToString().Length <= p4.Length ? weight.ToString().PadLeft(p4.Length, '0') : weight.ToString().Substring(0, p4.Length);
                                                         }
                                                         break;
