@@ -277,7 +277,7 @@ namespace AutoScale.Business.CustomMachine
                         if (value != null)
                         {
                             station = (MStationNotify)value;
-                            fModel.StationValue = Convert.ToInt32(station.StationValue);
+                            fModel.StationValue = Convert.ToInt32(Convert.ToDecimal(station.StationValue));
                         }
 
                     }
