@@ -92,10 +92,10 @@ namespace AutoScale.Business.CustomScale
 
                 Dictionary<string, int> dic = new Dictionary<string, int>();
                 // Codes 91 to 99 from IsValidBarcode are rejections: the scan gets ScanningOK = 0,
-                // is not stored, and the code is passed on to ShowALARM. Any other value,
-                // including 0, is treated as a bucket number and compared with the bucket being
-                // weighed.
-                if (r > 90 && r < 100)
+                // is not stored, and the code is passed on to ShowALARM. 0 (invalid) is rejected
+                // the same way. Any other value is treated as a bucket number and compared with
+                // the bucket being weighed.
+                if (r == 0 || (r > 90 && r < 100))
                 {
                     dic.Add("ScanningOK", 0);
                 }
@@ -182,8 +182,7 @@ namespace AutoScale.Business.CustomScale
             int r = 0;
             try
             {
-                // If the lookup throws, 0 is returned. 0 falls outside 91 to 99, so it is then
-                // treated like a bucket number.
+                // If the lookup throws, 0 is returned, and the caller rejects the scan as invalid.
                 r = bm.IsValidBarcode2(data, materialno,ref bucketno);
             }
             catch (Exception ex)
@@ -204,13 +203,13 @@ namespace AutoScale.Business.CustomScale
                 model.op1 = UserAuthority.Common.Mtd.UserName;
                 model.MaterialNo = materialno;
                 model.LotNo = lotno;
-                // A failed save is only logged. The caller still raises AddBarcodeComplete and
-                // reports ScanningOK = 1.
+                // A failed save is logged and rethrown, so the caller reports no success.
                 bm.AddBarcodeToBucket2(model);
             }
             catch (Exception ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.Exception);
+                throw;
             }
         }
 
