@@ -65,6 +65,13 @@ namespace AutoScale.Tests.Stations
                 scale.WriteBStationPosit(b, null);
             }
 
+            /// <summary>SemiAutoScale's link to the line controller, on its own.</summary>
+            public void Link()
+            {
+                FromConfig("FunctionType");
+                new SemiScale();
+            }
+
             /// <summary>A rotation or speed button of SemiScaleManual, as SemiAutoScale hands it on.</summary>
             public void Operate(MStationOperationEnum m, object value)
             {
@@ -162,6 +169,17 @@ namespace AutoScale.Tests.Stations
             station.Button(MStationOperationEnum.操作产品工位_工位位置, BStationOperationEnum.操作小称工位_小称工位开始运转, 7m);
 
             Assert.True(Until(() => Point("M0301") == "1" && Point("R00144") == "0007" && Point("M0311") == "1", 5000));
+        }
+
+        [Fact]
+        public void PlcRotationRequestIsAnsweredThenReleased()
+        {
+            // the PLC asks for the 10-station rotation: start and request on
+            plc.Points["M0020"] = plc.Points["M0021"] = "1";
+            InDomain<Semi>().Link();
+            Assert.True(Until(() => Point("M0022") == "1", 5000));
+            plc.Points["M0021"] = "0";
+            Assert.True(Until(() => Point("M0022") == "0", 5000));
         }
 
         [Theory]

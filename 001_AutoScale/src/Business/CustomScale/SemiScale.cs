@@ -490,6 +490,7 @@ namespace AutoScale.Business.CustomScale
             this.InitLoadWeightConfirmRealTime();
 
             //出始化加载 10门 旋转 交握
+            this.InitLoadaBatchStationRotate();
             this.InitLoadBStationRotate();
 
             //手动画面
@@ -2808,9 +2809,9 @@ namespace AutoScale.Business.CustomScale
                     {
                         if (t_Device.IO_Address == address)
                         {
-                            // The raw value is multiplied by 10 to the power of DecimalDigit. For
-                            // example, 12 with DecimalDigit 1 gives 120.
-                            dicValue.Add(t_Device.ClientHandle, Convert.ToDecimal(Function.GetIns().Convert16To10(pointValue[address])*Math.Pow(10, t_Device.DecimalDigit)));
+                            // The raw value is divided by 10 to the power of DecimalDigit. For
+                            // example, 120 with DecimalDigit 1 gives 12.
+                            dicValue.Add(t_Device.ClientHandle, Convert.ToDecimal(Function.GetIns().Convert16To10(pointValue[address]) / Math.Pow(10, t_Device.DecimalDigit)));
                         }
                     }
                 }
@@ -2937,8 +2938,8 @@ namespace AutoScale.Business.CustomScale
                {
                    this.arrLog = new ArrayList();
 
-                   // The default is a 2x2 array of nulls. Operations not listed in the switch send
-                   // that unchanged.
+                   // The default is a 2x2 array of nulls. Operations not listed in the switch, or
+                   // a first point not found, write nothing.
                    string[,] value = new string[2, 2];
 
                    switch (stationOperationEnum)
@@ -3052,6 +3053,10 @@ namespace AutoScale.Business.CustomScale
                            break;
                        default:
                            break;
+                   }
+                   if (value[0, 0] == null)
+                   {
+                       return;
                    }
 
                    // The operation and obj are kept so a timeout resends exactly the same command.
@@ -3285,8 +3290,8 @@ namespace AutoScale.Business.CustomScale
             {
                 try
                 {
-                    // Only the three listed operations fill the row. Any other operation sends a
-                    // single null row and still starts the countdown.
+                    // Only the three listed operations fill the row. Any other operation, or a
+                    // point not found, writes nothing.
                     string[,] value = new string[1, 2];
 
                     switch (stationOperationEnum)
@@ -3311,6 +3316,10 @@ namespace AutoScale.Business.CustomScale
                             break;
                         default:
                             break;
+                    }
+                    if (value[0, 0] == null)
+                    {
+                        return;
                     }
 
                     this.DountdownBStationPositWrite.Start(new object[] { stationOperationEnum, obj });
@@ -3509,7 +3518,7 @@ namespace AutoScale.Business.CustomScale
                                     // Address is the key, so two handles on one address throw and
                                     // nothing is written.
                                     listDataStr.Add(device.IO_Address, Function.GetIns().Convert10To16(
-                                            int.Parse((Math.Floor(dicValue[hander] * Math.Pow(10, device.DecimalDigit))).ToString()),
+                                            int.Parse((Math.Round(dicValue[hander] * Math.Pow(10, device.DecimalDigit), MidpointRounding.AwayFromZero)).ToString()),
                                             device.Byte));
                                     break;
                                 }
