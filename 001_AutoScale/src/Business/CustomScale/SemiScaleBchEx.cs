@@ -129,7 +129,7 @@ namespace AutoScale.Business.CustomScale
                             case BStationOperationEnum.前进物料B:
                                 // The enum's integer value must equal the device's ClientHandle in
                                 // BStation_Manual. For any other operation, or when no device
-                                // matches, both cells stay null and the write is still issued.
+                                // matches, both cells stay null and no write is issued.
                                 Device BStationrf = gBStationManual.listDevices.Where(w => w.ClientHandle == (int)stationOperationEnum).FirstOrDefault();
                                 if (BStationrf != null)
                                 {
@@ -139,6 +139,10 @@ namespace AutoScale.Business.CustomScale
                                 break;
                             default:
                                 break;
+                        }
+                        if (m_SendMsg[0, 0] == null)
+                        {
+                            return;
                         }
                         // Started before the write so that a fast reply's Stop cannot come before
                         // Start. The packed pair is unpacked by the timeout handler to repeat this
