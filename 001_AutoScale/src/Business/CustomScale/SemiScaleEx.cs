@@ -1732,11 +1732,11 @@ namespace AutoScale.Business.CustomScale
                     {
                         if (device.IO_Address == key)
                         {
-                            // The raw value is converted with Convert16To10 and then multiplied by
-                            // 10^DecimalDigit. For example, raw 25 with DecimalDigit 1 gives 250.
+                            // The raw value is converted with Convert16To10 and then divided by
+                            // 10^DecimalDigit. For example, raw 25 with DecimalDigit 1 gives 2.5.
                             // Two devices sharing a ClientHandle throw here and suppress the event
                             // for this read.
-                            dicValue.Add(device.ClientHandle, Convert.ToDecimal(Function.GetIns().Convert16To10(pointValue[key]) * Math.Pow(10, device.DecimalDigit)));
+                            dicValue.Add(device.ClientHandle, Convert.ToDecimal(Function.GetIns().Convert16To10(pointValue[key]) / Math.Pow(10, device.DecimalDigit)));
                         }
                     }
                 }
@@ -2068,12 +2068,12 @@ namespace AutoScale.Business.CustomScale
                             {
                                 if (Key == addr.ClientHandle)
                                 {
-                                    // Each value is scaled by 10^DecimalDigit, floored and parsed
-                                    // as Int32. For example, 1.25 with DecimalDigit 2 gives 125.
-                                    // Flooring moves negatives down, so -1.255 gives -125.5 and
+                                    // Each value is scaled by 10^DecimalDigit, rounded to the nearest
+                                    // integer and parsed as Int32. For example, 1.25 with DecimalDigit 2 gives 125.
+                                    // Rounding applies to negatives too, so -1.256 gives -125.6 and
                                     // then -126. A result outside the Int32 range throws, and
                                     // nothing is written.
-                                    newValues.Add(addr.IO_Address, Function.GetIns().Convert10To16(Int32.Parse(Math.Floor(dicValue[Key] * Math.Pow(10, addr.DecimalDigit)).ToString()), addr.Byte));
+                                    newValues.Add(addr.IO_Address, Function.GetIns().Convert10To16(Int32.Parse(Math.Round(dicValue[Key] * Math.Pow(10, addr.DecimalDigit), MidpointRounding.AwayFromZero).ToString()), addr.Byte));
                                     break;
                                 }
                             }
