@@ -440,7 +440,7 @@ namespace AutoScale.Business.CustomScale
                                     arrLog.Add(convertValue[0, 0] + "-" + convertValue[0, 1]);
                                 }
                                 //行走工位
-                                device = gMStationManual.listDevices.Where(w => w.Title == "RunStation").FirstOrDefault();
+                                device = gMStationManualReal.listDevices.Where(w => w.Title == "RunStation").FirstOrDefault();
                                 if (device != null)
                                 {
                                     convertValue[1, 0] = device.IO_Address;
