@@ -110,10 +110,9 @@ namespace AutoScale.Business.StationUI.OnLineManual
                 FpSystemReset.WriteSeriesDataComplete += FpSystemReset_WriteSeriesDataComplete;
 
                 FpCurrentWorkCommand = new FatekProtocol();
-                // The current work order write reports to the "next" handler even on the
-                // first-material path. That is why a single-material download can end with the
-                // data-upload request released.
-                FpCurrentWorkCommand.WriteSeriesDataComplete += FpFormula_Next_WriteSeriesDataComplete;
+                // The current work order write reports to the first-material handler, like the
+                // other first-material writes.
+                FpCurrentWorkCommand.WriteSeriesDataComplete += FpFormula_WriteSeriesDataComplete;
                 FpPeel = new FatekProtocol();
                 FpPeel.WriteSeriesDataComplete += FpFormula_WriteSeriesDataComplete;
                 FpBucketNo = new FatekProtocol();
@@ -1832,10 +1831,16 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             listFormula.Add(new FormulaSetComplete { IO_Address = device.IO_Address, isSetComplete = false });
                             break;
                         case "Peel":                                                                    //去皮  DinWord
-                            // The tare point is always written through FpPeel_Next, whichever path
-                            // is running. Its completion is therefore handled by the "next"
-                            // handler, which ends with DataUpLoadRequest.
-                            FpPeel_Next.WriteSeriesData(deviceService.IP, deviceService.Port, deviceService.StationNo, CommandCode.WriteRegister, device.IO_Address,  new string[] { Function.GetIns().Convert10To16(MeteringFlag, device.Byte * 4) });
+                            // The tare point is written through FpPeel or FpPeel_Next according to
+                            // the running path, so its completion reaches the matching handler.
+                            if (isKeyMeteringRun)
+                            {
+                                FpPeel.WriteSeriesData(deviceService.IP, deviceService.Port, deviceService.StationNo, CommandCode.WriteRegister, device.IO_Address,  new string[] { Function.GetIns().Convert10To16(MeteringFlag, device.Byte * 4) });
+                            }
+                            else
+                            {
+                                FpPeel_Next.WriteSeriesData(deviceService.IP, deviceService.Port, deviceService.StationNo, CommandCode.WriteRegister, device.IO_Address,  new string[] { Function.GetIns().Convert10To16(MeteringFlag, device.Byte * 4) });
+                            }
                             
                             arrLog = new ArrayList();
                             arrLog.Add(string.Format("准备下载配方，工单:{0},原料号:{1},去皮:{2} send", SetFormula.WorkOrderNo, SetFormula.MaterialNo, MeteringFlag));
