@@ -692,8 +692,8 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             }
                             else
                             {
-                                // Any exception in the outside-material pairing is swallowed
-                                // without a log entry. Records saved before the failure stay
+                                // Any exception in the outside-material pairing is logged and
+                                // processing continues. Records saved before the failure stay
                                 // saved.
                                 try
                                 {
@@ -831,8 +831,10 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         global::Common.Log.GetIns().WriteReadmeLog(arrLog, global::Common.Log.LogType.Weighing);
                                     }
                                 }
-                                catch
-                                { }
+                                catch (Exception ex)
+                                {
+                                    global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.Email);
+                                }
                             }
                             #endregion
                         }
