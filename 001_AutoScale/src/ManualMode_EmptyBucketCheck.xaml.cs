@@ -408,7 +408,7 @@ namespace AutoScale
                 // If no reply came within the window, the same write is issued again on a
                 // BackgroundWorker. This repeats with no retry limit until a reply arrives or the
                 // window closes.
-                if (isScaleCheckON == false)
+                if (isScaleCheckON == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
@@ -484,7 +484,7 @@ namespace AutoScale
                 task.Start();
                 task.Wait();
 
-                if (isScaleCheckOFF == false)
+                if (isScaleCheckOFF == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
@@ -566,7 +566,7 @@ namespace AutoScale
                 task.Start();
                 task.Wait();
 
-                if (isReadScaleNo == false)
+                if (isReadScaleNo == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
@@ -677,7 +677,7 @@ namespace AutoScale
                 task.Start();
                 task.Wait();
 
-                if (isReadScaleWeight == false)
+                if (isReadScaleWeight == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
@@ -889,7 +889,7 @@ namespace AutoScale
                 task.Start();
                 task.Wait();
 
-                if (isScaleCheckHandshakeON == false)
+                if (isScaleCheckHandshakeON == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
@@ -976,7 +976,7 @@ namespace AutoScale
                 task.Start();
                 task.Wait();
 
-                if (isScaleCheckHandshakeOFF == false)
+                if (isScaleCheckHandshakeOFF == false && IsWindowOpened)
                 {
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (send, args) =>
