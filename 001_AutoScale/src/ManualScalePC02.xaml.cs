@@ -67,14 +67,14 @@ namespace AutoScale
                     }
                 });
                 tSqlCheck.Start();
-                // Waits until AWSDBError is clear, then loads each line's recipe once. The Q flag
+                // Waits until DataBaseError is clear, then loads each line's recipe once. The Q flag
                 // ends the loop after the first successful attempt.
                 Task tFormulaParams = new Task(() =>
                 {
                     bool Q = true;
                     while (Q)
                     {
-                        if (!AutoScale.Business.Common.SystemClass.RealTimeValue.MachineAlarm.AWSDBError)
+                        if (!AutoScale.Business.Common.SystemClass.RealTimeValue.MachineAlarm.DataBaseError)
                         {
                             FormulaRecheckParamsSet();
                             Q = false;
