@@ -228,6 +228,7 @@ namespace AutoScale
                         }
                         else
                             i_odd = j;
+                        if (i_odd > Mtd.MachineType) continue;
                         nbucket = new ccBucket();
                         nbucket.BucketTitle = false;
                         nbucket.OutsideCornerRadius = new CornerRadius(3, 3, 3, 3);
