@@ -61,6 +61,7 @@ namespace AutoScale
         {
             try
             {
+                StationNo = 0;
                 String partNo = cmbMaterial.SelectedValue.ToString();
                 // The partNo is escaped by doubling single quotes for the DataTable filter
                 // expression. Select throws if no row matches, so the dr null check never fires;
@@ -71,8 +72,7 @@ namespace AutoScale
                     String BucketNo = dr["BucketNo"].ToString();
                     // "NO.3" becomes "3"; an empty or blank value becomes "".
                     BucketNo = string.IsNullOrWhiteSpace(BucketNo) ? "" : BucketNo.Replace("NO.", "");
-                    // A blank or non-numeric BucketStation throws here and StationNo keeps its
-                    // previous value.
+                    // A blank or non-numeric BucketStation throws here and StationNo stays 0.
                     StationNo = Convert.ToInt32(dr["BucketStation"].ToString());
                     String BucketDoor = dr["BucketDoor"].ToString();
                     // Door values other than "1" or "2" leave both check boxes as they were.
