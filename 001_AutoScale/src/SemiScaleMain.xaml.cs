@@ -407,8 +407,8 @@ namespace AutoScale
                     semiAutoScale.GetScaleWeighingParams();//使用单称参数刷新界面
                     break;
                 case "MainWindowClose":
-                    // Menu close calls the closing handler with null arguments. This works only
-                    // because the handler never reads e.
+                    // Menu close calls the closing handler with null arguments. The handler only
+                    // touches e when it is not null.
                     this.Window_Closing(null, null);
                     break; 
                 default:
@@ -518,11 +518,12 @@ namespace AutoScale
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Closing is refused while a batch is starting, running or paused. The event is not
-            // cancelled, however; only the exit confirmation is skipped.
+            // Closing is refused while a batch is starting, running or paused. The event is
+            // cancelled and the exit confirmation is skipped.
             if (this.ucFuncButton.runningState == RunState.AT_START || this.ucFuncButton.runningState == RunState.AT_RUNNING || this.ucFuncButton.runningState == RunState.AT_STOP)
             {
                 MessageBox.Show(Application.Current.FindResource("A0050").ToString());
+                if (e != null) e.Cancel = true;
             }
             else
             {
@@ -530,6 +531,8 @@ namespace AutoScale
                 exit = MessageBox.Show(Application.Current.FindResource("A0051").ToString() + "?", Application.Current.FindResource("A0049").ToString(), MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (exit == MessageBoxResult.Yes)
                     System.Environment.Exit(0);
+                else if (e != null)
+                    e.Cancel = true;
             }
         }
 
