@@ -169,8 +169,12 @@ namespace AutoScale
                 {
                     InitLoadGridLayoutSixty();
                 }
+                else
+                {
+                    InitLoadGridLayout();
+                }
                 //小称
-                else if (Common.Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SmallB)
+                if (Common.Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SmallB)
                 {
                     tiMStationSave.Visibility = Visibility.Collapsed;
                     tiMStationFeedin.Visibility = Visibility.Collapsed;
@@ -656,6 +660,7 @@ namespace AutoScale
         {
             try
             {
+                StationNo = 0;
                 string materialNo = cmbMaterial.SelectedValue.ToString();
 
                 // The quote in PartNo is doubled so the DataTable filter expression stays valid
