@@ -723,6 +723,12 @@ namespace AutoScale.UserControls
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             ReadBucketState = false;
+            if (nrs != null)
+            {
+                nrs.DataReceived -= new DeviceService.NetWork.ReceiveEvent.StringDataReceivedHandler(nrs_DataReceived);
+                nrs.Close();
+                nrs = null;
+            }
         }
 
         private int OpenedBucketNo = 0;
