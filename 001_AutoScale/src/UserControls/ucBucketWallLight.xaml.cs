@@ -51,6 +51,7 @@ namespace AutoScale.UserControls
             set
             {
                 this.SetValue(GradeProperty1, value);
+                this.SetCurrentValue(xBucketWallLightStatus, value);
                 // An exception while changing the image is discarded, and the stored status has
                 // already changed.
                 try
