@@ -79,8 +79,8 @@ namespace AutoScale.UserControls
         /// </summary>
         BarcodePrint.SystemClass.DeviceService ds = SystemClass.LoadDeviceXml.listDeviceServices.Where(g => g.Name == "OfflineManualScale").FirstOrDefault();//所绑定的设备服务		
         /// <summary>
-        /// Set true when polling starts. Nothing in this class sets it false, so each read loop
-        /// runs for the life of the process.
+        /// Set true when polling starts and false when the read loop's worker completes, so a
+        /// later load can start polling again.
         /// </summary>
         bool IsReadRealTime = false;//是否在读取称重信息
         #endregion
@@ -93,13 +93,15 @@ namespace AutoScale.UserControls
         }
 
         /// <summary>
-        /// Loaded runs again whenever the control re-enters the visual tree. Each run creates
-        /// another protocol object with its own handler and starts another polling loop.
+        /// Loaded runs again whenever the control re-enters the visual tree. While a polling loop
+        /// is still running, a later run leaves it in place and starts nothing new.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
+                if (IsReadRealTime) return;
+                IsReadRealTime = true;
                 arrLog = new ArrayList();
 
                 // Null when the service has no ConnectorRealTimeValue group. The read loop then
@@ -154,10 +156,12 @@ namespace AutoScale.UserControls
                     }
                 };
                 // An exception inside DoWork ends the loop and is passed to this handler in
-                // args.Error, which it does not read. The catch below only covers setting up the
+                // args.Error, which this handler logs. The catch below only covers setting up the
                 // worker.
                 bw.RunWorkerCompleted += delegate(object send, RunWorkerCompletedEventArgs args)
                 {
+                    if (args.Error != null) Log.GetIns().WriteErrorLog(args.Error, Log.LogType.Read);
+                    IsReadRealTime = false;
                     bw.Dispose();
                 };
                 bw.RunWorkerAsync();
