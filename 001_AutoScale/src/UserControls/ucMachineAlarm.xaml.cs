@@ -59,9 +59,9 @@ namespace AutoScale.UserControls
         {
             try
             {
-                // The row whose button was clicked is taken from the grid selection; with no row
-                // selected this is null and the error is shown in the message box.
-                ErrorListNotify dc = (ErrorListNotify)dgAlarmList.SelectedItem;
+                // The row whose button was clicked is taken from the button's data context; if it
+                // is not an alarm row the error is shown in the message box.
+                ErrorListNotify dc = (ErrorListNotify)((FrameworkElement)sender).DataContext;
 
                 string htmlNo = dc.NO;
                 // Only the first two characters of the alarm number are used, so a number shorter
