@@ -42,6 +42,7 @@ namespace AutoScale.BLL.BELLATIA
                 // This reset is needed because Msg is a public field that persists between calls
                 // on the same instance.
                 this.Msg = string.Empty;
+                this.isDBCon = true;
 
                 // LOG
                 arrLog = new ArrayList();
