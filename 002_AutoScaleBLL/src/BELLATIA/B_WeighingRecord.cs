@@ -42,6 +42,7 @@ namespace AutoScale.BLL.BELLATIA
                 // Clearing Msg first keeps a failure from an earlier call on this instance from
                 // leaking into this result.
                 this.Msg = string.Empty;
+                this.isDBCon = true;
 
                 // LOG
                 arrLog = new ArrayList();
