@@ -66,8 +66,8 @@ namespace AutoScale.BLL.Forms
             }
         }
         /// <summary>
-        /// Any exception from the update is swallowed here, so a caller cannot tell whether the
-        /// save happened.
+        /// Any exception from the update is passed on to the caller, so a failed save is not
+        /// silent.
         /// </summary>
         public void UpdateMachineVATParameters(MachineVATParametersModel item, bool InchH = false)
         {
@@ -77,7 +77,7 @@ namespace AutoScale.BLL.Forms
             }
             catch (Exception)
             {
-                
+                throw;
             }
         }
 
