@@ -221,9 +221,8 @@ namespace AutoScale.BLL.Forms
             try
             {
                 D_Config Db = new D_Config();
-                // This calls CleanWeighingRecord, the same call as the method below, so it behaves
-                // exactly like CleanWeighingRecord.
-                Db.CleanWeighingRecord(sDtf);
+                // This cleans material barcode and stock data older than the cutoff.
+                Db.DataBaseClean(sDtf, true, false, false);
             }
             catch
             {
