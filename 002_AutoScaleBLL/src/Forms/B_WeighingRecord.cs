@@ -77,18 +77,22 @@ namespace AutoScale.BLL.Forms
                 }
                 catch (Exception)
                 { 
-                
+                    throw;
                 }
             };
             bw.RunWorkerCompleted += (send, args) =>
             {
+                if (args.Error != null)
+                {
+                    MessageBox.Show(args.Error.Message);
+                }
                 // Disposing in the completed handler releases the worker only after the work has
                 // finished.
                 bw.Dispose();
             };
             bw.RunWorkerAsync();
-            // True only means the save was queued. Failures inside DoWork are swallowed and never
-            // reported.
+            // True only means the save was queued. Failures inside DoWork are shown in a message
+            // box when the worker completes.
             return true;
         }
 
