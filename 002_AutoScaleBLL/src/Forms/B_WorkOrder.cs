@@ -303,15 +303,16 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                // Any failure is swallowed and true is returned, so the state change may not have
-                // happened.
+                // Any failure is swallowed and false is returned, so the state change did not
+                // happen.
                 new AutoScale.DAL.Forms.D_WorkOrder().UpdateWorkOrderState(strWorkOrderNo, OrderState);
+                return true;
             }
             catch
             { 
             
             }
-            return true;
+            return false;
         }
 
         /// <summary>
