@@ -202,6 +202,7 @@ namespace dbHelper
             }
             catch (OracleException ex)
             {
+                conn.Close();
                 throw ex;
             }
         }
