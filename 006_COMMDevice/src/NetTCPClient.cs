@@ -83,7 +83,7 @@ namespace COMMDevice
             {
                 //先获取当前客户端
                 TCPClient client = (TCPClient)ar.AsyncState;
-                if (client.NetWork.Connected && IsOnline(client.NetWork))
+                if (client.NetWork.Connected)
                 {
                     //客户端连接则获取流
                     NetworkStream stream = client.NetWork.GetStream();
@@ -116,6 +116,11 @@ namespace COMMDevice
             catch (Exception ex)
             {
                 COMMDevice.Log.Log.GetIns().WriteErrorLog(ex, COMMDevice.Log.Log.LogType.Error);
+                TCPClient failed = ar.AsyncState as TCPClient;
+                if (failed != null)
+                {
+                    failed.DisConnect();
+                }
             }
         }
 
@@ -151,9 +156,10 @@ namespace COMMDevice
                 {
                     tcpClient.NetWork.GetStream().Write(data, 0, data.Length);
                     tcpClient.SendMsg = BackMsg;
+                    return true;
                 }
-                // True is returned even when the liveness check failed and nothing was written.
-                return true;
+                // False is returned when the liveness check failed and nothing was written.
+                return false;
             }
             catch (Exception ex)
             {
