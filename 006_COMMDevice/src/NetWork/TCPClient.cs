@@ -91,12 +91,15 @@ namespace COMMDevice.NetWork
             try
             {
                 Connected = false;
-                // An unconnected or missing socket is left untouched; GetStream would throw on it.
-                if (_NetWork != null && _NetWork.Connected)
+                // The stream is only closed on a connected socket; GetStream would throw otherwise.
+                if (_NetWork != null)
                 {
                     //关闭数据流
-                    NetworkStream TileStream = _NetWork.GetStream();
-                    TileStream.Close();
+                    if (_NetWork.Connected)
+                    {
+                        NetworkStream TileStream = _NetWork.GetStream();
+                        TileStream.Close();
+                    }
                     //关闭
                     _NetWork.Close();
                 }
@@ -113,11 +116,14 @@ namespace COMMDevice.NetWork
             try
             { 
                 Connected = false;
-                if (_NetWork != null && _NetWork.Connected)
+                if (_NetWork != null)
                 {
                     //关闭数据流
-                    NetworkStream TileStream = _NetWork.GetStream();
-                    TileStream.Close();
+                    if (_NetWork.Connected)
+                    {
+                        NetworkStream TileStream = _NetWork.GetStream();
+                        TileStream.Close();
+                    }
                     //关闭
                     _NetWork.Close();
                 }            
