@@ -70,9 +70,9 @@ namespace COMMDevice.NetWork
         {
             try
             {
-                // Only a connected socket is closed and the fields reset; an unconnected UdpClient
-                // keeps its state.
-                if (_UdpClient != null && _UdpClient.Client != null && _UdpClient.Client.Connected)
+                // The socket is closed and the fields reset whenever a UdpClient is present,
+                // whether or not it is connected.
+                if (_UdpClient != null)
                 {
                     _UdpClient.Close();
                     Name = "";
