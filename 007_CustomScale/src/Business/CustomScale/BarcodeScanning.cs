@@ -443,7 +443,7 @@ namespace CustomScale.Business.CustomScale
         private void AddBarcodeToBucket(string data, string materialno, string lotno)
         {
             // Stores the full barcode with the current operator; failures are logged under
-            // AddDataError and not reported to the caller.
+            // AddDataError and rethrown to the caller.
             try
             {
                 MaterialBarcodeModel materialBarcodeModel = new MaterialBarcodeModel();
@@ -456,6 +456,7 @@ namespace CustomScale.Business.CustomScale
             catch (Exception ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.AddDataError);
+                throw;
             }
         }
 
