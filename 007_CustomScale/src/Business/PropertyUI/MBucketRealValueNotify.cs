@@ -192,6 +192,10 @@ namespace CustomScale.Business.PropertyUI
             BucketRealTimeValueNotify_MT_10 = new MBucketRealTimeValueNotify(10);
             BucketRealTimeValueNotify_MT_11 = new MBucketRealTimeValueNotify(11);
             BucketRealTimeValueNotify_MT_12 = new MBucketRealTimeValueNotify(12);
+            foreach (MBucketRealTimeValueNotify bucket in new MBucketRealTimeValueNotify[] { BucketRealTimeValueNotify_MT_01, BucketRealTimeValueNotify_MT_02, BucketRealTimeValueNotify_MT_03, BucketRealTimeValueNotify_MT_04, BucketRealTimeValueNotify_MT_05, BucketRealTimeValueNotify_MT_06, BucketRealTimeValueNotify_MT_07, BucketRealTimeValueNotify_MT_08, BucketRealTimeValueNotify_MT_09, BucketRealTimeValueNotify_MT_10, BucketRealTimeValueNotify_MT_11, BucketRealTimeValueNotify_MT_12 })
+            {
+                bucket.MeasuringFlagChangeEvent += BucketRealTimeValueNotify_MeasuringFlagChangeEvent;
+            }
         }
 
         /// <summary>
