@@ -79,7 +79,7 @@ namespace CustomScale
                             // so the barcode still carries both the micro-scale and the manual
                             // weights.
                             PrintBarcode(workOrderCompletionBarcodeModel);
-                            workOrderCompletionBarcodeModel.listWeighingRecordModels.Clear();
+                            workOrderCompletionBarcodeModel.listWeighingRecordModels?.Clear();
                             // From here on the model holds only the manual-scale records, and that
                             // is what gets stored as the weighing record.
                             workOrderCompletionBarcodeModel.listWeighingRecordModels = new List<WeighingRecordModel>();
@@ -211,6 +211,7 @@ namespace CustomScale
                 #region 赋值实际称毛重
                 //被替代的料实际称毛值为0，但原物料信息仍然要入记录表。
                 //该部分信息先更新到称量批次对象中
+                if (msScaleStart.listOutBucketFormulas != null)
                 foreach (var fm in wom.listFormulaDetails)
                 {
                     // Each formula material overwrites ActualValue on every matching bucket
