@@ -55,6 +55,7 @@ namespace CustomScale
         /// </summary>
         public SystemEnum.RunningState runningState = SystemEnum.RunningState.Error;
         private SystemEnum.RunningState _MState = SystemEnum.RunningState.IDLE;
+        private bool mStateAssigned = false;
 
         /// <summary>
         /// 警告主体的属性
@@ -268,6 +269,7 @@ namespace CustomScale
                     btnStart.SetBinding(Button.ForegroundProperty, new Binding("Foreground") { Source = RunButtonAttribute });
                     btnStart.SetBinding(Button.IsEnabledProperty, new Binding("Enable") { Source = RunButtonAttribute });
                     btnStart.SetBinding(Button.FontSizeProperty, new Binding("FontSize") { Source = RunButtonAttribute });
+                    if (mStateAssigned) MState = _MState;
                 }
             }
             catch (Exception ex)
@@ -374,17 +376,17 @@ namespace CustomScale
                 // The value is stored before the template check, so the getter returns it even
                 // when the button cannot be updated yet.
                 _MState = value;
+                mStateAssigned = true;
 
                 // While no template has been applied, only _MState changes. The button and
-                // runningState keep their old values, and OnApplyTemplate does not replay the
-                // current MState, so the button shows it only after MState is set again.
+                // runningState keep their old values until OnApplyTemplate replays the
+                // current MState.
                 if (btnStart != null)
                 {
                     try
                     {
-                        // Only these five states change the button and runningState. Any other
-                        // value, Error included, is stored in _MState and leaves both as they
-                        // were.
+                        // Only these six states change the button and runningState. Any other
+                        // value is stored in _MState and leaves both as they were.
                         switch (value)
                         {
                             case SystemEnum.RunningState.IDLE:
@@ -430,6 +432,13 @@ namespace CustomScale
                                 RunButtonAttribute.Foreground = MANUALForegroundColor;
                                 RunButtonAttribute.Enable = true;
                                 runningState = SystemEnum.RunningState.MANUAL;
+                                break;
+                            case SystemEnum.RunningState.Error:
+                                RunButtonAttribute.TitleName = Application.Current.FindResource("W0514").ToString();
+                                RunButtonAttribute.Background = ErrorBackgroundColor;
+                                RunButtonAttribute.Foreground = ErrorForegroundColor;
+                                RunButtonAttribute.Enable = true;
+                                runningState = SystemEnum.RunningState.Error;
                                 break;
                         }
                     }
