@@ -286,8 +286,8 @@ namespace DBAutoBackupWS
                     dbAutoBackupConfigModel.NetworkSubPath = dr["NetworkSubPath"].ToString();
                     dbAutoBackupConfigModel.NetworkUserName = dr["NetworkUserName"].ToString();
                     dbAutoBackupConfigModel.NetworkPwd = dr["NetworkPwd"].ToString();
-                    // DeleteFileWeeks is compared with whole days in both prune methods, so a
-                    // value of 2 deletes files that are 2 days old, not 2 weeks.
+                    // DeleteFileWeeks is converted to days in both prune methods, so a value of
+                    // 2 deletes files that are 14 days old.
                     dbAutoBackupConfigModel.DeleteFileWeeks = Convert.ToInt32(dr["DeleteFileWeeks"].ToString());
                 }
                 else
@@ -524,7 +524,7 @@ namespace DBAutoBackupWS
                             // truncates, so 6.9 days counts as 6.
                             ts = System.DateTime.Now - fileinfo.CreationTime;
                             //创建日期超过了间隔间则删除
-                            if (ts.Days >= dbAutoBackupConfigModel.DeleteFileWeeks)
+                            if (ts.Days >= dbAutoBackupConfigModel.DeleteFileWeeks * 7)
                             {
                                 fileName = fileinfo.Name;
                                 fileinfo.Delete();
@@ -570,11 +570,10 @@ namespace DBAutoBackupWS
                     foreach (string s in extensionArr)
                     {
                         fileinfo = new FileInfo(s);
-                        // Unlike the local prune, every file in the folder is checked, not only
-                        // names containing "bak".
+                        // As in the local prune, only names containing "bak" are checked.
                         ts = System.DateTime.Now - fileinfo.CreationTime;
                         //创建日期超过了间隔间则删除
-                        if (ts.Days >= dbAutoBackupConfigModel.DeleteFileWeeks)
+                        if (fileinfo.Name.ToLower().Contains("bak") && ts.Days >= dbAutoBackupConfigModel.DeleteFileWeeks * 7)
                         {
                             fileinfo.Delete();
                         }

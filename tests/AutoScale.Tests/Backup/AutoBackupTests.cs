@@ -13,7 +13,7 @@ namespace AutoScale.Tests.Backup
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "bak_" + Guid.NewGuid().ToString("N"));
         private readonly PCDataAutoBackupWSClass ws = new PCDataAutoBackupWSClass();
-        private readonly DBAutoBackupConfigModel cfg = new DBAutoBackupConfigModel { AutoBackup = true, BackupTime = "02:30:00", DeleteFileWeeks = 7 };
+        private readonly DBAutoBackupConfigModel cfg = new DBAutoBackupConfigModel { AutoBackup = true, BackupTime = "02:30:00", DeleteFileWeeks = 1 };
 
         private readonly TcpListener sql = new TcpListener(IPAddress.Loopback, 0);
 
@@ -88,7 +88,7 @@ namespace AutoScale.Tests.Backup
         }
 
         [Fact]
-        public void LocalPruneDeletesOnlyBackupFilesOfTheKeepDaysOrOlder()
+        public void LocalPruneDeletesOnlyBackupFilesOfTheKeepWeeksOrOlder()
         {
             string oldBak = File("Shop_260101_023000.BAK", 7), newBak = File("Shop_260110_023000.BAK", 6), oldTxt = File("notes.txt", 30);
             Set("localBackupPath", dir + Path.DirectorySeparatorChar);
@@ -101,7 +101,7 @@ namespace AutoScale.Tests.Backup
         }
 
         [Fact]
-        public void RemotePruneDeletesEveryFileOfTheKeepDaysOrOlder()
+        public void RemotePruneDeletesOnlyBackupFilesOfTheKeepWeeksOrOlder()
         {
             string oldBak = File("Shop_260101_023000.BAK", 8), newBak = File("Shop_260110_023000.BAK", 1), oldTxt = File("notes.txt", 30);
             // the share path as CopyFile leaves it: the folder followed by a backslash
@@ -111,7 +111,7 @@ namespace AutoScale.Tests.Backup
 
             Assert.False(System.IO.File.Exists(oldBak));
             Assert.True(System.IO.File.Exists(newBak));
-            Assert.False(System.IO.File.Exists(oldTxt));
+            Assert.True(System.IO.File.Exists(oldTxt));
         }
     }
 }
