@@ -85,7 +85,11 @@ namespace DeviceOpcNetEx
         /// <summary>
         /// OPC服务器任何数据改变
         /// </summary>
-        public event GlobalDataChangeEventHandler GlobalDataChange;
+        public event GlobalDataChangeEventHandler GlobalDataChange
+        {
+            add { OpcNetServer.GlobalDataChange += value; }
+            remove { OpcNetServer.GlobalDataChange -= value; }
+        }
 
         /// <summary>
         /// OPC服务器关闭事件
