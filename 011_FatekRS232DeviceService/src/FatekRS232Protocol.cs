@@ -93,8 +93,8 @@ namespace FatekRS232DeviceService
         private NetRs232Client netRs232Client;
         private NetServer netServer;
         /// <summary>
-        /// A single callback instance is shared by every request. The reply handler reads the state
-        /// that the most recent request left in it.
+        /// Default callback instance. Each request sends its own callback, and the reply handler reads
+        /// the state from the callback it receives.
         /// </summary>
         private NetCallback netCallback;
 
@@ -127,6 +127,7 @@ namespace FatekRS232DeviceService
             {
                 lock (lockReadSeries)
                 {
+                    NetCallback netCallback = new NetCallback();
                     // The callback fields are set before sending so the reply can be decoded with
                     // the same command, start point and length.
                     netCallback.StationNo = netServer.StationNo.ToString();
@@ -157,9 +158,9 @@ namespace FatekRS232DeviceService
                                 + Convert.ToInt32(commandCode)
                                 + length.ToString("X2")
                                 + startPoint);
-                            // This assumes 4 characters per value, while 7-character addresses
-                            // return 8 per value.
-                            netServer.RsReceivedBytesLength = 9 + length * 4;
+                            // 6-character addresses return 4 characters per value and 7-character
+                            // addresses return 8 per value.
+                            netServer.RsReceivedBytesLength = 9 + length * (startPoint.Length == 7 ? 8 : 4);
                             netRs232Client.Send(netServer, netCallback, send);
                             break;
                         default:
@@ -187,6 +188,7 @@ namespace FatekRS232DeviceService
                 // The ref overload sets isLock only once the lock has actually been taken, so the
                 // finally block never exits a lock it does not hold.
                 System.Threading.Monitor.Enter(lockWriteSeries, ref isLock);
+                NetCallback netCallback = new NetCallback();
                 netCallback.StationNo = netServer.StationNo.ToString();
                 netCallback.FatekCommandCode = (int)commandCode;
                 netCallback.StartPoint = startPoint;
@@ -257,6 +259,7 @@ namespace FatekRS232DeviceService
             try
             {
                 System.Threading.Monitor.Enter(lockReadMixed, ref isLock);
+                NetCallback netCallback = new NetCallback();
                 netCallback.StationNo = netServer.StationNo.ToString();
                 netCallback.FatekCommandCode = (int)commandCode;
                 // The addresses are stored comma-joined so that GetMixedPointValue can split them
@@ -273,8 +276,10 @@ namespace FatekRS232DeviceService
                            + Convert.ToInt32(commandCode)
                            + strPointAddress.Length.ToString("X2")
                            + string.Join("", strPointAddress));
-                        // This assumes 4 characters per address, whatever the address length.
-                        netServer.RsReceivedBytesLength = 9 + strPointAddress.Length * 4;
+                        // Bit addresses return 1 character, 6-character addresses 4 and
+                        // 7-character addresses 8.
+                        netServer.RsReceivedBytesLength = 9 + strPointAddress.Sum(
+                            a => a.Length == 5 ? 1 : (a.Length == 7 ? 8 : 4));
                         netRs232Client.Send(netServer, netCallback, send);
                         break;
                     default:
@@ -301,7 +306,10 @@ namespace FatekRS232DeviceService
             try
             {
                 System.Threading.Monitor.Enter(lockWriteMixed, ref isLock);
+                NetCallback netCallback = new NetCallback();
                 netCallback.StationNo = netServer.StationNo.ToString();
+                netCallback.StartPoint = string.Join(",", Enumerable.Range(0, strPointValue.GetLength(0))
+                    .Select(i => strPointValue[i, 0]));
                 netCallback.FatekCommandCode = (int)commandCode;
                 netCallback.Length = strPointValue.GetLength(0);
 

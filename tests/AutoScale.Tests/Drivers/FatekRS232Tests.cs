@@ -130,6 +130,16 @@ namespace AutoScale.Tests.Drivers
         }
 
         [Fact]
+        public void MixedWriteAsFirstRequestIsReported()
+        {
+            plc.WriteMixedData(port, CommandCode.MixedWrite, new[,] { { "Y0001", "1" } });
+
+            Assert.Equal("014901Y00011", Request());
+            Reply("01490");
+            Assert.Equal("0", Result()["Y0001"]);
+        }
+
+        [Fact]
         public void ErrorReplyGivesItsCodeOrNoValues()
         {
             plc.WriteSeriesData(port, CommandCode.MultiPointStateWrite, "Y0001", new[] { "1" });
