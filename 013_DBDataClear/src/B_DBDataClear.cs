@@ -127,6 +127,7 @@ namespace DBDataClear
                         // The builder is shared across databases, so it is cleared before each
                         // one. Each database contributes exactly one batch string to SqlList.
                         sb.Clear();
+                        sb.AppendLine(" USE [" + dbName.Replace("]", "]]") + "]");
                         sb.AppendLine(" Delete sc_s_bkSH_prop where RSRV_MONTH_BEGIN < '"+datestr+"' or sale_DATE < '" + datestr + "'");
                         sb.AppendLine("");
                         sb.AppendLine(" Delete sc_s_bkSH_prop_D where sale_DATE < '" + datestr + "'");
@@ -155,6 +156,7 @@ namespace DBDataClear
                     else if (dbName == "ePostage_manager_DW")
                     {//郵資管理系統資料庫_DW
                         sb.Clear();
+                        sb.AppendLine(" USE [" + dbName.Replace("]", "]]") + "]");
                         sb.AppendLine(" Delete sc_s_bkSH_prop where RSRV_MONTH_BEGIN < '" + datestr + "' or sale_DATE < '" + datestr + "'");
                         sb.AppendLine("");
                         sb.AppendLine(" Delete sc_sh_goods where RSRV_MONTH_BEGIN < '" + datestr + "' or sale_DATE < '" + datestr + "'");
@@ -175,6 +177,7 @@ namespace DBDataClear
                     else if (dbName == "ePostage_service")
                     {//郵資服務系統資料庫
                         sb.Clear();
+                        sb.AppendLine(" USE [" + dbName.Replace("]", "]]") + "]");
                         // These counts run immediately, on their own connections and outside the
                         // later transaction. They only decide whether each delete is added to the
                         // batch.
