@@ -37,6 +37,7 @@ namespace DBDataClear
                                 sw.Write(content);
                             }
                         }
+                        IsOpen = true;
                     }
                     catch
                     { }
