@@ -843,7 +843,7 @@ namespace AutoScale.BarcodePrint
                                         print2DBarcode.Text = workOrderModel.CurrentBatch.ToString();
                                         break;
                                     case "FormulaCode":
-                                        print2DBarcode.Text = workOrderModel.FormulaName;
+                                        print2DBarcode.Text = workOrderModel.FormulaNo;
                                         break;
                                     case "FormulaName":
                                         print2DBarcode.Text = dr["FormulaName"].ToString();
@@ -932,7 +932,7 @@ namespace AutoScale.BarcodePrint
                                     w.Content = text + dr1["Barcode"].ToString();
                                     break;
                                 case "MaterialPackageWeight":
-                                    w.Content = text + (decimal.Parse((BatchWeight.ToString())) / 1000).ToString() + "g";
+                                    w.Content = text + (decimal.Parse((BatchWeight.ToString())) / 1000).ToString() + "kg";
                                     break;
                                 case "ExpirationDate":
                                     w.Content = text + ExpirationDate.ToString("yyyy.MM.dd");
