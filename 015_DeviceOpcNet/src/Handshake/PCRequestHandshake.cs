@@ -189,7 +189,7 @@ namespace DeviceOpcNet.Handshake
                 }
 
                 // Without a server, the groups and the 90-unit countdowns are never created. The
-                // exception is caught and logged below, so the constructor still returns normally.
+                // exception is caught and logged below, then passed on to the caller.
                 if (OPCServer != null)
                 {
                     //创建组对象
@@ -234,6 +234,7 @@ namespace DeviceOpcNet.Handshake
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.API, GroupName);
+                throw;
             }
         }
 
@@ -326,6 +327,7 @@ namespace DeviceOpcNet.Handshake
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.API);
+                throw;
             }
         }
 
@@ -450,6 +452,7 @@ namespace DeviceOpcNet.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Start、Request ON Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.ProConfig, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -481,6 +484,7 @@ namespace DeviceOpcNet.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Start OFF Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.ProConfig, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -517,6 +521,7 @@ namespace DeviceOpcNet.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Request OFF Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.ProConfig, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -630,7 +635,8 @@ namespace DeviceOpcNet.Handshake
         private void ItemWrite(WriteEnum writeEnum)
         {
             // ItemWrite is gated by isWriteComplete, so only one write is in flight at a time; a
-            // call made while another write is pending is dropped, not queued. The flag is set
+            // call made while another write is pending is kept and issued once that write
+            // completes successfully. The flag is set
             // back to true by the write-complete callbacks, by the countdown timeout handlers, by
             // the catch inside the task, and by Dispose.
             Action action = null;
@@ -638,6 +644,7 @@ namespace DeviceOpcNet.Handshake
             {
                 if (!isWriteComplete)
                 {
+                    pendingWrite = writeEnum;
                     return;
                 }
                 else
@@ -851,6 +858,18 @@ namespace DeviceOpcNet.Handshake
 
         private bool isWriteComplete = true;
 
+        private WriteEnum? pendingWrite = null;
+
+        private void WritePending()
+        {
+            if (pendingWrite.HasValue)
+            {
+                var next = pendingWrite.Value;
+                pendingWrite = null;
+                ItemWrite(next);
+            }
+        }
+
         /// <summary>
         /// Dispose only resets the local state and stops the countdowns. Setting Start to false
         /// goes through the setter, so if a cycle is running, PCStartPointChange clears isRunning
@@ -860,6 +879,7 @@ namespace DeviceOpcNet.Handshake
         public void Dispose()
         {
             isWriteComplete = true;
+            pendingWrite = null;
             Start = false;
             Request = false;
             isRunning = false;
