@@ -651,8 +651,22 @@ namespace DeviceOpcNet.Handshake
         /// </summary>
         public void Dispose()
         {
-            // Dispose clears the handshake state and reopens both write guards. It does not stop
-            // the timers, unhook events or release the OPC group.
+            // Dispose stops the timers, unhooks the timer and write-complete events, clears the
+            // handshake state and reopens both write guards. It does not release the OPC group.
+            if (ReceiveONdd != null)
+            {
+                ReceiveONdd.TimeElapsedComplete -= ReceiveONdd_TimeElapsedComplete;
+                ReceiveONdd.Stop();
+            }
+            if (ReceiveOFFdd != null)
+            {
+                ReceiveOFFdd.TimeElapsedComplete -= ReceiveOFFdd_TimeElapsedComplete;
+                ReceiveOFFdd.Stop();
+            }
+            if (OPCGroup != null)
+            {
+                OPCGroup.AsyncWriteComplete -= OPCGroup_AsyncWriteComplete;
+            }
             _Start = false;
             _Request = false;
             _HandshakeChange = false;
