@@ -361,7 +361,7 @@ namespace MODBUS.FendaFen.Business.CustomMachine.ManualScaleSWS
         {
             try
             {
-                Device devOpenInfo = gBucketOpenRealTimeValue.listDevices.Where(t => t.Title == "BucketOpen_" + OpenedBucketNo.ToString()).FirstOrDefault();
+                Device devOpenInfo = gBucketOpenRealTimeValue.listDevices.Where(t => t.Title == "BucketOpen_" + BucketNo.ToString()).FirstOrDefault();
                 mpBucketCloseWrite.WriteSeriesData(deviceService.IP,
                     Int32.Parse(deviceService.Port),
                     deviceService.StationNo,
