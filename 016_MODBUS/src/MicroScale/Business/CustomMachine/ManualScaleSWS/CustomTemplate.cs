@@ -821,6 +821,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                 // Up and down share the same ScaleUpDown coil: "1" raises the platform and "0"
                 // lowers it.
                 Device d = gScaleUpDown.listDevices.Where(t => t.Title == "ScaleUpDown").FirstOrDefault();
+                isWriteScaleUp = false;
                 if (d != null)
                     MpScaleUp.WriteSeriesData(deviceService.IP, int.Parse(deviceService.Port), deviceService.StationNo, CommandCode.WriteMultCoils, d.IO_Address, new string[] { "1" });//台面上升1
                 Task mytask = new Task(() => {
@@ -896,6 +897,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                 arrLog.Add("称位下降开始");
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.STACKINGPRODUCTION, MachineCode.ToString());
                 Device d = gScaleUpDown.listDevices.Where(t => t.Title == "ScaleUpDown").FirstOrDefault();
+                isWriteScaleDown = false;
                 if (d != null)
                     MpScaleDown.WriteSeriesData(deviceService.IP, int.Parse(deviceService.Port), deviceService.StationNo, CommandCode.WriteMultCoils, d.IO_Address, new string[] { "0" });//台面下降1
                 Task mytask = new Task(() =>
@@ -979,6 +981,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                 arrLog.Add("表头归零开始");
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.STACKINGPRODUCTION, MachineCode.ToString());
                 Device d = gMeterZero.listDevices.Where(t => t.Title == "MeterZero").FirstOrDefault();
+                isWriteMeterZero = false;
                 if (d != null)
                     MpMeterZero.WriteSeriesData(deviceService.IP, int.Parse(deviceService.Port), deviceService.StationNo, CommandCode.WriteMultCoils, d.IO_Address, new string[] { "1" });
                 Task mytask = new Task(() =>
@@ -1682,6 +1685,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                         EmptyBucketWG = CurrentWorkOrder.RealScaleValue;
                         RecordFlowTimer.Stop();
                         RecordFlowTimer.Close();
+                        SpeedNum = 1;
                         // Feeding checks restart only after the tare is set, so every threshold
                         // compares net weight.
                         RecordFlowTimer.Start();
