@@ -2,6 +2,7 @@ using AutoScale.dbHelper;
 using AutoScale.Model;
 using System;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -34,9 +35,9 @@ namespace AutoScale.DAL.BAS
                 db.ExecuteNonQuery(sb.ToString());
                 sb.Clear();
                 // Pruning runs on every insert and keeps one month of entries. The date is written
-                // with the current culture's format, so SQL Server has to be able to parse that
-                // format.
-                sb.AppendFormat(" delete from t_SYS_InterfaceLog where CreateTime < '{0}'", DateTime.Now.AddMonths(-1));
+                // in a culture-independent format that SQL Server parses the same way under any
+                // language setting.
+                sb.AppendFormat(" delete from t_SYS_InterfaceLog where CreateTime < '{0}'", DateTime.Now.AddMonths(-1).ToString("yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture));
                 db.ExecuteNonQuery(sb.ToString());
             }
             catch
