@@ -70,19 +70,19 @@ namespace AutoScale.DAL.BELLATIA
 
                 // Two left outer joins against the word bank, one for AlarmMsg and one for
                 // AlarmGroupText. Each Where keeps rows with no match or with a match in
-                // Mtd.Language. A code that exists in the word bank only in other languages
-                // therefore drops that alarm row. A code with several entries in the current
-                // language duplicates the row.
+                // Mtd.Language. Each joined word bank sequence holds only Mtd.Language entries,
+                // so a code with no entry in that language keeps the alarm row untranslated. A
+                // code with several entries in the current language duplicates the row.
                 var data = dt.AsEnumerable()
-                                .GroupJoin(dtMultiLangWordBank.AsEnumerable(),
+                                .GroupJoin(dtMultiLangWordBank.AsEnumerable().Where(w => w.Field<string>("LanguageCode").Trim() == Mtd.Language.Trim()),
                                                   a => a.Field<string>("AlarmMsg").Trim(),
                                                   w => w.Field<string>("WordCode").Trim(),
                                                   (a, g1) => new { a, g1 })
                                 .SelectMany(temp => temp.g1.DefaultIfEmpty(),
                                              (a, ww1) => new { a, ww1 })
                                 .Where(a => a.ww1 == null || (a.ww1 != null && a.ww1.Field<string>("LanguageCode").Trim() == Mtd.Language.Trim()))
-                                .GroupJoin(dtMultiLangWordBank.AsEnumerable(),
-                                                  a => a.a.a.Field<string>("AlarmGroupText").Trim(),
+                                .GroupJoin(dtMultiLangWordBank.AsEnumerable().Where(w => w.Field<string>("LanguageCode").Trim() == Mtd.Language.Trim()),
+                                                  a => (a.a.a.Field<string>("AlarmGroupText") ?? "").Trim(),
                                                   w2 => w2.Field<string>("WordCode").Trim(),
                                                   (a, g2) => new { a, g2 })
                                 .SelectMany(temp => temp.g2.DefaultIfEmpty(),
