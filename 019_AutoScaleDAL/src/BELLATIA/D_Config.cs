@@ -402,13 +402,16 @@ namespace AutoScale.DAL.BELLATIA
                     sb.Clear();
                 }
 
+                string shrinkSql = null;
                 if (bF)
                 {
                     sb.AppendFormat("DBCC SHRINKDATABASE({0})", "BELLATIA_V5");
-                    list.Add(sb.ToString());
+                    shrinkSql = sb.ToString();
                     sb.Clear();
                 }
                 db.ExecuteSqlTran(list);
+                if (shrinkSql != null)
+                    db.ExecuteNonQuery(shrinkSql);
             }
             catch
             {
