@@ -477,11 +477,10 @@ namespace AutoScale.DAL.BELLATIA
                     sb.AppendLine(" left join [LineInventory].[dbo].[t_BAS_BucketStock] r  ");
                     sb.AppendLine(" on l.AreaNo=r.AreaNo  ");
                     sb.AppendLine(" and l.BucketNo=r.BucketNo  ");                
-                    // Here the filter is in the where clause. A hopper whose only stock rows have
-                    // Validflag=0 is dropped, whereas a hopper with no stock rows at all is kept
-                    // at 0.
-                    sb.AppendLine(" where (r.Validflag=1  or  r.Validflag is NULL) ");
-                    sb.AppendLine(" and l.MaterialNo is not NULL and l.MaterialNo<>'' ");                
+                    // The valid-flag filter is part of the join condition, so hoppers with no
+                    // valid stock still appear with stock 0.
+                    sb.AppendLine(" and (r.Validflag=1  or  r.Validflag is NULL) ");
+                    sb.AppendLine(" where l.MaterialNo is not NULL and l.MaterialNo<>'' ");                
                     sb.AppendLine(" group by l.AreaNo,l.BucketNo,l.MaterialNo) t  ");
                     sb.AppendLine(" --where MaterialStock<500  ");                
                     sb.AppendLine(" order by MaterialStock,BucketNo  ");
