@@ -105,11 +105,11 @@ namespace AutoScale.DAL.BELLATIA
                 StringBuilder sb = new StringBuilder();
                 if (!Mtd.IntegratedDbMode)
                 {
-                    sb.AppendFormat("INSERT INTO Tanks.LineInventory.dbo.t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate) VALUES('{0}','{1}',{2},'{3}')", SqlText(mbm.Barcode), SqlText(mbm.MaterialNo), mbm.UnitBarcodeWeight, mbm.ExpirationDate);
+                    sb.AppendFormat("INSERT INTO Tanks.LineInventory.dbo.t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate) VALUES('{0}','{1}',{2},'{3}')", SqlText(mbm.Barcode), SqlText(mbm.MaterialNo), mbm.UnitBarcodeWeight, mbm.ExpirationDate.ToString(DateFormatConst.DBDateTimeFormat));
                 }
                 else
                 {
-                    sb.AppendFormat("INSERT INTO LineInventory.dbo.t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate) VALUES('{0}','{1}',{2},'{3}')", SqlText(mbm.Barcode), SqlText(mbm.MaterialNo), mbm.UnitBarcodeWeight, mbm.ExpirationDate);
+                    sb.AppendFormat("INSERT INTO LineInventory.dbo.t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate) VALUES('{0}','{1}',{2},'{3}')", SqlText(mbm.Barcode), SqlText(mbm.MaterialNo), mbm.UnitBarcodeWeight, mbm.ExpirationDate.ToString(DateFormatConst.DBDateTimeFormat));
                 }
                 new DB().ExecuteNonQuery(sb.ToString());
             }
