@@ -116,11 +116,12 @@ namespace AutoScale.DAL.BELLATIA
             {
                 DB dbs = new DB();
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine("update t_BAS_MachineChannels set IsEnabled=0 where id in( ");
-                sb.AppendLine(" select t1.id from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 ");
+                string dbPrefix = Mtd.IntegratedDbMode ? "LineInventory.dbo." : "";
+                sb.AppendLine("update " + dbPrefix + "t_BAS_MachineChannels set IsEnabled=0 where id in( ");
+                sb.AppendLine(" select t1.id from " + dbPrefix + "t_BAS_MachineChannels t1 left join " + dbPrefix + "t_BAS_Buckets t2 ");
                 sb.AppendFormat(" on t1.BucketID=t2.id where t1.ChannelType={0} and t2.MaterialNo='{1}' and MachineID={2} {3} )", ChannelType, SqlText(MaterialNo), Mtd.MachineID, Mtd.IntegratedDbMode ? $" and t1.Corp='{Mtd.BU_Code}'" : "");
                 dbs.ExecuteNonQuery(sb.ToString());
-                sb.AppendFormat(" update t_BAS_MachineChannels set IsEnabled=1 where id={0}", id);
+                sb.AppendFormat(" update " + dbPrefix + "t_BAS_MachineChannels set IsEnabled=1 where id={0}", id);
                 dbs.ExecuteNonQuery(sb.ToString());
             }
             catch
