@@ -162,9 +162,10 @@ namespace AutoScale.DAL.BELLATIA
                     sbsql.Clear();
                     sbsql.AppendLine(" update t_BAS_Shifts  ");
                     sbsql.AppendLine(" set IsDefault= 0 ");
-                    // Every other shift's flag is cleared, with no Corp or MachineID filter, so
-                    // this applies to the whole table.
+                    // Every other shift's flag is cleared; in integrated mode only for this site's
+                    // Corp and this MachineID.
                     sbsql.AppendLine(" where [GUID] != '" + EscapeSql(ShiftGuid) + "'");
+                    if (Common.Mtd.IntegratedDbMode) sbsql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Common.Mtd.BU_Code, Common.Mtd.MachineID));
                     al.Add(sbsql.ToString());
 
                     dbHelper.DB dbhelper = new dbHelper.DB();
@@ -367,6 +368,8 @@ namespace AutoScale.DAL.BELLATIA
                 sbsql.AppendLine("\t  ,(cast(substring(convert(varchar(20),getdate(),24),0,charindex(':',left(convert(varchar(20),getdate(),24),3))) as int)*60");
                 sbsql.AppendLine("\t  +cast(substring(right(convert(varchar(20),getdate(),24),5),0,charindex(':',right(convert(varchar(20),getdate(),24),5))) as int) ) ShiftTime ");
                 sbsql.AppendLine("\t  from [t_BAS_Shifts] t1 ");
+                sbsql.AppendLine("\t  where t1.IsEffect=1");
+                if (Common.Mtd.IntegratedDbMode) sbsql.AppendLine(string.Format(" and t1.Corp='{0}' and t1.MachineID={1}", Common.Mtd.BU_Code, Common.Mtd.MachineID));
                 sbsql.AppendLine("\t) t1");
                 // Slots come from the history copy, whose ShiftGuid equals the current shift Guid
                 // after activation.
@@ -381,7 +384,7 @@ namespace AutoScale.DAL.BELLATIA
 
                 // ExecuteScalar reads only the first row, so with several shifts the first joined
                 // row decides the name.
-                return new dbHelper.DB().ExecuteScalar(sbsql.ToString()).ToString();
+                return Convert.ToString(new dbHelper.DB().ExecuteScalar(sbsql.ToString()));
             }
             catch
             {
