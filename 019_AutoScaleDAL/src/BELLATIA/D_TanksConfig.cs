@@ -272,24 +272,24 @@ namespace AutoScale.DAL.BELLATIA
         {
             try
             {
-                string TableName = Common.Mtd.IntegratedDbMode ? string.Empty : "Tanks.";
+                string TableName = Common.Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty;
                 dbHelper.DB db = new dbHelper.DB();
                 // Grid edits are written back through the adapter built from this select, so its
                 // column list must match the grid's bound table.
-                db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime from t_BAS_MachineChannels", TableName), dt, dgv);
+                db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime from {0}t_BAS_MachineChannels", TableName), dt, dgv);
 
                 StringBuilder sbSql = new StringBuilder();
                 // All channels are first marked disabled, then the next statement re-enables one
                 // of them per material.
-                sbSql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", TableName, Common.Mtd.MachineID);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", TableName, Common.Mtd.MachineID);
                 if (Common.Mtd.IntegratedDbMode) sbSql.AppendLine(string.Format(" and Corp='{0}'", Common.Mtd.BU_Code));
                 db.ExecuteNonQuery(sbSql.ToString());
 
                 sbSql.Clear();
-                sbSql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=1 from ", TableName);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=1 from ", TableName);
                 // Per channel type and material, the lowest ChannelNo is chosen; MIN compares the
                 // text, so "10" ranks below "9".
-                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 on t1.BucketID=t2.id ", TableName));
+                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from {0}t_BAS_MachineChannels t1 left join {0}t_BAS_Buckets t2 on t1.BucketID=t2.id ", TableName));
                 // Channels without material are left out, so they stay disabled after the reset
                 // above.
                 sbSql.AppendFormat("where MachineID={0} and ISNULL(MaterialNo,'')<>'' ", Common.Mtd.MachineID);
@@ -369,10 +369,11 @@ namespace AutoScale.DAL.BELLATIA
             try
             {
                 StringBuilder sbSql = new StringBuilder();
+                string TableName = Common.Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty;
                 sbSql.AppendLine(" select  ChannelType,ChannelNo,BucketID ,t2.BucketNo,(Cast(t2.AreaNo as nvarchar) + '-' + t2.BucketNo) AreaNoBucketNo,t2.PlcBucketNo ");
                 sbSql.AppendLine(" ,t2.MaterialNo, ISNULL(t3.Qty,0) Qty ");
-                sbSql.AppendLine(" from t_BAS_MachineChannels  t1 ");
-                sbSql.AppendLine(" left join t_BAS_Buckets t2 on t2.id = t1.BucketID ");
+                sbSql.AppendLine(string.Format(" from {0}t_BAS_MachineChannels  t1 ", TableName));
+                sbSql.AppendLine(string.Format(" left join {0}t_BAS_Buckets t2 on t2.id = t1.BucketID ", TableName));
                 // Stock is the sum of SignedQty over valid rows for each area and bucket. A bucket
                 // with no stock rows shows 0.
                 sbSql.AppendLine(" left join (select AreaNo,BucketNo,SUM(SignedQty) Qty from Tanks.LineInventory.dbo.t_BAS_BucketStock where Validflag=1 group by AreaNo,BucketNo) t3 ");
@@ -380,6 +381,7 @@ namespace AutoScale.DAL.BELLATIA
                 // Only channel types up to the length of ScaleType are listed, which ties the
                 // visible types to that setting.
                 sbSql.AppendLine(string.Format(" where MachineID='{0}' and (t2.MaterialNo is not null and t2.MaterialNo<>'') and t1.ChannelType <={1} ", Common.Mtd.MachineID, Common.Mtd.ScaleType.Length));
+                if (Common.Mtd.IntegratedDbMode) sbSql.AppendLine(string.Format(" and t1.Corp='{0}' ", Common.Mtd.BU_Code));
                 sbSql.AppendLine(" order by ChannelType,CAST(ChannelNo AS int) ");
                 return new dbHelper.DB().ExecuteDataTable(sbSql.ToString());
             }
