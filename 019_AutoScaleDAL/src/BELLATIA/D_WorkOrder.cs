@@ -822,9 +822,9 @@ namespace AutoScale.DAL.BELLATIA
                 sb.AppendLine(" ,l.[MaterialNo] ");
                 sb.AppendLine(" ,SUM(ISNULL(l.[UnitBarcodeWeight],0))  as  BarcodeWeight   ");
                 sb.AppendLine(" FROM [dbo].[t_BAS_MaterialBarcode] l ");
-                sb.AppendLine(" left join [dbo].[t_BAS_BucketStock] r ");
-                sb.AppendLine(" on l.MaterialNo=r.MaterialNo ");
-                sb.AppendLine(" where r.BucketNo is not null ");
+                sb.AppendLine(" where exists (select 1 from [dbo].[t_BAS_BucketStock] r ");
+                sb.AppendLine(" where l.MaterialNo=r.MaterialNo ");
+                sb.AppendLine(" and r.BucketNo is not null) ");
                 sb.AppendLine(" and l.BeUsed=0 ");
                 sb.AppendLine(" group by l.[MaterialNo] ");
                 dbHelper.DB db = new dbHelper.DB();
@@ -906,7 +906,7 @@ namespace AutoScale.DAL.BELLATIA
                 sb.AppendLine(" SUM(ISNULL(t2.Qty,0)) AS 工单生产前存量StockOfProductionStarted,SUM(ISNULL(t3.Qty,0)) 工单生产后存量StockOfProductionFinished from t_MFG_WorkOrderFormula t1 ");
                 sb.AppendLine(" left join t_BAS_BucketStockWorkOrder t2 on t1.WorkOrderNo=t2.WorkOrderNo and t1.MaterialNo=t2.MaterialNo and t2.Flag=0");
                 sb.AppendLine(" left join t_BAS_BucketStockWorkOrder t3 on t1.WorkOrderNo=t3.WorkOrderNo and t1.MaterialNo=t3.MaterialNo and t3.Flag=1");
-                sb.AppendLine(" left join t_BAS_MaterialBarcode t4 on t1.WorkOrderNo=t4.WorkOrderNo and t1.MaterialNo=t4.MaterialNo and BeUsed=1");
+                sb.AppendLine(" left join (select WorkOrderNo,MaterialNo,SUM(ISNULL(UnitBarcodeWeight,0)) UnitBarcodeWeight from t_BAS_MaterialBarcode where BeUsed=1 group by WorkOrderNo,MaterialNo) t4 on t1.WorkOrderNo=t4.WorkOrderNo and t1.MaterialNo=t4.MaterialNo");
                 sb.AppendFormat(" where t1.WorkOrderNo='{0}' group by t1.WorkOrderNo,t1.MaterialNo",SqlText(WorkOrderNo));
                 return new dbHelper.DB().ExecuteDataTable(sb.ToString());
             }
