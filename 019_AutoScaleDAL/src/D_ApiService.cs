@@ -12,9 +12,9 @@ namespace AutoScale.DAL
         {
             try
             {
-                // Without an ORDER BY the row returned by "top 1" is not guaranteed to be the
-                // lowest id above beginId, so batches can be picked out of order.
-                var ret = db.ExecuteScalar("select top 1 id from t_MFG_WorkOrderCompletionBarcode where id>" + beginId);
+                // The ORDER BY makes "top 1" return the lowest id above beginId, so batches are
+                // picked in order.
+                var ret = db.ExecuteScalar("select top 1 id from t_MFG_WorkOrderCompletionBarcode where id>" + beginId + " order by id");
                 // Zero means no batch after beginId; callers must treat it as "nothing to upload"
                 // rather than a real id.
                 if (ret == null) return 0;
