@@ -104,7 +104,7 @@ namespace AutoScale.DAL.Forms
             {
                 StringBuilder sb = new StringBuilder();
                 // 新增
-                sb.AppendFormat("INSERT INTO {6}t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate,WorkOrderNo,MaterialIssueNo) VALUES('{0}','{1}',{2},'{3}','{4}','{5}')",
+                sb.AppendFormat("INSERT INTO {6}t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,ExpirationDate,WorkOrderNo,MaterialIssueNo) VALUES('{0}','{1}',{2},'{3:s}','{4}','{5}')",
                     SqlText(mbm.Barcode), SqlText(mbm.MaterialNo), mbm.UnitBarcodeWeight,mbm.ExpirationDate,SqlText(mbm.WorkOrderNo),SqlText(mbm.MaterialIssueNo), Common.Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty);
 
                 DB db = new DB();
@@ -271,6 +271,7 @@ namespace AutoScale.DAL.Forms
                     // type 2 or higher with MSBucket set.
                     if (Common.Mtd.OnLineManualScaleType >= 2 && Common.Mtd.MSBucket)
                     {
+                        if (Common.Mtd.IntegratedDbMode) sb.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Common.Mtd.BU_Code, Common.Mtd.MachineID));
                         sb.AppendLine(" union all");
                         sb.AppendLine(" select BucketNo,PartNo from t_BAS_Buckets");
                         sb.AppendLine(string.Format(" where CAST(RIGHT(BucketNo,2) AS INT)<={0} and BucketGroup='MT'", Common.Mtd.MSBucketNum));
