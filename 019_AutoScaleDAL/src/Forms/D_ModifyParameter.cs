@@ -73,9 +73,8 @@ namespace AutoScale.DAL.Forms
                 dbHelper.DB db = new dbHelper.DB();
                 DataTable dt = db.ExecuteDataTable(sbSql.ToString());
                 // If no row is found, tId stays 0, and the second update then targets id 0. A NULL
-                // id from the left joins becomes an empty string, which int.Parse rejects with a
-                // FormatException.
-                if (dt.Rows.Count > 0)
+                // id from the left joins is treated the same way and also leaves tId at 0.
+                if (dt.Rows.Count > 0 && dt.Rows[0]["id"] != DBNull.Value)
                     tId = int.Parse(dt.Rows[0]["id"].ToString());
 
                 sbSql.Clear();

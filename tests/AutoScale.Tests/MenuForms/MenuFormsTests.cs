@@ -169,6 +169,21 @@ namespace AutoScale.Tests.MenuForms
         }
 
         [Fact]
+        public void ChannelParametersAreSavedWhenTheFormulaHasNoParameterRow()
+        {
+            peer.Answer = sql => sql.Contains("MaterialWeight*1000 MaterialWeight")
+                ? Table("WorkOrderNo,ChannelNo,MaterialNo,MaterialWeight,Speed2,Speed3,Tolerance,DropDiff,Inching",
+                    new object[] { "WO1", "NO.03", "M1", "2500", "300", "100", "20", "15", "5" })
+                : sql.Contains("select t4.id") ? Table("id", new object[] { DBNull.Value }) : null;
+            using (frm_ModifyParameter frm = new frm_ModifyParameter("WO1", 3))
+            {
+                Assert.Empty(Dialogs.Catch(frm.Show));
+                Assert.Empty(Click(frm, "btnSave_Click"));
+                Assert.Contains(peer.Requests, r => r.Contains("update t_MFG_WorkOrderFormula"));
+            }
+        }
+
+        [Fact]
         public void ScaleSettingsAreAskedShownAndSavedThroughTheScale()
         {
             List<SystemSettingGroup> groups = new List<SystemSettingGroup> { new SystemSettingGroup { Name = "MachineParam", LineNo = 1, ListItems = new List<SystemSettingItem> {
