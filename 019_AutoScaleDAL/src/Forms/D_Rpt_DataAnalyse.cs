@@ -58,7 +58,7 @@ declare @StartTime DateTime,@EndTime DateTime,@TempTime DATETIME
 select [Date],sum(BatchWeight) Weight from ( 
  (select CONVERT(varchar(100), CreateTime,23) [Date],BatchWeight from t_MFG_WorkOrderCompletionBarcode 
  where CreateTime > @StartTime and CreateTime < @EndTime )
- union
+ union all
   (SELECT [Date],[Weight] FROM #TMP)
  ) t1 group by [Date] 
  order by [Date] 
@@ -97,7 +97,7 @@ select [Date],sum(BatchWeight) Weight from
     from PMS.dbo.t_MFG_WorkOrderCompletionBarcode 
     where CreateTime > @StartTime and CreateTime < @EndTime
     and Corp=@Corp and MachineID= @MachineID 
-    union
+    union all
     SELECT [Date],[Weight] FROM #TMP 
 ) t1 group by [Date] 
 order by [Date] 
@@ -176,7 +176,7 @@ END
 select [Date],sum(BatchWeight) Weight from ( 
  (select CONVERT(varchar(13), CreateTime,120) + ':00:00'  [Date],BatchWeight from t_MFG_WorkOrderCompletionBarcode 
  where CreateTime > @StartTime and CreateTime < @EndTime )
- union
+ union all
   (SELECT [Date],[Weight] FROM #TMP)
  ) t1 group by [Date] 
  order by [Date] 
@@ -215,7 +215,7 @@ select [Date],sum(BatchWeight) Weight from
     from PMS.dbo.t_MFG_WorkOrderCompletionBarcode 
     where CreateTime > @StartTime and CreateTime < @EndTime 
     and Corp=@Corp and MachineID= @MachineID 
-    union
+    union all
     SELECT [Date],[Weight] FROM #TMP
 ) t1 group by [Date] 
 order by [Date] 
@@ -289,7 +289,7 @@ select @sum = sum(isnull(WeighingValue,0)) from t_MFG_WeighingRecord
  -- select MaterialNo,Weight,'[Material NO.]' +MaterialNo + '-[weight]' + convert(varchar(100),Weight) + '-[percent]' + (case @sum when 0 then '' else 
 select MaterialNo,Weight,MaterialNo + '     ' + (case @sum when 0 then '' else 
 	convert(varchar(100),Convert(decimal(18,2),Weight * 100.0/@sum)) + '%' end) [text] 
-    ,Convert(decimal(18,2),Weight * 100.0/@sum) [Percent]
+    ,(case @sum when 0 then 0 else Convert(decimal(18,2),Weight * 100.0/@sum) end) [Percent]
 from (
 select MaterialNo ,sum(isnull(WeighingValue,0)) Weight from t_MFG_WeighingRecord
  where IsValid=1 
@@ -320,7 +320,7 @@ and Corp=@Corp and MachineID= @MachineID
   
 select MaterialNo,Weight,MaterialNo + '     ' + (case @sum when 0 then '' else 
 convert(varchar(100),Convert(decimal(18,2),Weight * 100.0/@sum)) + '%' end) [text] 
-,Convert(decimal(18,2),Weight * 100.0/@sum) [Percent]
+,(case @sum when 0 then 0 else Convert(decimal(18,2),Weight * 100.0/@sum) end) [Percent]
 from (
     select MaterialNo ,sum(isnull(WeighingValue,0)) Weight 
     from PMS.dbo.t_MFG_WeighingRecord
