@@ -148,9 +148,9 @@ namespace AutoScale.DAL.Forms
                                 join w in dtMultiWords.AsEnumerable()
                                 on p.Field<string>("LanguageWordCode") equals w.Field<string>("WordCode")
                                 where w.Field<string>("LanguageCode").Trim() == Mtd.Language.Trim()
-                                select new { ConfigSN = p.Field<string>("ConfigSN"), LanguageText = w.Field<string>("LanguageText") };
+                                select new { ConfigSN = p.Field<int>("ConfigSN"), LanguageText = w.Field<string>("LanguageText") };
                         dt2 = new DataTable();
-                        dt2.Columns.Add("ConfigSN");
+                        dt2.Columns.Add("ConfigSN", typeof(int));
                         dt2.Columns.Add("LanguageText");
                         q.ToList().ForEach(p =>
                         {
@@ -311,6 +311,7 @@ namespace AutoScale.DAL.Forms
                         // Outside word-bank mode the language tables are joined in SQL. ValueIndex
                         // follows row ID order, so readings with equal times still get distinct
                         // indexes.
+                        sbSql.Clear();
                         sbSql.Append(" declare @startTime as datetime ");
                         sbSql.Append(" select @startTime=min([CreateTime]) from [AMMWS].[dbo].[t_MFG_ProcessDataCollection] ");
                         sbSql.AppendFormat(" WHERE [WorkOrderNo]='{0}' and [Batch]={1} and [AttributeID]='{2}' ",
@@ -479,9 +480,9 @@ namespace AutoScale.DAL.Forms
                     sbSql.AppendLine(@" else ");
                     sbSql.AppendLine(@" begin ");
                     // For example, StepEndTime 10:00:00 with SetSecTime 600 gives StepStartTime
-                    // 10:10:00. With StartTime 09:50:00, that gives StepStartSecTime 1200 and
-                    // StepEndSecTime 1800.
-                    sbSql.AppendLine(@"   set @StepStartTime=DATEADD(ss,@SetSecTime,@StepEndTime) ");
+                    // 09:50:00. With StartTime 09:40:00, that gives StepStartSecTime 600 and
+                    // StepEndSecTime 1200.
+                    sbSql.AppendLine(@"   set @StepStartTime=DATEADD(ss,-@SetSecTime,@StepEndTime) ");
                     sbSql.AppendLine(@"   set @StepStartSecTime=DATEDIFF(ss,@StartTime,@StepStartTime) ");
                     sbSql.AppendLine(@"   set @StepEndSecTime=@StepStartSecTime+@SetSecTime ");
                     sbSql.AppendLine(@"   select @StartTime as StartTime,@StepStartTime as StepStartTime,@StepEndTime as StepEndTime,@SetSecTime as SetSecTime,@StepStartSecTime as StepStartSecTime,@StepEndSecTime as StepEndSecTime ");
@@ -505,7 +506,7 @@ namespace AutoScale.DAL.Forms
                     sbSql.AppendLine(@" end ");
                     sbSql.AppendLine(@" else ");
                     sbSql.AppendLine(@" begin ");
-                    sbSql.AppendLine(@"   set @StepStartTime=DATEADD(ss,@SetSecTime,@StepEndTime) ");
+                    sbSql.AppendLine(@"   set @StepStartTime=DATEADD(ss,-@SetSecTime,@StepEndTime) ");
                     sbSql.AppendLine(@"   set @StepStartSecTime=DATEDIFF(ss,@StartTime,@StepStartTime) ");
                     sbSql.AppendLine(@"   set @StepEndSecTime=@StepStartSecTime+@SetSecTime ");
                     sbSql.AppendLine(@"   select @StartTime as StartTime,@StepStartTime as StepStartTime,@StepEndTime as StepEndTime,@SetSecTime as SetSecTime,@StepStartSecTime as StepStartSecTime,@StepEndSecTime as StepEndSecTime ");
