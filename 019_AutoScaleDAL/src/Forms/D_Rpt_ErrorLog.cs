@@ -1,6 +1,7 @@
 using AutoScale.Model;
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Text;
 using System.Data;
 using dbHelper;
@@ -81,9 +82,9 @@ namespace AutoScale.DAL.Forms
                         // returned as 19-character text, e.g. "yyyy-mm-dd hh:mi:ss".
                         sbSql.Append(@"select AlarmGroup,CONVERT(varchar(19),AlarmTime,120) AlarmTime,AlarmCode,ISNULL(t2.[LanguageText],AlarmMsg) AS AlarmMsg,Notes from t_SYS_AlarmLog t1 ");
                         sbSql.AppendFormat(" left join [{0}].[dbo].[t_SYS_MultiLanguageWords] t2 on t1.AlarmMsg=t2.WordCode and t2.LanguageCode ='{1}'", langdbname, language);
-                        // The dates are written with the current culture's format, which SQL
-                        // Server has to parse. Both bounds are inclusive.
-                        sbSql.AppendFormat(" where AlarmTime>='{0}' and AlarmTime<='{1}'", DateFrom, DateTo);
+                        // The dates are written in the culture-independent ISO 8601 form, which SQL
+                        // Server parses the same way under any settings. Both bounds are inclusive.
+                        sbSql.AppendFormat(CultureInfo.InvariantCulture, " where AlarmTime>='{0:yyyy-MM-ddTHH:mm:ss}' and AlarmTime<='{1:yyyy-MM-ddTHH:mm:ss}'", DateFrom, DateTo);
                         // An empty or whitespace group returns all groups.
                         if (!string.IsNullOrWhiteSpace(AlarmGroup))
                             sbSql.AppendFormat(" and AlarmGroup='{0}'", SqlText(AlarmGroup));
@@ -95,7 +96,7 @@ namespace AutoScale.DAL.Forms
                         sbSql.Clear();
                         sbSql.AppendFormat(@"select AlarmGroup,CONVERT(varchar(19),AlarmTime,120) AlarmTime,AlarmCode,ISNULL(t2.[{0}],AlarmMsg) AS AlarmMsg,Notes from t_SYS_AlarmLog t1 ", language);
                         sbSql.AppendFormat(" left join [{0}].[dbo].[t_SYS_MultiLanguageWords] t2 on t1.AlarmMsg=t2.WordCode ", langdbname);
-                        sbSql.AppendFormat(" where AlarmTime>='{0}' and AlarmTime<='{1}'", DateFrom, DateTo);
+                        sbSql.AppendFormat(CultureInfo.InvariantCulture, " where AlarmTime>='{0:yyyy-MM-ddTHH:mm:ss}' and AlarmTime<='{1:yyyy-MM-ddTHH:mm:ss}'", DateFrom, DateTo);
                         if (!string.IsNullOrWhiteSpace(AlarmGroup))
                             sbSql.AppendFormat(" and AlarmGroup='{0}'", SqlText(AlarmGroup));
                         sbSql.AppendLine(" order by AlarmTime");
@@ -107,7 +108,7 @@ namespace AutoScale.DAL.Forms
                     sbSql.Clear();
                     sbSql.AppendFormat(@"select AlarmGroup,CONVERT(varchar(19),AlarmTime,120) AlarmTime,AlarmCode,ISNULL(t2.[{0}],AlarmMsg) AS AlarmMsg,Notes from t_SYS_AlarmLog t1 ", language);
                     sbSql.Append(" left join [t_SYS_MultiLanguageWords] t2 on t1.AlarmMsg=t2.WordCode ");
-                    sbSql.AppendFormat(" where AlarmTime>='{0}' and AlarmTime<='{1}'", DateFrom, DateTo);
+                    sbSql.AppendFormat(CultureInfo.InvariantCulture, " where AlarmTime>='{0:yyyy-MM-ddTHH:mm:ss}' and AlarmTime<='{1:yyyy-MM-ddTHH:mm:ss}'", DateFrom, DateTo);
                     if (!string.IsNullOrWhiteSpace(AlarmGroup))
                         sbSql.AppendFormat(" and AlarmGroup='{0}'", SqlText(AlarmGroup));
                     sbSql.AppendLine(" order by AlarmTime");
