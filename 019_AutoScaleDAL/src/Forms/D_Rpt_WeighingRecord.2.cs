@@ -46,9 +46,12 @@ namespace AutoScale.DAL.Forms
                     // The SQL wrapped each name in brackets. Substring(1, Length - 2) strips them,
                     // and any ']' inside is doubled so the name stays one bracket-delimited pivot
                     // column. For example, "[A]B]" gives inner "A]B", which becomes "[A]]B]".
-                    materialNoLst.Add("[" + materialNo.Substring(1, materialNo.Length - 2).Replace("]", "]]") + "]");
+                    string col = "[" + materialNo.Substring(1, materialNo.Length - 2).Replace("]", "]]") + "]";
+                    if (!materialNoLst.Contains(col)) materialNoLst.Add(col);
                 }
                 string materislNos = string.Join(",", materialNoLst);
+                if (materialNoLst.Count == 0)
+                    return db.ExecuteDataTable("select WorkOrderNo,Batch from t_MFG_WeighingRecord where 1=0");
 
                 sb.Clear();
                 sb.AppendFormat("select WorkOrderNo,Batch,{0} from (select WorkOrderNo,Batch,MaterialNo, ", materislNos);
@@ -357,7 +360,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine("             ( ");
                     sb.AppendLine(string.Format(" SELECT {0} as ConsumptionTime,MaterialNo+''-''+ISNULL(PartName,''NULL'') as MaterialNo,sum(cast([WeighingValue]*1000 as float)) as ConsumptionWeight FROM [BELLATIA_V5].[dbo].[t_MFG_WeighingRecord] t1 ", selcetStr));
                     sb.AppendLine("             left join [BELLATIA_V5].[dbo].[t_BAS_Parts] t2 on t1.MaterialNo=t2.PartNo   ");
-                    sb.AppendLine(string.Format(" where [MaterialNo] like ''%'+@MaterialNo+'%'' and [WeighTime]>='''+@dtFrom+''' and [WeighTime]<'''+@dtTo+''' group by {0},MaterialNo+''-''+ISNULL(PartName,''NULL'')  ", selcetStr));
+                    sb.AppendLine(string.Format(" where [MaterialNo] like ''%'+REPLACE(@MaterialNo,'''','''''')+'%'' and [WeighTime]>='''+@dtFrom+''' and [WeighTime]<'''+@dtTo+''' group by {0},MaterialNo+''-''+ISNULL(PartName,''NULL'')  ", selcetStr));
                     sb.AppendLine("             ) p ");
                     sb.AppendLine("             Pivot(SUM([ConsumptionWeight]) For [MaterialNo] in ('+@ColName+')) AS pvt ");
                     sb.AppendLine("             order by [ConsumptionTime]' ");
@@ -402,7 +405,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine(string.Format("           SELECT {0} as ConsumptionTime,MaterialNo+''-''+ISNULL(PartName,''NULL'') as MaterialNo,sum(cast([WeighingValue]*1000 as float)) as ConsumptionWeight  ", selcetStr));
                     sb.AppendLine("             FROM [PMS].[dbo].[t_MFG_WeighingRecord] t1");
                     sb.AppendLine("             left join [LineInventory].[dbo].[t_BAS_Parts] t2 on t1.MaterialNo=t2.PartNo   ");
-                    sb.AppendLine("             where [MaterialNo] like ''%'+@MaterialNo+'%'' and [WeighTime]>='''+@dtFrom+''' and [WeighTime]<'''+@dtTo+'''   ");
+                    sb.AppendLine("             where [MaterialNo] like ''%'+REPLACE(@MaterialNo,'''','''''')+'%'' and [WeighTime]>='''+@dtFrom+''' and [WeighTime]<'''+@dtTo+'''   ");
                     sb.AppendLine("             and t1.IsValid=1");
                     sb.AppendLine("             and t1.Corp=''' + @Corp + ''' and t1.MachineID=' + cast(@MachineID as varchar(10)) +'");
                     sb.AppendLine(string.Format("             group by {0},MaterialNo+''-''+ISNULL(PartName,''NULL'')", selcetStr));
@@ -551,7 +554,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine(" ( ");
                     sb.AppendLine("   select [WorkOrderNo],[Batch],cast(sum(isnull([WeighingValue],0))*1000 as decimal(10,1)) BatchWeight ");
                     sb.AppendLine("   from [PMS].[dbo].[t_MFG_WeighingRecord] ");
-                    sb.AppendLine("   where [IsValid]=1 group by [WorkOrderNo],[Batch] ");
+                    sb.AppendLine(string.Format("   where [IsValid]=1 and [Corp]='{0}' and [MachineID]={1} group by [WorkOrderNo],[Batch] ", Mtd.BU_Code, Mtd.MachineID));
                     sb.AppendLine("  ) t2 ");
                     sb.AppendLine("  on t1.WorkOrderNo=t2.WorkOrderNo and t1.Batch=t2.Batch ");
                     sb.AppendLine("  left join [BELLATIA_V5].[dbo].[t_MFG_WorkOrder] t3 ");
@@ -559,6 +562,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine("  left join [BELLATIA_V5].[dbo].[t_MFG_Formula] t4 ");
                     sb.AppendLine("  on t3.FormulaGUID=t4.GUID ");
                     sb.AppendLine(string.Format("  where (t1.[CreateTime] between '{0}' and '{1}')  ", fromStr, toStr));
+                    sb.AppendLine(string.Format("  and t1.Corp='{0}' and t1.MachineID={1} ", Mtd.BU_Code, Mtd.MachineID));
                     sb.AppendLine(string.Format("  and t1.[WorkOrderNo] like '%{0}%' ", EscapeSql(WorkOrderNo)));
                     sb.AppendLine(string.Format("  and t4.FormulaCode like '%{0}%' ", EscapeSql(FormulaCode)));
                 }
