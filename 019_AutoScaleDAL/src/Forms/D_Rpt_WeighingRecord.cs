@@ -61,9 +61,12 @@ namespace AutoScale.DAL.Forms
                 dt = dbMain.ExecuteDataTable(strSql.ToString());
                 List<string> lstMateial = new List<string>();
                 foreach (DataRow row in dt.Rows) {
-                    lstMateial.Add(BracketName(row["MaterialNo"].ToString()));
+                    string col = BracketName(row["MaterialNo"].ToString());
+                    if (!lstMateial.Contains(col)) lstMateial.Add(col);
                 }
                 string MaterialNo = string.Join(",", lstMateial);
+                if (lstMateial.Count == 0)
+                    return dbMain.ExecuteDataTable("select WorkOrderNo,Batch from t_MFG_WeighingRecord where 1=0");
 
                 strSql.Clear();
                 strSql.AppendFormat("select WorkOrderNo,Batch,{0} from (select WorkOrderNo,Batch,MaterialNo, ", MaterialNo);
@@ -120,13 +123,13 @@ namespace AutoScale.DAL.Forms
                     // Manual weighings share the weighing table and are marked by the fixed work
                     // order 'ManualWeighed'. A NULL weight reads as 0.
                     strSql.AppendLine(" FROM [BELLATIA_V5].[dbo].[t_MFG_WeighingRecord] where WorkOrderNo = 'ManualWeighed'");
-                    strSql.AppendLine(string.Format(" and WeighTime>='{0}' and WeighTime<='{1}'", FromTime,ToTime));
+                    strSql.AppendLine(string.Format(" and WeighTime>='{0:s}' and WeighTime<='{1:s}'", FromTime,ToTime));
                 }
                 else
                 {
                     strSql.AppendLine(" SELECT [MaterialNo],isnull([WeighingValue],0)*1000 WeighingValue,[WeighTime] ");
                     strSql.AppendLine(" FROM [PMS].[dbo].[t_MFG_WeighingRecord] where WorkOrderNo = 'ManualWeighed'");
-                    strSql.AppendLine(string.Format(" and WeighTime>='{0}' and WeighTime<='{1}'", FromTime, ToTime));
+                    strSql.AppendLine(string.Format(" and WeighTime>='{0:s}' and WeighTime<='{1:s}'", FromTime, ToTime));
                     // The shared database holds several lines, so rows are limited to this Corp
                     // and MachineID.
                     strSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
@@ -258,13 +261,13 @@ namespace AutoScale.DAL.Forms
                     // t_BAS_MaterialBarcode.
                     strSql.AppendLine("select BucketNo,t1.MaterialNo,ISNULL(t2.UnitBarcodeWeight,t1.Qty) UnitBarcodeWeight,t1.Barcode,t1.CreateTime,t2.ExpirationDate  ");
                     strSql.AppendLine(" from t_BAS_BucketStock t1 left join t_BAS_MaterialBarcode t2 on t1.Barcode=t2.Barcode");
-                    strSql.AppendFormat("where t1.CreateTime>='{0}' and t1.CreateTime<='{1}' and t1.MaterialNo like '%{2}%'", FromTime, ToTime, SqlText(MaterialNo));
+                    strSql.AppendFormat("where t1.CreateTime>='{0:s}' and t1.CreateTime<='{1:s}' and t1.MaterialNo like '%{2}%'", FromTime, ToTime, SqlText(MaterialNo));
                 }
                 else
                 {
                     strSql.AppendLine("select BucketNo,t1.MaterialNo,ISNULL(t2.UnitBarcodeWeight,t1.Qty) UnitBarcodeWeight,t1.Barcode,t1.CreateTime,t2.ExpirationDate  ");
                     strSql.AppendLine(" from LineInventory.dbo.t_BAS_BucketStock t1 left join LineInventory.dbo.t_BAS_MaterialBarcode t2 on t1.Barcode=t2.Barcode");
-                    strSql.AppendFormat("where t1.CreateTime>='{0}' and t1.CreateTime<='{1}' and t1.MaterialNo like '%{2}%'", FromTime, ToTime, SqlText(MaterialNo));
+                    strSql.AppendFormat("where t1.CreateTime>='{0:s}' and t1.CreateTime<='{1:s}' and t1.MaterialNo like '%{2}%'", FromTime, ToTime, SqlText(MaterialNo));
                     strSql.AppendLine(string.Format(" and t1.Corp='{0}' and t1.MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
                 }
                 return new DB().ExecuteDataTable(strSql.ToString());
@@ -455,14 +458,14 @@ namespace AutoScale.DAL.Forms
                     // RecordNo, and the numbers run on without gaps.
                     strSql.AppendLine(" (select DENSE_RANK() OVER (ORDER BY [EndTime]) AS RecordNo,[ScaleNo],[Tolerance],[StandardValue],[RealValue],[StartTime],[EndTime] ");
                     // Both EndTime bounds are exclusive.
-                    strSql.AppendLine(string.Format(" FROM [BELLATIA_V5].[dbo].[t_MFG_EmptyBucketCheckScale] where [EndTime]>'{0}' and [EndTime]<'{1}') tb ", FromTime.ToString(), ToTime.ToString()));
+                    strSql.AppendLine(string.Format(" FROM [BELLATIA_V5].[dbo].[t_MFG_EmptyBucketCheckScale] where [EndTime]>'{0}' and [EndTime]<'{1}') tb ", FromTime.ToString("s"), ToTime.ToString("s")));
                 }
                 else
                 {
                     strSql.AppendLine(" select*,(case when [RealValue]<[StandardValue]-[Tolerance] or  [RealValue]>[StandardValue]+[Tolerance] then 'Y' else 'N' end) IsError from ");
                     strSql.AppendLine(" (select DENSE_RANK() OVER (ORDER BY [Corp],[MachineID],[EndTime]) AS RecordNo,[Corp],[MachineID],[ScaleNo],[Tolerance],[StandardValue],[RealValue],[StartTime],[EndTime] ");
                     strSql.AppendLine(string.Format(" FROM [PMS].[dbo].[t_MFG_EmptyBucketCheckScale] where [Corp]='{0}' and [MachineID]={1} and [EndTime]>'{2}' and [EndTime]<'{3}') tb ",
-                        Mtd.BU_Code, Mtd.MachineID, FromTime.ToString(), ToTime.ToString()));
+                        Mtd.BU_Code, Mtd.MachineID, FromTime.ToString("s"), ToTime.ToString("s")));
                 }
                 return new DB().ExecuteDataTable(strSql.ToString());
             }
@@ -489,14 +492,14 @@ namespace AutoScale.DAL.Forms
                     strSql.AppendLine(" select*,(case when [RealValue]<[StandardValue]-[Tolerance] or  [RealValue]>[StandardValue]+[Tolerance] then 'Y' else 'N' end) IsError from ");
                     // Same RecordNo rule as the empty-bucket check.
                     strSql.AppendLine(" (select DENSE_RANK() OVER (ORDER BY [EndTime]) AS RecordNo,[ScaleNo],[Tolerance],[StandardValue],[RealValue],[StartTime],[EndTime] ");
-                    strSql.AppendLine(string.Format(" FROM [BELLATIA_V5].[dbo].[t_MFG_AutoCheckScaleRecord] where [EndTime]>'{0}' and [EndTime]<'{1}') tb ", FromTime.ToString(), ToTime.ToString()));
+                    strSql.AppendLine(string.Format(" FROM [BELLATIA_V5].[dbo].[t_MFG_AutoCheckScaleRecord] where [EndTime]>'{0}' and [EndTime]<'{1}') tb ", FromTime.ToString("s"), ToTime.ToString("s")));
                 }
                 else
                 {
                     strSql.AppendLine(" select*,(case when [RealValue]<[StandardValue]-[Tolerance] or  [RealValue]>[StandardValue]+[Tolerance] then 'Y' else 'N' end) IsError from ");
                     strSql.AppendLine(" (select DENSE_RANK() OVER (ORDER BY [Corp],[MachineID],[EndTime]) AS RecordNo,[Corp],[MachineID],[ScaleNo],[Tolerance],[StandardValue],[RealValue],[StartTime],[EndTime] ");
                     strSql.AppendLine(string.Format(" FROM [PMS].[dbo].[t_MFG_AutoCheckScaleRecord] where [Corp]='{0}' and [MachineID]={1} and [EndTime]>'{2}' and [EndTime]<'{3}') tb ",
-                        Mtd.BU_Code, Mtd.MachineID, FromTime.ToString(), ToTime.ToString()));
+                        Mtd.BU_Code, Mtd.MachineID, FromTime.ToString("s"), ToTime.ToString("s")));
                 }
                 return new DB().ExecuteDataTable(strSql.ToString());
             }
@@ -539,7 +542,7 @@ namespace AutoScale.DAL.Forms
                     strSql.AppendLine("  left join [BELLATIA_V5].[dbo].[t_MFG_Formula] t4 ");
                     strSql.AppendLine("  on t3.FormulaGUID=t4.GUID ");
                     // BETWEEN includes both bounds.
-                    strSql.AppendLine(string.Format("  where (t1.[CreateTime] between '{0}' and '{1}')  ", FromTime, ToTime));
+                    strSql.AppendLine(string.Format("  where (t1.[CreateTime] between '{0:s}' and '{1:s}')  ", FromTime, ToTime));
                     strSql.AppendLine(string.Format("  and t1.[WorkOrderNo] like '%{0}%' ", SqlText(WorkOrderNo)));
                     // This filter is in WHERE, so barcodes whose work order has no formula row
                     // drop out even when FormulaCode is empty, because NULL LIKE never matches.
@@ -554,16 +557,17 @@ namespace AutoScale.DAL.Forms
                     strSql.AppendLine(" ( ");
                     strSql.AppendLine("   select [WorkOrderNo],[Batch],cast(sum(isnull([WeighingValue],0))*1000 as decimal(10,1)) BatchWeight ");
                     strSql.AppendLine("   from [PMS].[dbo].[t_MFG_WeighingRecord] ");
-                    strSql.AppendLine("   where [IsValid]=1 group by [WorkOrderNo],[Batch] ");
+                    strSql.AppendLine(string.Format("   where [IsValid]=1 and Corp='{0}' and MachineID={1} group by [WorkOrderNo],[Batch] ", Mtd.BU_Code, Mtd.MachineID));
                     strSql.AppendLine("  ) t2 ");
                     strSql.AppendLine("  on t1.WorkOrderNo=t2.WorkOrderNo and t1.Batch=t2.Batch ");
                     strSql.AppendLine("  left join [BELLATIA_V5].[dbo].[t_MFG_WorkOrder] t3 ");
                     strSql.AppendLine("  on t1.WorkOrderNo=t3.WorkOrderNo ");
                     strSql.AppendLine("  left join [BELLATIA_V5].[dbo].[t_MFG_Formula] t4 ");
                     strSql.AppendLine("  on t3.FormulaGUID=t4.GUID ");
-                    strSql.AppendLine(string.Format("  where (t1.[CreateTime] between '{0}' and '{1}')  ", FromTime, ToTime));
+                    strSql.AppendLine(string.Format("  where (t1.[CreateTime] between '{0:s}' and '{1:s}')  ", FromTime, ToTime));
                     strSql.AppendLine(string.Format("  and t1.[WorkOrderNo] like '%{0}%' ", SqlText(WorkOrderNo)));
                     strSql.AppendLine(string.Format("  and t4.FormulaCode like '%{0}%' ", SqlText(FormulaCode)));
+                    strSql.AppendLine(string.Format("  and t1.Corp='{0}' and t1.MachineID={1} ", Mtd.BU_Code, Mtd.MachineID));
                 }
                 return dbMain.ExecuteDataTable(strSql.ToString());
             }
