@@ -993,6 +993,7 @@ namespace AutoScale.DAL.Forms
                                         condition = pp.AttributeValue;
                                     }
                                 });
+                                if (string.IsNullOrWhiteSpace(condition)) condition = "0";
                                 break;
                         }
                     });
@@ -1226,11 +1227,12 @@ namespace AutoScale.DAL.Forms
                                     SELECT top(1) [AttributeTime]
                                     FROM [PMS].[dbo].[t_MFG_ProcessTypeRecord]
                                     where Corp='{2}' and  MachineID={3} and  WorkOrderNo='{0}' and Batch={1}
-                                    and AttributeGroup='ProcessTime' and AttributeID='Start'
+                                    and AttributeID='End'
                                     ", pWorkOrderNo, pBatch, Mtd.BU_Code, Mtd.MachineID);
-                        //20220605 混炼开始工艺不做统计
                         if (Mtd.UseHighMixerControl)
-                            sbSQL.AppendLine(" and ProcessType not in (select ConfigSN from t_MFG_ProcessConfig where ConfigGroup='H' and ConfigCode in ('L0','L1'))");
+                            sbSQL.AppendLine(" and ProcessType in (24)");
+                        else
+                            sbSQL.AppendLine(" and ProcessType in (4,5,6)");
 
                         sbSQL.AppendLine(" order by ProcessSN desc,AttributeTime desc");
                     }
@@ -1290,7 +1292,7 @@ namespace AutoScale.DAL.Forms
                     sbSQL.AppendFormat(@"
                               select t1.WorkOrderNo,t1.LineID,t5.FormulaCode,t5.FormulaName,t4.Batch
 	                            ,t2.MaterialNo,t3.PartName MaterialName,t2.MaterialWeight SettingValue,t4.WeighingValue,
-	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100 ErrorRate,t4.WeighTime
+	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(case t2.MaterialWeight when 0 then null else ((t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100) end) ErrorRate,t4.WeighTime
 	                            ,t4.ScaleNo,t4.StartTime,t4.HighSpeedTime,t4.LowSpeedTime 
 	                            from t_MFG_WorkOrder t1
 	                            left join t_MFG_WorkOrderFormula t2
@@ -1309,7 +1311,7 @@ namespace AutoScale.DAL.Forms
                     sbSQL.AppendFormat(@"
                               select t1.WorkOrderNo,t1.LineID,t5.FormulaCode,t5.FormulaName,t4.Batch
 	                            ,t2.MaterialNo,t3.PartName MaterialName,t2.MaterialWeight SettingValue,t4.WeighingValue,
-	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100 ErrorRate,t4.WeighTime
+	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(case t2.MaterialWeight when 0 then null else ((t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100) end) ErrorRate,t4.WeighTime
 	                            ,t4.ScaleNo,t4.StartTime,t4.HighSpeedTime,t4.LowSpeedTime 
 	                            from t_MFG_WorkOrder t1
 	                            left join t_MFG_WorkOrderFormula t2
@@ -1672,6 +1674,7 @@ namespace AutoScale.DAL.Forms
                                         condition = pp.Field<string>("AttributeValue");
                                     }
                                 });
+                                if (string.IsNullOrWhiteSpace(condition)) condition = "0";
                                 break;
                         }
                     });
