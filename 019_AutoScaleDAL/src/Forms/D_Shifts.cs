@@ -185,7 +185,8 @@ namespace AutoScale.DAL.Forms
                 else
                 {
                     // When isDefault is false this shift is made the default: first it is set to
-                    // 1, then every other row with a different Guid is set to 0.
+                    // 1, then every other row with a different Guid (in integrated mode, only of
+                    // the current company and machine) is set to 0.
                     sb.Clear();
                     sb.AppendLine(" update t_BAS_Shifts  ");
                     sb.AppendLine(" set IsDefault=1");
@@ -195,6 +196,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine(" update t_BAS_Shifts  ");
                     sb.AppendLine(" set IsDefault= 0 ");
                     sb.AppendLine(string.Format(" where [GUID] != '{0}'", EscapeSql(ShiftGuid)));
+                    if (Common.Mtd.IntegratedDbMode) sb.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Common.Mtd.BU_Code, Common.Mtd.MachineID));
                     al.Add(sb.ToString());
                     DB db = new DB();
                     db.ExecuteSqlTran_1(al);
