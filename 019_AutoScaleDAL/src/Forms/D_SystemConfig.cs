@@ -879,6 +879,7 @@ namespace AutoScale.DAL.Forms
                             XmlNode RecNode = doc.CreateNode(XmlNodeType.Element, "Address", null);
                             for (int rn = 0; rn < pDt.Rows.Count; rn++)
                             {
+                                if (pDt.Rows[rn][2].ToString() != address) continue;
                                 ((XmlElement)RecNode).SetAttribute("IOName", pDt.Rows[rn][5].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOAddress", pDt.Rows[rn][2].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOValue", pDt.Rows[rn][3].ToString());
@@ -900,6 +901,7 @@ namespace AutoScale.DAL.Forms
                             XmlNode RecNode = doc.CreateNode(XmlNodeType.Element, "Address", null);
                             for (int rn = 0; rn < pDt.Rows.Count; rn++)
                             {
+                                if (pDt.Rows[rn][2].ToString() != address) continue;
                                 ((XmlElement)RecNode).SetAttribute("IOName", pDt.Rows[rn][5].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOAddress", pDt.Rows[rn][2].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOValue", pDt.Rows[rn][3].ToString());
@@ -919,6 +921,7 @@ namespace AutoScale.DAL.Forms
                             XmlNode RecNode = doc.CreateNode(XmlNodeType.Element, "Address", null);
                             for (int rn = 0; rn < pDt.Rows.Count; rn++)
                             {
+                                if (pDt.Rows[rn][2].ToString() != address) continue;
                                 ((XmlElement)RecNode).SetAttribute("IOName", pDt.Rows[rn][5].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOAddress", pDt.Rows[rn][2].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOValue", pDt.Rows[rn][3].ToString());
@@ -938,6 +941,7 @@ namespace AutoScale.DAL.Forms
                             XmlNode RecNode = doc.CreateNode(XmlNodeType.Element, "Address", null);
                             for (int rn = 0; rn < pDt.Rows.Count; rn++)
                             {
+                                if (pDt.Rows[rn][2].ToString() != address) continue;
                                 ((XmlElement)RecNode).SetAttribute("IOName", pDt.Rows[rn][5].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOAddress", pDt.Rows[rn][2].ToString());
                                 ((XmlElement)RecNode).SetAttribute("IOValue", pDt.Rows[rn][3].ToString());
