@@ -67,11 +67,11 @@ namespace AutoScale.DAL.MWS
                 var query = from a in dt.AsEnumerable()
                             join w in dtMes.AsEnumerable()
                             on a.Field<string>("AlarmMsg").Trim() equals w.Field<string>("WordCode").Trim()
-                            into g1 from ww1 in g1.DefaultIfEmpty()
+                            into g1 from ww1 in g1.Where(x => x.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim()).DefaultIfEmpty()
                             where ww1 == null || (ww1 != null && ww1.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim())
                             join w2 in dtMes.AsEnumerable()
-                            on a.Field<string>("AlarmGroupText").Trim() equals w2.Field<string>("WordCode").Trim()
-                            into g2 from ww2 in g2.DefaultIfEmpty()
+                            on (a.Field<string>("AlarmGroupText") ?? string.Empty).Trim() equals w2.Field<string>("WordCode").Trim()
+                            into g2 from ww2 in g2.Where(x => x.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim()).DefaultIfEmpty()
                             where ww2 == null || (ww2 != null && ww2.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim())
                             orderby a.Field<string>("AlarmTime") descending
                             select new
