@@ -460,6 +460,7 @@ namespace AutoScale.DAL.MWS
 
                 var query =
                 from L in dtFormulaEntry.AsEnumerable()
+                where !L.IsNull("StepNo")
                 let R = fm.FormulaEntryList
                 join RStep in fm.FormulaEntryList on new { sMaterialNo = L.Field<string>("MaterialNo"), iStepNo = L.Field<int>("StepNo") } equals new { sMaterialNo = RStep.MaterialNo, iStepNo = RStep.StepNo } into g
                 from res in g.DefaultIfEmpty()
@@ -498,7 +499,7 @@ namespace AutoScale.DAL.MWS
                 var query =
                 from L in fm.FormulaEntryList
                 let R = dtFormulaEntry.AsEnumerable()
-                join RStep in dtFormulaEntry.AsEnumerable() on new { sMaterialNo = L.MaterialNo, iStepNo = L.StepNo } equals new { sMaterialNo = RStep.Field<string>("MaterialNo"), iStepNo = RStep.Field<int>("StepNo") } into g
+                join RStep in dtFormulaEntry.AsEnumerable() on new { sMaterialNo = L.MaterialNo, iStepNo = (int?)L.StepNo } equals new { sMaterialNo = RStep.Field<string>("MaterialNo"), iStepNo = RStep.Field<int?>("StepNo") } into g
                 from res in g.DefaultIfEmpty()
                 where res == null
                 select L;
@@ -533,6 +534,7 @@ namespace AutoScale.DAL.MWS
 
                 var query =
                 from L in dtFormulaEntry.AsEnumerable()
+                where !L.IsNull("StepNo")
                 let R = fm.FormulaEntryList
                 join RStep in fm.FormulaEntryList on new { sMaterialNo = L.Field<string>("MaterialNo"), decMaterialWeight = L.Field<decimal>("MaterialWeight"), iStepNo = L.Field<int>("StepNo") } equals new { sMaterialNo = RStep.MaterialNo, decMaterialWeight = RStep.MaterialWeight, iStepNo = RStep.StepNo } into g
                 from res in g.DefaultIfEmpty()
