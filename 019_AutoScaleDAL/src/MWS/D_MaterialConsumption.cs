@@ -34,7 +34,7 @@ namespace AutoScale.DAL.MWS
 
                 StringBuilder sb = new StringBuilder(); 
                 // Builds the day key as year-month-day without zero padding, e.g. 2024-3-5, so
-                // ordering by this text is lexical: 2024-10-1 sorts before 2024-3-5.
+                // rows are ordered by the day number rather than by this text.
                 sb.AppendLine(" select  convert(nvarchar(4),year([WeighTime]))+'-'+convert(nvarchar(2),month([WeighTime]))+'-'+convert(nvarchar(2),day([WeighTime]))  as ConsumptionTime");
                 // Falls back to the material number when no part row matches, giving for example
                 // M01-M01.
@@ -66,7 +66,7 @@ namespace AutoScale.DAL.MWS
                 // rejects the non-aggregated columns.
                 sb.AppendLine(" group by  convert(nvarchar(4),year([WeighTime]))+'-'+convert(nvarchar(2),month([WeighTime]))+'-'+convert(nvarchar(2),day([WeighTime])) ");
                 sb.AppendLine(" ,MaterialNo+'-'+ISNULL(PartName,MaterialNo)  ");
-                sb.AppendLine(" order by ConsumptionTime,MaterialNo");
+                sb.AppendLine(" order by datediff(day,0,min([WeighTime])),MaterialNo");
 
                 return db.ExecuteDataTable(sb.ToString());
             }
