@@ -71,7 +71,7 @@ namespace AutoScale.DAL.Manual
                     listSource.Add(SourceBuilder.ToString());
                     // An empty list still writes the barcode row, with BatchWeight 0, and the work
                     // order update.
-                    foreach (var weighingRecordModel in workOrderCompletionBarcodeModel.listWeighingRecordModels)
+                    foreach (var weighingRecordModel in workOrderCompletionBarcodeModel.listWeighingRecordModels ?? Enumerable.Empty<WeighingRecordModel>())
                     {
                         SourceBuilder = new StringBuilder();
                         SourceBuilder.AppendLine(" INSERT INTO [dbo].[t_MFG_WeighingRecord] ");
@@ -134,7 +134,7 @@ namespace AutoScale.DAL.Manual
                     // unchanged.
                     SourceBuilder.AppendLine(string.Format("  and BU_Code='{0}' and MachineID={1} ", EscapeSqlText(Mtd.BU_Code), Mtd.MachineID));
                     listSource.Add(SourceBuilder.ToString());
-                    foreach (var weighingRecordModel in workOrderCompletionBarcodeModel.listWeighingRecordModels)
+                    foreach (var weighingRecordModel in workOrderCompletionBarcodeModel.listWeighingRecordModels ?? Enumerable.Empty<WeighingRecordModel>())
                     {
                         SourceBuilder = new StringBuilder();
                         SourceBuilder.AppendLine(" INSERT INTO PMS.[dbo].[t_MFG_WeighingRecord] ");
@@ -264,7 +264,7 @@ namespace AutoScale.DAL.Manual
                 // BEGIN TRAN and COMMIT TRAN around the loop bracket all stock updates and barcode
                 // rows of one weighing.
                 SourceBuilder.AppendLine(" 	BEGIN TRAN ");
-                SourceBuilder.AppendLine(" 	SET NOCOUNT ON; ");
+                SourceBuilder.AppendLine(" 	SET NOCOUNT OFF; ");
                 SourceBuilder.AppendLine(" 	declare @WorkOrderNo nvarchar(50) ");
                 SourceBuilder.AppendLine(" 	declare @ChannelNo nvarchar(50) ");
                 // Weighing values are held to four decimal places in the script, so the amounts
@@ -508,6 +508,9 @@ namespace AutoScale.DAL.Manual
 
                         SourceBuilder.AppendLine(" 		while(@WeighingValue>0) ");
                         SourceBuilder.AppendLine(" 			begin ");
+                        SourceBuilder.AppendLine("                 SET @BarcodeWeight=0 ");
+                        SourceBuilder.AppendLine("                 SET @Barcode='' ");
+                        SourceBuilder.AppendLine("                 SET @StockInID=0 ");
                         SourceBuilder.AppendLine(" 				select top 1 @BarcodeWeight=ISNULL(SignedQty,0) ");
                         SourceBuilder.AppendLine(" 						,@Barcode=[Barcode] ");
                         SourceBuilder.AppendLine(" 						,@StockInID=id ");
@@ -575,6 +578,9 @@ namespace AutoScale.DAL.Manual
                         SourceBuilder.AppendLine(string.Format(" SET @MachineID={0} ", Mtd.MachineID));
                         SourceBuilder.AppendLine(" 		while(@WeighingValue>0) ");
                         SourceBuilder.AppendLine(" 			begin ");
+                        SourceBuilder.AppendLine("                 SET @BarcodeWeight=0 ");
+                        SourceBuilder.AppendLine("                 SET @Barcode='' ");
+                        SourceBuilder.AppendLine("                 SET @StockInID=0 ");
                         SourceBuilder.AppendLine(" 				select top 1 @BarcodeWeight=ISNULL(SignedQty,0) ");
                         SourceBuilder.AppendLine(" 						,@Barcode=[Barcode] ");
                         SourceBuilder.AppendLine(" 						,@StockInID=id ");
