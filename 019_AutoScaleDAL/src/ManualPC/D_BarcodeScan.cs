@@ -99,7 +99,7 @@ namespace AutoScale.DAL.ManualPC
                 db.ExecuteNonQuery("fn_GetFormNo", CommandType.StoredProcedure, sps);
 
                 // Checks the output parameter before it is used in the SQL below.
-                if (sps[2].Value == null)
+                if (sps[2].Value == null || sps[2].Value == DBNull.Value)
                     throw new Exception("Get Barcode Failure");
 
                 List<string> ltSql = new List<string>();
