@@ -68,6 +68,7 @@ namespace AutoScale.DAL.ManualPC
                     #endregion
 
                     #region 插入上一批称重的所有称重值
+                    if (workOrderModel.listFormulaDetails != null)
                     foreach (var item in workOrderModel.listFormulaDetails)
                     {
                         sb = new System.Text.StringBuilder();
@@ -155,6 +156,7 @@ namespace AutoScale.DAL.ManualPC
                     #endregion
 
                     #region 插入上一批称重的所有称重值
+                    if (workOrderModel.listFormulaDetails != null)
                     foreach (var item in workOrderModel.listFormulaDetails)
                     {
                         sb = new System.Text.StringBuilder();
@@ -261,7 +263,7 @@ namespace AutoScale.DAL.ManualPC
                       SqlQuote(workOrderModel.ChannelNo)));
                 }
                 sb.AppendLine(string.Format(" SET @MaterialNo='{0}' ",
-                              SqlQuote(workOrderModel.ChannelNo)));
+                              SqlQuote(workOrderModel.MaterialNo)));
                 sb.AppendLine(string.Format(" SET @Batch={0}",
                               workOrderModel.CurrentBatch));
                 sb.AppendLine(string.Format(" SET @WeighingValue={0} ",
@@ -477,7 +479,7 @@ namespace AutoScale.DAL.ManualPC
                 }
                 sb.AppendLine(" 	COMMIT TRAN ");
                 int row = db.ExecuteNonQuery(sb.ToString());
-                if (row > 0) return true;
+                if (row > 0 || row == -1) return true;
                 return false;
 
                 #endregion

@@ -61,6 +61,15 @@ namespace AutoScale.Tests.DAL
             Assert.Contains("0.25", all);
         }
 
+        [Fact]
+        public void PcScaleWeighingDrawsTheStockOfItsMaterial()
+        {
+            AutoScale.Model.ManualPC.WorkOrderModel order = new AutoScale.Model.ManualPC.WorkOrderModel { WorkOrderNo = "WO8", ChannelNo = "5", MaterialNo = "M8", CurrentBatch = 2, WeighingValue = 1.5m };
+
+            Assert.True(new AutoScale.BLL.ManualPC.B_WeighingRecord().AddWeighingRecordReaLTime(order));
+            Assert.Contains(peer.Requests, r => r.Contains("SET @WorkOrderNo='WO8'") && r.Contains("SET @MaterialNo='M8'"));
+        }
+
         private static DataTable Table(string columns, params object[] row)
         {
             DataTable dt = new DataTable();
