@@ -227,7 +227,7 @@ namespace AutoScale.DAL.ManualPC
                 stb.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 stb.AppendLine(" on l.ProductNo=p.PartNo  ");
                 // The scale is matched on Retain1.
-                stb.AppendLine(" where l.OrderState=40 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo   ");
+                stb.AppendLine(" where l.OrderState=40 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo where DenseRank=1  ");
                 stb.AppendLine(" union ALL ");
                 // This literal row with WorkType 'X' gives the CTE a row even when the scale has
                 // no state-40 order. Its columns must match the CTE column list in count and
@@ -258,7 +258,7 @@ namespace AutoScale.DAL.ManualPC
                 stb.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 stb.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 stb.AppendLine(" on l.ProductNo=p.PartNo  ");
-                stb.AppendLine(" where l.OrderState=30 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo   ");
+                stb.AppendLine(" where l.OrderState=30 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo where DenseRank=1  ");
                 stb.AppendLine(" union ALL ");
                 stb.AppendLine(" select 1,0,'','X','','',0,0,0,'','',30,1   ");
                 stb.AppendLine(" ), ");
@@ -286,13 +286,13 @@ namespace AutoScale.DAL.ManualPC
                 stb.AppendLine(" on l.ProductNo=p.PartNo  ");
                 // There is no literal fallback here, so with no state-20 order for the scale this
                 // part adds no row.
-                stb.AppendLine(" where l.OrderState=20 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo   ");
+                stb.AppendLine(" where l.OrderState=20 and l.[Retain1]='" + SqlText(ScaleNO) + "') wo order by DenseRank  ");
                 stb.AppendLine(" ), ");
                 stb.AppendLine(" OrderState as ");
                 stb.AppendLine(" ( ");
-                stb.AppendLine(" select top 1 * from OrderState3 ");
+                stb.AppendLine(" select * from (select top 1 * from OrderState3 order by case when WorkCommandNo='' then 1 else 0 end) s3 ");
                 stb.AppendLine(" union all ");
-                stb.AppendLine(" select top 1 * from OrderState2 ");
+                stb.AppendLine(" select * from (select top 1 * from OrderState2 order by case when WorkCommandNo='' then 1 else 0 end) s2 ");
                 stb.AppendLine(" union all ");
                 stb.AppendLine(" select * from OrderState1 ");
                 stb.AppendLine(" ) ");
