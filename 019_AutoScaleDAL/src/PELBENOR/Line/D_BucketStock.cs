@@ -43,13 +43,14 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sb.AppendLine("   (SELECT distinct ");
                 sb.AppendLine("        l.[BucketNo]      ");
                 sb.AppendLine("       ,l.[MaterialNo]         ");
-                sb.AppendLine(" 	  ,r.ChannelType ");
+                sb.AppendLine(" 	  ,MAX(r.ChannelType) as ChannelType ");
                 // This subquery names another database explicitly, so that database must exist on
                 // the same server.
                 sb.AppendLine("   FROM [PY_SFIS_KSTY].[dbo].[t_BAS_Buckets] l ");
                 sb.AppendLine("   left join [dbo].[t_BAS_MachineChannels] r ");
-                sb.AppendLine("   on (l.BucketNo=r.BucketID)) rr ");
-                sb.AppendLine("   on l.BucketNo=rr.BucketNo ");
+                sb.AppendLine("   on (l.BucketNo=r.BucketID) ");
+                sb.AppendLine("   GROUP BY l.[BucketNo],l.[MaterialNo]) rr ");
+                sb.AppendLine("   on l.BucketNo=rr.BucketNo and l.MaterialNo=rr.MaterialNo ");
                 sb.AppendLine("   left join [dbo].[t_BAS_Parts] r3 ");
                 sb.AppendLine("   on (l.MaterialNo =r3.PartNo and r3.PartClass=5) ");     
                 sb.AppendLine("   left join [dbo].[t_MFG_Formula] r4 ");
