@@ -98,7 +98,7 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 // statement below.
                 db.ExecuteNonQuery("fn_GetFormNo", CommandType.StoredProcedure, Parm);
 
-                if (Parm[2].Value == null)
+                if (Parm[2].Value == null || Parm[2].Value == DBNull.Value)
                     throw new Exception("Get Barcode Failure");
 
                 List<string> ltStrSql = new List<string>();
