@@ -62,6 +62,16 @@ namespace AutoScale.Tests.DAL
         }
 
         [Fact]
+        public void ManualWeighingIsBookedUnderTheOrdersCurrentBatch()
+        {
+            AutoScale.Model.PELBENOR.Manual.WorkOrderModel order = new AutoScale.Model.PELBENOR.Manual.WorkOrderModel { WorkCommandNo = "WO7", CurrentBatch = 3 };
+            order.listFormulaDetails.Add(new AutoScale.Model.PELBENOR.Manual.FormulaDetail { MaterialNO = "M9", WeighingValue = 1.5m });
+
+            Assert.True(new AutoScale.BLL.PELBENOR.Manual.B_WeighingRecord().AddWeighingRecordReaLTime(order));
+            Assert.Contains(peer.Requests, r => r.Contains("SET @WorkOrderNo='WO7'") && r.Contains("SET @Batch=3 "));
+        }
+
+        [Fact]
         public void PcScaleWeighingDrawsTheStockOfItsMaterial()
         {
             AutoScale.Model.ManualPC.WorkOrderModel order = new AutoScale.Model.ManualPC.WorkOrderModel { WorkOrderNo = "WO8", ChannelNo = "5", MaterialNo = "M8", CurrentBatch = 2, WeighingValue = 1.5m };

@@ -37,7 +37,7 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 strSql.AppendLine(string.Format("            ('{0}' ", SqlText(workOrderModel.WorkCommandNo)));
                 strSql.AppendLine(string.Format("            ,{0} ", workOrderModel.CurrentBatch));
                 // BatchWeight is the sum of this batch's weighed values; a null list stores 0
-                // here, but the foreach below then throws, so the list must not be null.
+                // and writes no weighing rows.
                 strSql.AppendLine(string.Format("            ,{0} ", workOrderModel.listFormulaDetails == null ? 0:
                     workOrderModel.listFormulaDetails.Sum(w=>w.WeighingValue)));
                 strSql.AppendLine(string.Format("            ,'{0}' ", SqlText(workOrderModel.Barcode)));
@@ -53,6 +53,7 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 strSql.AppendLine(string.Format("   where [WorkOrderNo]='{0}' ", SqlText(workOrderModel.WorkCommandNo)));
                 arrList.Add(strSql.ToString());
                 
+                if (workOrderModel.listFormulaDetails != null)
                 foreach (FormulaDetail fd in workOrderModel.listFormulaDetails)
                 {
                     strSql = new StringBuilder();
@@ -116,8 +117,8 @@ namespace AutoScale.DAL.PELBENOR.Manual
                     strSql.AppendLine(" declare @StockInID bigint   ");
                     strSql.AppendLine("  ");
                     strSql.AppendLine(string.Format("  SET @WorkOrderNo='{0}' ", SqlText(workOrderModel.WorkCommandNo)));
-                    // Batch is fixed to 1; the format argument is not placed into the text.
-                    strSql.AppendLine(string.Format("  SET @Batch=1  ", workOrderModel.CurrentBatch));
+                    // Batch is the work order's current batch.
+                    strSql.AppendLine(string.Format("  SET @Batch={0}  ", workOrderModel.CurrentBatch));
                     strSql.AppendLine(string.Format("  SET @WeighingValue={0} ", fd.WeighingValue));
                     strSql.AppendLine(string.Format("  SET @MaterialNo='{0}'  ", SqlText(fd.MaterialNO)));
                     strSql.AppendLine("  ");
