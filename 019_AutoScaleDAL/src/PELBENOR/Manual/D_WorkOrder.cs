@@ -35,9 +35,9 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 // Any WorkType2 other than 'F' (or null) marks the order as ending in a half
                 // batch.
                 strSql.AppendLine(" ,(case ISNULL(l.WorkType2,'F') when 'F' then 0 else 0.5 end) as BatchDecimal  ");
-                // CurrentBatch is the next batch to weigh: CompleteAmount 2 gives 3, and 1.5
+                // CurrentBatch is the next batch to weigh: CompleteBatchNum 2 gives 3, and 1.5
                 // rounds up to 2 then gives 3.
-                strSql.AppendLine(" ,cast(CEILING(ISNULL(l.[CompleteAmount],0))+1 as int) as CurrentBatch  ");
+                strSql.AppendLine(" ,cast(CEILING(ISNULL(l.[CompleteBatchNum],0))+1 as int) as CurrentBatch  ");
                 strSql.AppendLine(" ,f.FormulaCode as FormulaNo  ");
                 strSql.AppendLine(" ,l.[ProductNo] as HalfProductNo ");
                 strSql.AppendLine(" ,r.[ScaleNo] as ScaleNo  ");
@@ -150,10 +150,10 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 strSql.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 strSql.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 strSql.AppendLine(" on l.ProductNo=p.PartNo  ");
-                strSql.AppendLine(string.Format(" where l.OrderState=40 and l.[Retain1]='{0}') wo   ", SqlText(ScaleNO)));
+                strSql.AppendLine(string.Format(" where l.OrderState=40 and l.[Retain1]='{0}') wo where DenseRank=1  ", SqlText(ScaleNO)));
                 strSql.AppendLine(" union ALL ");
-                // Placeholder row with WorkType 'X'; with top 1 and no order by, which of the real
-                // row or placeholder is kept is not fixed by the query.
+                // Placeholder row with WorkType 'X'; the top 1 below keeps it only when there is no
+                // real row.
                 strSql.AppendLine(" select 1,0,'','X','','',0,0,0,'','',40,1  ");
                 strSql.AppendLine(" ), ");
                 strSql.AppendLine(" OrderState2 (DenseRank,[LineNo],WorkCommandNo,WorkType,ProductNo,ProductName,Batch,BatchDecimal,CurrentBatch,FormulaNo,MaterialNo,OrderState,isShow) as  ");
@@ -178,7 +178,7 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 strSql.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 strSql.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 strSql.AppendLine(" on l.ProductNo=p.PartNo  ");
-                strSql.AppendLine(string.Format(" where l.OrderState=30 and l.[Retain1]='{0}') wo   ", SqlText(ScaleNO)));
+                strSql.AppendLine(string.Format(" where l.OrderState=30 and l.[Retain1]='{0}') wo where DenseRank=1  ", SqlText(ScaleNO)));
                 strSql.AppendLine(" union ALL ");
                 strSql.AppendLine(" select 1,0,'','X','','',0,0,0,'','',30,1   ");
                 strSql.AppendLine(" ), ");
@@ -206,13 +206,13 @@ namespace AutoScale.DAL.PELBENOR.Manual
                 strSql.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 strSql.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 strSql.AppendLine(" on l.ProductNo=p.PartNo  ");
-                strSql.AppendLine(string.Format(" where l.OrderState=20 and l.[Retain1]='{0}') wo   ", SqlText(ScaleNO)));
+                strSql.AppendLine(string.Format(" where l.OrderState=20 and l.[Retain1]='{0}') wo order by DenseRank  ", SqlText(ScaleNO)));
                 strSql.AppendLine(" ), ");
                 strSql.AppendLine(" OrderState as ");
                 strSql.AppendLine(" ( ");
-                strSql.AppendLine(" select top 1 * from OrderState3 ");
+                strSql.AppendLine(" select * from (select top 1 * from OrderState3 order by case when WorkCommandNo='' then 1 else 0 end) s3 ");
                 strSql.AppendLine(" union all ");
-                strSql.AppendLine(" select top 1 * from OrderState2 ");
+                strSql.AppendLine(" select * from (select top 1 * from OrderState2 order by case when WorkCommandNo='' then 1 else 0 end) s2 ");
                 strSql.AppendLine(" union all ");
                 // States 40 and 30 contribute at most one row each, state 20 at most one row from
                 // its top 1.
