@@ -38,6 +38,7 @@ namespace WELRALIX
                                 sw.Write(content);
                             }
                         }
+                        result = true;
                     }
                     catch
                     {
