@@ -183,9 +183,22 @@ namespace WELRALIX
                .WithRetainFlag(false);
 
                 var options = builder.Build();
-                // Not awaited, so a failed publish is not logged here and PublishCompleted is
-                // never raised by this method.
-                this.mqttClient.PublishAsync(options);
+                // Not awaited, so a failed publish is not logged here; PublishCompleted is raised
+                // once the publish task has finished successfully.
+                this.mqttClient.PublishAsync(options).ContinueWith(t =>
+                {
+                    try
+                    {
+                        if (t.Status == TaskStatus.RanToCompletion && this.PublishCompleted != null)
+                        {
+                            this.PublishCompleted();
+                        }
+                    }
+                    catch (Exception ex2)
+                    {
+                        Log.GetIns().WriteErrorLog(ex2, Log.LogType.Error, "");
+                    }
+                });
             }
             catch (Exception ex)
             {
