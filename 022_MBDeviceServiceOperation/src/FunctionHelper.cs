@@ -25,8 +25,7 @@ namespace MBDeviceService.Operation
         /// <param name="HasSymbolBit">是否包括符号位</param>
         public string Convert10To16(int intValue, int Length, bool HasSymbolBit = false)
         {
-            // Fallback result; on an unhandled Length or an exception it is padded to "0...0" of
-            // the requested width.
+            // Fallback result; on an exception it is padded to "0...0" of the requested width.
             string strValue = "0";
 
             try
@@ -46,9 +45,7 @@ namespace MBDeviceService.Operation
                             strValue = string.Format("{0:X8}", intValue);
                             break;
                         default:
-                            // Signed output supports only widths 4 and 8; other widths return
-                            // zeros, not the value.
-                            strValue = strValue.PadLeft(Length, '0');
+                            strValue = intValue.ToString(string.Format("X{0}", Length));
                             break;
                     }
                 else
@@ -113,9 +110,9 @@ namespace MBDeviceService.Operation
                     // Input is taken two hex digits at a time; an odd length throws on the last
                     // byte.
                     string strHex = strValue.Substring(0, 2);
-                    // Leading zeros are dropped, so each byte yields 1 to 8 bits, e.g. "05" gives
-                    // 1,0,1 and "00" gives 0; bit counts per byte vary.
-                    strHex = Convert.ToString(Convert16To10(strHex), 2);
+                    // Pads to 8 bits, so each byte yields exactly 8 bits, e.g. "05" gives
+                    // 0,0,0,0,0,1,0,1 and "00" gives eight zeros.
+                    strHex = Convert.ToString(Convert16To10(strHex), 2).PadLeft(8, '0');
 
                     for (int i = 0; i < strHex.Length; i++)
                     {
@@ -322,8 +319,8 @@ namespace MBDeviceService.Operation
             {
                 for (int i = 0; i < strValue.Length; i++)
                 {
-                    // The parts are concatenated straight back together, so the result is the
-                    // original string.
+                    // SplitLength reverses each piece, so the two characters of each register
+                    // word come out swapped, e.g. "ABCD" gives "BADC".
                     string[] strTemp = SplitLength(strValue[i], 2);
                     string strT = "";
                     foreach (string s in strTemp)
