@@ -709,8 +709,8 @@ namespace MBDeviceService.Operation
                     string fid = strValue.Substring(14, 2);
                     string bgn_addr = strValue.Substring(16, 4);
                     string dlen = strValue.Substring(20, 4);
-                    // 0000 and FF00 are the two coil states of a Modbus single-coil write.
-                    if (fid == ((int)commandCode).ToString("X2") && bgn_addr == startPoint && (dlen == "0000" || dlen == "FF00"))
+                    // The echoed quantity must match DataLength, compared as text like the address.
+                    if (fid == ((int)commandCode).ToString("X2") && bgn_addr == startPoint && dlen == DataLength)
                     {
                         strValue = "0";
                     }
