@@ -115,15 +115,20 @@ namespace MBDeviceService.Operation
 			try
 			{
 				SerialPort ComDeviceModbus = (SerialPort)sender;
-				// Everything already buffered is drained here, so the ReadLine below only sees
-				// bytes that arrive after this point.
-				byte[] buf = new byte[ComDeviceModbus.BytesToRead];
-				ComDeviceModbus.Read(buf, 0, buf.Length);
-				string buffer = Encoding.Default.GetString(buf);
 				if (DataReceivedHandle != null)
 				{
 					string b = ComDeviceModbus.ReadLine();
 					DataReceivedHandle.BeginInvoke(this, b, null, null);
+					// One event may follow several readings, so every line already waiting is read.
+					while (ComDeviceModbus.BytesToRead > 0)
+						DataReceivedHandle.BeginInvoke(this, ComDeviceModbus.ReadLine(), null, null);
+				}
+				else
+				{
+					// With no subscriber, everything already buffered is drained and discarded.
+					byte[] buf = new byte[ComDeviceModbus.BytesToRead];
+					ComDeviceModbus.Read(buf, 0, buf.Length);
+					string buffer = Encoding.Default.GetString(buf);
 				}
 			}
 			catch
