@@ -16,6 +16,7 @@ namespace MBDeviceService.Operation
 	{
 		private TCPClient tcpClient;
 		object lockTCPClient = new object();
+		private Queue<NetCallback> pendingCallbacks = new Queue<NetCallback>();
 		public delegate void NetRespondHandler(object sender, NetCallback netCallback, byte[] data);
 		private NetRespondHandler NetRespondHandlerReceive = null;
 		public event NetRespondHandler NetComplete
@@ -58,8 +59,13 @@ namespace MBDeviceService.Operation
 					{
 						//循环读取流
 						netCallback.TcpClient = tcpClient;
-						// The read starts before the write so that a fast reply is not missed.
-						tcpClient.TcpClient.GetStream().BeginRead(tcpClient.buffer, 0, tcpClient.buffer.Length, new AsyncCallback(ReceiveCallback), netCallback);
+						// The read starts before the write so that a fast reply is not missed;
+						// only one read is outstanding and replies go to requests in send order.
+						pendingCallbacks.Enqueue(netCallback);
+						if (pendingCallbacks.Count == 1)
+						{
+							tcpClient.TcpClient.GetStream().BeginRead(tcpClient.buffer, 0, tcpClient.buffer.Length, new AsyncCallback(ReceiveCallback), netCallback);
+						}
 						tcpClient.resultData = null;
 						tcpClient.data = null;
 						tcpClient.TcpClient.GetStream().Write(data, 0, data.Length);
@@ -84,11 +90,17 @@ namespace MBDeviceService.Operation
 						try
 						{
 							//判断TCP Is Connected
-							if (netCallback.TcpClient.TcpClient.Connected && IsOnline(netCallback.TcpClient.TcpClient))
+							if (netCallback.TcpClient.TcpClient.Connected)
 							{
 								//收到返回的数据
 								NetworkStream stream = netCallback.TcpClient.TcpClient.GetStream();
 								byte[] buf = new byte[stream.EndRead(iAsyncResult)];
+								if (buf.Length == 0)
+								{
+									pendingCallbacks.Clear();
+									netCallback.TcpClient.Dispose();
+									return;
+								}
 								Array.Copy(netCallback.TcpClient.buffer, buf, buf.Length);
 								byte[] data = new byte[buf.Length + (tcpClient.data != null ? tcpClient.data.Length : 0)];
 
@@ -110,16 +122,27 @@ namespace MBDeviceService.Operation
 									NetRespondHandlerReceive.BeginInvoke(null, netCallback, tcpClient.data, null, null);
 								}
 								tcpClient.data = null;
+								if (pendingCallbacks.Count > 0)
+								{
+									pendingCallbacks.Dequeue();
+								}
+								if (pendingCallbacks.Count > 0)
+								{
+									NetCallback next = pendingCallbacks.Peek();
+									stream.BeginRead(netCallback.TcpClient.buffer, 0, netCallback.TcpClient.buffer.Length, new AsyncCallback(ReceiveCallback), next);
+								}
 							}
 							else
 							{
 								MBDeviceService.Common.Log.GetIns().WriteErrorLog(new Exception("ERROR  返回值是异常,可能链接中断"), Log.LogType.Debug);
+								pendingCallbacks.Clear();
 								netCallback.TcpClient.Dispose();
 							}
 						}
 						catch (Exception ex)
 						{
 							MBDeviceService.Common.Log.GetIns().WriteErrorLog(ex, Log.LogType.File);
+							pendingCallbacks.Clear();
 							netCallback.TcpClient.Dispose();
 						}
 					}
