@@ -54,7 +54,7 @@ namespace MBDeviceService.Operation
                         udpClient.UdpClient = new UdpClient(ipLocalEndPoint);
                     }
                     // Connect and BeginReceive run only when the socket is not yet connected, so
-                    // exactly one receive is posted per connection.
+                    // only one receive is pending at a time on a connection.
                     if (!udpClient.UdpClient.Client.Connected)
                     {
                         udpClient.UdpClient.Connect(netServer.RemoteIP, netServer.RemotePort);
@@ -123,6 +123,7 @@ namespace MBDeviceService.Operation
                                     // does not hold the lock.
                                     NetComplete.BeginInvoke(name, netCallback, data, null, null);
                                 }
+                                netCallback.UdpClient.UdpClient.BeginReceive(ReceiveCallback, netCallback);
                             }
                             else
                             {
