@@ -64,8 +64,8 @@ namespace MBDeviceService.Operation.NetWork
                     if (this.rsClient.SerialPort.IsOpen)
                     {
                         string PrintHexString = BitConverter.ToString(data);
-                        // Any failure from here through the write is caught with no log, so the
-                        // caller gets no sign that the request was not sent.
+                        // Any failure from here through the write is rethrown, so the outer catch
+                        // logs it and releases the port.
                         try
                         {
                             netCallback.Rs232Client = rsClient;
@@ -89,7 +89,7 @@ namespace MBDeviceService.Operation.NetWork
                             try { this.rsClient.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength; } catch (NotImplementedException) { }
                             this.rsClient.SerialPort.BaseStream.Write(data, 0, data.Length); 
                         }
-                        catch { }
+                        catch { throw; }
                     }
                 }
             }
@@ -123,6 +123,10 @@ namespace MBDeviceService.Operation.NetWork
                     {
                         // 接收数据
                         byte[] buffer = new byte[sp.BytesToRead];
+                        if (buffer.Length == 0)
+                        {
+                            return;
+                        }
                         sp.Read(buffer, 0, buffer.Length);
 
                         // 拼接报文

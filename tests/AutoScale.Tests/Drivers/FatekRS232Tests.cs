@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using AutoScale.Tests.Foundation;
 using FatekRS232DeviceService;
 using MBDeviceService.Operation.NetWork;
@@ -160,6 +161,18 @@ namespace AutoScale.Tests.Drivers
 
             Request();
             Reply("01460" + "0042", 6);
+            Assert.Equal("0042", Result()["R00010"]);
+        }
+
+        [Fact]
+        public void AnEventWithNothingWaitingKeepsTheLinkForTheReply()
+        {
+            plc.ReadSeriesData(port, CommandCode.MultiPointBufferStateReading, "R00010", 1);
+
+            Request();
+            SerialPort sp = Loopback.Field<Rs232Client>(Loopback.Field<NetRs232Client>(plc, "netRs232Client"), "rsClient").SerialPort;
+            Assert.True(Task.Run(() => Loopback.RaiseDataReceived(sp)).Wait(5000), "the handler blocked");
+            Reply("01460" + "0042");
             Assert.Equal("0042", Result()["R00010"]);
         }
     }
