@@ -96,10 +96,15 @@ namespace MBDeviceService.Operation.NetWork
                             // forms the key.
                             byte[] buffer = netCallback.UdpClient.UdpClient.EndReceive(iAsyncResult, ref ipEndPoint);
                             string key = netCallback.UdpClient.ipLocalEndPoint.Port + "->" + ipEndPoint;
+                            netCallback.UdpClient.UdpClient.BeginReceive(new AsyncCallback(this.ReceiveCallback), netCallback);
 
-                            if (this.NetComplete != null)
+                            NetRespondHandler handler = this.NetComplete;
+                            if (handler != null)
                             {
-                                this.NetComplete.BeginInvoke(key, netCallback, buffer, null, null);  //接收完成触发
+                                foreach (NetRespondHandler single in handler.GetInvocationList())
+                                {
+                                    single.BeginInvoke(key, netCallback, buffer, null, null);  //接收完成触发
+                                }
                             }
                         }
                         else
