@@ -84,9 +84,9 @@ namespace MBDeviceService.Operation.NetWork
         {
             try
             {
-                // Nothing is released unless the underlying socket reports itself connected; a
-                // client that was never connected is left as it is.
-                if (UdpClient != null && UdpClient.Client != null && UdpClient.Client.Connected)
+                // Any client present is released, whether or not its underlying socket is
+                // connected.
+                if (UdpClient != null)
                 {
                     UdpClient.Close();
                     Name = "";
