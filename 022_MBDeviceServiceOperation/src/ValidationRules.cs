@@ -15,7 +15,7 @@ namespace MBDeviceService.Operation
         private static ValidationRules _instance = new ValidationRules();
 
         [DllImport("Ws2_32.dll")]
-        private static extern Int64 inet_addr(String ipaddr);
+        private static extern UInt32 inet_addr(String ipaddr);
 
         public static ValidationRules GetIns()
         {
@@ -222,8 +222,8 @@ namespace MBDeviceService.Operation
             UInt32 ipValue = TransNum(IP);
             UInt32 startValue = TransNum(IPRegion[0]);
             UInt32 endValue = TransNum(IPRegion[1]);
-            // Both ends are excluded, so an IP equal to the start or the end returns false.
-            if (Math.Min(startValue, endValue) < ipValue && Math.Max(startValue, endValue) > ipValue) return true;
+            // Both ends are included, so an IP equal to the start or the end returns true.
+            if (Math.Min(startValue, endValue) <= ipValue && Math.Max(startValue, endValue) >= ipValue) return true;
             return false;
         }
         #endregion
