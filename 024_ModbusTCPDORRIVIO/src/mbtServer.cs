@@ -384,9 +384,9 @@ namespace ModbusTCP.DORRIVIO
                 {
                     clientSk.Shutdown(SocketShutdown.Both);
                     clientSk.Close();
+                    if (ClientDisconnected != null)
+                        ClientDisconnected(cm);
                 }
-                if (ClientDisconnected != null)
-                    ClientDisconnected(cm);
             }
             catch (Exception e)
             {
@@ -399,6 +399,7 @@ namespace ModbusTCP.DORRIVIO
         {
             try
             {
+                System.Collections.Generic.Dictionary<string, object> PointValue;
                 // 16 hex characters are 8 bytes, the 7-byte MBAP header plus the function code,
                 // which every substring below needs. Shorter input gets no reply, and that
                 // includes a short remainder after a sticky packet.
