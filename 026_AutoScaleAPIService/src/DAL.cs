@@ -22,7 +22,7 @@ namespace AutoScale.APIService
                 sb.AppendLine(@" where OrderState=3 and [CusWorkOrderNo] is not null and (Retain1='0' or Retain1='-1') and [CreateTime] > DATEADD(day,-15, GETDATE())");
                 // An order is picked only when every row sharing its pWorkOrderNo is finished; one
                 // unfinished sibling holds back the whole group.
-                sb.AppendLine(@" and pWorkOrderNo not in ( select pWorkOrderNo from [t_MFG_WorkOrder] where OrderState!=3  group by pWorkOrderNo )");
+                sb.AppendLine(@" and pWorkOrderNo not in ( select pWorkOrderNo from [t_MFG_WorkOrder] where OrderState!=3 and pWorkOrderNo is not null group by pWorkOrderNo )");
                 return db.ExecuteDataTable(sb.ToString());
             }
             catch
