@@ -26,6 +26,8 @@ namespace AutoScale.APIService
 
         private IContainer components = null;
 
+        private System.Timers.Timer timer;
+
         public ScaleDataAutoUpload()
         {
             InitializeComponent();           
@@ -41,12 +43,12 @@ namespace AutoScale.APIService
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.MESLog);
 
                 //先执行一次测试连接
-                ScaleDataAutoUploadStart(null, null);
+                System.Threading.ThreadPool.QueueUserWorkItem(state => ScaleDataAutoUploadStart(null, null));
 
-                // 300 * 1000 ms is five minutes. The timer is held only in a local, and Elapsed
+                // 300 * 1000 ms is five minutes. The timer is held in a field, and Elapsed
                 // runs on pool threads, so a slow tick can overlap the next one. Both share arrLog
                 // and dtWorkOrders.
-                var timer = new System.Timers.Timer { Interval = 300 * 1000 }; // 5分钟
+                timer = new System.Timers.Timer { Interval = 300 * 1000 }; // 5分钟
                 timer.Elapsed += ScaleDataAutoUploadStart;
                 timer.AutoReset = true;
                 timer.Enabled = true;
@@ -63,6 +65,13 @@ namespace AutoScale.APIService
         protected override void OnStop()
         {
             EventLog.WriteEntry("AutoScale.DataUploadAPI.Service Stop");
+
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+                timer = null;
+            }
 
             arrLog.Clear();
             arrLog.Add("服务停止");
