@@ -41,7 +41,7 @@ namespace AutoScale.Email
             settings.IgnoreComments = true;
             xmlData = new System.Xml.XmlDataDocument();
             // config.xml must sit in the application base directory.
-            xmlData.Load(XmlReader.Create(AppRoot + "\\config.xml", settings));
+            using (XmlReader reader = XmlReader.Create(AppRoot + "\\config.xml", settings)) { xmlData.Load(reader); }
             // Every element below must exist: a missing node makes InnerText throw
             // NullReferenceException.
             XmlNode xmlNode = xmlData.SelectSingleNode("config/MailSubject");
