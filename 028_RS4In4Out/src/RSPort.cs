@@ -165,7 +165,6 @@ namespace RS4In4Out
 
                         //写数据  
                         ComDevice.Write(data3, 0, data3.Length);
-                        ComDevice.Write(data);
                         return true;
                     }
                     catch (Exception ex)

@@ -29,5 +29,19 @@ namespace AutoScale.Tests.Foundation
                 Assert.False(state[StateID.Output1]);
             }
         }
+
+        [Fact]
+        public void CommandGoesOutAsItsFrameAlone()
+        {
+            using (var pty = new PtyPair())
+            using (var rs = new RSPort(pty.A, 9600, Parity.None, 8, StopBits.One))
+            {
+                Assert.True(rs.Open());
+                Assert.True(rs.WriteData(OutputNo.O1, WriteState.Off));
+                Assert.Equal(new byte[] { 0x3A, 0x88, 0x01, 0x01, 0x00, 0x0D, 0x0A }, pty.Read(7));
+                System.Threading.Thread.Sleep(300);
+                Assert.Equal(0, pty.Device.BytesToRead);
+            }
+        }
     }
 }
