@@ -246,16 +246,16 @@ namespace RenlaLia
                             {
                                 if (itemValue.Path == item.Path && item.PathSort == 0)
                                 {
-                                    // The branch is picked by the caller's ItemByte, but the value
-                                    // is read from the stored item. A numeric string wins: any
+                                    // The branch is picked by the caller's ItemByte, and the value
+                                    // is read from the caller's item. A numeric string wins: any
                                     // non-zero integer becomes 1. Otherwise "true" or "false" is
                                     // used, and anything else becomes 0.
                                     if (itemValue.ItemByte == 0)//按BOOL型写入
                                     {
                                         int Value = 0;
-                                        bool Result = int.TryParse((item.Value??"0").ToString(), out Value);
+                                        bool Result = int.TryParse((itemValue.Value??"0").ToString(), out Value);
                                         bool Value2 = false;
-                                        bool Result2 = bool.TryParse((item.Value ?? "false").ToString(), out Value2);
+                                        bool Result2 = bool.TryParse((itemValue.Value ?? "false").ToString(), out Value2);
                                         item.WriteValue = Result ? (Convert.ToBoolean(Value) ? 1 : 0) : (Convert.ToBoolean(Value2) ? 1 : 0);
                                         item.WriteFlag = true;
                                     }
@@ -276,14 +276,13 @@ namespace RenlaLia
                                                         }
                                                         // The pattern formats to \w{4}, splitting the hex
                                                         // text into 4-character words. A trailing group
-                                                        // shorter than 4 characters is dropped. The Match
-                                                        // objects themselves are stored as Value, and their
-                                                        // ToString gives the text.
+                                                        // shorter than 4 characters is dropped. The text of
+                                                        // each group is stored as WriteValue.
                                                         Match[] MatchValues = Regex.Matches(R.ToString(), string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
                                                         // Words are paired with items in descending PathSort
                                                         // order, so the first hex group goes to the highest
                                                         // PathSort. Items beyond the number of groups keep
-                                                        // their old Value and are not flagged.
+                                                        // their old WriteValue and are not flagged.
                                                         var ItemList = this.ServerItems.Where(sItem => sItem.Path == item.Path).OrderByDescending(sItem => sItem.PathSort).ToList();
                                                         if (ItemList != null)
                                                         {
@@ -291,7 +290,7 @@ namespace RenlaLia
                                                             {
                                                                 if (MatchValues.Count() > i)
                                                                 {
-                                                                    ItemList[i].Value = MatchValues[i];
+                                                                    ItemList[i].WriteValue = MatchValues[i].ToString();
                                                                     ItemList[i].WriteFlag = true;
                                                                 }
                                                             }
@@ -315,7 +314,7 @@ namespace RenlaLia
                                                             {
                                                                 if (MatchValues.Count() > i)
                                                                 {
-                                                                    ItemList[i].Value = MatchValues[i];
+                                                                    ItemList[i].WriteValue = MatchValues[i].ToString();
                                                                     ItemList[i].WriteFlag = true;
                                                                 }
                                                             }
@@ -330,7 +329,7 @@ namespace RenlaLia
                                                         // Short is written as four hex digits, so -1 becomes
                                                         // "FFFF". A value that does not parse becomes
                                                         // "0000".
-                                                        item.Value = (Result ? dValue.ToString("X4") : "0000");
+                                                        item.WriteValue = (Result ? dValue.ToString("X4") : "0000");
                                                         item.WriteFlag = true;
                                                         break;
                                                     }
@@ -487,8 +486,7 @@ namespace RenlaLia
                     if (this.StartItem != null)
                     {
                         // A batch holds at most 32 points, taken in address order from any area.
-                        // The encoding of each value follows the StartItem's type, not each
-                        // point's own type.
+                        // The encoding of each value follows the point's own type.
                         foreach (var item in this.ServerItems.Where(iv => iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag).OrderBy(s => s.AddressType).ThenBy(s => s.AddressNumber))
                         {
                             SubItem WHonerItem = item;
@@ -499,7 +497,7 @@ namespace RenlaLia
                                 AItem.AddressNumber = WHonerItem.AddressNumber;
                                 AItem.AddressType = WHonerItem.AddressType;
                                 AItem.ItemType = WHonerItem.ItemType;
-                                if (this.StartItem.ItemType == 0)
+                                if (WHonerItem.ItemType == 0)
                                 {
                                     bool dValue = false;
                                     bool rValue = bool.TryParse(WHonerItem.WriteValue == null ? "0" : WHonerItem.WriteValue.ToString(), out dValue);
@@ -508,7 +506,7 @@ namespace RenlaLia
                                     // "0" and fails TryParse, then reaches ToString and throws.
                                     AItem.Value = rValue ? (dValue ? 1 : 0) : (WHonerItem.WriteValue.ToString() == "1" ? 1 : 0);//写取非BOOL类型的布尔值.
                                 }
-                                else if (this.StartItem.ItemType == 1)
+                                else if (WHonerItem.ItemType == 1)
                                 {
                                     // Word values are sent as they are stored, so they must
                                     // already be 4 hex digits, as WriteRun produces.
@@ -783,10 +781,14 @@ namespace RenlaLia
                     }
                 }
 
+                if (StartItem.OperationLength > 0xFF)
+                {
+                    StartItem.OperationLength = 0xFF;
+                }
                 byte[] sohList = new byte[] { 0x02 };
                 // Frame layout: STX, station as 2 hex digits, command 44, count as 2 hex digits,
-                // area letter, 4-digit address, then LRC and ETX. A count of 256 formats as "100",
-                // three digits, which makes the frame one character longer.
+                // area letter, 4-digit address, then LRC and ETX. The count is kept within two
+                // hex digits.
                 string mes = string.Format("{0:00}44{1:00}{2}{3}", netServer.StationNo.ToString("X2"), StartItem.OperationLength.ToString("X2"), StartItem.AddressType, StartItem.AddressNumber.ToString().PadLeft(4, '0'));
                 byte[] mesList = Encoding.Default.GetBytes(mes);
                 byte[] b = new byte[sohList.Length + mesList.Length];
