@@ -45,6 +45,7 @@ namespace NetModule.Operation.Common
                                 sw.Write(content);
                             }
                         }
+                        flag = true;
                         #endregion
                     }
                     catch
@@ -55,8 +56,8 @@ namespace NetModule.Operation.Common
                     {
                     }
                 }
-                // flag is never set, so the method always returns false, even when the write
-                // succeeds. Callers cannot use the result to detect success.
+                // flag is set only after the write completes, so false means the write did not
+                // succeed.
                 return flag;
             }
             catch (Exception)
