@@ -46,7 +46,7 @@ namespace NetModule.Operation.Common
                             strValue = string.Format("{0:X8}", intValue);
                             break;
                         default:
-                            strValue.PadLeft(Length, '0');
+                            strValue = intValue.ToString(string.Format("X{0}", Length));
                             break;
                     }
                 }
@@ -330,9 +330,9 @@ namespace NetModule.Operation.Common
             {
                 char[] Char = Encoding.Default.GetChars(Encoding.Default.GetBytes(strValue));
                 int head = strResult.Length - 1;
-                // Characters are walked from the end backwards, and each one is prepended into the
-                // current slot. Pieces are therefore filled right-aligned, and only slot 0 can be
-                // short.
+                // Characters are walked from the end backwards, and each one is appended to the
+                // current slot, so each piece comes out reversed: the two characters of each
+                // register word swap, as 032's SplitLength gives. Only slot 0 can be short.
                 for (int i = Char.Length - 1; i >= 0; i--)
                 {
                     if (strResult[head] == null || strResult[head].Length < count)
@@ -348,7 +348,7 @@ namespace NetModule.Operation.Common
                 if (strResult.Length != 0)
                 {
                     // The short leftmost piece is padded with trailing spaces to count characters.
-                    // For example, "ABC" split by 2 gives {"A ", "BC"}. An empty input gives a
+                    // For example, "ABC" split by 2 gives {"A ", "CB"}. An empty input gives a
                     // zero-length array, and the length check skips the padding.
                     strResult[0] = strResult[0].PadRight(count);
                 }
