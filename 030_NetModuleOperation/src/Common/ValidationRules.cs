@@ -61,7 +61,7 @@ namespace NetModule.Operation.Common
         /// comparison in IsSameLanNet.
         /// </summary>
         [DllImport("Ws2_32.dll", EntryPoint = "inet_addr")]
-        static extern long inet_addr(string ipaddr);
+        static extern uint inet_addr(string ipaddr);
         /// <summary>
         /// 获取本机IP
         /// </summary>
@@ -318,10 +318,9 @@ namespace NetModule.Operation.Common
             UInt32 ipr0 = TransNum(IPRegion[0]);
             UInt32 ipr1 = TransNum(IPRegion[1]);
 
-            // Both comparisons are strict, so an address equal to either end of a two-element
-            // region is reported as outside it. Only a one-element region matches by equality.
-            // Elements beyond the second are ignored.
-            return Math.Min(ipr0, ipr1) < intIP && Math.Max(ipr0, ipr1) > intIP;
+            // Both ends are included, so an address equal to either end of a two-element region
+            // is inside it. Elements beyond the second are ignored.
+            return Math.Min(ipr0, ipr1) <= intIP && Math.Max(ipr0, ipr1) >= intIP;
 
 
         }
