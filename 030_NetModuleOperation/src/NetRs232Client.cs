@@ -94,6 +94,7 @@ namespace NetModule.Operation
                         }
                         catch
                         {
+                            throw;
                              
                         } 
                     }  
@@ -128,6 +129,10 @@ namespace NetModule.Operation
                     if (rsClient.SerialPort.IsOpen)
                     {
                         byte[] BytesData = new byte[serialport.BytesToRead];
+                        if (BytesData.Length == 0)
+                        {
+                            return;
+                        }
                         serialport.Read(BytesData, 0, BytesData.Length);
 
                         // Each event's bytes are appended to those already held. For example, 3
