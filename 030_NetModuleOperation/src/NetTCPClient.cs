@@ -34,6 +34,7 @@ namespace NetModule.Operation
         private string logName = "NetTCPClient";
 
         private object lockReceiveCallback = new object();
+        private AutoResetEvent readDone = new AutoResetEvent(false);
         private object lockTcpConnect = new object();
 
         private bool _tcpConnect = false;
@@ -230,7 +231,10 @@ namespace NetModule.Operation
                                     {
                                         netStream = tcpClient.TcpClient.GetStream();
                                         if (netStream.CanRead)
+                                        {
                                             netStream.BeginRead(tcpClient.buffer, 0, tcpClient.buffer.Length, new AsyncCallback(ReceiveCallback), netCallback);
+                                            readDone.WaitOne();
+                                        }
 
                                         System.Threading.Thread.Sleep(1000);
                                     }
@@ -239,9 +243,12 @@ namespace NetModule.Operation
                                     // closed. Closing the client lets TcpConnect reconnect.
                                     if (!IsOnline)
                                     {
-                                        if (tcpClient != null)
+                                        lock (lockTcpConnect)
                                         {
-                                            tcpClient.Dispose();
+                                            if (tcpClient != null && !this.IsOnline(tcpClient.TcpClient))
+                                            {
+                                                tcpClient.Dispose();
+                                            }
                                         }
                                     }
                                 }
@@ -279,7 +286,7 @@ namespace NetModule.Operation
                     {
                         try
                         {
-                            if (netCallback.TcpClient.TcpClient.Connected && IsOnline(netCallback.TcpClient.TcpClient))
+                            if (netCallback.TcpClient.TcpClient.Connected)
                             {
                                 NetworkStream netStream = netCallback.TcpClient.TcpClient.GetStream();
                                 if (iAsyncResult.IsCompleted)
@@ -343,6 +350,10 @@ namespace NetModule.Operation
             {
 
             } 
+            finally
+            {
+                readDone.Set();
+            }
         }
 
         /// <summary>
