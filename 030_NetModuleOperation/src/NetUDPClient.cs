@@ -115,6 +115,7 @@ namespace NetModule.Operation
                                 // the sender's endpoint.
                                 NetComplete.BeginInvoke(name, netCallback, data, null, null);
                             }
+                            netCallback.UdpClient.UdpClient.BeginReceive(new AsyncCallback(ReceiveCallback), netCallback);
                         }
                         else
                         {
