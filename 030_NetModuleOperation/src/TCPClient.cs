@@ -95,9 +95,9 @@ namespace NetModule.Operation
         {
             try
             {
-                // Only a connected client is closed and cleared. A client that never connected
-                // keeps its TcpClient.
-                if (TcpClient != null && TcpClient.Connected)
+                // Any existing client is closed and cleared, including one whose connection
+                // has already dropped.
+                if (TcpClient != null)
                 {
                     try
                     {
