@@ -136,7 +136,7 @@ namespace NetModule.Operation
         }
 
         /// <summary>
-        /// Closes the socket only if it is connected.
+        /// Closes the socket, connected or not.
         /// </summary>
         public void Dispose()
         {

@@ -61,9 +61,9 @@ namespace NetModule.Operation
         {
             try
             {
-                // Only a connected socket is closed. Afterwards the property is null, so
+                // The socket is closed whether or not it was connected. Afterwards the property is null, so
                 // NetUDPClient.Send creates a new one.
-                if (UdpClient != null && UdpClient.Client != null && UdpClient.Client.Connected)
+                if (UdpClient != null && UdpClient.Client != null)
                 {                    
                     UdpClient.Close();
                     Name = "";
