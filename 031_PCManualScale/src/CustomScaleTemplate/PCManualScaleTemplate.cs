@@ -854,7 +854,7 @@ namespace PCManualScale.CustomScaleTemplate
                     MaterialInfo.ActualValue = (double)weight / (IsSmall ? 1000 : 1);
                     // IsError is only ever set to 1 here and never cleared in this class. A detail
                     // keeps the flag until its list is reloaded.
-                    if (MaterialInfo.ActualValue > MaterialInfo.OverproofUp)
+                    if (MaterialInfo.ActualValue2 > MaterialInfo.OverproofUp)
                     {
                         MaterialInfo.IsError = 1;
                     }
