@@ -1,5 +1,7 @@
 using System;
 using System.IO.Ports;
+using System.Collections.Generic;
+using System.Threading;
 using PCManualScale.Common;
 namespace PCManualScale
 {
@@ -119,10 +121,36 @@ namespace PCManualScale
                 {
                     // Reads only when someone is subscribed; otherwise the buffered bytes stay in
                     // the port.
-                    string data = port.ReadLine();
-                    // BeginInvoke runs subscribers on a thread-pool thread so the serial event
-                    // thread is not held by parsing or UI work.
-                    DataReceived.BeginInvoke(this, data, null, null);
+                    List<string> lines = new List<string>();
+                    try
+                    {
+                        do
+                        {
+                            lines.Add(port.ReadLine());
+                        } while (port.BytesToRead > 0);
+                    }
+                    catch (TimeoutException)
+                    {
+                    }
+                    if (lines.Count > 0)
+                    {
+                        DelegateEventHandler.DataReceivedArgs handler = DataReceived;
+                        // Subscribers run on a thread-pool thread so the serial event
+                        // thread is not held by parsing or UI work.
+                        ThreadPool.QueueUserWorkItem(state =>
+                        {
+                            foreach (string data in lines)
+                            {
+                                try
+                                {
+                                    handler(this, data);
+                                }
+                                catch (Exception)
+                                {
+                                }
+                            }
+                        });
+                    }
                 }
             }
             catch (Exception exception)
