@@ -179,7 +179,7 @@ namespace PCManualScale.CustomScale
                             WeighStableTimes.Stop();
                             // Seconds to milliseconds: 3 gives 3000 ms of continuous in-range
                             // readings before completion.
-                            WeighStableTimes.stableTimesModel.StableTimes = (int)platformScaleModel.WeightStableTimes * 1000;
+                            WeighStableTimes.stableTimesModel.StableTimes = (int)(platformScaleModel.WeightStableTimes * 1000);
                             WeighStableTimes.Start();
                         }
                         bgWorker2.Dispose();

@@ -145,6 +145,19 @@ namespace AutoScale.Tests.PCManualScale
         }
 
         [Fact]
+        public void AHalfSecondStableTimeIsNotCutToNothing()
+        {
+            scale.platformScaleModel.WeightStableTimes = 0.5m;
+            Hold("+  0.00 kg", 200);
+            scale.WeighingStart();
+            Hold("+  0.00 kg", 300);
+            Hold("+ 10.00 kg", 200);
+            Assert.DoesNotContain(Drain(), e => e.StartsWith("upload"));
+            Hold("+ 10.00 kg", 2000);
+            Assert.Contains("upload 10.00", Drain());
+        }
+
+        [Fact]
         public void ReadsNegativeAndInvalidReadings()
         {
             Hold("-  1.25 kg", 200);
