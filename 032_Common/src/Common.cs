@@ -37,6 +37,7 @@ namespace Common
                             using (StreamWriter writer = new StreamWriter((Stream)stream, Encoding.GetEncoding(encoding)))
                             {
                                 writer.Write(content);
+                                flag = true;
                             }
                         }
                     }
@@ -163,8 +164,8 @@ namespace Common
                         Int16 b = 0;
                         if (intValue >= 0)
                         {
-                            a = (Int16)((intValue - 1) / 65535);
-                            b = (Int16)((intValue % 65535) - 1);
+                            a = (Int16)(intValue / 65536);
+                            b = (Int16)(intValue % 65536);
                             if (a > 0)
                             {
                                 str = a.ToString(string.Format("X{0}", 4)) + b.ToString(string.Format("X{0}", 4));
@@ -566,7 +567,7 @@ namespace Common
             try
             {
                 System.Text.RegularExpressions.Regex rex =
-        new System.Text.RegularExpressions.Regex(@"⑴[+-]?[0-9]+(.[0-9]+)?([e|E][+-]?[0-9]+)?$"
+        new System.Text.RegularExpressions.Regex(@"^[+-]?[0-9]+(.[0-9]+)?([e|E][+-]?[0-9]+)?$"
             + @"|^[+-]?(0.[0-9]+|.[0-9]+)([e|E][+-]?[0-9]+)?$"
             + @"|^0[x|X][0-9|a-f|A-F]+$"
             );

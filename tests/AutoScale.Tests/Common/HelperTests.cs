@@ -27,6 +27,13 @@ namespace AutoScale.Tests.CommonLayer
         }
 
         [Fact]
+        public void AValueOverOneRegisterSplitsIntoItsHighAndLowWords()
+        {
+            // a set value sent to a 32-bit register pair (ManualScaleMS_Old): high word, then low word
+            Assert.Equal("00020000", Function.GetIns().Convert10To16(0x20000, 8));
+        }
+
+        [Fact]
         public void TextIsPackedIntoRegistersWithTheBytesOfEachWordSwapped()
         {
             var fn = Function.GetIns();
