@@ -27,9 +27,11 @@ namespace Common
         }
         public void TSCBarcodePrint()
         {
+            bool portOpen = false;
             try
             {
                 BaseTSCPrint.openport(this.PrintName);
+                portOpen = true;
                 if (printSetup != null)
                 {
                     BaseTSCPrint.setup(this.printSetup.Width, this.printSetup.Height, this.printSetup.Speed, this.printSetup.Density, this.printSetup.Sensor, this.printSetup.Vertical, this.printSetup.Pchar);
@@ -61,11 +63,19 @@ namespace Common
                 // One set of PrintQty copies; PrintQty goes out unchecked, so zero or a negative
                 // is sent as is.
                 BaseTSCPrint.printlabel("1", this.PrintQty.ToString());
+                portOpen = false;
                 BaseTSCPrint.closeport();
             }
             catch
             {
                 throw;
+            }
+            finally
+            {
+                if (portOpen)
+                {
+                    BaseTSCPrint.closeport();
+                }
             }
                 
         }
