@@ -242,9 +242,9 @@ namespace Common
             _PrintPreviewControl = new PrintPreviewControl();
             _PrintPreviewControl.Document = _PrintDocument;
 
-            // With OriginAtMargins set, the Graphics origin in PrintPage is placed at the margin
-            // corner.
-            _PrintDocument.OriginAtMargins = true;
+            // With OriginAtMargins cleared, the Graphics origin in PrintPage stays at the page
+            // corner, matching the MarginBounds positions used when drawing.
+            _PrintDocument.OriginAtMargins = false;
 
             _PageSetup = new PageSetupDialog();
             _PageSetup.Document = _PrintDocument;
@@ -326,19 +326,19 @@ namespace Common
                         {
                             Pen Pen = new Pen(X.Brush);
 
-                            if (X.TopLine == LineStye.Solid)
+                            if (X.BottomLine == LineStye.Solid)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Dot)
+                            if (X.BottomLine == LineStye.Dot)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Bold)
+                            if (X.BottomLine == LineStye.Bold)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 4;
@@ -350,19 +350,19 @@ namespace Common
                         {
                             Pen Pen = new Pen(X.Brush);
 
-                            if (X.TopLine == LineStye.Solid)
+                            if (X.LeftLine == LineStye.Solid)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Dot)
+                            if (X.LeftLine == LineStye.Dot)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Bold)
+                            if (X.LeftLine == LineStye.Bold)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 4;
@@ -374,19 +374,19 @@ namespace Common
                         {
                             Pen Pen = new Pen(X.Brush);
 
-                            if (X.TopLine == LineStye.Solid)
+                            if (X.RightLine == LineStye.Solid)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Dot)
+                            if (X.RightLine == LineStye.Dot)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 Pen.Width = 1;
                             }
 
-                            if (X.TopLine == LineStye.Bold)
+                            if (X.RightLine == LineStye.Bold)
                             {
                                 Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 Pen.Width = 4;
@@ -496,19 +496,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(Rows[_LastPrintRowPosition].Brush);
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Solid)
+                    if (Rows[_LastPrintRowPosition].BottomLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Dot)
+                    if (Rows[_LastPrintRowPosition].BottomLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Bold)
+                    if (Rows[_LastPrintRowPosition].BottomLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -520,19 +520,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(Rows[_LastPrintRowPosition].Brush);
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Solid)
+                    if (Rows[_LastPrintRowPosition].LeftLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Dot)
+                    if (Rows[_LastPrintRowPosition].LeftLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Bold)
+                    if (Rows[_LastPrintRowPosition].LeftLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -544,19 +544,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(Rows[_LastPrintRowPosition].Brush);
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Solid)
+                    if (Rows[_LastPrintRowPosition].RightLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Dot)
+                    if (Rows[_LastPrintRowPosition].RightLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (Rows[_LastPrintRowPosition].TopLine == LineStye.Bold)
+                    if (Rows[_LastPrintRowPosition].RightLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -655,19 +655,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.BottomLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.BottomLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.BottomLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -679,19 +679,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.LeftLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.LeftLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.LeftLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -703,19 +703,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.RightLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.RightLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.RightLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -808,19 +808,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(R1.Brush);
 
-                    if (R1.TopLine == LineStye.Solid)
+                    if (R1.BottomLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Dot)
+                    if (R1.BottomLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Bold)
+                    if (R1.BottomLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -832,19 +832,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(R1.Brush);
 
-                    if (R1.TopLine == LineStye.Solid)
+                    if (R1.LeftLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Dot)
+                    if (R1.LeftLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Bold)
+                    if (R1.LeftLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -856,19 +856,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(R1.Brush);
 
-                    if (R1.TopLine == LineStye.Solid)
+                    if (R1.RightLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Dot)
+                    if (R1.RightLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (R1.TopLine == LineStye.Bold)
+                    if (R1.RightLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -938,19 +938,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.BottomLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.BottomLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.BottomLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -962,19 +962,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.LeftLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.LeftLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.LeftLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -986,19 +986,19 @@ namespace Common
                     {
                         Pen Pen = new Pen(X.Brush);
 
-                        if (X.TopLine == LineStye.Solid)
+                        if (X.RightLine == LineStye.Solid)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Dot)
+                        if (X.RightLine == LineStye.Dot)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             Pen.Width = 1;
                         }
 
-                        if (X.TopLine == LineStye.Bold)
+                        if (X.RightLine == LineStye.Bold)
                         {
                             Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             Pen.Width = 4;
@@ -1096,19 +1096,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(FooterRows[nIndex].Brush);
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Solid)
+                    if (FooterRows[nIndex].BottomLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Dot)
+                    if (FooterRows[nIndex].BottomLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Bold)
+                    if (FooterRows[nIndex].BottomLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -1120,19 +1120,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(FooterRows[nIndex].Brush);
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Solid)
+                    if (FooterRows[nIndex].LeftLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Dot)
+                    if (FooterRows[nIndex].LeftLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Bold)
+                    if (FooterRows[nIndex].LeftLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
@@ -1144,19 +1144,19 @@ namespace Common
                 {
                     Pen Pen = new Pen(FooterRows[nIndex].Brush);
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Solid)
+                    if (FooterRows[nIndex].RightLine == LineStye.Solid)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Dot)
+                    if (FooterRows[nIndex].RightLine == LineStye.Dot)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         Pen.Width = 1;
                     }
 
-                    if (FooterRows[nIndex].TopLine == LineStye.Bold)
+                    if (FooterRows[nIndex].RightLine == LineStye.Bold)
                     {
                         Pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         Pen.Width = 4;
