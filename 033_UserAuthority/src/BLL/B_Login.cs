@@ -221,7 +221,7 @@ namespace UserAuthority.BLL
             string UserGroupNo = string.Empty;
             try
             {
-                SqlDataReader dr = dlg.GetLoginInfo(sUser);
+                using (SqlDataReader dr = dlg.GetLoginInfo(sUser))
                 if (dr.Read())
                 {
                     UserGroupNo = dr["UserGroupNo"].ToString();
@@ -494,8 +494,7 @@ namespace UserAuthority.BLL
             {
                 bool pass = true;
                 string roles = string.Empty;
-                SqlDataReader dr = dlg.GetLoginInfos(ium.UserID);
-
+                using (SqlDataReader dr = dlg.GetLoginInfos(ium.UserID))
                 if (dr.Read())
                 {
                     roles = dr["Roles"].ToString();
