@@ -133,9 +133,9 @@ namespace UserAuthority.DAL
                 StringBuilder strSqlcmd = new StringBuilder();
                 List<string> roles = new List<string>(UserAuthority.Common.Mtd.RoleList.Split(','));
                 // Walks backwards so removing an item does not shift the indexes still to be
-                // visited. This loop also changes the caller's RoleList. It runs before the null
-                // check on the next line, so a null RoleList fails here.
-                for (int i = iu.RoleList.Count - 1; i >= 0; i--)
+                // visited. This loop also changes the caller's RoleList. A null RoleList is
+                // skipped here.
+                for (int i = (iu.RoleList == null ? 0 : iu.RoleList.Count) - 1; i >= 0; i--)
                 {
                     if (!roles.Contains(iu.RoleList[i]))
                     {
