@@ -207,8 +207,12 @@ namespace NorteFen.Groups
                 // completion is raised.
                 if (AsyncWriteComplete != null && li.Count > 0 && li.Where(ri => ri.ResultID == false).Count() == 0)
                 {
-                    // Flags are not cleared here, so a later check that still sees them set stays
-                    // confirmed until Refresh resets them.
+                    // Flags are cleared before the report, so the next request reports only its own
+                    // items.
+                    foreach (Item itm in Items)
+                    {
+                        itm.WriteFlag = false;
+                    }
                     AsyncWriteComplete(li.ToArray(), WriteTransactionID);
                 }
                 else
@@ -239,8 +243,14 @@ namespace NorteFen.Groups
                         if (ItemValues == null)
                         {
                             // A null item list asks the device layer to read every configured
-                            // item. No ReadFlag is set, so the timer check finds nothing to
-                            // confirm and keeps restarting.
+                            // item. Every item is flagged so the timer check confirms them all.
+                            if (Items != null)
+                            {
+                                foreach (Item itm in Items)
+                                {
+                                    itm.ReadFlag = true;
+                                }
+                            }
                             ReadComplete(Items == null ? null : Items.ToArray(), requestHandle);
                         }
                         else
@@ -311,7 +321,7 @@ namespace NorteFen.Groups
                                     li.Add(new DeviceServiceEx.Device.Item()
                                     {
                                         Path = itm.Path,
-                                        Value = itm.Value,
+                                        Value = itemValue.Value,
                                         Byte = (int)itm.ItemByte,
                                         ClientHandle = itm.ClientHandle,
                                         DecimalDigit = itm.DecimalDigit,
@@ -351,6 +361,10 @@ namespace NorteFen.Groups
                 // completion to a later tick.
                 if (AsyncReadComplete != null && li.Count > 0 && li.Where(ri => ri.ResultID == false).Count() == 0)
                 {
+                    foreach (Item itm in Items)
+                    {
+                        itm.ReadFlag = false;
+                    }
                     AsyncReadComplete(li.ToArray(), ReadTransactionID);
                 }
                 else
