@@ -230,6 +230,10 @@ namespace NorteFen.Groups
                 // Refresh stops it.
                 if (AsyncWriteComplete != null && list.Count > 0 && list.Where(ri => ri.ResultID == false).Count() == 0)
                 {
+                    foreach (Model.Item item in Items)
+                    {
+                        item.WriteFlag = false;
+                    }
                     AsyncWriteComplete(list.ToArray(), WriteTransactionID);
                 }
                 else
@@ -263,8 +267,15 @@ namespace NorteFen.Groups
                     {
                         if (ItemValues == null)
                         {
-                            // A null item list asks for the whole group, and the read flags are
-                            // left as they are in that case.
+                            // A null item list asks for the whole group, and every item in the
+                            // group is marked as requested.
+                            if (Items != null)
+                            {
+                                foreach (Model.Item item in Items)
+                                {
+                                    item.ReadFlag = true;
+                                }
+                            }
                             ReadComplete(Items == null ? null : Items.ToArray(), requestHandle);
                         }
                         else
@@ -331,7 +342,7 @@ namespace NorteFen.Groups
                                     list.Add(new Item()
                                     {
                                         Path = item.Path,
-                                        Value = item.Value,
+                                        Value = itemvalue.Value,
                                         Byte = item.ItemByte,
                                         ClientHandle = item.ClientHandle,
                                         DecimalDigit = item.DecimalDigit,
@@ -369,6 +380,10 @@ namespace NorteFen.Groups
                 // polling continues.
                 if (AsyncReadComplete != null && list.Count > 0 && list.Where(ri => ri.ResultID == false).Count() == 0)
                 {
+                    foreach (Model.Item item in Items)
+                    {
+                        item.ReadFlag = false;
+                    }
                     AsyncReadComplete(list.ToArray(), ReadTransactionID);
                 }
                 else
