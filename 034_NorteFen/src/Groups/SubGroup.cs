@@ -242,8 +242,7 @@ namespace NorteFen.Groups
         #region IDisposable 成员
 
         /// <summary>
-        /// Clears the flags and resets the rate but never stops or releases the timers, so any
-        /// timer already running keeps firing.
+        /// Clears the flags, resets the rate, and stops and releases any timers that were built.
         /// </summary>
         public void Dispose()
         {
@@ -251,6 +250,9 @@ namespace NorteFen.Groups
             IsRead = false;
             IsDataChange = false;
             UpdateRate = 100;
+            if (DataChangeTimer != null) { DataChangeTimer.Stop(); DataChangeTimer.Dispose(); }
+            if (AsyncReadTimer != null) { AsyncReadTimer.Stop(); AsyncReadTimer.Dispose(); }
+            if (AsyncWriteTimer != null) { AsyncWriteTimer.Stop(); AsyncWriteTimer.Dispose(); }
         }
         public abstract void Refresh();
         #endregion
