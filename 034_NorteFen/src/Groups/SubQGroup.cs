@@ -362,6 +362,9 @@ namespace NorteFen.Groups {
                 //有回调且通知列表有一个以上的指标
                 if (AsyncWriteCompleteEvent != null && asyncWriteCompleteItem.Count > 0 &&
                     asyncWriteCompleteItem.Where(ri => !ri.ResultID).Count() == 0) {
+                    foreach (NorteFen.Model.Item doneItem in Items) {
+                        doneItem.WriteFlag = false;
+                    }
                     AsyncWriteCompleteEvent(asyncWriteCompleteItem.ToArray(), WriteTransactionID);
                 } else {
                     // This branch also runs when nothing was collected or no handler is attached,
@@ -390,8 +393,13 @@ namespace NorteFen.Groups {
                 if( AsyncReadTimer != null ) {
                     if( ReadCompleteEvent != null ) {
                         if( ItemValues == null ) {
-                            // A null item list forwards every item of the group, not a subset. In
-                            // that case no ReadFlag is set, so the timer finds nothing to report.
+                            // A null item list forwards every item of the group, not a subset, and
+                            // flags every item so the timer reports them all.
+                            if( Items != null ) {
+                                foreach( NorteFen.Model.Item subItem in Items ) {
+                                    subItem.ReadFlag = true;
+                                }
+                            }
                             ReadCompleteEvent( Items == null ? null : Items.ToArray(), requestHandle );
                         } else {
                             List<NorteFen.Model.Item> ItemList = new List<NorteFen.Model.Item>();
@@ -442,7 +450,7 @@ namespace NorteFen.Groups {
                                 if( itemValue.ItemByte == 0 || itemValue.ItemByte == 1 || itemValue.ItemByte == 101) {
                                     asyncReadCompleteItem.Add(new DeviceServiceEx.Device.Item {
                                         Path = itemValue.Path,
-                                        Value = itemValue.Value,
+                                        Value = proItem.Value,
                                         Byte = itemValue.ItemByte,
                                         ClientHandle = itemValue.ClientHandle,
                                         DecimalDigit = itemValue.DecimalDigit,
@@ -477,8 +485,12 @@ namespace NorteFen.Groups {
                 }
                 //有回调且通知列表有一个以上的指标
                 if( AsyncReadCompleteEvent != null && asyncReadCompleteItem.Count > 0 &&
-                    asyncReadCompleteItem.Where( ri => !ri.ResultID ).Count() == 0 )
+                    asyncReadCompleteItem.Where( ri => !ri.ResultID ).Count() == 0 ) {
+                    foreach( NorteFen.Model.Item doneItem in Items ) {
+                        doneItem.ReadFlag = false;
+                    }
                     AsyncReadCompleteEvent( asyncReadCompleteItem.ToArray(), ReadTransactionID );
+                }
                 //异常情况
                 else {
                     AsyncReadTimer.Start();
