@@ -1011,12 +1011,12 @@ namespace AutoScale.Business.CustomScale
                             {
                                 if (d == item.ClientHandle)
                                 {
-                                    // The value is scaled by 10^DecimalDigit and floored before
-                                    // conversion. For example, 12.345 with DecimalDigit 2 becomes
-                                    // 1234. Floor rounds down, so -1.5 with DecimalDigit 0 becomes
-                                    // -2. A result outside the int range makes int.Parse throw,
-                                    // and then nothing is written.
-                                    dic.Add(item.IO_Address, global::Common.Function.GetIns().Convert10To16(int.Parse(Math.Floor(dicValue[d] * Math.Pow(10, item.DecimalDigit)).ToString()), item.Byte));
+                                    // The value is scaled by 10^DecimalDigit and rounded before
+                                    // conversion. For example, 1.15 with DecimalDigit 2 becomes
+                                    // 115. Halves round away from zero, so -1.5 with DecimalDigit 0
+                                    // becomes -2. A result outside the int range makes int.Parse
+                                    // throw, and then nothing is written.
+                                    dic.Add(item.IO_Address, global::Common.Function.GetIns().Convert10To16(int.Parse(Math.Round(dicValue[d] * Math.Pow(10, item.DecimalDigit), MidpointRounding.AwayFromZero).ToString()), item.Byte));
                                     break;
                                 }
                             }
