@@ -991,14 +991,14 @@ namespace CustomScale.Business.CustomScale
                                 if (clientHandle == item.ClientHandle)
                                 {
                                     // The value is scaled to an integer by 10^DecimalDigit and
-                                    // floored. For example, 12.345 with DecimalDigit 2 gives 1234.
+                                    // rounded. For example, 1.15 with DecimalDigit 2 gives 115.
                                     // A 1-byte item goes through short.Parse, so values outside
                                     // ±32767 throw and abort the whole save. Byte values other
                                     // than 1 or 2 leave the item unchanged.
                                     if (item.Byte == 1)
-                                        item.Value = short.Parse((Math.Floor(dicValue[clientHandle] * Math.Pow(10, item.DecimalDigit))).ToString());
+                                        item.Value = short.Parse((Math.Round(dicValue[clientHandle] * Math.Pow(10, item.DecimalDigit), MidpointRounding.AwayFromZero)).ToString());
                                     else if (item.Byte == 2)
-                                        item.Value = int.Parse((Math.Floor(dicValue[clientHandle] * Math.Pow(10, item.DecimalDigit))).ToString());
+                                        item.Value = int.Parse((Math.Round(dicValue[clientHandle] * Math.Pow(10, item.DecimalDigit), MidpointRounding.AwayFromZero)).ToString());
                                     break;
                                 }
                             }
