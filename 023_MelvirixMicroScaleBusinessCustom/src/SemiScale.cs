@@ -2309,12 +2309,12 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 if (key == item.ClientHandle)
                                 {
                                     // Each value is scaled to the item's fixed-point integer and
-                                    // floored, so 1.5 with DecimalDigit 1 gives 15. Keys that
+                                    // rounded, so 1.15 with DecimalDigit 2 gives 115. Keys that
                                     // match no client handle are skipped silently, and the break
                                     // stops at the first matching item. A scaled value beyond the
                                     // int range throws; the error is logged and nothing is
                                     // written.
-                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
+                                    item.Value = int.Parse(Math.Round(dicValue[key] * Math.Pow(10, item.DecimalDigit), MidpointRounding.AwayFromZero).ToString()).ToString();
                                     break;
                                 }
                             }
