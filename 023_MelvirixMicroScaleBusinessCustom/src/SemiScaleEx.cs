@@ -2193,11 +2193,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             {
                                 if (key == item.ClientHandle)
                                 {
-                                    // Values are scaled up and floored. For example, 12.345 with
-                                    // DecimalDigit 2 gives 1234. int.Parse throws on results
+                                    // Values are scaled up and rounded. For example, 1.15 with
+                                    // DecimalDigit 2 gives 115. int.Parse throws on results
                                     // outside the int range, which drops the whole save after
                                     // logging.
-                                    item.Value = int.Parse(Math.Floor(dicValue[key] * Math.Pow(10.0, item.DecimalDigit)).ToString()).ToString();
+                                    item.Value = int.Parse(Math.Round(dicValue[key] * Math.Pow(10.0, item.DecimalDigit), MidpointRounding.AwayFromZero).ToString()).ToString();
                                     // Only the first item with a matching ClientHandle is updated.
                                     // Keys with no matching item are ignored silently.
                                     break;
