@@ -172,11 +172,11 @@ namespace AutoScale.APIService
             try
             {
                 conn.Open();
-                // If ExecuteReader throws, the opened connection is not closed here.
                 return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (SqlException ex)
             {
+                conn.Close();
                 throw ex;
             }
         }
