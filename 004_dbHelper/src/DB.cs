@@ -105,7 +105,15 @@ namespace dbHelper
             SqlConnection conn = new SqlConnection(connectionString);
             SqlCommand cmd = CreateCommand(sql, conn, commandType, parameters);
             conn.Open();
-            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                conn.Close();
+                throw;
+            }
         }
 
         #endregion
