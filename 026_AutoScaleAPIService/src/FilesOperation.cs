@@ -32,11 +32,10 @@ namespace AutoScale.APIService
                                 sw.Write(content);
                             }
                         }
+                        bHaveWriteFile = true;
                     }
                     catch { }
                 }
-                // bHaveWriteFile is never set, so this always returns false, even after a
-                // successful write.
                 return bHaveWriteFile;
             }
             catch (Exception)
