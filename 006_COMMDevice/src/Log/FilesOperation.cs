@@ -42,13 +42,12 @@ namespace COMMDevice.Log
                                 sw.Write(content);
                             }
                         }
+                        return true;
                     }
                     catch
                     { }
                     finally
                     { }
-                    // Both the success and the failure path reach this return, so callers cannot
-                    // tell from the result whether the write happened.
                     return false;
                 }
             }
