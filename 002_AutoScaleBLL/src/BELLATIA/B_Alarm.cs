@@ -48,6 +48,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("查询异常记录接口-判断检查");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.CommunicationLog, Common.SearchDataIFCode.GetAlarmLog);
 
+                isDBCon = true;
                 // 设备公用检查
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
