@@ -60,6 +60,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("添加配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.API, WriteDataIFCode.AddFormula);
 
+                isDBCon = true;
                 //通讯检查
                 Msg = MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 // A failed connection check is the only failure that sets isDBCon to false. It
@@ -134,6 +135,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("修改配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.API, WriteDataIFCode.UpdateFormula);
 
+                isDBCon = true;
                 //通讯检查
                 Msg = MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -205,6 +207,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("删除配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.API, WriteDataIFCode.DeleteFormula);
 
+                isDBCon = true;
                 //通讯检查
                 Msg = MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
