@@ -48,12 +48,12 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("查询原料耗用信息-判断检查");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.CommunicationLog, Common.SearchDataIFCode.GetWeighingRecord);
 
+                isDBCon = true;
                 // 设备公用检查
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
-                    // isDBCon is set to false only when the machine or corp check fails. It is
-                    // never set back to true, so a reused instance keeps it false.
+                    // isDBCon is set to false only when the machine or corp check fails.
                     isDBCon = false;
                     return string.Empty;
                 }
