@@ -50,6 +50,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("添加料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.BELLATIA_Data, WriteDataIFCode.AddParts);
 
+                isDBCon = true;
                 Msg = MSG.B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
@@ -120,6 +121,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("修改料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.BELLATIA_Data, WriteDataIFCode.UpdateParts);
 
+                isDBCon = true;
                 Msg = MSG.B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
@@ -186,6 +188,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("删除料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.BELLATIA_Data, WriteDataIFCode.DeleteParts);
 
+                isDBCon = true;
                 Msg = MSG.B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
