@@ -59,6 +59,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("添加工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.INTERFACE, WriteDataIFCode.AddWorkOrder);
 
+                isDBCon = true;
                 // A failed common check sets isDBCon to false and skips logging. Callers can use
                 // isDBCon to tell this failure apart from field or business check failures, which
                 // leave it true.
@@ -136,6 +137,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("修改工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.INTERFACE, WriteDataIFCode.UpdateWorkOrder);
 
+                isDBCon = true;
                 Msg = B_CommonMsg.CheckComInfo(workOrderModel.Corp, workOrderModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
@@ -208,6 +210,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("删除工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.INTERFACE, WriteDataIFCode.DeleteWorkOrder);
 
+                isDBCon = true;
                 Msg = B_CommonMsg.CheckComInfo(workOrderModel.Corp, workOrderModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
@@ -363,6 +366,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("查询工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.INTERFACE, SearchDataIFCode.GetWorkOrder);
 
+                isDBCon = true;
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
@@ -456,6 +460,7 @@ namespace AutoScale.BLL.BELLATIA
                 arrLog.Add("查询工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.INTERFACE, SearchDataIFCode.GetWorkOrder);
 
+                isDBCon = true;
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
                 {
