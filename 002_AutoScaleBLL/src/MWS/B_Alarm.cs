@@ -34,6 +34,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("查询异常记录接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.SearchData, SearchDataIFCode.GetAlarmLog);
 
+                isDBCon = true;
                 // When the company/machine check fails, isDBCon is cleared and nothing is logged
                 // for this step.
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
