@@ -57,6 +57,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("添加配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebSvr, WriteDataIFCode.AddFormula);
 
+                isDBCon = true;
                 // 栏位检查(包括‘用户’‘机台’是否存在等共通栏位检查)
                 Msg = BLL.MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -134,6 +135,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("修改配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebSvr, WriteDataIFCode.UpdateFormula);
 
+                isDBCon = true;
                 // 栏位检查(包括‘用户’‘机台’是否存在等共通栏位检查)
                 Msg = BLL.MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -206,6 +208,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("删除配方信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebSvr, WriteDataIFCode.DeleteFormula);
 
+                isDBCon = true;
                 // 栏位检查(包括‘用户’‘机台’是否存在等共通栏位检查)
                 Msg = BLL.MSG.B_CommonMsg.CheckComInfo(formulaModel.Corp, formulaModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
