@@ -37,6 +37,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("添加原料条码信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebSvr, WriteDataIFCode.AddMaterialBarcode);
 
+                isDBCon = true;
                 // 栏位检查(包括‘用户’‘机台’是否存在等共通栏位检查)
                 Msg = BLL.MSG.B_CommonMsg.CheckComInfo(materialBarcodeModel.Corp, materialBarcodeModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
