@@ -48,6 +48,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("查询原料耗用信息-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, SearchDataIFCode.GetWeighingRecord);
+                isDBCon = true;
                 // Msg is assigned inside the condition so the check's message stays in Msg. A
                 // failure here sets isDBCon to false and returns without writing a log line,
                 // unlike the checks below.
