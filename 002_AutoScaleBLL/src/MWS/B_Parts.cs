@@ -43,6 +43,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("添加料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, WriteDataIFCode.AddParts);
+                isDBCon = true;
                 // Msg is assigned inside the condition. A failure here sets isDBCon to false and
                 // returns without writing a log line.
                 if (!string.IsNullOrWhiteSpace(Msg = B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString())))
@@ -126,6 +127,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("修改料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, WriteDataIFCode.UpdateParts);
+                isDBCon = true;
                 if (!string.IsNullOrWhiteSpace(Msg = B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString())))
                 {
                     isDBCon = false;
@@ -201,6 +203,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("删除料件基本信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, WriteDataIFCode.DeleteParts);
+                isDBCon = true;
                 if (!string.IsNullOrWhiteSpace(Msg = B_CommonMsg.CheckComInfo(partsModel.Corp, partsModel.MachineID.ToString())))
                 {
                     isDBCon = false;
