@@ -43,6 +43,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("查询工艺信息-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, SearchDataIFCode.GetProcessData);
+                isDBCon = true;
                 // Msg is assigned inside the condition. A failure sets isDBCon to false and
                 // returns without writing a log line, unlike the later checks.
                 if (!string.IsNullOrWhiteSpace(Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString())))
