@@ -47,6 +47,7 @@ namespace AutoScale.BLL.MWS
                 arrLog = new ArrayList();
                 arrLog.Add("查询称量记录接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.WebServiceInfo, SearchDataIFCode.GetWeighingRecord);
+                isDBCon = true;
                 // Msg is assigned inside the condition. A failure sets isDBCon to false and
                 // returns without writing a log line, unlike the checks below.
                 if (!string.IsNullOrWhiteSpace(Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString())))
