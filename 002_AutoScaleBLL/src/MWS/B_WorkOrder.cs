@@ -74,6 +74,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("添加工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.DBWriteOPLog, WriteDataIFCode.AddWorkOrder);
 
+                isDBCon = true;
                 //1.公共检查：入参Corp、MachineID等
                 Msg = B_CommonMsg.CheckComInfo(workOrderModel.Corp, workOrderModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -148,6 +149,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("修改工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.DBWriteOPLog, WriteDataIFCode.UpdateWorkOrder);
 
+                isDBCon = true;
                 //1.公共检查：入参Corp、MachineID等
                 Msg = B_CommonMsg.CheckComInfo(workOrderModel.Corp, workOrderModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -220,6 +222,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("删除工单信息接口-判断检查");
                 Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.DBWriteOPLog, WriteDataIFCode.DeleteWorkOrder);
 
+                isDBCon = true;
                 //1.公共检查：入参Corp、MachineID等
                 Msg = B_CommonMsg.CheckComInfo(workOrderModel.Corp, workOrderModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
@@ -404,6 +407,7 @@ namespace AutoScale.BLL.MWS
                 arrLog.Add("查询工单信息接口-判断检查");               
                 Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.DBWriteOPLog, SearchDataIFCode.GetWorkOrder);
 
+                isDBCon = true;
                 //1.公共检查：入参Corp、MachineID等
                 Msg = B_CommonMsg.CheckComInfo(SearchModel.Corp, SearchModel.MachineID.ToString());
                 if (!string.IsNullOrWhiteSpace(Msg))
