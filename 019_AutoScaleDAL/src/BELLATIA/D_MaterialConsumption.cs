@@ -23,8 +23,8 @@ namespace AutoScale.DAL.BELLATIA
                 var dbObj = new DB(DBIP);
                 StringBuilder sb = new StringBuilder();
                 // The date key is built without zero padding, for example 2024-3-5. As a string it
-                // sorts 2024-10-1 before 2024-3-5, so the order by ConsumptionTime is not
-                // chronological across months or days.
+                // sorts 2024-10-1 before 2024-3-5, so rows are ordered by the day number rather
+                // than by this text.
                 sb.AppendLine(@" select  convert(nvarchar(4),year([WeighTime]))+'-'+convert(nvarchar(2),month([WeighTime]))+'-'+convert(nvarchar(2),day([WeighTime]))  as ConsumptionTime");
                 // When a material has no part name, the key falls back to "MaterialNo-MaterialNo".
                 sb.AppendLine(@" ,MaterialNo+'-'+ISNULL(PartName,MaterialNo) as MaterialNo");
@@ -50,7 +50,7 @@ namespace AutoScale.DAL.BELLATIA
                 sb.AppendLine(string.Format(@" and t1.WorkOrderNo like '%{0}%' and t1.MaterialNo like '%{1}%'", SqlText(SearchModel.WorkOrderNo), SqlText(SearchModel.MaterialNo)));
                 sb.AppendLine(@" group by  convert(nvarchar(4),year([WeighTime]))+'-'+convert(nvarchar(2),month([WeighTime]))+'-'+convert(nvarchar(2),day([WeighTime])) ");
                 sb.AppendLine(@" ,MaterialNo+'-'+ISNULL(PartName,MaterialNo)  ");
-                sb.AppendLine(@" order by ConsumptionTime,MaterialNo");
+                sb.AppendLine(@" order by datediff(day,0,min([WeighTime])),MaterialNo");
 
                 return dbObj.ExecuteDataTable(sb.ToString());
             }
