@@ -286,7 +286,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 sbSQL.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 sbSQL.AppendLine(" on l.ProductNo=p.PartNo ");
-                sbSQL.AppendLine(" where l.OrderState=40 and l.LineID=" + SqlInteger(LineNO) + ") wo ");
+                sbSQL.AppendLine(" where l.OrderState=40 and l.LineID=" + SqlInteger(LineNO) + ") wo where DenseRank=1 ");
                 sbSQL.AppendLine(" union ALL ");
                 // This placeholder row, with WorkType 'X' and empty names, gives the state 40 slot
                 // a row even when the line has no such order. Its values must match the CTE column
@@ -317,7 +317,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 sbSQL.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 sbSQL.AppendLine(" on l.ProductNo=p.PartNo ");
-                sbSQL.AppendLine(" where l.OrderState=30 and l.LineID=" + SqlInteger(LineNO) + ") wo ");
+                sbSQL.AppendLine(" where l.OrderState=30 and l.LineID=" + SqlInteger(LineNO) + ") wo where DenseRank=1 ");
                 sbSQL.AppendLine(" union ALL ");
                 // Placeholder for the state 30 slot, built the same way as the state 40 one.
                 sbSQL.AppendLine(" select 1,0,'','X','','',0,0,0,'','',30,1   ");
@@ -345,13 +345,13 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" on l.FormulaGUID=f.[GUID]  ");
                 sbSQL.AppendLine(" left join [dbo].[t_BAS_Parts] p  ");
                 sbSQL.AppendLine(" on l.ProductNo=p.PartNo ");
-                sbSQL.AppendLine(" where l.OrderState=20 and l.LineID=" + SqlInteger(LineNO) + ") wo ");
+                sbSQL.AppendLine(" where l.OrderState=20 and l.LineID=" + SqlInteger(LineNO) + ") wo order by DenseRank ");
                 sbSQL.AppendLine(" ), ");
                 sbSQL.AppendLine(" OrderState as ");
                 sbSQL.AppendLine(" ( ");
-                sbSQL.AppendLine(" select top 1 * from OrderState3 ");
+                sbSQL.AppendLine(" select * from (select top 1 * from OrderState3 order by case when WorkCommandNo='' then 1 else 0 end) s3 ");
                 sbSQL.AppendLine(" union all ");
-                sbSQL.AppendLine(" select top 1 * from OrderState2 ");
+                sbSQL.AppendLine(" select * from (select top 1 * from OrderState2 order by case when WorkCommandNo='' then 1 else 0 end) s2 ");
                 sbSQL.AppendLine(" union all ");
                 sbSQL.AppendLine(" select * from OrderState1 ");
                 sbSQL.AppendLine(" ) ");
