@@ -38,8 +38,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sb.AppendLine("      VALUES ");
                 sb.AppendLine(string.Format("            ('{0}' ",SqlText(workOrderModel.WorkCommandNo)));
                 sb.AppendLine(string.Format("            ,{0} ", workOrderModel.CurrentBatch));
-                // A null list gives a batch weight of 0 here, but the loop below enumerates the
-                // same list without that check.
+                // A null list gives a batch weight of 0 and no weighing rows.
                 sb.AppendLine(string.Format("            ,{0} ", workOrderModel.listFormulaDetails!=null? workOrderModel.listFormulaDetails.Sum(w=>w.WeighingValue):0));
                 sb.AppendLine("            ,getdate()) ");
                 ltSql.Add(sb.ToString());
@@ -52,6 +51,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sb.AppendLine(string.Format("   where [WorkOrderNo]='{0}' ",SqlText(workOrderModel.WorkCommandNo)));
                 ltSql.Add(sb.ToString());
 
+                if (workOrderModel.listFormulaDetails != null)
                 foreach (AutoScale.Model.PELBENOR.Line.FormulaDetail item in workOrderModel.listFormulaDetails)
                 {
                     sb = new StringBuilder();
@@ -271,9 +271,8 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sb.AppendLine("  ");
 
                 sb.AppendLine(string.Format("  SET @WorkOrderNo='{0}' ", SqlText(workOrderModel.WorkCommandNo)));
-                // The batch is always written as 1; CurrentBatch is passed to Format but has no
-                // placeholder to fill.
-                sb.AppendLine(string.Format("  SET @Batch=1  ", workOrderModel.CurrentBatch));
+                // Batch is the work order's current batch.
+                sb.AppendLine(string.Format("  SET @Batch={0}  ", workOrderModel.CurrentBatch));
                 sb.AppendLine(string.Format("  SET @WeighingValue={0} ", workOrderModel.MixedLiquor));
                 sb.AppendLine(string.Format("  SET @MaterialNo='{0}'  ", SqlText(workOrderModel.FormulaNo)));
                 sb.AppendLine("  ");
