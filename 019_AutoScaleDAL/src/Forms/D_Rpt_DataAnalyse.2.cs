@@ -264,7 +264,7 @@ select @sum = sum(isnull(WeighingValue,0)) from t_MFG_WeighingRecord
  -- select MaterialNo,Weight,'[Material NO.]' +MaterialNo + '-[weight]' + convert(varchar(100),Weight) + '-[percent]' + (case @sum when 0 then '' else 
 select MaterialNo,PartName,Weight,MaterialNo + '     ' + (case @sum when 0 then '' else 
 	convert(varchar(100),Convert(decimal(18,2),Weight * 100.0/@sum)) + '%' end) [text] 
-    ,Convert(decimal(18,2),Weight * 100.0/@sum) [Percent]
+    ,(case @sum when 0 then 0 else Convert(decimal(18,2),Weight * 100.0/@sum) end) [Percent]
 from (
 select MaterialNo,r.[PartName] ,cast(sum(isnull(WeighingValue,0)) as float) Weight from t_MFG_WeighingRecord l
 left join t_BAS_Parts r on l.MaterialNo=r.PartNo
@@ -293,7 +293,7 @@ and Corp=@Corp and MachineID= @MachineID
   
 select MaterialNo,Weight,MaterialNo + '     ' + (case @sum when 0 then '' else 
 convert(varchar(100),Convert(decimal(18,2),Weight * 100.0/@sum)) + '%' end) [text] 
-,Convert(decimal(18,2),Weight * 100.0/@sum) [Percent]
+,(case @sum when 0 then 0 else Convert(decimal(18,2),Weight * 100.0/@sum) end) [Percent]
 from (
     select MaterialNo ,sum(isnull(WeighingValue,0)) Weight 
     from PMS.dbo.t_MFG_WeighingRecord
