@@ -85,6 +85,7 @@ namespace MBDeviceService.Operation
 						}
 						catch
 						{
+							throw;
 						}
 					}
 				}
@@ -111,6 +112,10 @@ namespace MBDeviceService.Operation
 					if (this.rsClient.SerialPort.IsOpen)
 					{
 						byte[] buf = new byte[com.BytesToRead];
+						if (buf.Length == 0)
+						{
+							return;
+						}
 						com.Read(buf, 0, buf.Length);
 						// Appends the new bytes after what is already held. For example, 6 held
 						// and 5 new give an 11-byte array.
