@@ -115,12 +115,13 @@ namespace MBDeviceService.Operation.NetWork
                     
                     try
                     {
-                        if (netCallback.TcpClient.TcpClient.Connected && this.IsOnline(netCallback.TcpClient.TcpClient)) 
+                        if (netCallback.TcpClient.TcpClient.Connected)
                         {
                             var getStream = netCallback.TcpClient.TcpClient.GetStream();
                             // EndRead gives the byte count, and only that many bytes are copied;
                             // e.g. a 7-byte read gives a 7-byte message whatever the buffer size.
                             byte[] buffer = new byte[getStream.EndRead(iAsyncResult)];
+                            if (buffer.Length == 0) { netCallback.TcpClient.Dispose(); return; }
                             Array.Copy(netCallback.buffer, buffer, buffer.Length);
                         
                             
