@@ -59,21 +59,15 @@ namespace MBDeviceService.Operation
         {
             try
             {
+                // Any socket is closed and cleared, connected or not. NetUDPClient.Send relies
+                // on UdpClient becoming null here so that it creates a fresh socket on the next
+                // call.
                 if (UdpClient != null)
                 {
-                    if (UdpClient.Client != null)
-                    {
-                        // Only a connected socket is closed and cleared. NetUDPClient.Send relies
-                        // on UdpClient becoming null here so that it creates a fresh socket on the
-                        // next call.
-                        if (UdpClient.Client.Connected)
-                        {
-                            UdpClient.Close();
-                            Name = "";
-                            UdpClient = null;
-                            data = null;
-                        }
-                    }
+                    UdpClient.Close();
+                    Name = "";
+                    UdpClient = null;
+                    data = null;
                 }
             }
             catch (Exception ex)
