@@ -90,18 +90,17 @@ namespace MBDeviceService.Operation
             {
                 if (TcpClient != null)
                 {
-                    // Cleanup happens only while connected. A client that is not connected is left
-                    // as is, and Name and TcpClient are not cleared.
+                    // The network stream is closed only while connected (GetStream throws
+                    // otherwise); the client is always closed and the references cleared so that
+                    // Close can be called again.
                     if (TcpClient.Connected)
                     {
-                        // The network stream is closed before the client, and then the references
-                        // are cleared so that Close can be called again.
                         if (TcpClient.GetStream() != null)
                             TcpClient.GetStream().Close();
-                        TcpClient.Close();
-                        Name = "";
-                        TcpClient = null;
                     }
+                    TcpClient.Close();
+                    Name = "";
+                    TcpClient = null;
                 }
             }
             catch (Exception ex)
