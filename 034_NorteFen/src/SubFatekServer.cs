@@ -74,6 +74,10 @@ namespace NorteFen
 
                 }
 
+                if (StartItem.OperationLength > 0xFF)
+                {
+                    StartItem.OperationLength = 0xFF;
+                }
                 byte[] Header = new byte[1];
                 Header[0] = 0x02;
 
