@@ -94,9 +94,11 @@ namespace AutoScale.BarcodePrint.SystemClass
         /// </summary>
         public void TSCBarcodePrint()
         {
+            bool portOpen = false;
             try
             {
                 BaseTSCPrint.openport(PrintName);
+                portOpen = true;
                 // A null printSetup falls back to fixed values. Layouts loaded from the file
                 // always carry a PrintSetup object, though its fields may be empty strings.
                 if (printSetup != null)
@@ -149,12 +151,20 @@ namespace AutoScale.BarcodePrint.SystemClass
                 // Runs even when no text or code was added, so an empty layout still sends a print
                 // command.
                 BaseTSCPrint.printlabel("1", PrintQty.ToString());
+                portOpen = false;
                 BaseTSCPrint.closeport();
             }
             catch
             {
                 // Errors reach the caller unchanged, with the original stack trace.
                 throw;
+            }
+            finally
+            {
+                if (portOpen)
+                {
+                    BaseTSCPrint.closeport();
+                }
             }
         }
 
