@@ -60,6 +60,18 @@ namespace NorteFen.Handshake
 
         private bool isWriteComplete = true;
 
+        private WriteEnum? pendingWrite = null;
+
+        private void WritePending()
+        {
+            if (pendingWrite.HasValue)
+            {
+                var next = pendingWrite.Value;
+                pendingWrite = null;
+                ItemWrite(next);
+            }
+        }
+
         #endregion bool
 
         #region int
@@ -244,6 +256,7 @@ namespace NorteFen.Handshake
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.NDBW, Group.Name);
+                throw;
             }
         }
 
@@ -328,6 +341,7 @@ namespace NorteFen.Handshake
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.NDBW);
+                throw;
             }
         }
 
@@ -450,6 +464,7 @@ namespace NorteFen.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Start、Request ON Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.NDBL, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -479,6 +494,7 @@ namespace NorteFen.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Start OFF Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.NDBL, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -511,6 +527,7 @@ namespace NorteFen.Handshake
                     arrLog = new ArrayList();
                     arrLog.Add(Group.Name + "=>Write Request OFF Complete");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.NDBL, Group.Name);
+                    WritePending();
                 }
                 else
                 {
@@ -595,10 +612,11 @@ namespace NorteFen.Handshake
             try
             {
                 // isWriteComplete is the single-write gate shared by all three write kinds: while
-                // one write is in flight, any other ItemWrite call returns without writing and
-                // without queueing, so a skipped write is lost rather than deferred.
+                // one write is in flight, any other ItemWrite call is kept and issued once that
+                // write completes successfully.
                 if (!isWriteComplete)
                 {
+                    pendingWrite = writeEnum;
                     return;
                 }
                 // The gate is closed here on the caller's thread, before the task starts, so a
@@ -795,6 +813,7 @@ namespace NorteFen.Handshake
         public void Dispose()
         {
             isWriteComplete = true;
+            pendingWrite = null;
             Start = false;
             Request = false;
             isRunning = false;
