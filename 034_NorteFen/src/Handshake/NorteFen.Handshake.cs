@@ -615,6 +615,21 @@ namespace NorteFen.Handshake
         /// </summary>
         public void Dispose()
         {
+            // The timers are stopped and the timer and write-complete events unhooked first.
+            if (ReceiveONdd != null)
+            {
+                ReceiveONdd.TimeElapsedComplete -= ReceiveONdd_TimeElapsedComplete;
+                ReceiveONdd.Stop();
+            }
+            if (ReceiveOFFdd != null)
+            {
+                ReceiveOFFdd.TimeElapsedComplete -= ReceiveOFFdd_TimeElapsedComplete;
+                ReceiveOFFdd.Stop();
+            }
+            if (SubGroup != null)
+            {
+                SubGroup.AsyncWriteComplete -= OPCGroup_AsyncWriteComplete;
+            }
             // Backing fields are set directly so no events or logs fire while resetting.
             _Start = false;
             _Request = false;
