@@ -143,6 +143,9 @@ namespace NetModule.Operation
                     // thread is not held. It allows only one subscriber, because BeginInvoke on a
                     // multicast delegate throws ArgumentException.
                     DataReceived.BeginInvoke(this, ss,null,null);
+                    // One event may follow several readings, so every line already waiting is read.
+                    while (serialport.BytesToRead > 0)
+                        DataReceived.BeginInvoke(this, serialport.ReadLine(), null, null);
                 } 
             }
             catch (Exception )
