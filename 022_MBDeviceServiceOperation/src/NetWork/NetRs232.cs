@@ -153,6 +153,9 @@ namespace MBDeviceService.Operation.NetWork
                     // only one subscriber; with more than one it throws, and the catch below
                     // swallows that.
                     DataReceived.BeginInvoke(this, OriginalString, null, null);
+                    // One event may follow several readings, so every line already waiting is read.
+                    while (sp.BytesToRead > 0)
+                        DataReceived.BeginInvoke(this, sp.ReadLine(), null, null);
                 }
             }
             catch (System.Exception)
