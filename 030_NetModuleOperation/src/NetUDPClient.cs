@@ -115,6 +115,7 @@ namespace NetModule.Operation
                                 // the sender's endpoint.
                                 NetComplete.BeginInvoke(name, netCallback, data, null, null);
                             }
+                            netCallback.UdpClient.UdpClient.BeginReceive(new AsyncCallback(ReceiveCallback), netCallback);
                         }
                         else
                         {
@@ -135,7 +136,7 @@ namespace NetModule.Operation
         }
 
         /// <summary>
-        /// Closes the socket only if it is connected.
+        /// Closes the socket, connected or not.
         /// </summary>
         public void Dispose()
         {
