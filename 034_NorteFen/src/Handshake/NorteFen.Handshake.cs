@@ -615,7 +615,7 @@ namespace NorteFen.Handshake
         /// </summary>
         public void Dispose()
         {
-            // The timers are stopped and the timer and write-complete events unhooked first.
+            // The timers are stopped and the timer, write-complete and data-change events unhooked first.
             if (ReceiveONdd != null)
             {
                 ReceiveONdd.TimeElapsedComplete -= ReceiveONdd_TimeElapsedComplete;
@@ -629,6 +629,7 @@ namespace NorteFen.Handshake
             if (SubGroup != null)
             {
                 SubGroup.AsyncWriteComplete -= OPCGroup_AsyncWriteComplete;
+                SubGroup.DataChanged -= SubGroup_DataChanged;
             }
             // Backing fields are set directly so no events or logs fire while resetting.
             _Start = false;
