@@ -284,9 +284,9 @@ namespace NorteFen
                 sendData2.CopyTo(sendDatall, sendData1.Length);
                 sendData3.CopyTo(sendDatall, sendData1.Length + sendData2.Length);
                 sendData4.CopyTo(sendDatall, sendData1.Length + sendData2.Length + sendData3.Length);
-                // The expected reply is two header bytes plus two bytes per OperationLength. For
-                // example, 64 words give 130 bytes.
-                Length = (StartItem.OperationLength * 2) + 2;
+                // The expected reply is two header bytes plus two bytes per word, or four bytes
+                // per CN counter. For example, 64 words give 130 bytes.
+                Length = (StartItem.OperationLength * (StartItem.AddressType == "CN" ? 4 : 2)) + 2;
                 return sendDatall;
             }
             catch (Exception ex)
@@ -389,7 +389,7 @@ namespace NorteFen
                 List<byte> SendData3 = new List<byte>();
                 foreach (Item items in netCallBack.ItemValues)
                 {
-                    byte[] b1 = BitConverter.GetBytes((items.AddressType == "X" || items.AddressType == "Y") ? Convert.ToInt16(items.AddressNumber.ToString(), 8) : items.AddressNumber);
+                    byte[] b1 = BitConverter.GetBytes(items.AddressNumber);
                     int SoftElementEnum = (int)Enum.Parse(typeof(FXSoftElementEnum), items.AddressType);
                     byte[] b2 = BitConverter.GetBytes(Int16.Parse(SoftElementEnum.ToString()));
                     // The value is parsed as hex into one byte, so only 1 or 0 is expected here.
@@ -471,7 +471,7 @@ namespace NorteFen
             try
             {
                 byte[] sendData1 = { 0x02, 0xFF,0xA,0x00 };
-                byte[] sendData2 = BitConverter.GetBytes((netCallBack.StartItem.AddressType == "X" || netCallBack.StartItem.AddressType == "Y") ? Convert.ToInt16(netCallBack.StartItem.AddressNumber.ToString(), 8) : netCallBack.StartItem.AddressNumber);
+                byte[] sendData2 = BitConverter.GetBytes(netCallBack.StartItem.AddressNumber);
                 int SoftElementEnum = (int)Enum.Parse(typeof(FXSoftElementEnum), netCallBack.StartItem.AddressType);
                 byte[] sendData3 = BitConverter.GetBytes(Int16.Parse(SoftElementEnum.ToString()));
                 byte[] sendData4 = BitConverter.GetBytes(Int16.Parse(netCallBack.ItemValues.Count.ToString()));
@@ -1180,7 +1180,7 @@ namespace NorteFen
                                     var be = bool.TryParse((item.WriteValue == null ? "0" : item.WriteValue.ToString()), out bool val);
                                     // A write value may be true/false text or digit text. Only
                                     // "True" or "1" becomes 1, and any other text becomes 0.
-                                    item1.Value = be ? val ? 1 : 0 : item.WriteValue.ToString() == "1" ? 1 : 0;
+                                    item1.Value = be ? val ? 1 : 0 : Convert.ToString(item.WriteValue) == "1" ? 1 : 0;
                                     netCallback.ItemValues.Add(item1);
                                 }
                                 else {
