@@ -1189,7 +1189,7 @@ namespace NorteFen
                                     // other text counts as 1 only when it is "1". A missing value
                                     // goes through the "0" string and ends up as 0.
                                     bool result_ = bool.TryParse(lv.WriteValue == null ? "0" : lv.WriteValue.ToString(), out result);
-                                    ItemValue.Value = result_ ? (result == true ? 1 : 0) : (lv.WriteValue.ToString() == "1" ? 1 : 0);
+                                    ItemValue.Value = result_ ? (result == true ? 1 : 0) : (Convert.ToString(lv.WriteValue) == "1" ? 1 : 0);
                                     netCallback.ItemValues.Add(ItemValue);
                                 }
                                 else
