@@ -137,6 +137,9 @@ namespace NorteFen
                         netUdpClientOperation = null;
                         break;
                     case DeviceDriverTypeEnum.COM:
+                        SerialPortOperation.Close();
+                        SerialPortOperation.Dispose();
+                        SerialPortOperation = null;
                         break;
                     default:
                         break;
