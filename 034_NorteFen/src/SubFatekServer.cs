@@ -958,7 +958,7 @@ namespace NorteFen
                                     // as 1 only when its text is exactly "1". A null WriteValue
                                     // becomes 0.
                                     bool success = bool.TryParse(SendItem.WriteValue == null ? "0" : SendItem.WriteValue.ToString(), out value);
-                                    newitem.Value = success ? value ? 1 : 0 : SendItem.WriteValue.ToString() == "1" ? 1 : 0;
+                                    newitem.Value = success ? value ? 1 : 0 : Convert.ToString(SendItem.WriteValue) == "1" ? 1 : 0;
                                 }
                                 else if (StartItem.ItemType == 1)
                                 {
