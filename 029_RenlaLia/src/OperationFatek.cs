@@ -502,9 +502,8 @@ namespace RenlaLia
                                     bool dValue = false;
                                     bool rValue = bool.TryParse(WHonerItem.WriteValue == null ? "0" : WHonerItem.WriteValue.ToString(), out dValue);
                                     // WriteValue is either "true"/"false" or a numeric text in
-                                    // which only "1" counts as set. A null WriteValue parses as
-                                    // "0" and fails TryParse, then reaches ToString and throws.
-                                    AItem.Value = rValue ? (dValue ? 1 : 0) : (WHonerItem.WriteValue.ToString() == "1" ? 1 : 0);//写取非BOOL类型的布尔值.
+                                    // which only "1" counts as set. A null WriteValue becomes 0.
+                                    AItem.Value = rValue ? (dValue ? 1 : 0) : (Convert.ToString(WHonerItem.WriteValue) == "1" ? 1 : 0);//写取非BOOL类型的布尔值.
                                 }
                                 else if (WHonerItem.ItemType == 1)
                                 {
