@@ -807,11 +807,24 @@ namespace NorteFen.Handshake
         }
 
         /// <summary>
-        /// Disposing resets the local flags through the setters, which run their change handlers.
-        /// Nothing is written to the PLC; only the countdowns are stopped.
+        /// Disposing unhooks the groups' events and resets the local flags through the setters,
+        /// which run their change handlers. Nothing is written to the PLC; the countdowns are stopped.
         /// </summary>
         public void Dispose()
         {
+            if (SubGroup != null)
+            {
+                SubGroup.AsyncWriteComplete -= OPCGroup_AsyncWriteComplete;
+                SubGroup.DataChanged -= SubGroup_DataChanged;
+            }
+            if (SubGroupStart != null)
+            {
+                SubGroupStart.AsyncWriteComplete -= OPCGroupStart_AsyncWriteComplete;
+            }
+            if (SubGroupRequest != null)
+            {
+                SubGroupRequest.AsyncWriteComplete -= OPCGroupRequest_AsyncWriteComplete;
+            }
             isWriteComplete = true;
             pendingWrite = null;
             Start = false;
