@@ -871,13 +871,25 @@ namespace DeviceOpcNet.Handshake
         }
 
         /// <summary>
-        /// Dispose only resets the local state and stops the countdowns. Setting Start to false
+        /// Dispose unhooks the write-complete handlers, resets the local state and stops the countdowns. Setting Start to false
         /// goes through the setter, so if a cycle is running, PCStartPointChange clears isRunning
         /// and DeviceActionComplete reports "0". The setter runs before isRunning is cleared on the
         /// next line. The OPC groups are not released here.
         /// </summary>
         public void Dispose()
         {
+            if (OPCGroup != null)
+            {
+                OPCGroup.AsyncWriteComplete -= OPCGroup_AsyncWriteComplete;
+            }
+            if (OPCGroupStart != null)
+            {
+                OPCGroupStart.AsyncWriteComplete -= OPCGroupStart_AsyncWriteComplete;
+            }
+            if (OPCGroupRequest != null)
+            {
+                OPCGroupRequest.AsyncWriteComplete -= OPCGroupRequest_AsyncWriteComplete;
+            }
             isWriteComplete = true;
             pendingWrite = null;
             Start = false;
