@@ -23,7 +23,7 @@ namespace AutoScale.Business.StationUI
     /// GetWeighings). Run feeds the next ready work order into the container that enters, one batch a
     /// container; each upload handshake reads the channel weights into the containers, records the one that
     /// leaves and lets the next one enter. The hand-added lines of a container are weighed on the PC manual
-    /// scale (bmf, bmg; the weighed order comes back to MSScaleBatchComplete) once it has entered or once it has
+    /// scale (loadManualScaleWorkOrder, startManualScaleMetering; the weighed order comes back to MSScaleBatchComplete) once it has entered or once it has
     /// left, as OnLineManualScaleType says; the batch is labelled and recorded when both halves are in.
     /// </summary>
     public partial class MicroScale_2412PCMS
@@ -44,10 +44,10 @@ namespace AutoScale.Business.StationUI
 
         private ArrayList arrLog = new ArrayList();
 
-        /// <summary>手工磅: the manual lines of a container go to the PC manual scale (bmf), which is then started (bmg)</summary>
+        /// <summary>手工磅: the manual lines of a container go to the PC manual scale (loadManualScaleWorkOrder), which is then started (startManualScaleMetering)</summary>
         private ManualScaleMS.PCManualScale PCManualScale = new ManualScaleMS.PCManualScale();
-        private Action<WorkOrderModel> bmf;
-        private Action bmg;
+        private Action<WorkOrderModel> loadManualScaleWorkOrder;
+        private Action startManualScaleMetering;
 
         private Printer barcodePrinter = new Printer(StationName);
         private AutoScale.BarcodePrint.SystemClass.PrintBarcode printService;
@@ -69,8 +69,8 @@ namespace AutoScale.Business.StationUI
         public MicroScale_2412PCMS()
         {
             printService = barcodePrinter.printService;
-            bmf = PCManualScale.LoadWorkOrder;
-            bmg = PCManualScale.StartMetering;
+            loadManualScaleWorkOrder = PCManualScale.LoadWorkOrder;
+            startManualScaleMetering = PCManualScale.StartMetering;
             PCManualScale.WorkOrderBatchComplete += MSScaleBatchComplete;
             DeviceService.Device.DeviceService deviceService = LoadDeviceXml.listDeviceServices_1.Where(d => d.Name == StationName).FirstOrDefault();
             if (deviceService == null)

@@ -161,23 +161,23 @@ namespace AutoScale.Business.StationUI
                         }
                         #endregion
                         #region 发送实际完工数据，显示在手工磅界面上
-                        // When bmf is null the scale gets no data, but the materials stay marked
+                        // When loadManualScaleWorkOrder is null the scale gets no data, but the materials stay marked
                         // Metering and the batch cannot be started again.
-                        if (bmf != null)
+                        if (loadManualScaleWorkOrder != null)
                         {
-                            bmf(workOrderModel);
+                            loadManualScaleWorkOrder(workOrderModel);
                         }
                         #endregion
                         #region 延时执行完工
-                        // bmg runs on a worker thread, so this method returns without waiting for
+                        // startManualScaleMetering runs on a worker thread, so this method returns without waiting for
                         // the scale to begin.
                         using (System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker())
                         {
                             worker.DoWork += (send, args) =>
                             {
-                                if (bmg != null)
+                                if (startManualScaleMetering != null)
                                 {
-                                    bmg();
+                                    startManualScaleMetering();
                                 }
                                 arrLog.Clear();
                                 arrLog.Add("******通知手工磅计量执行开始******");

@@ -11,7 +11,7 @@ namespace ManualScaleMS
     /// <summary>
     /// 联机PC手工磅: the PC manual scale beside the 2412 micro-scale station (MicroScale_2412PCMS). The
     /// station hands it the hand-added lines of a container as a work order (LoadWorkOrder, the
-    /// station's bmf) and starts it (StartMetering, bmg); CurrentWorkOrder.CurrentState.SystemMetering
+    /// station's loadManualScaleWorkOrder) and starts it (StartMetering, startManualScaleMetering); CurrentWorkOrder.CurrentState.SystemMetering
     /// tells the station that a batch is on the scale. 031's PCManualScaleTemplate weighs the lines one
     /// after the other, each to its limits, on the platform scale of App.config's ScaleCOM
     /// (port,baud,parity,databits,stopbits) with the weighing parameters of XML/ScaleParam.xml and the
