@@ -504,9 +504,9 @@ namespace AutoScale.Business.CustomMachine
                         // The second orderby is the primary key, so details are sorted by
                         // MaterialNo. OrderBy is stable, so rows with the same MaterialNo stay in
                         // ConduitNo order.
-                        List<AutoScale.Model.FormulaDetailModel> lstffff = (from o in lstWorkOrders.FirstOrDefault() orderby o.ConduitNo orderby o.MaterialNo select o).ToList();
+                        List<AutoScale.Model.FormulaDetailModel> sortedFormulaDetails = (from o in lstWorkOrders.FirstOrDefault() orderby o.ConduitNo orderby o.MaterialNo select o).ToList();
                                              
-                        foreach (AutoScale.Model.FormulaDetailModel mo in lstffff)
+                        foreach (AutoScale.Model.FormulaDetailModel mo in sortedFormulaDetails)
                         {
                             //add list
                             PCManualScale.Model.FormulaDetailModel list = new PCManualScale.Model.FormulaDetailModel();
