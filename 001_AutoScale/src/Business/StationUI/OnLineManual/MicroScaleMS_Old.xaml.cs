@@ -221,7 +221,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                     {
                         foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                         {
-                            FormulaModel formulaModel = (FormulaModel)m;
+                            FormulaModel formulaModel = m;
                             arrLog.Add((formulaModel.ChannelNo) + "   " + (formulaModel.WeighingValue));
                         }
                     }
@@ -301,7 +301,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                     weighingRecordModel = new WeighingRecordModel();
                                     foreach (FormulaModel m in tempScaleStart.listOutsideFormulaModels)
                                     {
-                                        FormulaModel formulaModel = (FormulaModel)m;
+                                        FormulaModel formulaModel = m;
                                         weighingRecordModel = new WeighingRecordModel();
                                         weighingRecordModel.Batch = tempScaleStart.CurrentBatch;
                                         weighingRecordModel.MaterialNo = formulaModel.MaterialNo;
@@ -329,7 +329,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                     workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                     foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                     {
-                                        FormulaModel formulaModel = (FormulaModel)m;
+                                        FormulaModel formulaModel = m;
                                         if (formulaModel.WeighingValue > 0)
                                         {
                                             weighingRecordModel = new WeighingRecordModel();
@@ -397,7 +397,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             // dosed.
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -478,7 +478,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             // channels are processed first.
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels.OrderByDescending(cns => cns.ChannelNo_Sort))
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -569,7 +569,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.ThinBarrelAlarm).FirstOrDefault().ChannelNo_Sort;
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -628,7 +628,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                         foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                         {
-                                            FormulaModel formulaModel = (FormulaModel)m;
+                                            FormulaModel formulaModel = m;
                                             if (formulaModel.WeighingValue > 0)
                                             {
                                                 weighingRecordModel = new WeighingRecordModel();
