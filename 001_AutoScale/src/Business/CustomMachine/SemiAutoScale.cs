@@ -1383,8 +1383,8 @@ namespace AutoScale.Business.CustomMachine
                     arrLog = new ArrayList();
                     arrLog.Add(string.Format("原料[{0}]计量启动", formulaDetailModel.MaterialNo));
                     Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
-                    CurrentWorkOrder.OverproofUp = (double)formulaDetailModel.OverproofUp;
-                    CurrentWorkOrder.OverproofDown = (double)formulaDetailModel.OverproofDown;
+                    CurrentWorkOrder.OverproofUp = formulaDetailModel.OverproofUp;
+                    CurrentWorkOrder.OverproofDown = formulaDetailModel.OverproofDown;
                     // The tolerance window is kept on CurrentWorkOrder as well as sent to the
                     // scale, so the manual confirm can check against the same bounds.
                     scale.ScaleWeighingStart(formulaDetailModel.OverproofUp, formulaDetailModel.OverproofDown);
@@ -1744,7 +1744,7 @@ namespace AutoScale.Business.CustomMachine
                     WoBatchNotify WoBatchsRealTime_NO = (WoBatchNotify)value;
                     // ActualTotalValue adds up across materials, so a batch panel shows the sum of
                     // every material weighed for that batch.
-                    WoBatchsRealTime_NO.ActualTotalValue += (double)(double)woBatchModel.ActualValue;
+                    WoBatchsRealTime_NO.ActualTotalValue += (double)woBatchModel.ActualValue;
                     sbSomething.AppendLine(string.Format("批次[{0}],实际重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.ActualTotalValue));
                 }
                 //输出日志
@@ -1780,7 +1780,7 @@ namespace AutoScale.Business.CustomMachine
                         WoBatchNotify WoBatchsRealTime_NO = (WoBatchNotify)value;
                         // SetTotalValue grows by each material's set value when that material
                         // starts. With set values 10 and 5, a batch ends at 15.
-                        WoBatchsRealTime_NO.SetTotalValue += (double)woBatchModel.SetValue;
+                        WoBatchsRealTime_NO.SetTotalValue += woBatchModel.SetValue;
                         sbSomething.AppendLine(string.Format("批次[{0}],设定重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.SetTotalValue));
                     }
                 }
