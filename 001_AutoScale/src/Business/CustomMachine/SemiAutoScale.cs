@@ -1307,7 +1307,7 @@ namespace AutoScale.Business.CustomMachine
                         // On Ready, FunctionType 60 closes the loading-station door and
                         // FunctionType 6 runs a full system reset. Any other value does nothing
                         // here.
-                        if (Mtd.FunctionType == 60)
+                        if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SixtyDozen)
                         {
                             //上料位关门
                             if (saScale != null)
@@ -1317,7 +1317,7 @@ namespace AutoScale.Business.CustomMachine
                             else if (opcScale != null)
                                 opcScale.MStationCloseDoorRun();
                         }
-                        else if (Mtd.FunctionType == 6)
+                        else if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SmallB)
                             OnS_SystemRestart();
                         break;
 

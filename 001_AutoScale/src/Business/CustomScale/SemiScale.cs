@@ -418,7 +418,7 @@ namespace AutoScale.Business.CustomScale
             {
                 // The station name decides which device service is used, so function type 60 must
                 // be set before construction.
-                if (Mtd.FunctionType == 60)
+                if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SixtyDozen)
                     this.StationName = "SemiScale60";
 
                 //获取设备服务
@@ -503,7 +503,7 @@ namespace AutoScale.Business.CustomScale
             this.InitLoadStationParamGroup();
 
             //出始化加载 60门
-            if (Mtd.FunctionType == 60)
+            if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SixtyDozen)
             {
                 this.InitLoadMStationCloseDoor();
             }
@@ -1566,11 +1566,11 @@ namespace AutoScale.Business.CustomScale
                            // Type 60 writes station and door. Type 6 writes only the bucket
                            // number. Any other function type writes nothing and starts no
                            // countdown.
-                           if (Mtd.FunctionType == 60)
+                           if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SixtyDozen)
                            {
                                this.WriteFormulaDetailSixty(formulaDetailModel);
                            }
-                           else if (Mtd.FunctionType == 6)
+                           else if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SmallB)
                            {
                                if (formulaDetailModel != null)
                                {
