@@ -288,7 +288,7 @@ namespace AutoScale.Business.StationUI
                             {
                                 // A non-zero AlarmType prints an extra error label after the
                                 // normal one.
-                                if (currentWorkOrderCompletionBarcodeModel.AlarmType == 0)
+                                if (currentWorkOrderCompletionBarcodeModel.AlarmType == (int)global::Common.BarrelStateEnum.BarrelStateNormal)
                                 {
                                     barcodePrinter.PrintBarcode(currentWorkOrderCompletionBarcodeModel.WorkOrderNo, currentWorkOrderCompletionBarcodeModel.Batch.ToString(),
                                         currentWorkOrderCompletionBarcodeModel.ProductNo, printWeighingWeight,

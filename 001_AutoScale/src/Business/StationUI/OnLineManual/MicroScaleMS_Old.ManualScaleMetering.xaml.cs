@@ -271,7 +271,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                             {
                                 // A bucket with a nonzero AlarmType always gets the normal label
                                 // and also an error label.
-                                if (notifyModel.AlarmType == 0)
+                                if (notifyModel.AlarmType == (int)BarrelStateEnum.BarrelStateNormal)
                                 {
                                     barcodePrinter.PrintBarcode(notifyModel.WorkOrderNo, notifyModel.Batch.ToString(), notifyModel.ProductNo, allWeighingValue, notifyModel.Barcode, notifyModel);
                                 }

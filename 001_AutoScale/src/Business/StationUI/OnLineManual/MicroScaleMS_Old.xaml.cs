@@ -386,11 +386,10 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         int channelNo_Sort = 0;
                                         if (tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.TimeOutAlarm).Count() > 0)
                                         {
-                                            // AlarmType is set to the literal values 1, 2 or 0
-                                            // rather than enum members. The later print choice
-                                            // tests AlarmType == 0, so a thin-container batch
-                                            // prints there without an error label.
-                                            workOrderCompletionBarcodeModel.AlarmType = 1;
+                                            // A thin-container batch gets BarrelStateNormal, not
+                                            // ThinBarrelAlarm, so the later print choice prints it
+                                            // without an error label.
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.TimeOutAlarm;
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.TimeOutAlarm).FirstOrDefault().ChannelNo_Sort;
                                             // Unlike the no-alarm case, every channel with a set
                                             // value > 0 is recorded, including those that never
@@ -470,7 +469,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         }
                                         else if (tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.EmptyBarrelAlarm).Count() > 0)
                                         {
-                                            workOrderCompletionBarcodeModel.AlarmType = 2;
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.EmptyBarrelAlarm;
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.EmptyBarrelAlarm).FirstOrDefault().ChannelNo_Sort;
                                             // Descending order is required: the middle branch
                                             // below checks whether a higher channel was already
@@ -561,7 +560,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         }
                                         else
                                         {
-                                            workOrderCompletionBarcodeModel.AlarmType = 0;
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                             // For a thin container, channels from station × 2 − 1
                                             // upward count as undosed. For example, station 3
                                             // marks channel 5 and above with error 2, and channels
@@ -758,7 +757,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                                 // AlarmType 0 covers both a normal batch and a
                                                 // thin-container alarm. Only 1 and 2 print the error
                                                 // label.
-                                                if (workOrderCompletionBarcodeModel.AlarmType == 0)
+                                                if (workOrderCompletionBarcodeModel.AlarmType == (int)BarrelStateEnum.BarrelStateNormal)
                                                     barcodePrinter.PrintBarcode(workOrderCompletionBarcodeModel.WorkOrderNo, tempScaleStart.CurrentBatch.ToString(), workOrderCompletionBarcodeModel.ProductNo, barcodeNum, workOrderCompletionBarcodeModel.Barcode, workOrderCompletionBarcodeModel);
                                                 else
                                                 {
