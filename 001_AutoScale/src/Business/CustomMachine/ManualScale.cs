@@ -395,7 +395,7 @@ namespace AutoScale.Business.CustomMachine
             {
                 MachineRealTime.Dispose();
                 // On restart no order number is given, and state 1 is written.
-                UpdateWorkOrderState("", 1);
+                UpdateWorkOrderState("", (int)WorkOrderStateEnum.Ready);
                 if (pcManualScale != null)
                 {
                     // The detail list is cleared on the UI thread, and the call blocks until done,
@@ -428,7 +428,7 @@ namespace AutoScale.Business.CustomMachine
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.UI_SCALE, TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.PCManual));
                     // The state-2 write is asynchronous, so the template may start weighing before
                     // the database shows the order as in progress.
-                    UpdateWorkOrderState(pcManualScale.CurrentWorkOrder.WorkOrderNo, 2);
+                    UpdateWorkOrderState(pcManualScale.CurrentWorkOrder.WorkOrderNo, (int)WorkOrderStateEnum.InProduction);
                     pcManualScale.OnS_WorkOrderStart();
                 }
                 else
@@ -822,7 +822,7 @@ namespace AutoScale.Business.CustomMachine
                         if (workOrderCompletionBarcodeModel.FinishBatch == workOrderCompletionBarcodeModel.Batch)
                         {
                             workOrderCompletionBarcodeModel.isComplete = true;
-                            bool updateSt = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? 3 : 1);
+                            bool updateSt = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.Ready);
                         }
                         if (EWorkOrderChange != null)
                             EWorkOrderChange(workOrderCompletionBarcodeModel.WorkOrderNo);

@@ -616,7 +616,7 @@ namespace AutoScale.Business.CustomMachine
                 CurrentWorkOrder.Dispose();
                 // Sets the idle state with an empty order number. The change event fires now and
                 // again when the database update finishes.
-                UpdateWorkOrderState("", 1);
+                UpdateWorkOrderState("", (int)WorkOrderStateEnum.Ready);
                 if (EWorkOrderChange != null)
                     EWorkOrderChange("");
                 if (mScaleEx != null)
@@ -663,7 +663,7 @@ namespace AutoScale.Business.CustomMachine
                     CurrentWorkOrder.SystemMetering = true;//系统是否在投料循环状态中
                     MachineRealTime.Running = true;//设备 Running state
                     MachineRealTime.Loading = false;//设备 进料中
-                    UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, 2);
+                    UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, (int)WorkOrderStateEnum.InProduction);
                     #endregion
                     NextMaterialMeteringJudge();
                 }
@@ -1618,7 +1618,7 @@ namespace AutoScale.Business.CustomMachine
                         if (workOrderCompletionBarcodeModel.FinishBatch == workOrderCompletionBarcodeModel.Batch) //当手动完成的批次下的最后一个批次已经完成 置工单为计量终止状态
                         {
                             workOrderCompletionBarcodeModel.isComplete = true;
-                            bool isBoolean = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? 3 : 1);
+                            bool isBoolean = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.Ready);
                         }
                         if (EWorkOrderChange != null)
                             EWorkOrderChange(workOrderCompletionBarcodeModel.WorkOrderNo);
