@@ -1732,7 +1732,7 @@ namespace AutoScale.Business.CustomMachine
         {
             try
             {
-                StringBuilder sbSomething = new StringBuilder();
+                StringBuilder sbBatchWeights = new StringBuilder();
                 //Check
                 var p2Type = WoBatchsRealTime.GetType();
                 //Check
@@ -1745,11 +1745,11 @@ namespace AutoScale.Business.CustomMachine
                     // ActualTotalValue adds up across materials, so a batch panel shows the sum of
                     // every material weighed for that batch.
                     WoBatchsRealTime_NO.ActualTotalValue += (double)woBatchModel.ActualValue;
-                    sbSomething.AppendLine(string.Format("批次[{0}],实际重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.ActualTotalValue));
+                    sbBatchWeights.AppendLine(string.Format("批次[{0}],实际重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.ActualTotalValue));
                 }
                 //输出日志
                 arrLog = new ArrayList();
-                arrLog.Add(sbSomething.ToString());
+                arrLog.Add(sbBatchWeights.ToString());
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
             }
             catch (Exception er)
@@ -1765,7 +1765,7 @@ namespace AutoScale.Business.CustomMachine
         {
             try
             {
-                StringBuilder sbSomething = new StringBuilder();
+                StringBuilder sbBatchWeights = new StringBuilder();
                 //Check
                 var p2Type = WoBatchsRealTime.GetType();
                 foreach (WorkOrderBatchModel woBatchModel in formulaDetailModel.listWOBatchs)
@@ -1781,12 +1781,12 @@ namespace AutoScale.Business.CustomMachine
                         // SetTotalValue grows by each material's set value when that material
                         // starts. With set values 10 and 5, a batch ends at 15.
                         WoBatchsRealTime_NO.SetTotalValue += woBatchModel.SetValue;
-                        sbSomething.AppendLine(string.Format("批次[{0}],设定重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.SetTotalValue));
+                        sbBatchWeights.AppendLine(string.Format("批次[{0}],设定重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.SetTotalValue));
                     }
                 }
                 //输出日志
                 arrLog = new ArrayList();
-                arrLog.Add(sbSomething.ToString());
+                arrLog.Add(sbBatchWeights.ToString());
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
             }
             catch (Exception er)
