@@ -108,12 +108,12 @@ namespace AutoScale
                         OnChangeLanguage("TIE");
                         break;
                     case "methods.SysPara":
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                             new frm_SystemConfig().ShowDialog();
                         OnMenuAfterMenuClick("SystemConfig");
                         break;
                     case "methods.FacParameter":
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                         {
                             frm_FactoryConfig frmParameter = new frm_FactoryConfig();
                             frmParameter.ModifyFactoryConfig += new frm_FactoryConfig.ParamEventArgs(() => OnMenuAfterMenuClick("FactoryParaConf"));

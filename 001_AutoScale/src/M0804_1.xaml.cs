@@ -1091,12 +1091,12 @@ namespace AutoScale
                     case "methods.SysPara":
                         // CommType 0 opens the local configuration form, and 1 routes to the OPC
                         // configuration form. Any other value does nothing.
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                         {
                             frm_SystemConfig frm_config = new frm_SystemConfig();
                             frm_config.ShowDialog();
                         }
-                        else if (Common.Mtd.CommType == 1)
+                        else if (Common.Mtd.CommType == (int)CommTypeName.OPC工控机)
                         {
                             this.Menu1_AfterMenuClick("methods.SysPara");
                         }
@@ -1104,7 +1104,7 @@ namespace AutoScale
 
                     //設備パラメータ
                     case "methods.FacParameter":
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                         {
                             frm_FactoryConfig frm_parameter = new frm_FactoryConfig();
                             // Saving the factory configuration then opens the measuring-section
@@ -1118,7 +1118,7 @@ namespace AutoScale
                             );
                             frm_parameter.ShowDialog();
                         }
-                        else if (Common.Mtd.CommType == 1)
+                        else if (Common.Mtd.CommType == (int)CommTypeName.OPC工控机)
                         {
                             this.Menu1_AfterMenuClick("methods.MeasuringSections");
                         }
