@@ -441,7 +441,7 @@ namespace AutoScale
                     ccwob.SetBinding(CustomControl.ccWoABatch.ScaleAlarmProperty, "scale" + i + "_alarm");
                     ccwob.SetBinding(CustomControl.ccWoABatch.BatchAlarmProperty, "batch" + i + "_alarm");
                     Grid.SetRow(ccwob, 0);
-                    Grid.SetColumn(ccwob, (int)i - 1);
+                    Grid.SetColumn(ccwob, i - 1);
                 }
             }
             catch (Exception ex)

@@ -207,7 +207,7 @@ namespace AutoScale
                 ccBucket bcc;
 
                 //最大显示的行数
-                double MaxRowNumber = Math.Ceiling((double)Mtd.MachineType / (double)ColNumber);
+                double MaxRowNumber = Math.Ceiling((double)Mtd.MachineType / ColNumber);
 
                 // Tank rows grow the top area and shrink the weighing and queue areas by the same
                 // step, so the three stars keep summing to 12. One tank row gives 4/4/4, two rows

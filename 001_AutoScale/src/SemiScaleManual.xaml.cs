@@ -242,7 +242,7 @@ namespace AutoScale
             try
             {
                 //根据机种动态添加工位
-                while (gMStation1.RowDefinitions.Count < Convert.ToInt32(Math.Ceiling((decimal)Common.Mtd.MachineType / (decimal)2)))
+                while (gMStation1.RowDefinitions.Count < Convert.ToInt32(Math.Ceiling((decimal)Common.Mtd.MachineType / 2)))
                 {
                     RowDefinition row = new RowDefinition();
                     row.Height = new GridLength(1, GridUnitType.Star);
@@ -296,7 +296,7 @@ namespace AutoScale
             try
             {
                 //根据机种动态添加工位
-                while (gMStation1.RowDefinitions.Count < Convert.ToInt32(Math.Ceiling((decimal)(Common.Mtd.MachineType / 2) / (decimal)2)))
+                while (gMStation1.RowDefinitions.Count < Convert.ToInt32(Math.Ceiling((decimal)(Common.Mtd.MachineType / 2) / 2)))
                 {
                     RowDefinition row = new RowDefinition();
                     row.Height = new GridLength(1, GridUnitType.Star);
