@@ -861,9 +861,9 @@ namespace AutoScale
                 {
                     UserAuthority.BLL.B_Api bllUserApi = new UserAuthority.BLL.B_Api();
                     //ﾒｲﾝﾌｫ-ﾑのｲﾍﾞﾝﾄであります
-                    bllUserApi.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(NewMethod));
+                    bllUserApi.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(ApplyButtonRights));
                     //ログインするイベントであります
-                    bllUserApi.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(NewMethod));
+                    bllUserApi.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(ApplyButtonRights));
                     // Menus are loaded before Login, so that GetMenu below can find the items.
                     Menu1.MenuLoad();
                     bllUserApi.Login();
@@ -888,7 +888,7 @@ namespace AutoScale
             }
         }
 
-        private void NewMethod(string[] listMenuNo)
+        private void ApplyButtonRights(string[] listMenuNo)
         {
             try
             {

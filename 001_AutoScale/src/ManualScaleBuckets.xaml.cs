@@ -410,8 +410,8 @@ namespace AutoScale
                     UserAuthority.Common.Mtd.IsFingerLogin = Mtd.IsFingerLogin;
                     // The same handler serves auth check and auth init, so button states are set
                     // at login and on every later check.
-                    bu.SetFormAuthCheckDelegentEvent(this.deleg1);
-                    bu.SetFormAuthInitDelegentEvent(this.deleg1);
+                    bu.SetFormAuthCheckDelegentEvent(this.ApplyButtonRights);
+                    bu.SetFormAuthInitDelegentEvent(this.ApplyButtonRights);
                     Menu1.MenuLoad();
                     // M007 and M041 are exclusive: M007 shows only with FoolProofing on, M041 only
                     // with it off.
@@ -437,7 +437,7 @@ namespace AutoScale
         }
 
 
-        private void deleg1(String[] p)
+        private void ApplyButtonRights(String[] p)
         {
             try
             {

@@ -380,8 +380,8 @@ namespace AutoScale
                     UserAuthority.Common.Mtd.IsFingerLogin = Mtd.IsFingerLogin;
                     // The same handler serves both the auth check and the auth init callback, so
                     // button rights are re-evaluated on each.
-                    bu.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(this.deleg1));
-                    bu.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(this.deleg1));
+                    bu.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(this.ApplyButtonRights));
+                    bu.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(this.ApplyButtonRights));
                     Menu1.MenuLoad();
                     // M007 is shown only in fool-proofing mode and M041 only outside it. A missing
                     // menu is skipped.
@@ -404,7 +404,7 @@ namespace AutoScale
             }
         }
 
-        private void deleg1(string[] p)
+        private void ApplyButtonRights(string[] p)
         {
             try
             {

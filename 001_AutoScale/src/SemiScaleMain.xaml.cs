@@ -443,13 +443,13 @@ namespace AutoScale
         {
             try
             {
-                // Reset and Param stay disabled until deleg1 grants them from the M037 rights
+                // Reset and Param stay disabled until ApplyButtonRights grants them from the M037 rights
                 // after login.
                 ucFuncButton.btnReset.IsEnabled = false;
                 ucFuncButton.btnSetting.IsEnabled = false;
                 bu = new B_Api();//用户加锁模式
-                bu.SetFormAuthCheckDelegentEvent(deleg1);
-                bu.SetFormAuthInitDelegentEvent(deleg1);
+                bu.SetFormAuthCheckDelegentEvent(ApplyButtonRights);
+                bu.SetFormAuthInitDelegentEvent(ApplyButtonRights);
 
                 //加载菜单
                 this.Menu1.MenuLoad();
@@ -482,7 +482,7 @@ namespace AutoScale
         /// only if M037 contains an AuthNo equal to "Reset" or "Param" after trimming. A null
         /// AuthNo would throw here.
         /// </summary>
-        private void deleg1(string[] p)
+        private void ApplyButtonRights(string[] p)
         {
             try
             {

@@ -438,7 +438,7 @@ namespace AutoScale
         {
             try
             {
-                // Reset and Setting stay disabled until deleg1 finds the matching rights after
+                // Reset and Setting stay disabled until ApplyButtonRights finds the matching rights after
                 // login.
                 this.ucFuncButton.btnReset.IsEnabled = false;
 
@@ -448,8 +448,8 @@ namespace AutoScale
 
                 // The same delegate serves both the auth check and the auth init, so the buttons
                 // are re-evaluated on both.
-                bu.SetFormAuthCheckDelegentEvent(deleg1);
-                bu.SetFormAuthInitDelegentEvent(deleg1);
+                bu.SetFormAuthCheckDelegentEvent(ApplyButtonRights);
+                bu.SetFormAuthInitDelegentEvent(ApplyButtonRights);
 
                 this.Menu1.MenuLoad();
 
@@ -518,7 +518,7 @@ namespace AutoScale
         /// 操作权限设置委托
         /// </summary>
         /// <param name="p"></param>
-        private void deleg1(string[] p)
+        private void ApplyButtonRights(string[] p)
         {
             try
             {
