@@ -498,7 +498,7 @@ namespace AutoScale
                         ctrl.C3Text = string.Empty;
                         ctrl.BindData();
                     }
-                    int tmp = 0;
+                    int maxLength = 0;
                     for (j = 0; j < k; j++)
                     {
                         AutoScale.UserControls.ucWoSchedule ctrl = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[j];
@@ -509,9 +509,9 @@ namespace AutoScale
                         // The name and the end date are right-padded to the longer of the two
                         // lengths. For example, a 4-character name paired with a 10-character end
                         // date is padded to 10, so both lines have the same width.
-                        tmp = ctrl.C1Text.Length > ctrl.C3Text.Length ? ctrl.C1Text.Length : ctrl.C3Text.Length;
-                        ctrl.C1Text = ctrl.C1Text.PadRight(tmp, ' ');
-                        ctrl.C3Text = ctrl.C3Text.PadRight(tmp, ' ');
+                        maxLength = ctrl.C1Text.Length > ctrl.C3Text.Length ? ctrl.C1Text.Length : ctrl.C3Text.Length;
+                        ctrl.C1Text = ctrl.C1Text.PadRight(maxLength, ' ');
+                        ctrl.C3Text = ctrl.C3Text.PadRight(maxLength, ' ');
                         // State "1" is running, "2" is waiting and "3" is finished. Any other
                         // value keeps the colour the row already had, which comes from
                         // Window_Loaded or from the previous refresh.

@@ -560,11 +560,11 @@ namespace AutoScale
                     return;             
                 }
 
-                B_MainForm bosf = new B_MainForm();
+                B_MainForm bll = new B_MainForm();
                 // The values passed are WO_ListCount/2-1 and WO_ListCount, so with 8 rows the call
                 // is (3, 8). The row count is then capped at 8 so the loop below never indexes
                 // past the schedule cells.
-                DataTable dt=bosf.GetWorkOrderList(WO_ListCount/2-1, WO_ListCount);
+                DataTable dt=bll.GetWorkOrderList(WO_ListCount/2-1, WO_ListCount);
                 int k = dt.Rows.Count > WO_ListCount ? WO_ListCount : dt.Rows.Count;
                 this.GWoSchedule.Dispatcher.Invoke(new Action(() =>
                 {
@@ -577,7 +577,7 @@ namespace AutoScale
                         uc.C3Text = string.Empty;
                         uc.BindData();
                     }
-                    int tmp = 0;
+                    int maxLength = 0;
 
                     for (int i = 0; i < k; i++ )
                     {
@@ -591,9 +591,9 @@ namespace AutoScale
                         // Work-order number and formula code are padded to the same length so the
                         // two columns line up. For example, "WO12" and "F1" both become 4
                         // characters.
-                        tmp = uc.C1Text.Length > uc.C3Text.Length ? uc.C1Text.Length : uc.C3Text.Length;
-                        uc.C1Text = uc.C1Text.PadRight(tmp, ' ');
-                        uc.C3Text = uc.C3Text.PadRight(tmp, ' ');
+                        maxLength = uc.C1Text.Length > uc.C3Text.Length ? uc.C1Text.Length : uc.C3Text.Length;
+                        uc.C1Text = uc.C1Text.PadRight(maxLength, ' ');
+                        uc.C3Text = uc.C3Text.PadRight(maxLength, ' ');
                         // OrderState values 1, 2 and 3 map to waiting, running and finished. Any
                         // other value leaves the cell's color unchanged.
                         switch (dt.Rows[i]["OrderState"].ToString())

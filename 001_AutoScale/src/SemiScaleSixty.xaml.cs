@@ -620,43 +620,43 @@ namespace AutoScale
                     // disappear when fewer orders come back.
                     for (i = 0; i < GWoSchedule.Children.Count; i++)
                         {
-                            AutoScale.UserControls.ucWoSchedule cND = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[i];
-                            cND.C0Text = String.Empty;
-                            cND.C1Text = String.Empty;
-                            cND.C2Text = String.Empty;
-                            cND.C3Text = String.Empty;
-                            cND.BindData();
+                            AutoScale.UserControls.ucWoSchedule ucWO = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[i];
+                            ucWO.C0Text = String.Empty;
+                            ucWO.C1Text = String.Empty;
+                            ucWO.C2Text = String.Empty;
+                            ucWO.C3Text = String.Empty;
+                            ucWO.BindData();
                         }
 
 
                     int iLen = 0;
                     for (i = 0; i < k; i++)
                     {
-                        AutoScale.UserControls.ucWoSchedule cND = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[i];
-                        cND.C0Text = (i + 1).ToString();
-                        cND.C1Text = dt.Rows[i]["WorkOrderNo"].ToString();
-                        cND.C2Text = dt.Rows[i]["BatchNum"].ToString();
-                        cND.C3Text = dt.Rows[i]["FormulaCode"].ToString();
+                        AutoScale.UserControls.ucWoSchedule ucWO = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[i];
+                        ucWO.C0Text = (i + 1).ToString();
+                        ucWO.C1Text = dt.Rows[i]["WorkOrderNo"].ToString();
+                        ucWO.C2Text = dt.Rows[i]["BatchNum"].ToString();
+                        ucWO.C3Text = dt.Rows[i]["FormulaCode"].ToString();
                         // The order number and the formula code are padded to the same width. For
                         // example, "WO12" and "F1" become "WO12" and "F1  ".
-                        iLen = cND.C1Text.Length > cND.C3Text.Length ? cND.C1Text.Length : cND.C3Text.Length;
-                        cND.C1Text = cND.C1Text.PadRight(iLen, ' ');
-                        cND.C3Text = cND.C3Text.PadRight(iLen, ' ');
+                        iLen = ucWO.C1Text.Length > ucWO.C3Text.Length ? ucWO.C1Text.Length : ucWO.C3Text.Length;
+                        ucWO.C1Text = ucWO.C1Text.PadRight(iLen, ' ');
+                        ucWO.C3Text = ucWO.C3Text.PadRight(iLen, ' ');
                         // Only states "1" to "3" set a color. Any other value leaves the row with
                         // whatever TbColor it had before.
                         switch (dt.Rows[i]["OrderState"].ToString())
                         {
                             case "3":
-                                cND.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Finished;
+                                ucWO.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Finished;
                                 break;
                             case "2":
-                                cND.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Running;
+                                ucWO.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Running;
                                 break;
                             case "1":
-                                cND.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Waiting;
+                                ucWO.TbColor = AutoScale.UserControls.uc.WoScheduleColor.Waiting;
                                 break;
                         }
-                        cND.BindData();
+                        ucWO.BindData();
                     }
 
                 }), null);
