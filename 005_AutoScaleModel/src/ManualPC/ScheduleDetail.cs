@@ -96,28 +96,28 @@ public class ScheduleDetail : INotifyPropertyChanged
 			// publishes it only if no other thread replaced the field meanwhile. Otherwise the
 			// loop retries with the newer list.
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				snapshot = propertyChangedEventHandler;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 		remove
 		{
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
+				snapshot = propertyChangedEventHandler;
 				// Removing a handler that is not registered returns the list unchanged, so the
 				// exchange succeeds and nothing is removed.
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 	}
 

@@ -250,28 +250,28 @@ public class StateModel : INotifyPropertyChanged, IDisposable
 			// only if the field still matches the snapshot; a concurrent change forces another
 			// pass.
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				snapshot = propertyChangedEventHandler;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 		remove
 		{
 			// Delegate.Remove drops the last matching registration, so a handler added twice must
 			// be removed twice before it stops receiving events.
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				snapshot = propertyChangedEventHandler;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 	}
 

@@ -327,28 +327,28 @@ public class WorkOrderModel : INotifyPropertyChanged, IDisposable
 			// if no other thread changed the field since the snapshot; a mismatch repeats the
 			// loop.
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				snapshot = propertyChangedEventHandler;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 		remove
 		{
 			// Same retry loop for removal. Removing a handler that was never added leaves the list
 			// as it was.
 			PropertyChangedEventHandler propertyChangedEventHandler = this.propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler snapshot;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler propertyChangedEventHandler3 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, propertyChangedEventHandler3, propertyChangedEventHandler2);
+				snapshot = propertyChangedEventHandler;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(snapshot, value);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref this.propertyChanged, updated, snapshot);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)propertyChangedEventHandler != snapshot);
 		}
 	}
 
