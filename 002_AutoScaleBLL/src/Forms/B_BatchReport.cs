@@ -21,8 +21,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetFormula();
-                return dt;
+                return db.GetFormula();
             }
             catch
             {
@@ -35,8 +34,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetWorkOrder(rm);
-                return dt;
+                return db.GetWorkOrder(rm);
             }
             catch
             {
@@ -47,8 +45,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetCompletedBatch(rm);
-                return dt;
+                return db.GetCompletedBatch(rm);
             }
             catch
             {
@@ -59,8 +56,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetWeighingRecord(rm);
-                return dt;
+                return db.GetWeighingRecord(rm);
             }
             catch
             {
@@ -71,8 +67,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetAlarmMsg(rm);
-                return dt;
+                return db.GetAlarmMsg(rm);
             }
             catch
             {
@@ -83,8 +78,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetTraceData(rm);
-                return dt;
+                return db.GetTraceData(rm);
             }
             catch
             {
@@ -95,8 +89,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = db.GetWorkOrderFormula(rm);
-                return dt;
+                return db.GetWorkOrderFormula(rm);
             }
             catch
             {

@@ -16,8 +16,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = dm.GetInterfaceLog(interfaceLogModel);
-                return dt;
+                return dm.GetInterfaceLog(interfaceLogModel);
             }
             catch
             {

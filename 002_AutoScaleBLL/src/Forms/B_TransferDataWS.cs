@@ -15,8 +15,7 @@ namespace AutoScale.BLL.Forms
         {
             try
             {
-                DataTable dt = dm.GetUploadTasks(uploadTasksModel);
-                return dt;
+                return dm.GetUploadTasks(uploadTasksModel);
             }
             catch
             {

@@ -12,8 +12,7 @@ namespace MultiLanguage.Common
     {
         public string MD5(string inStr)
         {
-            String r = "";
-            return r;
+            return "";
         }
 
         static private byte[] IV = { 0x12, 0x34, 0x56, 0x78, 0x90, 0xAB, 0xCD, 0xEF };
