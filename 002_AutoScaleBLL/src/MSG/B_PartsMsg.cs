@@ -44,7 +44,7 @@ namespace AutoScale.BLL.MSG
                     }
                      
                     // Only class "5" is accepted here. Any other class is refused.
-                    if (!model.PartClass.Equals("5"))
+                    if (!model.PartClass.Equals(PartClass.M.ToString()))
                     {
                         sMsg = Mtd.GetWordByCode("A0012");
                         return sMsg;

@@ -70,7 +70,7 @@ namespace AutoScale.BLL.MSG
                     // Only BELLATIA machines with FunctionType 3 and MachineType other than 99 have the
                     // cap of 10 batches. For example, 11 fails with A0029, while MachineType 99
                     // has no upper limit.
-                    if (equipType == EquipType.BELLATIA && model.FunctionType == 3 && model.MachineType != 99)  // 1~10
+                    if (equipType == EquipType.BELLATIA && model.FunctionType == (int)FunctionType.Grab && model.MachineType != 99)  // 1~10
                     {
                         if (model.OrderBatchNum > 10)
                         {

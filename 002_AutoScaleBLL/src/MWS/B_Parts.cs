@@ -295,7 +295,7 @@ namespace AutoScale.BLL.MWS
                         Msg = string.Format(Mtd.GetWordByCode("A0008"), Mtd.GetWordByCode("W0009"));
                         return;
                     }
-                    else if ((operateMode == OperateMode.Upt || operateMode == OperateMode.Del) && dtParts.Rows[0]["PartClass"].ToString().Equals(2.ToString()))
+                    else if ((operateMode == OperateMode.Upt || operateMode == OperateMode.Del) && dtParts.Rows[0]["PartClass"].ToString().Equals(PartClass.S.ToString()))
                     {
                         Msg = Mtd.GetWordByCode("A0011");
                         return;
