@@ -42,8 +42,7 @@ namespace AutoScale.DAL.Forms
                     sbSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}",Common.Mtd.BU_Code, Common.Mtd.MachineID));
                 // Newest calls come first.
                 sbSql.AppendLine(" order by CreateTime desc ");
-                DataTable dt = new DB().ExecuteDataTable(sbSql.ToString());
-                return dt;
+                return new DB().ExecuteDataTable(sbSql.ToString());
             }
             catch { throw; }
         }

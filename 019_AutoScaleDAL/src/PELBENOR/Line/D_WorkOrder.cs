@@ -112,8 +112,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" where DenseRank=1 ");
                 #endregion
                 dbHelper.DB db = new dbHelper.DB();
-                DataSet ds = db.Query(sbSQL.ToString());
-                return ds;
+                return db.Query(sbSQL.ToString());
             }
             catch (Exception ex)
             {
@@ -178,8 +177,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" where (mc.[Enabled]=1 or r.ScaleNo=10) and  (l.LineID=" + SqlInteger(LineNO) + ") and l.WorkOrderNo='" + SqlText(workOrderNo) + "') " + "wo ");
                 #endregion
                 dbHelper.DB db = new dbHelper.DB();
-                DataSet ds = db.Query(sbSQL.ToString());
-                return ds;
+                return db.Query(sbSQL.ToString());
             }
             catch (Exception ex)
             {
@@ -358,8 +356,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" select * from OrderState ");
                 #endregion
                 dbHelper.DB db = new dbHelper.DB();
-                DataSet ds = db.Query(sbSQL.ToString());
-                return ds;
+                return db.Query(sbSQL.ToString());
             }
             catch (Exception ex)
             {
@@ -444,8 +441,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 }
                 #endregion
                 dbHelper.DB db = new dbHelper.DB();
-                bool result = db.ExecuteSqlTran_1(arraylist);
-                return result;
+                return db.ExecuteSqlTran_1(arraylist);
             }
             catch (Exception ex)
             {
@@ -495,8 +491,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 sbSQL.AppendLine(" 	end ");
                 dbHelper.DB db = new dbHelper.DB();
                 object obj = db.ExecuteScalar(sbSQL.ToString());
-                int result = int.Parse(obj == null ? "0" : obj.ToString());
-                return result;
+                return int.Parse(obj == null ? "0" : obj.ToString());
             }
             catch (Exception ex)
             {
@@ -577,8 +572,7 @@ namespace AutoScale.DAL.PELBENOR.Line
                 object obj=db.ExecuteScalar(sbSQL.ToString());
                 // A bit column comes back as a bool, so "True" maps to 1. A missing line returns
                 // null, which maps to 0.
-                int result = int.Parse(obj == null ? "0" : (bool.Parse(obj.ToString()))==true?"1":"0");
-                return result;
+                return int.Parse(obj == null ? "0" : (bool.Parse(obj.ToString()))==true?"1":"0");
             }
             catch (Exception ex)
             {
