@@ -375,9 +375,9 @@ namespace CustomScale
         /// <param name="State"></param>
         protected virtual void OnRepairStateChange(bool State)
         {
-            if (ni != null)
+            if (repairStateChangeHandlers != null)
             {
-                ni(State);
+                repairStateChangeHandlers(State);
             }
         }
 
@@ -393,7 +393,7 @@ namespace CustomScale
                 if (SR)
                 {
                     // Only process step 4 saves state; other steps just forward SR and Process to
-                    // nj.
+                    // repairStateProcessChangeHandlers.
                     if (Process == 4)
                     {
                         // The queue, the current work order and the measuring flag are saved
@@ -422,9 +422,9 @@ namespace CustomScale
                         ON_VO_RefreshWorkOrderBatchSchedule();
                     }
                 }
-                if (nj != null)
+                if (repairStateProcessChangeHandlers != null)
                 {
-                    nj(SR, Process);
+                    repairStateProcessChangeHandlers(SR, Process);
                 }
             }
             catch (Exception ex)
@@ -628,8 +628,9 @@ namespace CustomScale
                 {
                     bg.DoWork += (send, args) =>
                     {
-                        // no runs on a background thread, so the code below does not wait for it.
-                        no();
+                        // msWorkOrderBatchChangeHandlers runs on a background thread, so the code below does not
+                        // wait for it.
+                        msWorkOrderBatchChangeHandlers();
                     };
                     bg.RunWorkerCompleted += BackN;
                     bg.RunWorkerAsync();
@@ -710,15 +711,15 @@ namespace CustomScale
                                 formulaDetail.Tolerance = formula.Tolerance;
                                 workOrderModel.listFormulaDetails.Add(formulaDetail);
                             }
-                            // nm receives the full work order model synchronously before nn is
-                            // started on a background thread.
-                            if (nm != null) nm(workOrderModel);
+                            // msGetWorkOrderDetailHandlers receives the full work order model synchronously before
+                            // msStartWeighingHandlers is started on a background thread.
+                            if (msGetWorkOrderDetailHandlers != null) msGetWorkOrderDetailHandlers(workOrderModel);
                             System.ComponentModel.RunWorkerCompletedEventHandler backN1 = null;
                             using (var bg = new System.ComponentModel.BackgroundWorker())
                             {
                                 bg.DoWork += (send, args) =>
                                 {
-                                    if (nn != null) nn();
+                                    if (msStartWeighingHandlers != null) msStartWeighingHandlers();
                                     arrLog.Clear();
                                     arrLog.Add($"通知手工磅计量执行开始");
                                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.ManualScale, this.MSStationName);

@@ -46,19 +46,19 @@ namespace CustomScale
 
         // The handlers behind the events: the five field-like events are read under these names,
         // the others are kept in these fields by their add and remove accessors.
-        private ButtonActionEventArgs ng { get { return FormualToChoose; } }
+        private ButtonActionEventArgs formualToChooseHandlers { get { return FormualToChoose; } }
         private CustomActionEventArgs nh { get { return LicenseEvent; } }
-        private RepairStateChangeEventArgs ni { get { return RepairStateChange; } }
-        private RepairStateProcessChangeEventArgs nj { get { return RepairStateProcessChange; } }
-        private CustomActionEventArgs nl { get { return MScaleBucketRuning; } }
-        private System.Action<AutoScale.Model.ManualPC.WorkOrderModel> nm;
-        private System.Action nn;
-        private MSWorkOrderBatchChangeEventArgs no;
-        private GetMSWeightParamsArgs np;
-        private MSResetEventArgs nq;
-        private WorkOrderBarcodePrintArgs nr;
-        private MScaleBucketRunCompleteEventArgs ns;
-        private MScaleRuningArgs nt;
-        private RealBucketNoEventArgs nu;
+        private RepairStateChangeEventArgs repairStateChangeHandlers { get { return RepairStateChange; } }
+        private RepairStateProcessChangeEventArgs repairStateProcessChangeHandlers { get { return RepairStateProcessChange; } }
+        private CustomActionEventArgs mScaleBucketRuningHandlers { get { return MScaleBucketRuning; } }
+        private System.Action<AutoScale.Model.ManualPC.WorkOrderModel> msGetWorkOrderDetailHandlers;
+        private System.Action msStartWeighingHandlers;
+        private MSWorkOrderBatchChangeEventArgs msWorkOrderBatchChangeHandlers;
+        private GetMSWeightParamsArgs msWeightParamsHandlers;
+        private MSResetEventArgs msResetHandlers;
+        private WorkOrderBarcodePrintArgs workOrderBarcodePrintHandlers;
+        private MScaleBucketRunCompleteEventArgs mScaleBucketRunCompleteHandlers;
+        private MScaleRuningArgs emScaleRunCompleteHandlers;
+        private RealBucketNoEventArgs emScaleRealBucketNoHandlers;
     }
 }

@@ -189,8 +189,8 @@ namespace CustomScale
         #region 提供MS页面使用的事件和委托
         public event Action<AutoScale.Model.ManualPC.WorkOrderModel> MSGetWorkOrderDetailEvent
         {
-            add { nm += value; }
-            remove { nm -= value; }
+            add { msGetWorkOrderDetailHandlers += value; }
+            remove { msGetWorkOrderDetailHandlers -= value; }
         }
 
         /// <summary>
@@ -198,20 +198,20 @@ namespace CustomScale
         /// </summary>
         public event Action MSStartWeighingEvent
         {
-            add { nn += value; }
-            remove { nn -= value; }
+            add { msStartWeighingHandlers += value; }
+            remove { msStartWeighingHandlers -= value; }
         }
 
         public event MSWorkOrderBatchChangeEventArgs MSWorkOrderBatchChangeEvent
         {
-            add { no += value; }
-            remove { no -= value; }
+            add { msWorkOrderBatchChangeHandlers += value; }
+            remove { msWorkOrderBatchChangeHandlers -= value; }
         }
 
         public event GetMSWeightParamsArgs MSWeightParamsEvent
         {
-            add { np += value; }
-            remove { np -= value; }
+            add { msWeightParamsHandlers += value; }
+            remove { msWeightParamsHandlers -= value; }
         }
 
         #endregion
@@ -287,9 +287,9 @@ namespace CustomScale
 
         protected void ON_CM_FormualToChoose()
         {
-            if (ng != null)
+            if (formualToChooseHandlers != null)
             {
-                ng(null);
+                formualToChooseHandlers(null);
             }
         }
 
@@ -576,7 +576,7 @@ namespace CustomScale
             try
             {
 
-                if (np != null) np();
+                if (msWeightParamsHandlers != null) msWeightParamsHandlers();
             }
             catch (Exception ex)
             {

@@ -108,7 +108,7 @@ namespace CustomScale
                             listWorkOrderNotifys.Remove(wrnNotify);
 
                             //事件触发
-                            no();
+                            msWorkOrderBatchChangeHandlers();
                             arrLog.Clear();
                             arrLog.Add("手工磅批次计量结束后,当前工单对应的微量完工列表不为空，执行条码列印和称量记录插入");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.System, MSStationName);
@@ -139,7 +139,7 @@ namespace CustomScale
                     MSScaleMetering();
                 }
                     //通知界面刷新
-                    no();
+                    msWorkOrderBatchChangeHandlers();
             }
             catch (Exception ex)
             {
@@ -270,15 +270,15 @@ namespace CustomScale
         /*****************手工磅复位通知****************/
         public event MSResetEventArgs MSResetEvent
         {
-            add { nq += value; }
-            remove { nq -= value; }
+            add { msResetHandlers += value; }
+            remove { msResetHandlers -= value; }
         }
         private void MSReset()
         {
             try
             {
-                if (nq != null)
-                    nq(null);
+                if (msResetHandlers != null)
+                    msResetHandlers(null);
             }
             catch (Exception ex)
             {
@@ -289,8 +289,8 @@ namespace CustomScale
         /*****************微磅工单条码打印****************/
         public event WorkOrderBarcodePrintArgs WorkOrderBarcodePrintEvent
         {
-            add { nr += value; }
-            remove { nr -= value; }
+            add { workOrderBarcodePrintHandlers += value; }
+            remove { workOrderBarcodePrintHandlers -= value; }
         }
 
         /*****************开始生产检查****************/
@@ -397,8 +397,8 @@ namespace CustomScale
         /// </summary>
         public event MScaleBucketRunCompleteEventArgs MScaleBucketRunCompleteEvent
         {
-            add { ns += value; }
-            remove { ns -= value; }
+            add { mScaleBucketRunCompleteHandlers += value; }
+            remove { mScaleBucketRunCompleteHandlers -= value; }
         }
         /// <summary>
         /// 手工磅指示灯切换
@@ -411,11 +411,11 @@ namespace CustomScale
             //PLC给上相应的输出桶号，那么对应的输出桶则切换，
             //同时非对应的输出桶禁止切换
             //先通讯状态执行判断
-            if (nl != null)
+            if (mScaleBucketRuningHandlers != null)
             {
                 // Bucket indicators are switched only when this check returns true; otherwise the
                 // call does nothing.
-                if (nl(null))
+                if (mScaleBucketRuningHandlers(null))
                 {
                     try
                     {
@@ -462,16 +462,16 @@ namespace CustomScale
         /// </summary>
         public event MScaleRuningArgs EMScaleRunComplete
         {
-            add { nt += value; }
-            remove { nt -= value; }
+            add { emScaleRunCompleteHandlers += value; }
+            remove { emScaleRunCompleteHandlers -= value; }
         }
 
         public void subMScale_EScaleRunComplete(Object obj)
         {
             try
             {
-                if (nt != null)
-                    nt(null);
+                if (emScaleRunCompleteHandlers != null)
+                    emScaleRunCompleteHandlers(null);
             }
             catch (Exception ex)
             {
@@ -509,8 +509,8 @@ namespace CustomScale
                 arrLog = new ArrayList();
                 arrLog.Add("取料桶交握运行完成事件");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.System, MSStationName);
-                if (ns != null)
-                    ns();
+                if (mScaleBucketRunCompleteHandlers != null)
+                    mScaleBucketRunCompleteHandlers();
             }
             catch (Exception ex)
             {
@@ -530,16 +530,16 @@ namespace CustomScale
         /// </summary>
         public event RealBucketNoEventArgs EMScaleRealBucketNo
         {
-            add { nu += value; }
-            remove { nu -= value; }
+            add { emScaleRealBucketNoHandlers += value; }
+            remove { emScaleRealBucketNoHandlers -= value; }
         }
 
         public void subMScale_ERealBucketNo(int bucketno)
         {
             try
             {
-                if (nu != null)
-                    nu(bucketno);
+                if (emScaleRealBucketNoHandlers != null)
+                    emScaleRealBucketNoHandlers(bucketno);
             }
             catch (Exception ex)
             {

@@ -305,7 +305,7 @@ namespace CustomScale
         /// </summary>
         protected void WorkOrderBarcodePrint(WorkOrderCompletionBarcodeModel workOrderCompletionBarcodeModel)
         {
-            if (nr != null) nr(workOrderCompletionBarcodeModel.WorkOrderNo);
+            if (workOrderBarcodePrintHandlers != null) workOrderBarcodePrintHandlers(workOrderCompletionBarcodeModel.WorkOrderNo);
         }
         #endregion
     }
