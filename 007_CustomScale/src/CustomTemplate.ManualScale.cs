@@ -15,6 +15,7 @@ using CustomScale.Business.CustomModel;
 using AutoScale.Model.ManualPC;
 using AutoScale.Model;
 using WorkOrderModel = AutoScale.Model.ManualPC.WorkOrderModel;
+using SystemEnum = VELRINIX.MicroScale.Business.Common.SystemManage.SystemEnum;
 using System.Windows.Threading;
 using CustomScale.Business.Common.SystemManage;
 
@@ -91,11 +92,11 @@ namespace CustomScale
                             // reached the current batch.
                             if (msScaleStart.FinishBatch <= msScaleStart.CurrentBatch)
                             {
-                                // The state is 3 when the batch is flagged complete or the
-                                // finished count has reached the batch count; otherwise it is 1.
-                                // For example, finished 5 of Batch 5 gives 3, and finished 4 of
-                                // Batch 5 gives 1.
-                                UpdateWorkOrderState(msScaleStart.WorkOrderNo, (msScaleStart.isComplete ? 3 : (msScaleStart.FinishBatch >= msScaleStart.Batch ? 3 : 1)));
+                                // The state is Complete when the batch is flagged complete or the
+                                // finished count has reached the batch count; otherwise it is Process.
+                                // For example, finished 5 of Batch 5 gives Complete, and finished 4 of
+                                // Batch 5 gives Process.
+                                UpdateWorkOrderState(msScaleStart.WorkOrderNo, (msScaleStart.isComplete ? (int)SystemEnum.WorkOrderState.Complete : (msScaleStart.FinishBatch >= msScaleStart.Batch ? (int)SystemEnum.WorkOrderState.Complete : (int)SystemEnum.WorkOrderState.Process)));
                             }
                             arrLog.Clear();
                             arrLog.Add(string.Format("工单【{0}】,批次【{1}】手工磅计量完成，更新工单状态", workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.Batch));

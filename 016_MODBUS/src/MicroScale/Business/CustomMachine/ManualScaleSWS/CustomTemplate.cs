@@ -1782,11 +1782,11 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                     {
                         if (CurrentWorkOrder.isComplete)
                         {
-                            UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, 3);           //完成
+                            UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, (int)SystemEnum.WorkOrderState.Complete);           //完成
                         }
                         else
                         {
-                            UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, 1);           //暂停
+                            UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, (int)SystemEnum.WorkOrderState.Process);           //暂停
                         }
                         CurrentWorkOrder.Dispose();
                         // btnStart must already exist, so OnApplyTemplate must have run. Invoke
@@ -1842,7 +1842,7 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.STACKINGPRODUCTION, MachineCode.ToString());
 
                 CurrentWorkOrder.Metering = false;
-                UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, 3);           //完成
+                UpdateWorkOrderState(CurrentWorkOrder.WorkOrderNo, (int)SystemEnum.WorkOrderState.Complete);           //完成
                 CurrentWorkOrder.Dispose();
                 btnStart.Dispatcher.Invoke(new Action(() => { MState = SystemEnum.RunningState.IDLE; }));//工单完成自动取消
             }
