@@ -142,7 +142,7 @@ namespace DeviceOpcNet.Handshake
                         ReceiveONdd.Start();//有Ｏｎ操作时开启计时器
 
                         //注意要发送数据的ClientHandle的值
-                        Item[] items = OPCGroup.DeviceGroup.ListItems.Where(c => c.ClientHandle == 3 || c.ClientHandle == 4).ToArray();
+                        Item[] items = OPCGroup.DeviceGroup.ListItems.Where(c => c.ClientHandle == (int)HandshakeItem.Receive || c.ClientHandle == (int)HandshakeItem.Complete).ToArray();
                         items.ToList().ForEach(v => v.Value = "1");
 
                         // TransactionID + 1 marks this as the ON write so the completion handler
@@ -203,7 +203,7 @@ namespace DeviceOpcNet.Handshake
                         ReceiveOFFdd.Start();//有Ｏｆｆ操作时开启计时器
 
                         //注意要发送数据的ClientHandle的值
-                        Item[] items = OPCGroup.DeviceGroup.ListItems.Where(c => c.ClientHandle == 3 || c.ClientHandle == 4).ToArray();
+                        Item[] items = OPCGroup.DeviceGroup.ListItems.Where(c => c.ClientHandle == (int)HandshakeItem.Receive || c.ClientHandle == (int)HandshakeItem.Complete).ToArray();
                         items.ToList().ForEach(v => v.Value = "0");
 
                         // TransactionID without the + 1 marks this as the OFF write; the
@@ -366,13 +366,13 @@ namespace DeviceOpcNet.Handshake
                         // ignored here, including 3 and 4, which are the write targets.
                         switch (values[i].ClientHandle)
                         {
-                            case 1:
+                            case (int)HandshakeItem.Start:
                                 Start = values[i].BooleanValue;
                                 arrLog = new ArrayList();
                                 arrLog.Add(string.Format("{0}=>Start 值改变为：{1}", Group.Name, values[i].BooleanValue.ToString()));
                                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.ReadWrite, Group.Name);//动作、读取、写入日志
                                 break;
-                            case 2:
+                            case (int)HandshakeItem.Request:
                                 Request = values[i].BooleanValue;
                                 arrLog = new ArrayList();
                                 arrLog.Add(string.Format("{0}=>Request 值改变为：{1}", Group.Name, values[i].BooleanValue.ToString()));
