@@ -157,11 +157,11 @@ namespace DeviceOpcNet.Handshake
                 {
                     if (item.ClientHandle == (int)HandshakeItem.Start)
                     {
-                        var newItem = new Item();
-                        newItem.ItemID = Channel.Name + "." + item.ItemID;
-                        newItem.ClientHandle = item.ClientHandle;
-                        newItem.Name = item.Name;
-                        GroupStart.ListItems.Add(newItem);
+                        var startItem = new Item();
+                        startItem.ItemID = Channel.Name + "." + item.ItemID;
+                        startItem.ClientHandle = item.ClientHandle;
+                        startItem.Name = item.Name;
+                        GroupStart.ListItems.Add(startItem);
                         break;
                     }
                 }
@@ -179,11 +179,11 @@ namespace DeviceOpcNet.Handshake
                 {
                     if (item.ClientHandle == (int)HandshakeItem.Request)
                     {
-                        var newItem1 = new Item();
-                        newItem1.ItemID = Channel.Name + "." + item.ItemID;
-                        newItem1.ClientHandle = item.ClientHandle;
-                        newItem1.Name = item.Name;
-                        GroupRequest.ListItems.Add(newItem1);
+                        var requestItem = new Item();
+                        requestItem.ItemID = Channel.Name + "." + item.ItemID;
+                        requestItem.ClientHandle = item.ClientHandle;
+                        requestItem.Name = item.Name;
+                        GroupRequest.ListItems.Add(requestItem);
                         break;
                     }
                 }

@@ -183,13 +183,13 @@ namespace NorteFen.Handshake
                     item = i as Item;
                     if (item.ClientHandle == (int)ItemEnum.Start)
                     {
-                        Item tempItem = new Item();
+                        Item startItem = new Item();
                         // The copied item is addressed with the channel name as prefix, e.g.
                         // channel "C1" and item "Start" give "C1.Start".
-                        tempItem.ItemID = Channel.Name+"."+item.ItemID;
-                        tempItem.ClientHandle = item.ClientHandle;
-                        tempItem.Name = item.Name;
-                        GroupStart.ListItems.Add(tempItem);
+                        startItem.ItemID = Channel.Name+"."+item.ItemID;
+                        startItem.ClientHandle = item.ClientHandle;
+                        startItem.Name = item.Name;
+                        GroupStart.ListItems.Add(startItem);
                         break;
                     }
                 }
@@ -206,11 +206,11 @@ namespace NorteFen.Handshake
                     item = i as Item;
                     if (item.ClientHandle == (int)ItemEnum.Request)
                     {
-                        Item tempItem = new Item();
-                        tempItem.ItemID = Channel.Name + "." + item.ItemID;
-                        tempItem.ClientHandle = item.ClientHandle;
-                        tempItem.Name = item.Name;
-                        GroupRequest.ListItems.Add(tempItem);
+                        Item requestItem = new Item();
+                        requestItem.ItemID = Channel.Name + "." + item.ItemID;
+                        requestItem.ClientHandle = item.ClientHandle;
+                        requestItem.Name = item.Name;
+                        GroupRequest.ListItems.Add(requestItem);
                         break;
                     }
                 }
@@ -282,11 +282,11 @@ namespace NorteFen.Handshake
                     item = i;
                     if (item.ClientHandle == (int)ItemEnum.Start)
                     {
-                        Item tempItem = new Item();
-                        tempItem.Path = item.Path;
-                        tempItem.ClientHandle = item.ClientHandle;
-                        tempItem.Name = item.Name;
-                        GroupStart.ListItems.Add(tempItem);
+                        Item startItem = new Item();
+                        startItem.Path = item.Path;
+                        startItem.ClientHandle = item.ClientHandle;
+                        startItem.Name = item.Name;
+                        GroupStart.ListItems.Add(startItem);
                         break;
                     }
                 }
@@ -303,11 +303,11 @@ namespace NorteFen.Handshake
                     item = i;
                     if (item.ClientHandle == (int)ItemEnum.Request)
                     {
-                        Item tempItem = new Item();
-                        tempItem.Path = item.Path;
-                        tempItem.ClientHandle = item.ClientHandle;
-                        tempItem.Name = item.Name;
-                        GroupRequest.ListItems.Add(tempItem);
+                        Item requestItem = new Item();
+                        requestItem.Path = item.Path;
+                        requestItem.ClientHandle = item.ClientHandle;
+                        requestItem.Name = item.Name;
+                        GroupRequest.ListItems.Add(requestItem);
                         break;
                     }
                 }
