@@ -180,7 +180,7 @@ namespace NorteFen.Handshake
                 // GroupStart stays empty and the Start OFF write sends no items.
                 foreach (Item i in Group.ListItems)
                 {
-                    item = i as Item;
+                    item = i;
                     if (item.ClientHandle == (int)ItemEnum.Start)
                     {
                         Item startItem = new Item();
@@ -203,7 +203,7 @@ namespace NorteFen.Handshake
                 GroupRequest.Name = Group.Name + "Request";
                 foreach (Item i in Group.ListItems)
                 {
-                    item = i as Item;
+                    item = i;
                     if (item.ClientHandle == (int)ItemEnum.Request)
                     {
                         Item requestItem = new Item();
