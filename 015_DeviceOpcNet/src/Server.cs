@@ -88,9 +88,7 @@ namespace DeviceOpcNet {
         /// </summary>
         public IOPCGroup CreateGroup(Group<Item> Group,DataChangeEventHandler DataChange) {
             try {
-                IOPCGroup iOPCGroup = this.CreateGroup(Group, "",DataChange);
-               
-                return iOPCGroup;
+                return this.CreateGroup(Group, "",DataChange);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;
@@ -104,8 +102,7 @@ namespace DeviceOpcNet {
                 // returned and no subscription is created.
                 Group<Item> Group = Channel.ListItems.Where(n => n.Name == GroupName).FirstOrDefault();
                 if (Group != null) {
-                    IOPCGroup iOPCGroup = this.CreateGroup(Group, Channel.Name,  DataChange);
-                    return iOPCGroup;
+                    return this.CreateGroup(Group, Channel.Name,  DataChange);
                 }
                 return null;
             } catch (Exception ex) {
@@ -294,8 +291,7 @@ namespace DeviceOpcNet {
 
         public DeviceService.Handshake.IMonitorDevice CreateMonitor(string LogName) {
             try {
-                DeviceService.Handshake.IMonitorDevice MonitorDevice = new DeviceOpcNet.Handshake.MonitorDevice(LogName);
-                return MonitorDevice;
+                return new DeviceOpcNet.Handshake.MonitorDevice(LogName);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;
@@ -306,8 +302,7 @@ namespace DeviceOpcNet {
             try {
                 // The handshake helpers get this server instance, so they depend on its connection
                 // and groups.
-                DeviceService.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Group);
-                return pcRequestHandshake;
+                return new DeviceOpcNet.Handshake.PCRequestHandshake(this, Group);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;
@@ -316,8 +311,7 @@ namespace DeviceOpcNet {
 
         public DeviceService.Handshake.IPCRequestHandshake CreatePCRequestHandshake(Channel<Group<Item>> Channel, string GroupName) {
             try {
-                DeviceService.Handshake.IPCRequestHandshake pcRequestHandshake = new DeviceOpcNet.Handshake.PCRequestHandshake(this, Channel, GroupName);
-                return pcRequestHandshake;
+                return new DeviceOpcNet.Handshake.PCRequestHandshake(this, Channel, GroupName);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;
@@ -326,8 +320,7 @@ namespace DeviceOpcNet {
 
         public DeviceService.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Group<Item> Group) {
             try {
-                DeviceService.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Group);
-                return plcRepuestHandshake;
+                return new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Group);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;
@@ -336,8 +329,7 @@ namespace DeviceOpcNet {
 
         public DeviceService.Handshake.IPLCRepuestHandshake CreatePLCRepuestHandshake(Channel<Group<Item>> Channel, string GroupName) {
             try {
-                DeviceService.Handshake.IPLCRepuestHandshake plcRepuestHandshake = new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Channel, GroupName);
-                return plcRepuestHandshake;
+                return new DeviceOpcNet.Handshake.PLCRepuestHandshake(this, Channel, GroupName);
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return null;

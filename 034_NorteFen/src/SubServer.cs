@@ -97,8 +97,7 @@ namespace NorteFen
         {
             try
             {
-                ISubGroup isg = CreateGroupTemp(Group, Group.Name);
-                return isg;
+                return CreateGroupTemp(Group, Group.Name);
             }
             catch (Exception ex)
             {
@@ -119,8 +118,7 @@ namespace NorteFen
                 Group<Item> g = Channel.ListItems.Where(n => n.Name == GroupName).FirstOrDefault();
                 if (g != null)
                 {
-                    ISubGroup isg = CreateGroupTemp(g, Channel.Name + g.Name);
-                    return isg;
+                    return CreateGroupTemp(g, Channel.Name + g.Name);
                 }
                 return null;
             }
@@ -140,8 +138,7 @@ namespace NorteFen
         {
             try
             {
-                SubGroup sg = SubGroups.Where(n => n.GroupName == GroupName).FirstOrDefault();
-                return sg;
+                return SubGroups.Where(n => n.GroupName == GroupName).FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -219,8 +216,7 @@ namespace NorteFen
         {
             try
             {
-                IMonitorDevice imd = new MonitorDevice(LogName);
-                return imd;
+                return new MonitorDevice(LogName);
             }
             catch (Exception ex)
             {
@@ -234,8 +230,7 @@ namespace NorteFen
         {
             try
             {
-                IPCRequestHandshake irt = new PCRequestHandshake(this, Group);
-                return irt;
+                return new PCRequestHandshake(this, Group);
             }
             catch (Exception ex)
             {
@@ -248,8 +243,7 @@ namespace NorteFen
         {
             try
             {
-                IPCRequestHandshake irt = new PCRequestHandshake(this, Channel, GroupName);
-                return irt;
+                return new PCRequestHandshake(this, Channel, GroupName);
             }
             catch (Exception ex)
             {
@@ -262,8 +256,7 @@ namespace NorteFen
         {
             try
             {
-                IPLCRepuestHandshake iph = new PLCRepuestHandshake(this, Group);
-                return iph;
+                return new PLCRepuestHandshake(this, Group);
             }
             catch (Exception ex)
             {
@@ -276,8 +269,7 @@ namespace NorteFen
         {
             try
             {
-                IPLCRepuestHandshake iph = new PLCRepuestHandshake(this, Channel, GroupName);
-                return iph;
+                return new PLCRepuestHandshake(this, Channel, GroupName);
             }
             catch (Exception ex)
             {
