@@ -120,7 +120,7 @@ namespace DeviceOpcNet
                                 // results line up with the caller's array by position. The client
                                 // handle of every subscription item must parse as an int,
                                 // otherwise the whole call lands in the catch and returns null.
-                                if (ItemValues[i].ClientHandle == int.Parse(((Opc.ItemIdentifier)v).ClientHandle.ToString()))
+                                if (ItemValues[i].ClientHandle == int.Parse(v.ClientHandle.ToString()))
                                 {
                                     ItemVal[i] = new Opc.Da.ItemValue((Opc.ItemIdentifier)v);
                                     ItemVal[i].Value = ItemValues[i].Value;
@@ -164,8 +164,8 @@ namespace DeviceOpcNet
                                         // A null client or server handle is reported as 0. A
                                         // caller therefore cannot tell a missing handle from a
                                         // real handle of 0.
-                                        results[i].ClientHandle = ((Opc.ItemIdentifier)resultsTemp[i]).ClientHandle != null ? int.Parse(((Opc.ItemIdentifier)resultsTemp[i]).ClientHandle.ToString()) : 0;
-                                        results[i].ServerHandle = ((Opc.ItemIdentifier)resultsTemp[i]).ServerHandle != null ? int.Parse(((Opc.ItemIdentifier)resultsTemp[i]).ServerHandle.ToString()) : 0;
+                                        results[i].ClientHandle = resultsTemp[i].ClientHandle != null ? int.Parse(resultsTemp[i].ClientHandle.ToString()) : 0;
+                                        results[i].ServerHandle = resultsTemp[i].ServerHandle != null ? int.Parse(resultsTemp[i].ServerHandle.ToString()) : 0;
                                     }
                                 }
                             }
@@ -223,7 +223,7 @@ namespace DeviceOpcNet
                                 // The matching here is the same as in SyncWrite. Any unmatched
                                 // handle leaves a null slot, and the guard below then skips the
                                 // write.
-                                if (ItemValues[i].ClientHandle == int.Parse(((Opc.ItemIdentifier)v).ClientHandle.ToString()))
+                                if (ItemValues[i].ClientHandle == int.Parse(v.ClientHandle.ToString()))
                                 {
                                     ItemVal[i] = new Opc.Da.ItemValue((Opc.ItemIdentifier)v);
                                     ItemVal[i].Value = ItemValues[i].Value;
@@ -293,8 +293,8 @@ namespace DeviceOpcNet
                         if (values.Length > i)
                         {
                             results[i].ResultID = values[i].ResultID.Succeeded();
-                            results[i].ClientHandle = ((Opc.ItemIdentifier)values[i]).ClientHandle != null ? int.Parse(((Opc.ItemIdentifier)values[i]).ClientHandle.ToString()) : 0;
-                            results[i].ServerHandle = ((Opc.ItemIdentifier)values[i]).ServerHandle != null ? int.Parse(((Opc.ItemIdentifier)values[i]).ServerHandle.ToString()) : 0;
+                            results[i].ClientHandle = values[i].ClientHandle != null ? int.Parse(values[i].ClientHandle.ToString()) : 0;
+                            results[i].ServerHandle = values[i].ServerHandle != null ? int.Parse(values[i].ServerHandle.ToString()) : 0;
                         }
                     }
                 }
@@ -353,7 +353,7 @@ namespace DeviceOpcNet
                                     // When ItemValues is given, an item the group does not contain
                                     // leaves a null entry in items. That entry is passed to Read
                                     // unchecked, with no guard like the one in the write paths.
-                                    if (ItemValues[i].ClientHandle == int.Parse(((Opc.ItemIdentifier)v).ClientHandle.ToString()))
+                                    if (ItemValues[i].ClientHandle == int.Parse(v.ClientHandle.ToString()))
                                     {
                                         items[i] = v;
                                         break;
@@ -380,33 +380,33 @@ namespace DeviceOpcNet
 
                                 // Quality is kept as its string form, not as the OPC quality
                                 // structure.
-                                Items[i].Quality = ((Opc.Da.ItemValue)results[i]).Quality.ToString();
+                                Items[i].Quality = results[i].Quality.ToString();
                                 Items[i].ResultID = results[i].ResultID.Succeeded();
-                                Items[i].ClientHandle = ((Opc.ItemIdentifier)results[i]).ClientHandle != null ? int.Parse(((Opc.ItemIdentifier)results[i]).ClientHandle.ToString()) : 0;
-                                Items[i].ServerHandle = ((Opc.ItemIdentifier)results[i]).ServerHandle != null ? int.Parse(((Opc.ItemIdentifier)results[i]).ServerHandle.ToString()) : 0;
-                                Items[i].DecimalDigit = ((Opc.ItemIdentifier)results[i]).DecimalDigit;
-                                Items[i].Byte = ((Opc.ItemIdentifier)results[i]).DeviceByte;
+                                Items[i].ClientHandle = results[i].ClientHandle != null ? int.Parse(results[i].ClientHandle.ToString()) : 0;
+                                Items[i].ServerHandle = results[i].ServerHandle != null ? int.Parse(results[i].ServerHandle.ToString()) : 0;
+                                Items[i].DecimalDigit = results[i].DecimalDigit;
+                                Items[i].Byte = results[i].DeviceByte;
 
                                 // DeviceByte chooses how the raw value is stored. 0 means a
                                 // boolean. 1 or 2 means an integer, kept both as a string and in
                                 // DecimalValue. Any other value is stored as a string only.
-                                if (((Opc.ItemIdentifier)results[i]).DeviceByte == 0)
+                                if (results[i].DeviceByte == 0)
                                 {
                                     // A null value reads as false. A non-null value that is not a
                                     // bool throws, and the whole read then returns null.
-                                    Items[i].BooleanValue = ((Opc.Da.ItemValue)results[i]).Value != null ? (bool)((Opc.Da.ItemValue)results[i]).Value : false;
+                                    Items[i].BooleanValue = results[i].Value != null ? (bool)results[i].Value : false;
                                 }
-                                else if (((Opc.ItemIdentifier)results[i]).DeviceByte == 1 || ((Opc.ItemIdentifier)results[i]).DeviceByte == 2)
+                                else if (results[i].DeviceByte == 1 || results[i].DeviceByte == 2)
                                 {
                                     // A null value becomes "0", so DecimalValue is then 0. A value
                                     // with a fraction, such as "12.5", fails int.Parse and fails
                                     // the whole batch.
-                                    Items[i].Value = ((Opc.Da.ItemValue)results[i]).Value != null ? ((Opc.Da.ItemValue)results[i]).Value.ToString() : "0";
+                                    Items[i].Value = results[i].Value != null ? results[i].Value.ToString() : "0";
                                     Items[i].DecimalValue = int.Parse(Items[i].Value.ToString());
                                 }
                                 else
                                 {
-                                    Items[i].Value = ((Opc.Da.ItemValue)results[i]).Value != null ? ((Opc.Da.ItemValue)results[i]).Value.ToString() : "0";
+                                    Items[i].Value = results[i].Value != null ? results[i].Value.ToString() : "0";
                                 }
                             }
                         }
@@ -459,7 +459,7 @@ namespace DeviceOpcNet
                             {
                                 if (ItemValues.Count() > i)
                                 {
-                                    if (ItemValues[i].ClientHandle == int.Parse(((Opc.ItemIdentifier)v).ClientHandle.ToString()))
+                                    if (ItemValues[i].ClientHandle == int.Parse(v.ClientHandle.ToString()))
                                     {
                                         items[i] = v;
                                         break;
@@ -518,24 +518,24 @@ namespace DeviceOpcNet
                         if (results.Length > i)
                         {
 
-                            Items[i].Quality = ((Opc.Da.ItemValue)results[i]).Quality.ToString();
+                            Items[i].Quality = results[i].Quality.ToString();
                             Items[i].ResultID = results[i].ResultID.Succeeded();
-                            Items[i].ClientHandle = ((Opc.ItemIdentifier)results[i]).ClientHandle != null ? int.Parse(((Opc.ItemIdentifier)results[i]).ClientHandle.ToString()) : 0;
-                            Items[i].ServerHandle = ((Opc.ItemIdentifier)results[i]).ServerHandle != null ? int.Parse(((Opc.ItemIdentifier)results[i]).ServerHandle.ToString()) : 0;
-                            Items[i].DecimalDigit = ((Opc.ItemIdentifier)results[i]).DecimalDigit;
-                            Items[i].Byte = ((Opc.ItemIdentifier)results[i]).DeviceByte;
-                            if (((Opc.ItemIdentifier)results[i]).DeviceByte == 0)
+                            Items[i].ClientHandle = results[i].ClientHandle != null ? int.Parse(results[i].ClientHandle.ToString()) : 0;
+                            Items[i].ServerHandle = results[i].ServerHandle != null ? int.Parse(results[i].ServerHandle.ToString()) : 0;
+                            Items[i].DecimalDigit = results[i].DecimalDigit;
+                            Items[i].Byte = results[i].DeviceByte;
+                            if (results[i].DeviceByte == 0)
                             {
-                                Items[i].BooleanValue = ((Opc.Da.ItemValue)results[i]).Value != null ? (bool)((Opc.Da.ItemValue)results[i]).Value : false;
+                                Items[i].BooleanValue = results[i].Value != null ? (bool)results[i].Value : false;
                             }
-                            else if (((Opc.ItemIdentifier)results[i]).DeviceByte == 1 || ((Opc.ItemIdentifier)results[i]).DeviceByte == 2)
+                            else if (results[i].DeviceByte == 1 || results[i].DeviceByte == 2)
                             {
-                                Items[i].Value = ((Opc.Da.ItemValue)results[i]).Value != null ? ((Opc.Da.ItemValue)results[i]).Value.ToString() : "0";
+                                Items[i].Value = results[i].Value != null ? results[i].Value.ToString() : "0";
                                 Items[i].DecimalValue = int.Parse(Items[i].Value.ToString());
                             }
                             else
                             {
-                                Items[i].Value = ((Opc.Da.ItemValue)results[i]).Value != null ? ((Opc.Da.ItemValue)results[i]).Value.ToString() : "0";
+                                Items[i].Value = results[i].Value != null ? results[i].Value.ToString() : "0";
                             }
                         }
                     }
