@@ -95,88 +95,88 @@ namespace RenlaLia
                             foreach (var Item in sGroup.ListItems)
                             {
                                 Sort = 0;
-                                SubItem HManager = new SubItem();
+                                SubItem subItem = new SubItem();
                                 // The first character is taken as the area letter and the rest
                                 // must parse as a decimal int, otherwise int.Parse throws and the
                                 // whole load stops in the catch below. An address of one character
                                 // or less gives an empty type and number 0.
                                 string ItemType = Item.Address != null && Item.Address.Length > 1 ? Item.Address.Substring(0, 1) : "";//取出字母.
-                                HManager.AddressType = ItemType;
+                                subItem.AddressType = ItemType;
                                 // Address is rebuilt from the parsed number, so leading zeros are
                                 // dropped: "D0010" becomes "D10".
-                                HManager.AddressNumber = Item.Address != null && Item.Address.Length > 1 ? int.Parse(Item.Address.Substring(1, Item.Address.Length - 1)) : 0;    //取出数字.
-                                HManager.Address = HManager.AddressType + HManager.AddressNumber;
+                                subItem.AddressNumber = Item.Address != null && Item.Address.Length > 1 ? int.Parse(Item.Address.Substring(1, Item.Address.Length - 1)) : 0;    //取出数字.
+                                subItem.Address = subItem.AddressType + subItem.AddressNumber;
                                 // A DataType other than Boolean, Long or Short leaves ItemByte at
                                 // its default, and no branch below sets ItemType for it.
                                 if (Item.DataType == "Boolean")
                                 {
-                                    HManager.ItemByte = 0;//测点类型.按字读取，1,按位读取.0
+                                    subItem.ItemByte = 0;//测点类型.按字读取，1,按位读取.0
                                     //单个点按位操作.设置ItemByte为0，读取的时候包含所有位，取.
                                 }
                                 else if (Item.DataType == "Long")
                                 {
-                                    HManager.ItemByte = 2;//测点类型.按字读取，1,按位读取.0
+                                    subItem.ItemByte = 2;//测点类型.按字读取，1,按位读取.0
                                 }
                                 else if (Item.DataType == "Short")
                                 {
-                                    HManager.ItemByte = 1;//测点类型.按字读取，1,按位读取.0
+                                    subItem.ItemByte = 1;//测点类型.按字读取，1,按位读取.0
                                 }
-                                HManager.PathSort = Sort++;//代表地址顺序.
+                                subItem.PathSort = Sort++;//代表地址顺序.
                                 // A Long takes two consecutive words. The extra SubItem at
                                 // AddressNumber + 1 has the same Path and PathSort 1, and the
                                 // words are joined back by Path and PathSort on read and split on
                                 // write. For example, D100 gives D100 (PathSort 0) and D101
                                 // (PathSort 1).
-                                if (HManager.ItemByte == 2)
+                                if (subItem.ItemByte == 2)
                                 {
-                                    HManager.ItemType = 1;//地址类型判断.0代表bool，1代表字.
-                                    SubItem HManager2 = new SubItem();
-                                    HManager2.AddressType = HManager.AddressType;
-                                    HManager2.AddressNumber = HManager.AddressNumber + 1;
-                                    HManager2.Address = HManager2.AddressType + HManager2.AddressNumber;
-                                    HManager2.ItemByte = 2;//测点类型.按字读取，1,按位读取.
-                                    HManager2.ItemType = 1;//地址类型判断.0代表bool，1代表字.
-                                    HManager2.PathSort = Sort++;//代表地址顺序.
+                                    subItem.ItemType = 1;//地址类型判断.0代表bool，1代表字.
+                                    SubItem secondWordItem = new SubItem();
+                                    secondWordItem.AddressType = subItem.AddressType;
+                                    secondWordItem.AddressNumber = subItem.AddressNumber + 1;
+                                    secondWordItem.Address = secondWordItem.AddressType + secondWordItem.AddressNumber;
+                                    secondWordItem.ItemByte = 2;//测点类型.按字读取，1,按位读取.
+                                    secondWordItem.ItemType = 1;//地址类型判断.0代表bool，1代表字.
+                                    secondWordItem.PathSort = Sort++;//代表地址顺序.
 
-                                    HManager2.ClientHandle = Item.ClientHandle;
-                                    HManager2.DecimalDigit = Item.DecimalDigit;
-                                    HManager2.Description = Item.Description;
-                                    HManager2.Name = Item.Name;
-                                    HManager2.OperationFlag = Item.OperationFlag;
-                                    HManager2.OperationLength = Item.OperationLength;
-                                    HManager2.Path = Item.Path;
-                                    HManager2.ReadFlag = Item.ReadFlag;
-                                    HManager2.ReadValue = Item.ReadValue;
-                                    HManager2.ServerHandle = Item.ServerHandle;
-                                    HManager2.SystemFlag = Item.SystemFlag;
-                                    HManager2.Value = Item.Value;
-                                    HManager2.WriteFlag = Item.WriteFlag;
-                                    HManager2.WriteValue = Item.WriteValue;
-                                    this.ServerItems.Add(HManager2);
+                                    secondWordItem.ClientHandle = Item.ClientHandle;
+                                    secondWordItem.DecimalDigit = Item.DecimalDigit;
+                                    secondWordItem.Description = Item.Description;
+                                    secondWordItem.Name = Item.Name;
+                                    secondWordItem.OperationFlag = Item.OperationFlag;
+                                    secondWordItem.OperationLength = Item.OperationLength;
+                                    secondWordItem.Path = Item.Path;
+                                    secondWordItem.ReadFlag = Item.ReadFlag;
+                                    secondWordItem.ReadValue = Item.ReadValue;
+                                    secondWordItem.ServerHandle = Item.ServerHandle;
+                                    secondWordItem.SystemFlag = Item.SystemFlag;
+                                    secondWordItem.Value = Item.Value;
+                                    secondWordItem.WriteFlag = Item.WriteFlag;
+                                    secondWordItem.WriteValue = Item.WriteValue;
+                                    this.ServerItems.Add(secondWordItem);
                                 }
-                                else if (HManager.ItemByte == 1)
+                                else if (subItem.ItemByte == 1)
                                 {
-                                    HManager.ItemType = 1;//地址类型判断.0代表bool，1代表字.
+                                    subItem.ItemType = 1;//地址类型判断.0代表bool，1代表字.
                                 }
-                                else if (HManager.ItemByte == 0)
+                                else if (subItem.ItemByte == 0)
                                 {
-                                    HManager.ItemType = 0;//地址类型判断.0代表bool，1代表字.
+                                    subItem.ItemType = 0;//地址类型判断.0代表bool，1代表字.
                                 }
-                                HManager.ClientHandle = Item.ClientHandle;
-                                HManager.DecimalDigit = Item.DecimalDigit;
-                                HManager.Description = Item.Description;
-                                HManager.Name = Item.Name;
-                                HManager.OperationFlag = Item.OperationFlag;
-                                HManager.OperationLength = Item.OperationLength;
-                                HManager.Path = Item.Path;
-                                HManager.ReadFlag = Item.ReadFlag;
-                                HManager.ReadValue = Item.ReadValue;
-                                HManager.ServerHandle = Item.ServerHandle;
-                                HManager.SystemFlag = Item.SystemFlag;
-                                HManager.Value = Item.Value;
-                                HManager.WriteFlag = Item.WriteFlag;
-                                HManager.WriteValue = Item.WriteValue;
-                                this.ServerItems.Add(HManager);
+                                subItem.ClientHandle = Item.ClientHandle;
+                                subItem.DecimalDigit = Item.DecimalDigit;
+                                subItem.Description = Item.Description;
+                                subItem.Name = Item.Name;
+                                subItem.OperationFlag = Item.OperationFlag;
+                                subItem.OperationLength = Item.OperationLength;
+                                subItem.Path = Item.Path;
+                                subItem.ReadFlag = Item.ReadFlag;
+                                subItem.ReadValue = Item.ReadValue;
+                                subItem.ServerHandle = Item.ServerHandle;
+                                subItem.SystemFlag = Item.SystemFlag;
+                                subItem.Value = Item.Value;
+                                subItem.WriteFlag = Item.WriteFlag;
+                                subItem.WriteValue = Item.WriteValue;
+                                this.ServerItems.Add(subItem);
                             }
                         }
                     }
