@@ -489,27 +489,26 @@ namespace RenlaLia
                         // The encoding of each value follows the point's own type.
                         foreach (var item in this.ServerItems.Where(iv => iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag).OrderBy(s => s.AddressType).ThenBy(s => s.AddressNumber))
                         {
-                            SubItem WHonerItem = item;
                             if (CallBack.ItemValues.Count < 32)
                             {
                                 SubItem AItem = new SubItem();
-                                AItem.Address = WHonerItem.Address;
-                                AItem.AddressNumber = WHonerItem.AddressNumber;
-                                AItem.AddressType = WHonerItem.AddressType;
-                                AItem.ItemType = WHonerItem.ItemType;
-                                if (WHonerItem.ItemType == 0)
+                                AItem.Address = item.Address;
+                                AItem.AddressNumber = item.AddressNumber;
+                                AItem.AddressType = item.AddressType;
+                                AItem.ItemType = item.ItemType;
+                                if (item.ItemType == 0)
                                 {
                                     bool dValue = false;
-                                    bool rValue = bool.TryParse(WHonerItem.WriteValue == null ? "0" : WHonerItem.WriteValue.ToString(), out dValue);
+                                    bool rValue = bool.TryParse(item.WriteValue == null ? "0" : item.WriteValue.ToString(), out dValue);
                                     // WriteValue is either "true"/"false" or a numeric text in
                                     // which only "1" counts as set. A null WriteValue becomes 0.
-                                    AItem.Value = rValue ? (dValue ? 1 : 0) : (Convert.ToString(WHonerItem.WriteValue) == "1" ? 1 : 0);//写取非BOOL类型的布尔值.
+                                    AItem.Value = rValue ? (dValue ? 1 : 0) : (Convert.ToString(item.WriteValue) == "1" ? 1 : 0);//写取非BOOL类型的布尔值.
                                 }
-                                else if (WHonerItem.ItemType == 1)
+                                else if (item.ItemType == 1)
                                 {
                                     // Word values are sent as they are stored, so they must
                                     // already be 4 hex digits, as WriteRun produces.
-                                    AItem.Value = WHonerItem.WriteValue == null ? "0000" : WHonerItem.WriteValue;
+                                    AItem.Value = item.WriteValue == null ? "0000" : item.WriteValue;
                                 }
                                 CallBack.ItemValues.Add(AItem);
                             }
@@ -1081,8 +1080,7 @@ namespace RenlaLia
                 }
                 var BuildHighValue = 2;
                 string LrcStr = Lrc.ToString(string.Format("X{0}", BuildHighValue));
-                byte[] LrcBytes = Encoding.Default.GetBytes(LrcStr.Substring(LrcStr.Length - 2, 2));
-                return LrcBytes;
+                return Encoding.Default.GetBytes(LrcStr.Substring(LrcStr.Length - 2, 2));
             }
             catch (Exception ex)
             {
