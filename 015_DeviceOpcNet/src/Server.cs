@@ -220,7 +220,7 @@ namespace DeviceOpcNet {
         public bool RemoveGroup(string GroupName) {
             try {
 
-                bool group = false;
+                bool removed = false;
                 if (this.m_server != null) {
                     // Only the first subscription with the given name is removed.
                     foreach (Opc.Da.Subscription item in this.m_server.Subscriptions) {
@@ -232,13 +232,13 @@ namespace DeviceOpcNet {
                             this.m_server.CancelSubscription(item);
                             item.Dispose();
                             this.m_server.Subscriptions.Remove(item);
-                            group = true;
+                            removed = true;
                             break;
                         }
                     }
 
                 }
-                return group;
+                return removed;
             } catch (Exception ex) {
                 Log.GetIns().WriteErrorLog(ex, LogType.ALL);
                 return false;
