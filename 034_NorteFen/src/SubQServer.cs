@@ -581,7 +581,7 @@ namespace NorteFen
                 // to four digits and reads "FFFF" as -1. GetBytes then writes the value low byte
                 // first, as the frame expects.
                 string[] values = netCallBack.ItemValues.Select(v => v.Value.ToString()).ToArray();
-                List<byte> bbbbs = new List<byte>();
+                List<byte> valueBytes = new List<byte>();
                 for (int i = 0; i < values.Length; i++)
                 {
                     //CN 双字处理
@@ -589,24 +589,24 @@ namespace NorteFen
                     {
                         // A CN value is parsed as a 32-bit number and contributes four bytes.
                         var byteLen = BitConverter.GetBytes(Convert.ToInt32(values[i].ToString(), 16));
-                        bbbbs.AddRange(byteLen);
+                        valueBytes.AddRange(byteLen);
                     }
                     else
                     {
                         var byteLen = BitConverter.GetBytes(Convert.ToInt16(values[i].ToString(), 16));
-                        bbbbs.AddRange(byteLen);
+                        valueBytes.AddRange(byteLen);
                     }
 
                 }
 
                 // Frame layout is header with length, address, device code, word count, then the
                 // value bytes.
-                byte[] restful = new byte[byteLengths.Count + rangeData.Length + 1 + number.Length + bbbbs.Count];
+                byte[] restful = new byte[byteLengths.Count + rangeData.Length + 1 + number.Length + valueBytes.Count];
                 byteLengths.CopyTo(restful, 0);
                 rangeData.CopyTo(restful, byteLengths.Count);
                 restful[byteLengths.Count + rangeData.Length] = code;
                 number.CopyTo(restful, byteLengths.Count + rangeData.Length + 1);
-                bbbbs.CopyTo(restful, byteLengths.Count + rangeData.Length + 1 + number.Length);
+                valueBytes.CopyTo(restful, byteLengths.Count + rangeData.Length + 1 + number.Length);
 
                 Length = 11;
                 return restful;
