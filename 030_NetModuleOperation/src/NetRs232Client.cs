@@ -67,7 +67,7 @@ namespace NetModule.Operation
 
                     if (rsClient.SerialPort.IsOpen)
                     {
-                        string aa = BitConverter.ToString(data);
+                        string PrintHexString = BitConverter.ToString(data);
 
                         try
                         {
@@ -149,7 +149,7 @@ namespace NetModule.Operation
                         }
 
                         rsClient.data = tempAraay;
-                        string aaa = BitConverter.ToString(tempAraay);
+                        string PrintHexString = BitConverter.ToString(tempAraay);
                         // A frame counts as complete when its first byte is 0x02 and its last is
                         // 0x03. Comparing the hex strings gives the same result as comparing the
                         // byte values.
@@ -170,7 +170,7 @@ namespace NetModule.Operation
                             // An incomplete frame stays in rsClient.data and is logged. The next
                             // event appends to it.
                             arrayList.Clear();
-                            arrayList.Add("######收R错误:" + aaa);
+                            arrayList.Add("######收R错误:" + PrintHexString);
                             Log.GetIns().WriteReadmeLog(arrayList, Log.LogType.System, logName); 
                         }
                     }
@@ -213,7 +213,7 @@ namespace NetModule.Operation
                                 byte[] data = new byte[stream.EndRead(iAsyncResult)];
                                 Array.Copy(netCallback.Rs232Client.buffer, data, data.Length);
 
-                                string aaa = BitConverter.ToString(data);
+                                string PrintHexString = BitConverter.ToString(data);
 
                                 byte[] tempAraay = new byte[data.Length + (rsClient.data != null ? rsClient.data.Length : 0)];
                                 if (rsClient.data != null)
@@ -230,9 +230,9 @@ namespace NetModule.Operation
 
                                 if (rsClient.data.Length == netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold && rsClient.data.First().ToString("X2") == 2.ToString("X2") && rsClient.data.Last().ToString("X2") == 3.ToString("X2"))
                                 {
-                                    string aaaaa = BitConverter.ToString(tempAraay);
+                                    string strData = BitConverter.ToString(tempAraay);
                                     arrayList.Clear();
-                                    arrayList.Add("######收R:" + aaaaa);
+                                    arrayList.Add("######收R:" + strData);
                                     Log.GetIns().WriteReadmeLog(arrayList, Log.LogType.System, logName);
                                     if (NetComplete != null)
                                     {

@@ -315,7 +315,7 @@ namespace NetModule.Operation
 
                                         tcpClient.data = tempAraay;                                                                             
 
-                                        string aaa = BitConverter.ToString(tempAraay);
+                                        string PrintHexString = BitConverter.ToString(tempAraay);
 
                                         
                                         if (NetComplete != null)
