@@ -117,8 +117,8 @@ namespace MBDeviceService.Operation
 				SerialPort ComDeviceModbus = (SerialPort)sender;
 				if (DataReceivedHandle != null)
 				{
-					string b = ComDeviceModbus.ReadLine();
-					DataReceivedHandle.BeginInvoke(this, b, null, null);
+					string OriginalString = ComDeviceModbus.ReadLine();
+					DataReceivedHandle.BeginInvoke(this, OriginalString, null, null);
 					// One event may follow several readings, so every line already waiting is read.
 					while (ComDeviceModbus.BytesToRead > 0)
 						DataReceivedHandle.BeginInvoke(this, ComDeviceModbus.ReadLine(), null, null);

@@ -138,11 +138,11 @@ namespace NetModule.Operation
                 SerialPort serialport = (SerialPort)sender;
                 if (DataReceived != null)
                 {                
-                    string ss = serialport.ReadLine();
+                    string OriginalString = serialport.ReadLine();
                     // BeginInvoke runs the subscriber on the thread pool so the serial event
                     // thread is not held. It allows only one subscriber, because BeginInvoke on a
                     // multicast delegate throws ArgumentException.
-                    DataReceived.BeginInvoke(this, ss,null,null);
+                    DataReceived.BeginInvoke(this, OriginalString,null,null);
                     // One event may follow several readings, so every line already waiting is read.
                     while (serialport.BytesToRead > 0)
                         DataReceived.BeginInvoke(this, serialport.ReadLine(), null, null);
