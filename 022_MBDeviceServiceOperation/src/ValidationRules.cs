@@ -126,17 +126,17 @@ namespace MBDeviceService.Operation
                         }
                     }
                 }
-                byte[] gg = System.Text.Encoding.Default.GetBytes(string.Join("", exip));
-                byte[] rr = System.Text.Encoding.Default.GetBytes(Convert.ToString(int.Parse(subnetstring.LastOrDefault()) ^ 255, 2).PadLeft(32, '0'));
-                byte[] byteresult = new byte[gg.Length];
+                byte[] IpStartTemp = System.Text.Encoding.Default.GetBytes(string.Join("", exip));
+                byte[] hostBits = System.Text.Encoding.Default.GetBytes(Convert.ToString(int.Parse(subnetstring.LastOrDefault()) ^ 255, 2).PadLeft(32, '0'));
+                byte[] byteresult = new byte[IpStartTemp.Length];
                 IpEnd = new string[ipstring.Length];
-                for (int i = 0; i < gg.Length; i++)
+                for (int i = 0; i < IpStartTemp.Length; i++)
                 {
-                    for (int j = 0; j < rr.Length; j++)
+                    for (int j = 0; j < hostBits.Length; j++)
                     {
                         if (i == j)
                         {
-                            byteresult[i] = byte.Parse((gg[i] | rr[j]).ToString());
+                            byteresult[i] = byte.Parse((IpStartTemp[i] | hostBits[j]).ToString());
                         }
                     }
                 }

@@ -187,19 +187,19 @@ namespace NetModule.Operation.Common
                 // bits therefore land at the end of the 32-bit string, lined up with the last
                 // octet of the start address. For example, mask octet 0 gives 24 zeros followed by
                 // "11111111".
-                byte[] testEnd = System.Text.Encoding.Default.GetBytes(Convert.ToString((int.Parse(ipend.LastOrDefault()) ^ 255), 2).PadLeft(32, '0'));
+                byte[] hostBits = System.Text.Encoding.Default.GetBytes(Convert.ToString((int.Parse(ipend.LastOrDefault()) ^ 255), 2).PadLeft(32, '0'));
                 byte[] EndSpace = new byte[IpStartTemp.Length];
                 IpEnd = new string[arrip.Length];
                 for (int i = 0; i < IpStartTemp.Length; i++)
                 {
-                    for (int j = 0; j < testEnd.Length; j++)
+                    for (int j = 0; j < hostBits.Length; j++)
                     {
                         if (i == j)
                         {
                             // The operands are the bytes of the ASCII characters '0' (0x30) and
                             // '1' (0x31). OR-ing them gives '1' whenever either operand is '1', so
                             // the bit string stays made of '0' and '1' characters.
-                            EndSpace[i] = byte.Parse((IpStartTemp[i] | testEnd[j]).ToString());
+                            EndSpace[i] = byte.Parse((IpStartTemp[i] | hostBits[j]).ToString());
                         }
                     }
                 }
