@@ -191,8 +191,7 @@ namespace MBDeviceService.Operation.NetWork
                 {
                     bool part1 = c.Client.Poll(100, SelectMode.SelectRead);
                     bool part2 = (c.Client.Available == 0);
-                    bool result = ((part1 && part2) || !c.Client.Connected) ? false : true;
-                    return result;
+                    return ((part1 && part2) || !c.Client.Connected) ? false : true;
                 }
                 else
                 {

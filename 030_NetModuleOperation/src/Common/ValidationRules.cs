@@ -265,16 +265,14 @@ namespace NetModule.Operation.Common
         {
             // The high byte is shifted left 8 and ORed with the low byte. For example, bLow 0x0A
             // and bHigh 0x01 give 0x010A.
-            UInt16 intResult = (UInt16)(bLow | bHigh << 8);
-            return intResult;
+            return (UInt16)(bLow | bHigh << 8);
         }
 
         private UInt32 MAKELONG(UInt16 bLow, UInt16 bHigh)
         {
             // The high word is shifted left 16. For example, bLow 0x010A and bHigh 0xC0A8 give
             // 0xC0A8010A.
-            UInt32 intResult = (UInt32)bLow | (UInt32)bHigh << 16;
-            return intResult;
+            return (UInt32)bLow | (UInt32)bHigh << 16;
         }
 
         /// <summary>
