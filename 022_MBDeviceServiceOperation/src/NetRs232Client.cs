@@ -45,7 +45,7 @@ namespace MBDeviceService.Operation
 
 					if (this.rsClient.SerialPort == null)
 					{
-						rsClient.SerialPort = new SerialPort(netServer.PortName, netServer.BaudRate, (System.IO.Ports.Parity)(netServer.Parity), (int)(netServer.DataBits), (System.IO.Ports.StopBits)(netServer.StopBits));//初始化SerialPort对象 
+						rsClient.SerialPort = new SerialPort(netServer.PortName, netServer.BaudRate, (System.IO.Ports.Parity)(netServer.Parity), netServer.DataBits, (System.IO.Ports.StopBits)(netServer.StopBits));//初始化SerialPort对象 
 						rsClient.SerialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
 					}
 
@@ -69,7 +69,7 @@ namespace MBDeviceService.Operation
 							netCallback.Rs232Client.SerialPort.DiscardOutBuffer();
 							// DataReceived fires once this many bytes are waiting, taken from
 							// NetServer.RsReceivedBytesLength (11 by default).
-							netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = (int)netServer.RsReceivedBytesLength;
+							netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
 
 							// Only the most recent callback is kept, so a reply is always reported
 							// against the last command sent.
@@ -80,7 +80,7 @@ namespace MBDeviceService.Operation
 							// Resets the accumulated reply before the new command goes out.
 							rsClient.resultData = null;
 							rsClient.data = null;
-							rsClient.SerialPort.ReceivedBytesThreshold = (int)netServer.RsReceivedBytesLength;
+							rsClient.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
 							rsClient.SerialPort.BaseStream.Write(data, 0, data.Length);
 						}
 						catch
