@@ -473,8 +473,8 @@ namespace ModbusTCP.DORRIVIO
                             ret = "03";
                             break;
                         }
-                        StringBuilder tmpSb = new StringBuilder();
-                        IOModel tmpIo;
+                        StringBuilder coilBits = new StringBuilder();
+                        IOModel coilIo;
                         for (int i = 1; i <= mpc.AddressQty; i++)
                         {
                             // Request addresses are zero based and table addresses one based,
@@ -484,9 +484,9 @@ namespace ModbusTCP.DORRIVIO
                             // The first entry with a matching address is used. One missing address
                             // anywhere in the range fails the whole request with exception 02
                             // (illegal data address), and no partial data is returned.
-                            tmpIo = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == tmpAddress)
+                            coilIo = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == tmpAddress)
                                 .FirstOrDefault();
-                            if (tmpIo == null)
+                            if (coilIo == null)
                             {
                                 System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                 t1.Add(string.Format("无效地址:{0},来自:{1}", tmpAddress, sk.RemoteEndPoint.ToString()));
@@ -496,11 +496,11 @@ namespace ModbusTCP.DORRIVIO
                                 invalid = true;
                                 break;
                             }
-                            tmpSb.Append(tmpIo.BitValue ? "1" : "0");
+                            coilBits.Append(coilIo.BitValue ? "1" : "0");
                         }
                         if (invalid)
                             break;
-                        ret = FunctionHelper.GetIns().Convert2To16ForModbusStatus(tmpSb.ToString());
+                        ret = FunctionHelper.GetIns().Convert2To16ForModbusStatus(coilBits.ToString());
                         break;
                     case "02":  //读离散输入状态
                         if (totalLength != 24)
@@ -523,16 +523,16 @@ namespace ModbusTCP.DORRIVIO
                             ret = "03";
                             break;
                         }
-                        StringBuilder tmpSb1 = new StringBuilder();
-                        IOModel tmpIo1;
+                        StringBuilder inputBits = new StringBuilder();
+                        IOModel inputIo;
                         for (int i = 1; i <= mpc.AddressQty; i++)
                         {
                             // Discrete inputs are keyed as "1" plus four digits, so start 9 looks
                             // up "10010" first.
                             string tmpAddress = string.Format("1{0}", (mpc.BgnAddress + i).ToString().PadLeft(4, '0'));
-                            tmpIo1 = RealTimeValueClass.blInputStatus.Where(o => o.IOAddress == tmpAddress)
+                            inputIo = RealTimeValueClass.blInputStatus.Where(o => o.IOAddress == tmpAddress)
                                 .FirstOrDefault();
-                            if (tmpIo1 == null)
+                            if (inputIo == null)
                             {
                                 System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                 t1.Add(string.Format("无效地址:{0},来自:{1}", tmpAddress, sk.RemoteEndPoint.ToString()));
@@ -542,11 +542,11 @@ namespace ModbusTCP.DORRIVIO
                                 invalid = true;
                                 break;
                             }
-                            tmpSb1.Append(tmpIo1.BitValue ? "1" : "0");
+                            inputBits.Append(inputIo.BitValue ? "1" : "0");
                         }
                         if (invalid)
                             break;
-                        ret = FunctionHelper.GetIns().Convert2To16ForModbusStatus(tmpSb1.ToString());
+                        ret = FunctionHelper.GetIns().Convert2To16ForModbusStatus(inputBits.ToString());
                         break;
                     case "03":  //读保持寄存器
                         if (totalLength != 24)
@@ -571,16 +571,16 @@ namespace ModbusTCP.DORRIVIO
                             ret = "03";
                             break;
                         }
-                        StringBuilder tmpSb2 = new StringBuilder();
-                        IOModel tmpIo2;
+                        StringBuilder holdingRegHex = new StringBuilder();
+                        IOModel holdingRegIo;
                         for (int i = 1; i <= mpc.AddressQty; i++)
                         {
                             // Holding registers are keyed as "4" plus four digits, so start 0
                             // looks up "40001" first.
                             string tmpAddress = string.Format("4{0}", (mpc.BgnAddress + i).ToString().PadLeft(4, '0'));
-                            tmpIo2 = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == tmpAddress)
+                            holdingRegIo = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == tmpAddress)
                                 .FirstOrDefault();
-                            if (tmpIo2 == null)
+                            if (holdingRegIo == null)
                             {
                                 System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                 t1.Add(string.Format("无效地址:{0},来自:{1}", tmpAddress, sk.RemoteEndPoint.ToString()));
@@ -590,20 +590,20 @@ namespace ModbusTCP.DORRIVIO
                                 invalid = true;
                                 break;
                             }
-                            switch (tmpIo2.ValueDataType)
+                            switch (holdingRegIo.ValueDataType)
                             {
                                 case DataClass.DataType.INT:      //16位整数
-                                    if (tmpIo2.Int16Value < -32768 || tmpIo2.Int16Value > 32767)
+                                    if (holdingRegIo.Int16Value < -32768 || holdingRegIo.Int16Value > 32767)
                                     {
                                         System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
-                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, tmpIo2.Int16Value, sk.RemoteEndPoint.ToString()));
+                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, holdingRegIo.Int16Value, sk.RemoteEndPoint.ToString()));
                                         Log.GetIns().WriteReadmeLog(t1, Log.LogType.DtuLog);
                                         mpc.FunctionCode = "83";
                                         ret = "04";
                                         invalid = true;
                                         break;
                                     }
-                                    tmpSb2.Append(FunctionHelper.GetIns().Convert10To16(tmpIo2.Int16Value, 4, true));
+                                    holdingRegHex.Append(FunctionHelper.GetIns().Convert10To16(holdingRegIo.Int16Value, 4, true));
                                     break;
                                 // A 32-bit value fills two registers, so a following slot must lie
                                 // inside the requested range. When it is the last requested
@@ -614,7 +614,7 @@ namespace ModbusTCP.DORRIVIO
                                 case DataClass.DataType.DINT:    //32位整数
                                     if (i < mpc.AddressQty)
                                     {
-                                        tmpSb2.Append(FunctionHelper.GetIns().Convert10To16(tmpIo2.IntValue, 8, true));
+                                        holdingRegHex.Append(FunctionHelper.GetIns().Convert10To16(holdingRegIo.IntValue, 8, true));
                                     }
                                     else
                                     {
@@ -630,7 +630,7 @@ namespace ModbusTCP.DORRIVIO
                                 case DataClass.DataType.REAL:    //32位浮点数
                                     if (i < mpc.AddressQty)
                                     {
-                                        tmpSb2.Append(FunctionHelper.GetIns().FloatToIntString(tmpIo2.FloatValue));
+                                        holdingRegHex.Append(FunctionHelper.GetIns().FloatToIntString(holdingRegIo.FloatValue));
                                     }
                                     else
                                     {
@@ -650,10 +650,10 @@ namespace ModbusTCP.DORRIVIO
                                 case DataClass.DataType.ASCII:
                                     // An ASCII point holds at most two characters, one register.
                                     // Longer text fails the request with 04.
-                                    if (tmpIo2.StringValue.Length > 2)
+                                    if (holdingRegIo.StringValue.Length > 2)
                                     {
                                         System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
-                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, tmpIo2.StringValue, sk.RemoteEndPoint.ToString()));
+                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, holdingRegIo.StringValue, sk.RemoteEndPoint.ToString()));
                                         Log.GetIns().WriteReadmeLog(t1, Log.LogType.DtuLog);
                                         mpc.FunctionCode = "83";
                                         ret = "04";
@@ -663,7 +663,7 @@ namespace ModbusTCP.DORRIVIO
                                     // The text hex is padded with "2020" (two ASCII spaces) and
                                     // cut to four characters. A one-character value is therefore
                                     // filled out with a space to a full register.
-                                    tmpSb2.Append(string.Format("{0}2020", FunctionHelper.GetIns().ConvertStringToASCII(tmpIo2.StringValue)).Substring(0, 4));
+                                    holdingRegHex.Append(string.Format("{0}2020", FunctionHelper.GetIns().ConvertStringToASCII(holdingRegIo.StringValue)).Substring(0, 4));
                                     break;
                             }
                             if (invalid)
@@ -674,9 +674,9 @@ namespace ModbusTCP.DORRIVIO
                         // The byte count goes in front of the register data. Three INT registers
                         // give 12 hex characters, so "06" is inserted. With at most 125 registers
                         // the count stays at or below 250 and fits in two hex digits.
-                        tmpSb2.Insert(0, string.Format("{0:X2}", tmpSb2.Length / 2));
+                        holdingRegHex.Insert(0, string.Format("{0:X2}", holdingRegHex.Length / 2));
                         //完成返回
-                        ret = tmpSb2.ToString();
+                        ret = holdingRegHex.ToString();
                         break;
                     case "04":  //读输入寄存器
                         if (totalLength != 24)
@@ -699,16 +699,16 @@ namespace ModbusTCP.DORRIVIO
                             ret = "03";
                             break;
                         }
-                        StringBuilder tmpSb3 = new StringBuilder();
-                        IOModel tmpIo3;
+                        StringBuilder inputRegHex = new StringBuilder();
+                        IOModel inputRegIo;
                         for (int i = 1; i <= mpc.AddressQty; i++)
                         {
                             // Input registers are keyed as "3" plus four digits, so start 0 looks
                             // up "30001" first.
                             string tmpAddress = string.Format("3{0}", (mpc.BgnAddress + i).ToString().PadLeft(4, '0'));
-                            tmpIo3 = RealTimeValueClass.blInputReg.Where(o => o.IOAddress == tmpAddress)
+                            inputRegIo = RealTimeValueClass.blInputReg.Where(o => o.IOAddress == tmpAddress)
                                 .FirstOrDefault();
-                            if (tmpIo3 == null)
+                            if (inputRegIo == null)
                             {
                                 System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                 t1.Add(string.Format("无效地址:{0},来自:{1}", tmpAddress, sk.RemoteEndPoint.ToString()));
@@ -718,25 +718,25 @@ namespace ModbusTCP.DORRIVIO
                                 invalid = true;
                                 break;
                             }
-                            switch (tmpIo3.ValueDataType)
+                            switch (inputRegIo.ValueDataType)
                             {
                                 case DataClass.DataType.INT:      //16位整数
-                                    if (tmpIo3.Int16Value < -32768 || tmpIo3.Int16Value > 32767)
+                                    if (inputRegIo.Int16Value < -32768 || inputRegIo.Int16Value > 32767)
                                     {
                                         System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
-                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, tmpIo3.Int16Value, sk.RemoteEndPoint.ToString()));
+                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, inputRegIo.Int16Value, sk.RemoteEndPoint.ToString()));
                                         Log.GetIns().WriteReadmeLog(t1, Log.LogType.DtuLog);
                                         mpc.FunctionCode = "84";
                                         ret = "04";
                                         invalid = true;
                                         break;
                                     }
-                                    tmpSb3.Append(FunctionHelper.GetIns().Convert10To16(tmpIo3.Int16Value, 4, true));
+                                    inputRegHex.Append(FunctionHelper.GetIns().Convert10To16(inputRegIo.Int16Value, 4, true));
                                     break;
                                 case DataClass.DataType.DINT:    //32位整数
                                     if (i < mpc.AddressQty)
                                     {
-                                        tmpSb3.Append(FunctionHelper.GetIns().Convert10To16(tmpIo3.IntValue, 8, true));
+                                        inputRegHex.Append(FunctionHelper.GetIns().Convert10To16(inputRegIo.IntValue, 8, true));
                                     }
                                     else
                                     {
@@ -752,7 +752,7 @@ namespace ModbusTCP.DORRIVIO
                                 case DataClass.DataType.REAL:    //32位浮点数
                                     if (i < mpc.AddressQty)
                                     {
-                                        tmpSb3.Append(FunctionHelper.GetIns().FloatToIntString(tmpIo3.FloatValue));
+                                        inputRegHex.Append(FunctionHelper.GetIns().FloatToIntString(inputRegIo.FloatValue));
                                     }
                                     else
                                     {
@@ -768,17 +768,17 @@ namespace ModbusTCP.DORRIVIO
                                 case DataClass.DataType.BLANK:
                                     break;
                                 case DataClass.DataType.ASCII:
-                                    if (tmpIo3.StringValue.Length > 2)
+                                    if (inputRegIo.StringValue.Length > 2)
                                     {
                                         System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
-                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, tmpIo3.StringValue, sk.RemoteEndPoint.ToString()));
+                                        t1.Add(string.Format("值超出范围[{0}:{1}],来自:{2}", tmpAddress, inputRegIo.StringValue, sk.RemoteEndPoint.ToString()));
                                         Log.GetIns().WriteReadmeLog(t1, Log.LogType.DtuLog);
                                         mpc.FunctionCode = "84";
                                         ret = "04";
                                         invalid = true;
                                         break;
                                     }
-                                    tmpSb3.Append(string.Format("{0}2020", FunctionHelper.GetIns().ConvertStringToASCII(tmpIo3.StringValue)).Substring(0, 4));
+                                    inputRegHex.Append(string.Format("{0}2020", FunctionHelper.GetIns().ConvertStringToASCII(inputRegIo.StringValue)).Substring(0, 4));
                                     break;
                             }
                             if (invalid)
@@ -786,9 +786,9 @@ namespace ModbusTCP.DORRIVIO
                         }
                         if (invalid)
                             break;
-                        tmpSb3.Insert(0, string.Format("{0:X2}", tmpSb3.Length / 2));
+                        inputRegHex.Insert(0, string.Format("{0:X2}", inputRegHex.Length / 2));
                         //完成返回
-                        ret = tmpSb3.ToString();
+                        ret = inputRegHex.ToString();
                         break;
                     case "05":  //写单一线圈
                         if (totalLength != 24)
@@ -816,9 +816,9 @@ namespace ModbusTCP.DORRIVIO
                         // The zero-based request address becomes the one-based five-digit table
                         // key: address 0 is "00001".
                         mpc.WriteSingleAddress = (mpc.BgnAddress + 1).ToString().PadLeft(5, '0');
-                        IOModel tmpIo4 = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == mpc.WriteSingleAddress)
+                        IOModel singleCoilIo = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == mpc.WriteSingleAddress)
                             .FirstOrDefault();
-                        if (tmpIo4 == null)
+                        if (singleCoilIo == null)
                         {
                             System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                             t1.Add(string.Format("无效地址:{0},来自:{1}", mpc.WriteSingleAddress, sk.RemoteEndPoint.ToString()));
@@ -861,9 +861,9 @@ namespace ModbusTCP.DORRIVIO
                         mpc.BgnAddress = FunctionHelper.GetIns().Convert16To10(msg.Substring(16, 4), false);
                         mpc.WriteSingleHexValue = msg.Substring(20, 4);
                         mpc.WriteSingleAddress = string.Format("4{0}", (mpc.BgnAddress + 1).ToString().PadLeft(4, '0'));
-                        IOModel tmpIo5 = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == mpc.WriteSingleAddress)
+                        IOModel singleRegIo = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == mpc.WriteSingleAddress)
                             .FirstOrDefault();
-                        if (tmpIo5 == null)
+                        if (singleRegIo == null)
                         {
                             System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                             t1.Add(string.Format("无效地址:{0},来自:{1}", mpc.WriteSingleAddress, sk.RemoteEndPoint.ToString()));
@@ -921,15 +921,15 @@ namespace ModbusTCP.DORRIVIO
                         {
                             int[] tmpUintValue = FunctionHelper.GetIns().Convert16To2ForModbusStatus(mpc.WriteMultiHexValue);
                             PointValue = new System.Collections.Generic.Dictionary<string, object>();
-                            IOModel tmpIo6;
+                            IOModel multiCoilIo;
                             // Every address is checked before the event is raised. One missing
                             // address means the host receives no part of the write.
                             for (int i = 1; i <= mpc.AddressQty; i++)
                             {
                                 string tmpAddress = (mpc.BgnAddress + i).ToString().PadLeft(5, '0');
-                                tmpIo6 = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == tmpAddress)
+                                multiCoilIo = RealTimeValueClass.blCoilStatus.Where(o => o.IOAddress == tmpAddress)
                                     .FirstOrDefault();
-                                if (tmpIo6 == null)
+                                if (multiCoilIo == null)
                                 {
                                     System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                     t1.Add(string.Format("无效地址:{0}|{1},来自:{2}", (mpc.BgnAddress + i).ToString().PadLeft(5, '0'), msg, sk.RemoteEndPoint.ToString()));
@@ -988,13 +988,13 @@ namespace ModbusTCP.DORRIVIO
                         {
                             short[] tmpUintValue = FunctionHelper.GetIns().Convert16To10ForModbusReg_16Bit(mpc.WriteMultiHexValue);
                             PointValue = new System.Collections.Generic.Dictionary<string, object>();
-                            IOModel tmpIo7;
+                            IOModel multiRegIo;
                             for (int i = 1; i <= mpc.AddressQty; i++)
                             {
                                 string tmpAddress = string.Format("4{0}", (mpc.BgnAddress + i).ToString().PadLeft(4, '0'));
-                                tmpIo7 = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == tmpAddress)
+                                multiRegIo = RealTimeValueClass.blHoldingReg.Where(o => o.IOAddress == tmpAddress)
                                     .FirstOrDefault();
-                                if (tmpIo7 == null)
+                                if (multiRegIo == null)
                                 {
                                     System.Collections.Generic.List<string> t1 = new System.Collections.Generic.List<string>();
                                     t1.Add(string.Format("无效地址:{0}|{1},来自:{2}", string.Format("4{0}", (mpc.BgnAddress + i).ToString().PadLeft(4, '0')), msg, sk.RemoteEndPoint.ToString()));
