@@ -156,15 +156,15 @@ namespace RS4In4Out
                     {
                         // Expects hex byte tokens separated by single spaces. A bad or empty token
                         // throws, which returns false.
-                        string[] data2 = data.Split(' ');
-                        byte[] data3 = new byte[data2.Length];
-                        for (int i = 0; i < data3.Length; i++)
+                        string[] hexBytes = data.Split(' ');
+                        byte[] bytes = new byte[hexBytes.Length];
+                        for (int i = 0; i < bytes.Length; i++)
 				        {
-                            data3[i] = Convert.ToByte(Convert.ToInt32(data2[i], 16));
+                            bytes[i] = Convert.ToByte(Convert.ToInt32(hexBytes[i], 16));
 				        }
 
                         //写数据  
-                        ComDevice.Write(data3, 0, data3.Length);
+                        ComDevice.Write(bytes, 0, bytes.Length);
                         return true;
                     }
                     catch (Exception ex)
@@ -406,9 +406,9 @@ namespace RS4In4Out
                             {
                                 // The +2 keeps the "0A" inside the frame, because the case labels
                                 // in JudgeData all end with "0D0A".
-                                string data2 = ReceiveData.Substring(0, ReceiveData.IndexOf("0A") + 2);
+                                string frame = ReceiveData.Substring(0, ReceiveData.IndexOf("0A") + 2);
                                 ReceiveData = ReceiveData.Substring(ReceiveData.IndexOf("0A") + 2);
-                                JudgeData(data2);
+                                JudgeData(frame);
                             }
                     }
                 }
