@@ -48,7 +48,7 @@ namespace FatekRS232DeviceService
                         charTest[i / 2 + 1, 1] = strValue[i];
                     }
                 }
-                char[,] charTest1 = new char[1, 2];
+                char[,] charCheckSum = new char[1, 2];
                 if (charTest.GetLength(1) == 2)
                 {
                     string change1 = "", change0 = "";
@@ -77,8 +77,8 @@ namespace FatekRS232DeviceService
                     }
                     // Last() keeps only one hex digit; any overflow past 0xFF has already been
                     // dropped by the modulo 16 on the high column.
-                    charTest1[0, 0] = change0.ToCharArray().Last();
-                    charTest1[0, 1] = change1.ToCharArray().Last();
+                    charCheckSum[0, 0] = change0.ToCharArray().Last();
+                    charCheckSum[0, 1] = change1.ToCharArray().Last();
                 }
 
                 // The three extra slots hold the two checksum characters and the trailing ETX.
@@ -91,7 +91,7 @@ namespace FatekRS232DeviceService
                 int n = 3;
                 // The checksum goes on the wire as two ASCII characters, high digit first, so "32"
                 // is sent as 0x33 0x32.
-                foreach (byte item in Encoding.Default.GetBytes(charTest1[0, 0].ToString() + charTest1[0, 1].ToString()))
+                foreach (byte item in Encoding.Default.GetBytes(charCheckSum[0, 0].ToString() + charCheckSum[0, 1].ToString()))
                 {
                     sends[sends.Length - n] = Convert.ToByte(item.ToString("X"), 16);
                     n--;
