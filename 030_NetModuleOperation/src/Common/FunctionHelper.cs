@@ -286,9 +286,9 @@ namespace NetModule.Operation.Common
                     //先按两位拆分并补齐
                     var arrStr = SplitLength(strValue[i], 2);
                     string str = "";
-                    foreach (var count in arrStr)
+                    foreach (var part in arrStr)
                     {
-                        str += count;
+                        str += part;
                     }
                     byte[] bytes = Encoding.ASCII.GetBytes(str);
                     StringBuilder result = new StringBuilder();
