@@ -196,7 +196,7 @@ namespace MBDeviceService.Operation
 								System.IO.Stream stream = netCallback.Rs232Client.SerialPort.BaseStream;
 								byte[] buf = new byte[stream.EndRead(iAsyncResult)];
 								Array.Copy(netCallback.Rs232Client.buffer, buf, buf.Length);
-								string data11_21_00_00_00_0B_2A_03_16_38_00_21_CE = BitConverter.ToString(buf);
+								string PrintHexString = BitConverter.ToString(buf);
 								byte[] data = new byte[buf.Length + (rsClient.data != null ? rsClient.data.Length : 0)];
 
 								if (null != rsClient.data) //如果存在原来的数据则复制到新数组的前面
