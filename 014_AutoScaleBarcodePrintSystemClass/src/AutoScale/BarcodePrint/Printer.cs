@@ -153,7 +153,7 @@ namespace AutoScale.BarcodePrint
                         {
                             var waitText = w.Text;
                             //2018年11月19日23点32分修改由原来的直接写中文，改为从字典表中读取
-                            var languageText = waitText;
+                            var text = waitText;
                             if (ds.Tables.Count > 0 && ds.Tables.Contains("BarcodeLanguage") && ds.Tables["BarcodeLanguage"].Rows.Count > 0)
                             {
                                 // Single quotes are doubled so that a Text containing an
@@ -162,9 +162,8 @@ namespace AutoScale.BarcodePrint
                                 DataRow[] dr = ds.Tables["BarcodeLanguage"].Select("WordCode='" + (waitText ?? string.Empty).Replace("'", "''") + "'");
                                 // The column is named by the language setting. When no row
                                 // matches, the configured Text is used unchanged.
-                                languageText = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
+                                text = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
                             }
-                            var text = languageText;
 
                             switch (w.Key)
                             {
@@ -390,14 +389,12 @@ namespace AutoScale.BarcodePrint
                 {
                     // Fields and 2D parts are refilled for each record and printed inside the
                     // loop. Printing after the loop would only emit the last record's values.
-                    foreach (var wm in workOrderCompletionBarcodeModel.listWeighingRecordModels)
+                    foreach (var wr in workOrderCompletionBarcodeModel.listWeighingRecordModels)
                     {
-                        var wr = wm;
                         #region 二维码
                         foreach (var w in printService.printWords)
                         {
-                            var waitText = w.Text;
-                            var text = waitText;
+                            var text = w.Text;
 
                             switch (w.Key)
                             {
@@ -489,14 +486,12 @@ namespace AutoScale.BarcodePrint
 
                     // Outside records print with the same template and the same field rules as the
                     // weighing records above.
-                    foreach (var wm in workOrderCompletionBarcodeModel.listOutsideWeighingRecordModels)
+                    foreach (var wr in workOrderCompletionBarcodeModel.listOutsideWeighingRecordModels)
                     {
-                        var wr = wm;
                         #region 二维码
                         foreach (var w in printService.printWords)
                         {
-                            var waitText = w.Text;
-                            var text = waitText;
+                            var text = w.Text;
 
                             switch (w.Key)
                             {
@@ -623,13 +618,12 @@ namespace AutoScale.BarcodePrint
                             {
                                 var waitText = m.Text;
                                 //2018年11月19日23点32分修改由原来的直接写中文，改为从字典表中读取
-                                var languageText = waitText;
+                                var text = waitText;
                                 if (ds.Tables.Count > 0 && ds.Tables.Contains("BarcodeLanguage") && ds.Tables["BarcodeLanguage"].Rows.Count > 0)
                                 {
                                     DataRow[] dr = ds.Tables["BarcodeLanguage"].Select("WordCode='" + (waitText ?? string.Empty).Replace("'", "''") + "'");
-                                    languageText = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
+                                    text = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
                                 }
-                                var text = languageText;
 
                                 switch (m.Key)
                                 {
@@ -783,13 +777,12 @@ namespace AutoScale.BarcodePrint
                         foreach (var w in printService.printWords)
                         {
                             var waitText = w.Text;
-                            var languageText = waitText;
+                            var text = waitText;
                             if (ds.Tables.Count > 0 && ds.Tables.Contains("BarcodeLanguage") && ds.Tables["BarcodeLanguage"].Rows.Count > 0)
                             {
                                 DataRow[] dr = ds.Tables["BarcodeLanguage"].Select("WordCode='" + (waitText ?? string.Empty).Replace("'", "''") + "'");
-                                languageText = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
+                                text = dr.Length > 0 ? dr[0][SysteSetting.Language].ToString() : waitText;
                             }
-                            var text = languageText;
                             switch (w.Key)
                             {
                                 case "WorkCommand"://工单编号
@@ -918,8 +911,7 @@ namespace AutoScale.BarcodePrint
                     {
                         foreach (var w in printService.printWords)
                         {
-                            var waitText = w.Text;
-                            var text = waitText;
+                            var text = w.Text;
                             switch (w.Key)
                             {
                                 case "MaterialNo":
