@@ -48,8 +48,7 @@ namespace AutoScale.APIService
 
         public static Log GetIns(string strLogPath)
         {
-            Log log = new Log(strLogPath);
-            return log;
+            return new Log(strLogPath);
         }
 
         public Log() : this(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar)

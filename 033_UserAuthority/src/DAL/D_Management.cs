@@ -58,8 +58,7 @@ namespace UserAuthority.DAL
             {
                 if (Mtd.UseXml)
                 {
-                    var dt = new DataView(Mtd.dtAuthority) { Sort = "AuthNo" }.ToTable();
-                    return dt;
+                    return new DataView(Mtd.dtAuthority) { Sort = "AuthNo" }.ToTable();
                 }
                 else
                 {
@@ -122,8 +121,7 @@ namespace UserAuthority.DAL
                 {
                     if (pMenuNo.Trim() == "")
                     {
-                        var dt = new DataView(Mtd.dtAuthority) { Sort = "AuthType,AuthNo" }.ToTable();
-                        return dt;
+                        return new DataView(Mtd.dtAuthority) { Sort = "AuthType,AuthNo" }.ToTable();
 
                     }
                     else
