@@ -685,16 +685,16 @@ namespace PCManualScale.CustomScaleTemplate
                         // divided by 1000 to match the big scale's unit. For example, OverproofUp
                         // 2500 becomes 2.5. The same divisor is applied again when a manual
                         // confirmation checks the range, so the two places must change together.
-                        CurrentWorkOrder.OverproofUp = (double)MaterialInfo.OverproofUp;
-                        CurrentWorkOrder.OverproofDown = (double)MaterialInfo.OverproofDown;
+                        CurrentWorkOrder.OverproofUp = MaterialInfo.OverproofUp;
+                        CurrentWorkOrder.OverproofDown = MaterialInfo.OverproofDown;
                         OnScale_SmallWeighingStart(CurrentWorkOrder.OverproofUp, CurrentWorkOrder.OverproofDown);
                     }
                     else
                     {
                         CurrentWorkOrder.IsBigScale = true;
                         CurrentWorkOrder.IsSmallScale = false;
-                        CurrentWorkOrder.OverproofUp = (double)MaterialInfo.OverproofUp / 1000;
-                        CurrentWorkOrder.OverproofDown = (double)MaterialInfo.OverproofDown / 1000;
+                        CurrentWorkOrder.OverproofUp = MaterialInfo.OverproofUp / 1000;
+                        CurrentWorkOrder.OverproofDown = MaterialInfo.OverproofDown / 1000;
                         OnScale_WeighingStart(CurrentWorkOrder.OverproofUp, CurrentWorkOrder.OverproofDown);
                     }
                 }
