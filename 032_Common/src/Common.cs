@@ -34,7 +34,7 @@ namespace Common
                         this.CreateDirectory(path);
                         using (FileStream stream = new FileStream(path + fileName, FileMode.Append, FileAccess.Write))
                         {
-                            using (StreamWriter writer = new StreamWriter((Stream)stream, Encoding.GetEncoding(encoding)))
+                            using (StreamWriter writer = new StreamWriter(stream, Encoding.GetEncoding(encoding)))
                             {
                                 writer.Write(content);
                                 flag = true;
