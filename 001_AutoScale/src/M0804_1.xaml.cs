@@ -441,7 +441,7 @@ namespace AutoScale
                     ccwob.SetBinding(CustomControl.ccWoABatch.ScaleAlarmProperty, "scale" + i + "_alarm");
                     ccwob.SetBinding(CustomControl.ccWoABatch.BatchAlarmProperty, "batch" + i + "_alarm");
                     Grid.SetRow(ccwob, 0);
-                    Grid.SetColumn(ccwob, (int)i - 1);
+                    Grid.SetColumn(ccwob, i - 1);
                 }
             }
             catch (Exception ex)
@@ -498,7 +498,7 @@ namespace AutoScale
                         ctrl.C3Text = string.Empty;
                         ctrl.BindData();
                     }
-                    int tmp = 0;
+                    int maxLength = 0;
                     for (j = 0; j < k; j++)
                     {
                         AutoScale.UserControls.ucWoSchedule ctrl = (AutoScale.UserControls.ucWoSchedule)GWoSchedule.Children[j];
@@ -509,9 +509,9 @@ namespace AutoScale
                         // The name and the end date are right-padded to the longer of the two
                         // lengths. For example, a 4-character name paired with a 10-character end
                         // date is padded to 10, so both lines have the same width.
-                        tmp = ctrl.C1Text.Length > ctrl.C3Text.Length ? ctrl.C1Text.Length : ctrl.C3Text.Length;
-                        ctrl.C1Text = ctrl.C1Text.PadRight(tmp, ' ');
-                        ctrl.C3Text = ctrl.C3Text.PadRight(tmp, ' ');
+                        maxLength = ctrl.C1Text.Length > ctrl.C3Text.Length ? ctrl.C1Text.Length : ctrl.C3Text.Length;
+                        ctrl.C1Text = ctrl.C1Text.PadRight(maxLength, ' ');
+                        ctrl.C3Text = ctrl.C3Text.PadRight(maxLength, ' ');
                         // State "1" is running, "2" is waiting and "3" is finished. Any other
                         // value keeps the colour the row already had, which comes from
                         // Window_Loaded or from the previous refresh.
@@ -861,9 +861,9 @@ namespace AutoScale
                 {
                     UserAuthority.BLL.B_Api bllUserApi = new UserAuthority.BLL.B_Api();
                     //ﾒｲﾝﾌｫ-ﾑのｲﾍﾞﾝﾄであります
-                    bllUserApi.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(NewMethod));
+                    bllUserApi.SetFormAuthCheckDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(ApplyButtonRights));
                     //ログインするイベントであります
-                    bllUserApi.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(NewMethod));
+                    bllUserApi.SetFormAuthInitDelegentEvent(new UserAuthority.DAL.D_Api.DelegEvent(ApplyButtonRights));
                     // Menus are loaded before Login, so that GetMenu below can find the items.
                     Menu1.MenuLoad();
                     bllUserApi.Login();
@@ -888,7 +888,7 @@ namespace AutoScale
             }
         }
 
-        private void NewMethod(string[] listMenuNo)
+        private void ApplyButtonRights(string[] listMenuNo)
         {
             try
             {
@@ -1091,12 +1091,12 @@ namespace AutoScale
                     case "methods.SysPara":
                         // CommType 0 opens the local configuration form, and 1 routes to the OPC
                         // configuration form. Any other value does nothing.
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                         {
                             frm_SystemConfig frm_config = new frm_SystemConfig();
                             frm_config.ShowDialog();
                         }
-                        else if (Common.Mtd.CommType == 1)
+                        else if (Common.Mtd.CommType == (int)CommTypeName.OPC工控机)
                         {
                             this.Menu1_AfterMenuClick("methods.SysPara");
                         }
@@ -1104,7 +1104,7 @@ namespace AutoScale
 
                     //設備パラメータ
                     case "methods.FacParameter":
-                        if (Common.Mtd.CommType == 0)
+                        if (Common.Mtd.CommType == (int)CommTypeName.COM口)
                         {
                             frm_FactoryConfig frm_parameter = new frm_FactoryConfig();
                             // Saving the factory configuration then opens the measuring-section
@@ -1118,7 +1118,7 @@ namespace AutoScale
                             );
                             frm_parameter.ShowDialog();
                         }
-                        else if (Common.Mtd.CommType == 1)
+                        else if (Common.Mtd.CommType == (int)CommTypeName.OPC工控机)
                         {
                             this.Menu1_AfterMenuClick("methods.MeasuringSections");
                         }

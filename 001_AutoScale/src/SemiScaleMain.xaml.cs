@@ -207,7 +207,7 @@ namespace AutoScale
                 ccBucket bcc;
 
                 //最大显示的行数
-                double MaxRowNumber = Math.Ceiling((double)Mtd.MachineType / (double)ColNumber);
+                double MaxRowNumber = Math.Ceiling((double)Mtd.MachineType / ColNumber);
 
                 // Tank rows grow the top area and shrink the weighing and queue areas by the same
                 // step, so the three stars keep summing to 12. One tank row gives 4/4/4, two rows
@@ -443,13 +443,13 @@ namespace AutoScale
         {
             try
             {
-                // Reset and Param stay disabled until deleg1 grants them from the M037 rights
+                // Reset and Param stay disabled until ApplyButtonRights grants them from the M037 rights
                 // after login.
                 ucFuncButton.btnReset.IsEnabled = false;
                 ucFuncButton.btnSetting.IsEnabled = false;
                 bu = new B_Api();//用户加锁模式
-                bu.SetFormAuthCheckDelegentEvent(deleg1);
-                bu.SetFormAuthInitDelegentEvent(deleg1);
+                bu.SetFormAuthCheckDelegentEvent(ApplyButtonRights);
+                bu.SetFormAuthInitDelegentEvent(ApplyButtonRights);
 
                 //加载菜单
                 this.Menu1.MenuLoad();
@@ -482,7 +482,7 @@ namespace AutoScale
         /// only if M037 contains an AuthNo equal to "Reset" or "Param" after trimming. A null
         /// AuthNo would throw here.
         /// </summary>
-        private void deleg1(string[] p)
+        private void ApplyButtonRights(string[] p)
         {
             try
             {
@@ -560,11 +560,11 @@ namespace AutoScale
                     return;             
                 }
 
-                B_MainForm bosf = new B_MainForm();
+                B_MainForm bll = new B_MainForm();
                 // The values passed are WO_ListCount/2-1 and WO_ListCount, so with 8 rows the call
                 // is (3, 8). The row count is then capped at 8 so the loop below never indexes
                 // past the schedule cells.
-                DataTable dt=bosf.GetWorkOrderList(WO_ListCount/2-1, WO_ListCount);
+                DataTable dt=bll.GetWorkOrderList(WO_ListCount/2-1, WO_ListCount);
                 int k = dt.Rows.Count > WO_ListCount ? WO_ListCount : dt.Rows.Count;
                 this.GWoSchedule.Dispatcher.Invoke(new Action(() =>
                 {
@@ -577,7 +577,7 @@ namespace AutoScale
                         uc.C3Text = string.Empty;
                         uc.BindData();
                     }
-                    int tmp = 0;
+                    int maxLength = 0;
 
                     for (int i = 0; i < k; i++ )
                     {
@@ -591,9 +591,9 @@ namespace AutoScale
                         // Work-order number and formula code are padded to the same length so the
                         // two columns line up. For example, "WO12" and "F1" both become 4
                         // characters.
-                        tmp = uc.C1Text.Length > uc.C3Text.Length ? uc.C1Text.Length : uc.C3Text.Length;
-                        uc.C1Text = uc.C1Text.PadRight(tmp, ' ');
-                        uc.C3Text = uc.C3Text.PadRight(tmp, ' ');
+                        maxLength = uc.C1Text.Length > uc.C3Text.Length ? uc.C1Text.Length : uc.C3Text.Length;
+                        uc.C1Text = uc.C1Text.PadRight(maxLength, ' ');
+                        uc.C3Text = uc.C3Text.PadRight(maxLength, ' ');
                         // OrderState values 1, 2 and 3 map to waiting, running and finished. Any
                         // other value leaves the cell's color unchanged.
                         switch (dt.Rows[i]["OrderState"].ToString())

@@ -45,7 +45,7 @@ namespace MBDeviceService.Operation
 
 					if (this.rsClient.SerialPort == null)
 					{
-						rsClient.SerialPort = new SerialPort(netServer.PortName, netServer.BaudRate, (System.IO.Ports.Parity)(netServer.Parity), (int)(netServer.DataBits), (System.IO.Ports.StopBits)(netServer.StopBits));//初始化SerialPort对象 
+						rsClient.SerialPort = new SerialPort(netServer.PortName, netServer.BaudRate, (System.IO.Ports.Parity)(netServer.Parity), netServer.DataBits, (System.IO.Ports.StopBits)(netServer.StopBits));//初始化SerialPort对象 
 						rsClient.SerialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
 					}
 
@@ -69,7 +69,7 @@ namespace MBDeviceService.Operation
 							netCallback.Rs232Client.SerialPort.DiscardOutBuffer();
 							// DataReceived fires once this many bytes are waiting, taken from
 							// NetServer.RsReceivedBytesLength (11 by default).
-							netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = (int)netServer.RsReceivedBytesLength;
+							netCallback.Rs232Client.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
 
 							// Only the most recent callback is kept, so a reply is always reported
 							// against the last command sent.
@@ -80,7 +80,7 @@ namespace MBDeviceService.Operation
 							// Resets the accumulated reply before the new command goes out.
 							rsClient.resultData = null;
 							rsClient.data = null;
-							rsClient.SerialPort.ReceivedBytesThreshold = (int)netServer.RsReceivedBytesLength;
+							rsClient.SerialPort.ReceivedBytesThreshold = netServer.RsReceivedBytesLength;
 							rsClient.SerialPort.BaseStream.Write(data, 0, data.Length);
 						}
 						catch
@@ -196,7 +196,7 @@ namespace MBDeviceService.Operation
 								System.IO.Stream stream = netCallback.Rs232Client.SerialPort.BaseStream;
 								byte[] buf = new byte[stream.EndRead(iAsyncResult)];
 								Array.Copy(netCallback.Rs232Client.buffer, buf, buf.Length);
-								string data11_21_00_00_00_0B_2A_03_16_38_00_21_CE = BitConverter.ToString(buf);
+								string PrintHexString = BitConverter.ToString(buf);
 								byte[] data = new byte[buf.Length + (rsClient.data != null ? rsClient.data.Length : 0)];
 
 								if (null != rsClient.data) //如果存在原来的数据则复制到新数组的前面

@@ -395,7 +395,7 @@ namespace AutoScale.Business.CustomMachine
             {
                 MachineRealTime.Dispose();
                 // On restart no order number is given, and state 1 is written.
-                UpdateWorkOrderState("", 1);
+                UpdateWorkOrderState("", (int)WorkOrderStateEnum.Ready);
                 if (pcManualScale != null)
                 {
                     // The detail list is cleared on the UI thread, and the call blocks until done,
@@ -428,7 +428,7 @@ namespace AutoScale.Business.CustomMachine
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.UI_SCALE, TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.PCManual));
                     // The state-2 write is asynchronous, so the template may start weighing before
                     // the database shows the order as in progress.
-                    UpdateWorkOrderState(pcManualScale.CurrentWorkOrder.WorkOrderNo, 2);
+                    UpdateWorkOrderState(pcManualScale.CurrentWorkOrder.WorkOrderNo, (int)WorkOrderStateEnum.InProduction);
                     pcManualScale.OnS_WorkOrderStart();
                 }
                 else
@@ -504,9 +504,9 @@ namespace AutoScale.Business.CustomMachine
                         // The second orderby is the primary key, so details are sorted by
                         // MaterialNo. OrderBy is stable, so rows with the same MaterialNo stay in
                         // ConduitNo order.
-                        List<AutoScale.Model.FormulaDetailModel> lstffff = (from o in lstWorkOrders.FirstOrDefault() orderby o.ConduitNo orderby o.MaterialNo select o).ToList();
+                        List<AutoScale.Model.FormulaDetailModel> sortedFormulaDetails = (from o in lstWorkOrders.FirstOrDefault() orderby o.ConduitNo orderby o.MaterialNo select o).ToList();
                                              
-                        foreach (AutoScale.Model.FormulaDetailModel mo in lstffff)
+                        foreach (AutoScale.Model.FormulaDetailModel mo in sortedFormulaDetails)
                         {
                             //add list
                             PCManualScale.Model.FormulaDetailModel list = new PCManualScale.Model.FormulaDetailModel();
@@ -822,7 +822,7 @@ namespace AutoScale.Business.CustomMachine
                         if (workOrderCompletionBarcodeModel.FinishBatch == workOrderCompletionBarcodeModel.Batch)
                         {
                             workOrderCompletionBarcodeModel.isComplete = true;
-                            bool updateSt = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? 3 : 1);
+                            bool updateSt = b_WorkOrder.UpdateWorkOrderState(workOrderCompletionBarcodeModel.WorkOrderNo, workOrderCompletionBarcodeModel.isComplete ? (int)WorkOrderStateEnum.Complete : (int)WorkOrderStateEnum.Ready);
                         }
                         if (EWorkOrderChange != null)
                             EWorkOrderChange(workOrderCompletionBarcodeModel.WorkOrderNo);

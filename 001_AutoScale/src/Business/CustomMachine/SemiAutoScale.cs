@@ -1307,7 +1307,7 @@ namespace AutoScale.Business.CustomMachine
                         // On Ready, FunctionType 60 closes the loading-station door and
                         // FunctionType 6 runs a full system reset. Any other value does nothing
                         // here.
-                        if (Mtd.FunctionType == 60)
+                        if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SixtyDozen)
                         {
                             //上料位关门
                             if (saScale != null)
@@ -1317,7 +1317,7 @@ namespace AutoScale.Business.CustomMachine
                             else if (opcScale != null)
                                 opcScale.MStationCloseDoorRun();
                         }
-                        else if (Mtd.FunctionType == 6)
+                        else if (Mtd.FunctionType == (int)FormulaFunctionTypeEnum.SmallB)
                             OnS_SystemRestart();
                         break;
 
@@ -1383,8 +1383,8 @@ namespace AutoScale.Business.CustomMachine
                     arrLog = new ArrayList();
                     arrLog.Add(string.Format("原料[{0}]计量启动", formulaDetailModel.MaterialNo));
                     Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
-                    CurrentWorkOrder.OverproofUp = (double)formulaDetailModel.OverproofUp;
-                    CurrentWorkOrder.OverproofDown = (double)formulaDetailModel.OverproofDown;
+                    CurrentWorkOrder.OverproofUp = formulaDetailModel.OverproofUp;
+                    CurrentWorkOrder.OverproofDown = formulaDetailModel.OverproofDown;
                     // The tolerance window is kept on CurrentWorkOrder as well as sent to the
                     // scale, so the manual confirm can check against the same bounds.
                     scale.ScaleWeighingStart(formulaDetailModel.OverproofUp, formulaDetailModel.OverproofDown);
@@ -1732,7 +1732,7 @@ namespace AutoScale.Business.CustomMachine
         {
             try
             {
-                StringBuilder sbSomething = new StringBuilder();
+                StringBuilder sbBatchWeights = new StringBuilder();
                 //Check
                 var p2Type = WoBatchsRealTime.GetType();
                 //Check
@@ -1744,12 +1744,12 @@ namespace AutoScale.Business.CustomMachine
                     WoBatchNotify WoBatchsRealTime_NO = (WoBatchNotify)value;
                     // ActualTotalValue adds up across materials, so a batch panel shows the sum of
                     // every material weighed for that batch.
-                    WoBatchsRealTime_NO.ActualTotalValue += (double)(double)woBatchModel.ActualValue;
-                    sbSomething.AppendLine(string.Format("批次[{0}],实际重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.ActualTotalValue));
+                    WoBatchsRealTime_NO.ActualTotalValue += (double)woBatchModel.ActualValue;
+                    sbBatchWeights.AppendLine(string.Format("批次[{0}],实际重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.ActualTotalValue));
                 }
                 //输出日志
                 arrLog = new ArrayList();
-                arrLog.Add(sbSomething.ToString());
+                arrLog.Add(sbBatchWeights.ToString());
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
             }
             catch (Exception er)
@@ -1765,7 +1765,7 @@ namespace AutoScale.Business.CustomMachine
         {
             try
             {
-                StringBuilder sbSomething = new StringBuilder();
+                StringBuilder sbBatchWeights = new StringBuilder();
                 //Check
                 var p2Type = WoBatchsRealTime.GetType();
                 foreach (WorkOrderBatchModel woBatchModel in formulaDetailModel.listWOBatchs)
@@ -1780,13 +1780,13 @@ namespace AutoScale.Business.CustomMachine
                         WoBatchNotify WoBatchsRealTime_NO = (WoBatchNotify)value;
                         // SetTotalValue grows by each material's set value when that material
                         // starts. With set values 10 and 5, a batch ends at 15.
-                        WoBatchsRealTime_NO.SetTotalValue += (double)woBatchModel.SetValue;
-                        sbSomething.AppendLine(string.Format("批次[{0}],设定重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.SetTotalValue));
+                        WoBatchsRealTime_NO.SetTotalValue += woBatchModel.SetValue;
+                        sbBatchWeights.AppendLine(string.Format("批次[{0}],设定重量[{1}];", WoBatchsRealTime_NO.Batch, WoBatchsRealTime_NO.SetTotalValue));
                     }
                 }
                 //输出日志
                 arrLog = new ArrayList();
-                arrLog.Add(sbSomething.ToString());
+                arrLog.Add(sbBatchWeights.ToString());
                 Log.GetIns().WriteReadmeLog(arrLog, LogType.BasicHardware, global::Common.TypeHelper.GetIns().GetDescription<LogTypeEnum>(LogTypeEnum.Running));
             }
             catch (Exception er)

@@ -221,7 +221,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                     {
                         foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                         {
-                            FormulaModel formulaModel = (FormulaModel)m;
+                            FormulaModel formulaModel = m;
                             arrLog.Add((formulaModel.ChannelNo) + "   " + (formulaModel.WeighingValue));
                         }
                     }
@@ -301,7 +301,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                     weighingRecordModel = new WeighingRecordModel();
                                     foreach (FormulaModel m in tempScaleStart.listOutsideFormulaModels)
                                     {
-                                        FormulaModel formulaModel = (FormulaModel)m;
+                                        FormulaModel formulaModel = m;
                                         weighingRecordModel = new WeighingRecordModel();
                                         weighingRecordModel.Batch = tempScaleStart.CurrentBatch;
                                         weighingRecordModel.MaterialNo = formulaModel.MaterialNo;
@@ -329,7 +329,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                     workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                     foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                     {
-                                        FormulaModel formulaModel = (FormulaModel)m;
+                                        FormulaModel formulaModel = m;
                                         if (formulaModel.WeighingValue > 0)
                                         {
                                             weighingRecordModel = new WeighingRecordModel();
@@ -386,18 +386,17 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         int channelNo_Sort = 0;
                                         if (tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.TimeOutAlarm).Count() > 0)
                                         {
-                                            // AlarmType is set to the literal values 1, 2 or 0
-                                            // rather than enum members. The later print choice
-                                            // tests AlarmType == 0, so a thin-container batch
-                                            // prints there without an error label.
-                                            workOrderCompletionBarcodeModel.AlarmType = 1;
+                                            // A thin-container batch gets BarrelStateNormal, not
+                                            // ThinBarrelAlarm, so the later print choice prints it
+                                            // without an error label.
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.TimeOutAlarm;
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.TimeOutAlarm).FirstOrDefault().ChannelNo_Sort;
                                             // Unlike the no-alarm case, every channel with a set
                                             // value > 0 is recorded, including those that never
                                             // dosed.
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -470,7 +469,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         }
                                         else if (tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.EmptyBarrelAlarm).Count() > 0)
                                         {
-                                            workOrderCompletionBarcodeModel.AlarmType = 2;
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.EmptyBarrelAlarm;
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.EmptyBarrelAlarm).FirstOrDefault().ChannelNo_Sort;
                                             // Descending order is required: the middle branch
                                             // below checks whether a higher channel was already
@@ -478,7 +477,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             // channels are processed first.
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels.OrderByDescending(cns => cns.ChannelNo_Sort))
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -561,7 +560,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         }
                                         else
                                         {
-                                            workOrderCompletionBarcodeModel.AlarmType = 0;
+                                            workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                             // For a thin container, channels from station × 2 − 1
                                             // upward count as undosed. For example, station 3
                                             // marks channel 5 and above with error 2, and channels
@@ -569,7 +568,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                             channelNo_Sort = tempScaleStart.listAlarmInformationModels.Where(at => at.AlarmType == (int)BarrelStateEnum.ThinBarrelAlarm).FirstOrDefault().ChannelNo_Sort;
                                             foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                             {
-                                                FormulaModel formulaModel = (FormulaModel)m;
+                                                FormulaModel formulaModel = m;
                                                 if (formulaModel.SetValue > 0)
                                                 {
                                                     weighingRecordModel = new WeighingRecordModel();
@@ -628,7 +627,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                         workOrderCompletionBarcodeModel.AlarmType = (int)BarrelStateEnum.BarrelStateNormal;
                                         foreach (FormulaModel m in tempScaleStart.listFormulaModels)
                                         {
-                                            FormulaModel formulaModel = (FormulaModel)m;
+                                            FormulaModel formulaModel = m;
                                             if (formulaModel.WeighingValue > 0)
                                             {
                                                 weighingRecordModel = new WeighingRecordModel();
@@ -758,7 +757,7 @@ namespace AutoScale.Business.StationUI.OnLineManual
                                                 // AlarmType 0 covers both a normal batch and a
                                                 // thin-container alarm. Only 1 and 2 print the error
                                                 // label.
-                                                if (workOrderCompletionBarcodeModel.AlarmType == 0)
+                                                if (workOrderCompletionBarcodeModel.AlarmType == (int)BarrelStateEnum.BarrelStateNormal)
                                                     barcodePrinter.PrintBarcode(workOrderCompletionBarcodeModel.WorkOrderNo, tempScaleStart.CurrentBatch.ToString(), workOrderCompletionBarcodeModel.ProductNo, barcodeNum, workOrderCompletionBarcodeModel.Barcode, workOrderCompletionBarcodeModel);
                                                 else
                                                 {
