@@ -129,7 +129,7 @@ namespace NorteFen
                 List<Model.Item> errorlist;
                 errorlist = new List<Model.Item>();
                 string strdata = System.Text.Encoding.Default.GetString(recdata);
-                if (strdata.Length > 7 && strdata[5]==0)
+                if (strdata.Length > 7 && strdata[5]=='0')
                 {
                     Errors = 0;
                     Model.Item returnitem;
@@ -261,7 +261,7 @@ namespace NorteFen
                 List<Model.Item> errorlist;
                 errorlist = new List<Model.Item>();
                 string strdata = System.Text.Encoding.Default.GetString(recdata);
-                if (strdata.Length > 7 && strdata[5]==0)
+                if (strdata.Length > 7 && strdata[5]=='0')
                 {
                     Errors = 0;
                     // Reply data starts at character 6 and holds four characters per requested
@@ -416,7 +416,7 @@ namespace NorteFen
                 string strdata = System.Text.Encoding.Default.GetString(recdata);
                 // A write acknowledgement counts as success only when the reply is exactly nine
                 // characters long. Every item in the batch is then reported back as written.
-                if (strdata.Length == 9 && strdata[5]==0)
+                if (strdata.Length == 9 && strdata[5]=='0')
                 {
                     Errors = 0;
                     Model.Item returnitem;
@@ -427,6 +427,7 @@ namespace NorteFen
                         returnitem.AddressType = netCallBack.ItemValues[i].AddressType;
                         returnitem.AddressNumber = netCallBack.ItemValues[i].AddressNumber;
                         returnitem.Address = returnitem.AddressType + returnitem.AddressNumber;
+                        returnitem.WriteValue = netCallBack.ItemValues[i].WriteValue;
                         errorlist.Add(returnitem);
 
                     }
@@ -948,10 +949,12 @@ namespace NorteFen
                                 newitem.AddressNumber = SendItem.AddressNumber;
                                 newitem.AddressType = SendItem.AddressType;
                                 newitem.ItemType = SendItem.ItemType;
-                                // The value encoding follows StartItem's type, not each item's own
-                                // type. A batch whose first item is a bit encodes every value as 0
-                                // or 1, and a word-start batch sends word values unchanged.
-                                if (StartItem.ItemType == 0)
+                                // The value sent is kept, so the acknowledgement clears only a
+                                // WriteFlag whose value has not changed since.
+                                newitem.WriteValue = SendItem.WriteValue;
+                                // The value encoding follows each item's own type: bits go as 0
+                                // or 1, and word values are sent unchanged.
+                                if (SendItem.ItemType == 0)
                                 {
                                     bool value = false;
                                     // A bool string parses to 1 or 0. Any other value is written
@@ -960,7 +963,7 @@ namespace NorteFen
                                     bool success = bool.TryParse(SendItem.WriteValue == null ? "0" : SendItem.WriteValue.ToString(), out value);
                                     newitem.Value = success ? value ? 1 : 0 : Convert.ToString(SendItem.WriteValue) == "1" ? 1 : 0;
                                 }
-                                else if (StartItem.ItemType == 1)
+                                else if (SendItem.ItemType == 1)
                                 {
                                     newitem.Value = SendItem.WriteValue == null ? "0000" : SendItem.WriteValue;
                                 }
@@ -1137,8 +1140,9 @@ namespace NorteFen
                         lock (lockWrite)
                         {
                             // Items confirmed by the reply lose their WriteFlag and are marked
-                            // handled, all under lockWrite. This keeps a concurrent WriteComplete
-                            // from being cleared by the same pass.
+                            // handled, all under lockWrite, unless a WriteComplete changed their
+                            // value after the frame was built: those stay flagged and go out in
+                            // the next frame.
                             var Items = ServerItems.Where(Item => Item.OperationFlag == 0 && !Item.SystemFlag).OrderBy(Item => Item.AddressType).ThenBy(Item => Item.AddressNumber);
                             foreach (var item in Items)
                             {
@@ -1146,7 +1150,7 @@ namespace NorteFen
                                 foreach (var rItem in returnitems)
                                 {
                                     var ReturnItem = rItem;
-                                    if (SendItem.AddressType == ReturnItem.AddressType && SendItem.AddressNumber == ReturnItem.AddressNumber)
+                                    if (SendItem.AddressType == ReturnItem.AddressType && SendItem.AddressNumber == ReturnItem.AddressNumber && Equals(SendItem.WriteValue, ReturnItem.WriteValue))
                                     {
                                         SendItem.WriteFlag = false;
                                         SendItem.OperationFlag = 1;
