@@ -496,6 +496,9 @@ namespace RenlaLia
                                 AItem.AddressNumber = item.AddressNumber;
                                 AItem.AddressType = item.AddressType;
                                 AItem.ItemType = item.ItemType;
+                                // The value sent is kept, so the acknowledgement clears only a
+                                // WriteFlag whose value has not changed since.
+                                AItem.WriteValue = item.WriteValue;
                                 if (item.ItemType == 0)
                                 {
                                     bool dValue = false;
@@ -669,9 +672,10 @@ namespace RenlaLia
                                     foreach (SubItem Item in ItemValues)
                                     {
                                         SubItem wItem = Item;
-                                        // Replies are matched by area and number, so a write to
-                                        // D10 also clears the flags of any other item at D10.
-                                        if (p.AddressType == wItem.AddressType && p.AddressNumber == wItem.AddressNumber)
+                                        // Replies are matched by area, number and the value sent, so a
+                                        // write to D10 also clears the flags of any other item at D10
+                                        // holding that value; one given a new value since stays flagged.
+                                        if (p.AddressType == wItem.AddressType && p.AddressNumber == wItem.AddressNumber && Equals(p.WriteValue, wItem.WriteValue))
                                         {
                                             p.WriteFlag = false;
                                             p.OperationFlag = 1;//已写入
@@ -1043,6 +1047,7 @@ namespace RenlaLia
                         rItem.AddressType = netCallBack.ItemValues[i].AddressType;
                         rItem.AddressNumber = netCallBack.ItemValues[i].AddressNumber;
                         rItem.Address = rItem.AddressType + rItem.AddressNumber;
+                        rItem.WriteValue = netCallBack.ItemValues[i].WriteValue;
                         ReItems.Add(rItem);
                     }
                 }
