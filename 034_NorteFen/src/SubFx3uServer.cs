@@ -439,6 +439,7 @@ namespace NorteFen
                             items.AddressType = netCallBack.ItemValues[indexq].AddressType;
                             items.AddressNumber = netCallBack.ItemValues[indexq].AddressNumber;
                             items.Address = items.AddressType + items.AddressNumber.ToString().PadLeft(5, '0');
+                            items.WriteValue = netCallBack.ItemValues[indexq].WriteValue;
                             ListItem.Add(items);
                         }
                     }
@@ -634,6 +635,7 @@ namespace NorteFen
                             // while the other reply handlers always use 5. They only have to match
                             // the point list in ListItem.
                             items.Address = items.AddressType + items.AddressNumber.ToString().PadLeft(StartItem.AddressType == "R" ? 5 : 4, '0');
+                            items.WriteValue = netCallBack.ItemValues[indexq].WriteValue;
                             ListItem.Add(items);
                         }
                     }
@@ -1181,6 +1183,9 @@ namespace NorteFen
                                     // A write value may be true/false text or digit text. Only
                                     // "True" or "1" becomes 1, and any other text becomes 0.
                                     item1.Value = be ? val ? 1 : 0 : Convert.ToString(item.WriteValue) == "1" ? 1 : 0;
+                                    // The value sent is kept, so the acknowledgement clears only
+                                    // a WriteFlag whose value has not changed since.
+                                    item1.WriteValue = item.WriteValue;
                                     netCallback.ItemValues.Add(item1);
                                 }
                                 else {
@@ -1214,6 +1219,7 @@ namespace NorteFen
                                             // A point with no write value is sent as zero: 8 hex
                                             // digits for a counter, 4 for a word.
                                             item1.Value = item.WriteValue == null ? "00000000" : item.WriteValue;
+                                            item1.WriteValue = item.WriteValue;
                                             netCallback.ItemValues.Add(item1);
                                             iStartItem++;
                                         }
@@ -1226,6 +1232,7 @@ namespace NorteFen
                                             item1.AddressNumber = item.AddressNumber;
                                             item1.AddressType = item.AddressType;
                                             item1.Value = item.WriteValue == null ? "0000" : item.WriteValue;
+                                            item1.WriteValue = item.WriteValue;
                                             netCallback.ItemValues.Add(item1);
                                             iStartItem++;
                                         }
@@ -1441,10 +1448,11 @@ namespace NorteFen
                                     foreach (var s1 in ListItem)
                                     {
                                         Item item1 = s1;
-                                        if (item.AddressType == item1.AddressType && item.AddressNumber == item1.AddressNumber)
+                                        if (item.AddressType == item1.AddressType && item.AddressNumber == item1.AddressNumber && Equals(item.WriteValue, item1.WriteValue))
                                         {
                                             // Clearing WriteFlag keeps the same value from being
-                                            // written again in the next write phase.
+                                            // written again in the next write phase; a value
+                                            // changed since the frame was built stays flagged.
                                             item.WriteFlag = false;
                                             item.OperationFlag = 1;
                                             break;
@@ -1463,7 +1471,7 @@ namespace NorteFen
                                     foreach (var s1 in ListItem)
                                     {
                                         Item item1 = s1;
-                                        if (item.AddressType == item1.AddressType && item.AddressNumber == item1.AddressNumber)
+                                        if (item.AddressType == item1.AddressType && item.AddressNumber == item1.AddressNumber && Equals(item.WriteValue, item1.WriteValue))
                                         {
                                             item.WriteFlag = false;
                                             item.OperationFlag = 1;
