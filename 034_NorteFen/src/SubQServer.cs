@@ -520,6 +520,7 @@ namespace NorteFen
                             _item.AddressType = netCallBack.ItemValues[i].AddressType;
                             _item.AddressNumber = netCallBack.ItemValues[i].AddressNumber;
                             _item.Address = _item.AddressType + _item.AddressNumber.ToString().PadLeft(5, '0');
+                            _item.WriteValue = netCallBack.ItemValues[i].WriteValue;
                             lists.Add(_item);
                         }
                     }
@@ -638,6 +639,7 @@ namespace NorteFen
                             _item.AddressType = netCallBack.ItemValues[i].AddressType;
                             _item.AddressNumber = netCallBack.ItemValues[i].AddressNumber;
                             _item.Address = _item.AddressType + _item.AddressNumber.ToString().PadLeft(5, '0');
+                            _item.WriteValue = netCallBack.ItemValues[i].WriteValue;
                             lists.Add(_item);
                         }
                     }
@@ -1190,6 +1192,9 @@ namespace NorteFen
                                     // goes through the "0" string and ends up as 0.
                                     bool result_ = bool.TryParse(lv.WriteValue == null ? "0" : lv.WriteValue.ToString(), out result);
                                     ItemValue.Value = result_ ? (result == true ? 1 : 0) : (Convert.ToString(lv.WriteValue) == "1" ? 1 : 0);
+                                    // The value sent is kept, so the acknowledgement clears only
+                                    // a WriteFlag whose value has not changed since.
+                                    ItemValue.WriteValue = lv.WriteValue;
                                     netCallback.ItemValues.Add(ItemValue);
                                 }
                                 else
@@ -1241,6 +1246,7 @@ namespace NorteFen
 
                                         // An item with no value is sent as "0000".
                                         ItemValue.Value = lv.WriteValue == null ? "0000" : lv.WriteValue;
+                                        ItemValue.WriteValue = lv.WriteValue;
 
                                         netCallback.ItemValues.Add(ItemValue);
                                         numbers++;
@@ -1449,7 +1455,7 @@ namespace NorteFen
                                         foreach (Item ii in list_V)
                                         {
                                             Item lii = ii;
-                                            if (li.AddressType == lii.AddressType && li.AddressNumber == lii.AddressNumber)
+                                            if (li.AddressType == lii.AddressType && li.AddressNumber == lii.AddressNumber && Equals(li.WriteValue, lii.WriteValue))
                                             {
                                                 li.WriteFlag = false;
                                                 li.OperationFlag = 1;
@@ -1471,7 +1477,7 @@ namespace NorteFen
                                         foreach (Item ii in list_V)
                                         {
                                             Item lii = ii;
-                                            if (li.AddressType == lii.AddressType && li.AddressNumber == lii.AddressNumber)
+                                            if (li.AddressType == lii.AddressType && li.AddressNumber == lii.AddressNumber && Equals(li.WriteValue, lii.WriteValue))
                                             {
                                                 li.WriteFlag = false;
                                                 li.OperationFlag = 1;
