@@ -74,9 +74,8 @@ namespace MBDeviceService.Operation
                     switch (strValue.Length)
                     {
                         case 2:
-                            // Two- and four-digit signed input are both parsed as 16-bit, so "FF"
-                            // gives 255 rather than -1, while "FFFF" gives -1.
-                            iResult = Convert.ToInt16(strValue, 16);
+                            // Two digits are one signed byte, so "FF" gives -1, as "FFFF" does.
+                            iResult = Convert.ToSByte(strValue, 16);
                             break;
                         case 4:
                             iResult = Convert.ToInt16(strValue, 16);
