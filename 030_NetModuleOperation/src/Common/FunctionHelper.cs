@@ -77,13 +77,12 @@ namespace NetModule.Operation.Common
                 int intResult = 0;
                 if (HasSymbolBit)
                 {
-                    // Lengths 2 and 4 are parsed as Int16. A 2-digit value such as "FF" therefore
-                    // stays 255, because it is not sign-extended from 8 bits. Any other length
-                    // with the sign flag leaves the result 0.
+                    // Length 2 is parsed as a signed byte ("FF" gives -1) and length 4 as Int16.
+                    // Any other length with the sign flag leaves the result 0.
                     switch (strValue.Length)
                     {
                         case 2:
-                            intResult = Convert.ToInt16(strValue, 16);
+                            intResult = Convert.ToSByte(strValue, 16);
                             break;
                         case 4:
                             intResult = Convert.ToInt16(strValue, 16);

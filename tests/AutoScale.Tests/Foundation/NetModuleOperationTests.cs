@@ -59,6 +59,13 @@ namespace AutoScale.Tests.Foundation
             }
         }
 
+        [Fact]
+        public void SignedTwoDigitHexIsOneByte()
+        {
+            Assert.Equal(-1, NetModule.Operation.Common.FunctionHelper.GetIns().Convert16To10("FF", true));
+            Assert.Equal(127, NetModule.Operation.Common.FunctionHelper.GetIns().Convert16To10("7F", true));
+        }
+
         // Mono's SerialPort.ReceivedBytesThreshold setter throws NotImplementedException, and Send
         // sets it before writing (inside a silent catch), so nothing goes out under Mono.
         [Fact(Skip = "Mono: SerialPort.ReceivedBytesThreshold is not implemented, so NetRs232Client.Send writes nothing")]
