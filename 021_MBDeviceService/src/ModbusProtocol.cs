@@ -97,6 +97,9 @@ namespace MBDeviceService
                 //初始化协议回调对象
                 this.netCallback = new NetCallback();
 
+                // All operations share one lock, as they share netServer and netCallback.
+                lockWriteSeries = lockWriteMixed = lockLoopBack = lockCustomFunCode = lockReadMettlerData = lockReadSeries;
+
                 //初始化TCPIP连接对象
                 this.netTCPClient = new NetTCPClient();
                 // The client is disposed straight after construction, before it is used; each
@@ -130,11 +133,11 @@ namespace MBDeviceService
         {
             try
             {
-                // Each operation has its own lock, so different operations can run at once and
-                // overwrite the shared netServer and netCallback fields while a request is still
-                // in flight.
+                // The operations share one lock, and each request takes a callback of its own, so
+                // a later request cannot change how an earlier reply is decoded.
                 lock (lockReadSeries)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -228,6 +231,7 @@ namespace MBDeviceService
             {
                 lock (lockWriteSeries)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -356,6 +360,7 @@ namespace MBDeviceService
             {
                 lock (lockWriteMixed)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -442,6 +447,7 @@ namespace MBDeviceService
             {
                 lock (lockLoopBack)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -483,7 +489,8 @@ namespace MBDeviceService
                     Dictionary<string,string> kSuccess = new Dictionary<string, string>();
                     // On failure the event is raised with the name "ERROR" and an empty dictionary
                     // instead of a connection name, so handlers must check for that name.
-                    this.LoopBackComplete.BeginInvoke("ERROR", kSuccess, null, null);
+                    foreach (ModbusReceiveEvent.MDRespondHandler single in this.LoopBackComplete.GetInvocationList())
+                        single.BeginInvoke("ERROR", kSuccess, null, null);
                 }
 
                 //写错误日志
@@ -509,6 +516,7 @@ namespace MBDeviceService
             {
                 lock (lockCustomFunCode)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -567,6 +575,7 @@ namespace MBDeviceService
             {
                 lock (lockReadMettlerData)
                 {
+                    this.netCallback = new NetCallback();
                     this.netServer.RemoteIP = IP;
                     this.netServer.RemotePort = Port;
                     this.netCallback.StationNo = StationNo;
@@ -663,13 +672,13 @@ namespace MBDeviceService
 
                             lock (lockReadSeries)
                             {
-                                // The reply is decoded only when someone is subscribed;
-                                // BeginInvoke runs the handler on the thread pool and works only
-                                // while the event has one subscriber.
+                                // The reply is decoded only when someone is subscribed; each
+                                // subscriber runs on the thread pool through its own BeginInvoke.
                                 if (ReadSeriesDataComplete != null)
                                 {
                                     Dictionary<string, string> strPointValue = GetSeriesPointValue(data, netCallback.CommandCode, netCallback.StartPoint, netCallback.Length);
-                                    ReadSeriesDataComplete.BeginInvoke(strConnectName, strPointValue, null, null);
+                                    foreach (ModbusReceiveEvent.MDRespondHandler single in ReadSeriesDataComplete.GetInvocationList())
+                                        single.BeginInvoke(strConnectName, strPointValue, null, null);
                                 }
                             }
                             break;
@@ -708,7 +717,8 @@ namespace MBDeviceService
                                     string Length = netCallback.Length.ToString("X4");
                                     Dictionary<string, string> returnValue = new Dictionary<string, string>();
                                     returnValue.Add(netCallback.StartPoint, Modbus.GetWriteSeriesPointValue(data, netCallback.CommandCode, StartPoint, Length));
-                                    WriteSeriesDataComplete.BeginInvoke(strConnectName, returnValue, null, null);
+                                    foreach (ModbusReceiveEvent.MDRespondHandler single in WriteSeriesDataComplete.GetInvocationList())
+                                        single.BeginInvoke(strConnectName, returnValue, null, null);
                                 }
                             }
                             break;
@@ -741,7 +751,8 @@ namespace MBDeviceService
                                     // The written values are not checked; success is always
                                     // reported as "0" under the first point only.
                                     returnValue.Add(netCallback.StartPoint, "0");
-                                    WriteMixedDataComplete.BeginInvoke(strConnectName, returnValue, null, null);
+                                    foreach (ModbusReceiveEvent.MDRespondHandler single in WriteMixedDataComplete.GetInvocationList())
+                                        single.BeginInvoke(strConnectName, returnValue, null, null);
                                 }
                             }
                             break;
@@ -766,7 +777,8 @@ namespace MBDeviceService
                                 {
                                     Dictionary<string, string> returnValue = new Dictionary<string, string>();
                                     returnValue.Add(netCallback.StartPoint, "1");
-                                    LoopBackComplete.BeginInvoke(strConnectName, returnValue, null, null);
+                                    foreach (ModbusReceiveEvent.MDRespondHandler single in LoopBackComplete.GetInvocationList())
+                                        single.BeginInvoke(strConnectName, returnValue, null, null);
                                 }
                             }
                             break;
@@ -802,7 +814,8 @@ namespace MBDeviceService
                                     // The weight is keyed by station number, not by point.
                                     tempData.Add(netCallback.StationNo, mettler.ToString());
 
-                                    ReadMettlerDataComplete.BeginInvoke(strConnectName, tempData, null, null);
+                                    foreach (ModbusReceiveEvent.MDRespondHandler single in ReadMettlerDataComplete.GetInvocationList())
+                                        single.BeginInvoke(strConnectName, tempData, null, null);
                                 }
                             }
                             break;

@@ -71,6 +71,64 @@ namespace AutoScale.Tests.Drivers
         }
 
         [Fact]
+        public void EverySubscriberGetsTheReply()
+        {
+            Coils(true, false, true);
+            var first = new BlockingCollection<Dictionary<string, string>>();
+            var second = new BlockingCollection<Dictionary<string, string>>();
+            ModbusProtocol_2 client = new ModbusProtocol_2();
+            client.ReadSeriesDataComplete += (s, v) => first.Add(v);
+            client.ReadSeriesDataComplete += (s, v) => second.Add(v);
+
+            client.ReadSeriesData("127.0.0.1", port, "1", CommandCode.ReadBool, "00012", 3);
+
+            Assert.Equal("1", Wait(first)["00014"]);
+            Assert.Equal("1", Wait(second)["00014"]);
+        }
+
+        [Fact]
+        public void AReplyIsDecodedAsTheRequestItAnswers()
+        {
+            // a device that answers the read only once a write from another thread has gone out too
+            TcpListener device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            var reads = new BlockingCollection<Dictionary<string, string>>();
+            ModbusProtocol_2 client = new ModbusProtocol_2();
+            client.ReadSeriesDataComplete += (s, v) => reads.Add(v);
+            try
+            {
+                client.ReadSeriesData("127.0.0.1", ((IPEndPoint)device.LocalEndpoint).Port, "1", CommandCode.ReadBool, "00012", 3);
+                using (TcpClient link = device.AcceptTcpClient())
+                {
+                    NetworkStream stream = link.GetStream();
+                    stream.ReadTimeout = 4000;
+                    Frame(stream);
+                    new System.Threading.Thread(() => client.WriteSeriesData("127.0.0.1", ((IPEndPoint)device.LocalEndpoint).Port, "1", CommandCode.FoceCoil, "00020", new[] { "1" })).Start();
+                    Frame(stream);
+                    // coils 12..14 read 1, 0, 1
+                    stream.Write(new byte[] { 0x01, 0x00, 0x00, 0x00, 0x00, 0x04, 0x01, 0x01, 0x01, 0x05 }, 0, 10);
+
+                    Dictionary<string, string> values = Wait(reads);
+                    Assert.Equal(new[] { "1", "0", "1" }, new[] { values["00012"], values["00013"], values["00014"] });
+                }
+            }
+            finally
+            {
+                client.Dispose();
+                device.Stop();
+            }
+        }
+
+        /// <summary>Reads one Modbus TCP frame: the 6-byte header, then as many bytes as it gives.</summary>
+        private static void Frame(NetworkStream stream)
+        {
+            byte[] head = new byte[6];
+            for (int got = 0; got < 6; ) got += stream.Read(head, got, 6 - got);
+            byte[] rest = new byte[(head[4] << 8) | head[5]];
+            for (int got = 0; got < rest.Length; ) got += stream.Read(rest, got, rest.Length - got);
+        }
+
+        [Fact]
         public void WritesCoils()
         {
             Coils(false, false, false);
