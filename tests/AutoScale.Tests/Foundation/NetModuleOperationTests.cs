@@ -60,6 +60,24 @@ namespace AutoScale.Tests.Foundation
         }
 
         [Fact]
+        public void CloseReleasesLinksThatAreNotConnected()
+        {
+            // a UDP socket bound but never connected, and a TCP client whose connect was refused
+            var udp = new UDPClient { UdpClient = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)) };
+            udp.Close();
+            Assert.Null(udp.UdpClient);
+
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            var tcp = new TCPClient { TcpClient = new TcpClient() };
+            Assert.Throws<SocketException>(() => tcp.TcpClient.Connect(IPAddress.Loopback, port));
+            tcp.Close();
+            Assert.Null(tcp.TcpClient);
+        }
+
+        [Fact]
         public void SignedTwoDigitHexIsOneByte()
         {
             Assert.Equal(-1, NetModule.Operation.Common.FunctionHelper.GetIns().Convert16To10("FF", true));
