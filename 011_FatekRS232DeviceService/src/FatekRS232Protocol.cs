@@ -388,7 +388,8 @@ namespace FatekRS232DeviceService
                                     if (ReadSeriesDataComplete != null)
                                     {
                                         Dictionary<string, string> pointValue = new Common().GetSeriesPointValue(recdata, (CommandCode)netCallback.FatekCommandCode, netCallback.StartPoint, netCallback.Length);
-                                        ReadSeriesDataComplete.BeginInvoke(null, pointValue, null, null);
+                                        foreach (ReceiveEvent.PLCRespondHandler single in ReadSeriesDataComplete.GetInvocationList())
+                                            single.BeginInvoke(null, pointValue, null, null);
                                     }
                                 }
                                 catch (Exception ex)
@@ -409,7 +410,8 @@ namespace FatekRS232DeviceService
                                         Dictionary<string, string> pointValue
                                             = new Common().GetMixedPointValue(recdata
                                             , (CommandCode)netCallback.FatekCommandCode, netCallback.StartPoint);
-                                        ReadMixedDataComplete.BeginInvoke(null, pointValue, null, null);
+                                        foreach (ReceiveEvent.PLCRespondHandler single in ReadMixedDataComplete.GetInvocationList())
+                                            single.BeginInvoke(null, pointValue, null, null);
                                     }
                                 }
                                 catch (Exception ex)
@@ -431,7 +433,8 @@ namespace FatekRS232DeviceService
                                         // whose value is the write status code.
                                         pointValue.Add(netCallback.StartPoint, new Common().GetSeriesPointValue(recdata));
 
-                                        WriteSeriesDataComplete.BeginInvoke(null, pointValue, null, null);
+                                        foreach (ReceiveEvent.PLCRespondHandler single in WriteSeriesDataComplete.GetInvocationList())
+                                            single.BeginInvoke(null, pointValue, null, null);
                                     }
                                 }
                                 catch (Exception ex)
@@ -452,7 +455,8 @@ namespace FatekRS232DeviceService
                                         Dictionary<string, string> pointValue = new Dictionary<string, string>();
                                         pointValue.Add(netCallback.StartPoint, new Common().GetMixedPointValue(recdata));
 
-                                        WriteMixedDataComplete.BeginInvoke(null, pointValue, null, null);
+                                        foreach (ReceiveEvent.PLCRespondHandler single in WriteMixedDataComplete.GetInvocationList())
+                                            single.BeginInvoke(null, pointValue, null, null);
                                     }
                                 }
                                 catch (Exception ex)

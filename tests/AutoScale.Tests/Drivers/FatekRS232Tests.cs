@@ -91,6 +91,21 @@ namespace AutoScale.Tests.Drivers
         }
 
         [Fact]
+        public void ASecondSubscriberGetsTheReadToo()
+        {
+            var second = new BlockingCollection<Dictionary<string, string>>();
+            plc.ReadSeriesDataComplete += (s, v) => second.Add(v);
+            plc.ReadSeriesData(port, CommandCode.MultiPointBufferStateReading, "R00010", 1);
+
+            Assert.Equal("014601R00010", Request());
+            Reply("01460" + "1234");
+            Assert.Equal("1234", Result()["R00010"]);
+            Dictionary<string, string> values;
+            Assert.True(second.TryTake(out values, 3000), "no result");
+            Assert.Equal("1234", values["R00010"]);
+        }
+
+        [Fact]
         public void ReadsRelays()
         {
             plc.ReadSeriesData(port, CommandCode.MultiPointStateReading, "Y0003", 3);
