@@ -90,7 +90,7 @@ namespace AutoScale.DAL.Forms
                 if (!Mtd.IntegratedDbMode)
                     sb.AppendFormat("EXEC p_GetWeighingRecord '{0}','{1}','{2}',{3},'{4}','{5}'", EscapeSql(WorkOrderNo), FromTime.ToString("yyyy-MM-dd HH:mm"), ToTime.ToString("yyyy-MM-dd HH:mm"), IsEffective, EscapeSql(FormulaCode), EscapeSql(FormulaName));
                 else
-                    sb.AppendFormat("EXEC p_IGetWeighingRecord '{0}','{1}','{2}',{3},'{4}','{5}',{6}", EscapeSql(WorkOrderNo), FromTime.ToString("yyyy-MM-dd HH:mm"), ToTime.ToString("yyyy-MM-dd HH:mm"), IsEffective, EscapeSql(FormulaCode), Mtd.BU_Code, Mtd.MachineID);
+                    sb.AppendFormat("EXEC p_IGetWeighingRecord '{0}','{1}','{2}',{3},'{4}','{5}','{6}',{7}", EscapeSql(WorkOrderNo), FromTime.ToString("yyyy-MM-dd HH:mm"), ToTime.ToString("yyyy-MM-dd HH:mm"), IsEffective, EscapeSql(FormulaCode), EscapeSql(FormulaName), Mtd.BU_Code, Mtd.MachineID);
                 return db.Query(sb.ToString());
             }
             catch
