@@ -197,6 +197,7 @@ namespace AutoScale.DAL.Forms
                     strSql.AppendLine("   left join [dbo].[t_MFG_WeighingRecord]  r2 ");
                     strSql.AppendLine("   on l.WorkOrderNo=r2.WorkOrderNo ");
                     strSql.AppendLine("   and l.Batch=r2.Batch ");
+                    strSql.AppendLine("   and r2.IsValid=1 ");
                     // Prefix match. SqlText does not touch '%' or '_', so they act as LIKE
                     // wildcards.
                     strSql.AppendLine(string.Format("   where l.Barcode like '{0}%') w ", SqlText(batchBarcode)));
