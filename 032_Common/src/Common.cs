@@ -469,8 +469,10 @@ namespace Common
             byte[] inputByteArray = System.Text.Encoding.Default.GetBytes(pToEncrypt);
             //设置密钥及密钥向量  
             des.Key = System.Text.Encoding.ASCII.GetBytes(sKey);
-            des.IV = System.Text.Encoding.ASCII.GetBytes(sKey);
+            // A fresh random IV for each value, written ahead of the ciphertext for DESDecrypt
+            des.GenerateIV();
             var memoryStream = new System.IO.MemoryStream();
+            memoryStream.Write(des.IV, 0, des.IV.Length);
             //实例化加密流对象  
             CryptoStream cStream = new CryptoStream(memoryStream, des.CreateEncryptor(), System.Security.Cryptography.CryptoStreamMode.Write);
             //将字节数组中的数据写入加密流  
@@ -499,10 +501,11 @@ namespace Common
                 inputByteArray[x] = (byte)i;
             }
             des.Key = System.Text.Encoding.ASCII.GetBytes(sKey);
-            des.IV = System.Text.Encoding.ASCII.GetBytes(sKey);
+            // The first 8 bytes are the IV that DESEncrypt wrote ahead of the ciphertext
+            des.IV = inputByteArray.Take(8).ToArray();
             var memoryStream = new System.IO.MemoryStream();
             CryptoStream cStream = new CryptoStream(memoryStream, des.CreateDecryptor(), System.Security.Cryptography.CryptoStreamMode.Write);
-            cStream.Write(inputByteArray, 0, inputByteArray.Length);
+            cStream.Write(inputByteArray, 8, inputByteArray.Length - 8);
             cStream.FlushFinalBlock();
             StringBuilder sb = new StringBuilder();
             return System.Text.Encoding.Default.GetString(memoryStream.ToArray());

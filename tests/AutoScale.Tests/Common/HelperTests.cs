@@ -53,6 +53,8 @@ namespace AutoScale.Tests.CommonLayer
             string secret = fn.DESEncrypt("AutoScale-01", "12345678");
             Assert.Matches("^[0-9A-F]+$", secret);
             Assert.Equal("AutoScale-01", fn.DESDecrypt(secret, "12345678"));
+            // each value takes its own IV, so the same text never gives the same output
+            Assert.NotEqual(secret, fn.DESEncrypt("AutoScale-01", "12345678"));
         }
 
         [Fact]
