@@ -571,9 +571,9 @@ namespace Common
                 nPositionY = nPositionY + Rows[_LastPrintRowPosition++].Height;
 
                 // The break test runs only after a row has been drawn, so every page gets at least
-                // one body row, even one taller than the space left. The row that crosses the
-                // limit is kept on this page, and the next page starts with the following index.
-                if (nPositionY >= nLinesPerPage)
+                // one body row, even one taller than the space left. When the next row would end
+                // past the limit, the page breaks before it, so no row runs into the footer band.
+                if (_LastPrintRowPosition < Rows.Count && nPositionY + Rows[_LastPrintRowPosition].Height > nLinesPerPage)
                 {
                     // Returning with HasMorePages set makes the print system raise PrintPage
                     // again. _LastPrintRowPosition keeps its value between those calls, so the
