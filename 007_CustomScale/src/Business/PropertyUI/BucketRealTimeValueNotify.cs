@@ -252,14 +252,13 @@ namespace CustomScale.Business.PropertyUI
         {
             // Dispose only restores defaults and releases nothing. Event subscribers stay
             // attached, so the object can be reused after this call.
+            // The flag is cleared before BucketNo is reset, so a bucket that was measuring reports
+            // (false, its own number) through MeasuringFlagChangeEvent.
+            this.MeasuringFlag = false;
             this.BucketNo = 0;
             this.MaterialNo = "";
             this.MaterialName = "";
             this.LowLevel = false;
-            // BucketNo is set to 0 above before this line runs. If the flag was true,
-            // MeasuringFlagChangeEvent fires here with (false, 0), not with the bucket's former
-            // number. Move this line above the BucketNo reset if handlers need the real number.
-            this.MeasuringFlag = false;
             // Dispose uses Collapsed, while a new instance starts as Hidden. A reset bucket's lock
             // icon takes no layout space, but a fresh one still does.
             this.showBucketLock = Visibility.Collapsed;
