@@ -7,6 +7,7 @@ using AutoScale.BarcodePrint;
 using AutoScale.BarcodePrint.SystemClass;
 using AutoScale.Model;
 using Xunit;
+using ModbusSystemSetting = MODBUS.MicroScale.Business.Common.SystemManage.SystemClass.ModbusSystemSetting;
 
 namespace AutoScale.Tests.Printing
 {
@@ -115,6 +116,14 @@ namespace AutoScale.Tests.Printing
             Assert.Equal(new[] { "MachineCode", "SerialNumber" }, parts.Where(p => p.ValidFlag).OrderBy(p => p.Order).Select(p => p.Type));
             Assert.Equal(new[] { "MachineCode", "ProductCode" }, parts.Where(p => p.BarcodeFlag).OrderBy(p => p.Order).Select(p => p.Type));
             Assert.Equal(4, parts.Single(p => p.Type == "SerialNumber").Length);
+        }
+
+        [Fact]
+        public void ModbusStationLayoutIsTheOneOfTheStationNameSetBeforeIt()
+        {
+            ModbusSystemSetting.PrintStationName = "Label01";
+
+            Assert.Equal("Label01", ModbusSystemSetting.printBarcode.StationName);
         }
 
         [Fact]

@@ -71,24 +71,27 @@ namespace MODBUS.MicroScale.Business.Common.SystemManage.SystemClass
     public class ModbusSystemSetting
     {
         public static string PrintStationName;
-        public static  PrintBarcode printBarcode;
+        /// <summary>
+        /// Chosen on each read, so it follows the PrintStationName set before it. A blank name
+        /// falls back to "Scale01"; null when no label layout has that station name.
+        /// </summary>
+        public static PrintBarcode printBarcode
+        {
+            get { return LoadDeviceXml.printBarcodes.Where(n => n.StationName == (string.IsNullOrWhiteSpace(PrintStationName) ? "Scale01" : PrintStationName)).FirstOrDefault<PrintBarcode>(); }
+        }
         public static PrintBarcode printErrorBarcode;
 
         static ModbusSystemSetting()
         {
             try
             {
-                // This runs once, before any other static member of this class is used, so a later
-                // assignment to PrintStationName does not change printBarcode. A blank name falls
-                // back to "Scale01".
-                printBarcode = LoadDeviceXml.printBarcodes.Where(n => n.StationName == (string.IsNullOrWhiteSpace(PrintStationName) ? "Scale01" : PrintStationName)).FirstOrDefault<PrintBarcode>();
-                // Either field stays null when no label layout has a matching station name.
+                // This field stays null when no label layout has a matching station name.
                 printErrorBarcode = LoadDeviceXml.printBarcodes.Where(n => n.StationName == "Scale01Error").FirstOrDefault<PrintBarcode>();
             }
             catch (Exception ex)
             {
-                // A failure is only logged, so both layouts stay null and type initialization does
-                // not fail.
+                // A failure is only logged, so the error layout stays null and type initialization
+                // does not fail.
                 global::Common.Log.GetIns().WriteErrorLog(ex);
             }
             
