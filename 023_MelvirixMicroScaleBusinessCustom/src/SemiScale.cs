@@ -2002,7 +2002,8 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             item.Value = int.Parse(Math.Floor((decimal)BucketDoor * (decimal)Math.Pow(10, item.DecimalDigit)).ToString()).ToString();
                         }
                         items[2] = item;
-                        item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1072).FirstOrDefault();
+                        // The feeding flag, on the point after the door's.
+                        item = ISubGroupMStationFeedin.DeviceGroup.ListItems.Where(w => w.ClientHandle == 1073).FirstOrDefault();
                         if (item != null)
                         {
                             item.Value = "1";

@@ -100,7 +100,8 @@ namespace AutoScale.Tests.Templates
                     G("PCControlPause", 300, Point("Pause", 1)),
                     G("SystemStatusFlag", 350, Point("STA_FG", 1)),
                     G("WeighingLight", 400, Point("R", 1), Point("G", 2), Point("Y", 3)),
-                    G("MStationManual", 500, Point("UpRealSubt", (int)MStationOperationEnum.MStationUpRealSubtInit), Point("StepDeviation", 1064, 1)),
+                    G("MStationManual", 500, Point("UpRealSubt", (int)MStationOperationEnum.MStationUpRealSubtInit), Point("StepDeviation", 1064, 1),
+                        Point("PositStop", 1113), Point("Station", 1066), Point("Door", 1072), Point("Feeding", 1073)),
                 }
             };
             SystemClass.SubsystemSetting.IDeviceService = new DeviceServer { ListItems = new List<Channel<Group<Item>>> { channel } };
@@ -195,6 +196,18 @@ namespace AutoScale.Tests.Templates
             Assert.Equal("1", write.Item2[0].Value);
             Assert.Equal(1064, write.Item2[1].ClientHandle);
             Assert.Equal("120", write.Item2[1].Value);
+        }
+
+        [Fact]
+        public void Feed_in_sends_the_station_and_door_with_the_stop_and_feeding_flags()
+        {
+            Plc plc = new Plc();
+            SemiScale scale = Scale(plc);
+
+            scale.WriteMStationFeedin(5, 3);
+
+            var write = Next(plc.Writes, w => w.Item1 == "MStationManual");
+            Assert.Equal(new[] { "1113=1", "1066=5", "1072=3", "1073=1" }, write.Item2.Select(i => i.ClientHandle + "=" + i.Value));
         }
     }
 }
