@@ -26,17 +26,18 @@ namespace DeviceOpcNet {
             try {
                 //连接远程服务器
                 Opc.Server[] servers = this.m_discovery.GetAvailableServers(Specification.COM_DA_20, DeviceServer.RemoteIP, null);
+                Opc.Da.Server found = null;
                 if (servers != null) {
                     foreach (Opc.Da.Server _server in servers) {
                         if (string.Compare(_server.Name, string.Format("{0}{1}", DeviceServer.RemoteIP == "127.0.0.1" || DeviceServer.RemoteIP == "localhost" ? "" : string.Format("{0}.", DeviceServer.RemoteIP), DeviceServer.ServerName), true) == 0) {
-                            this.m_server = _server;
+                            found = _server;
                             break;
                         }
                     }
                 }
-                // m_server keeps the last matched server, so a later call with no match still
-                // connects to that earlier server.
-                if (this.m_server != null) {
+                // With no match m_server keeps the earlier server and false is returned.
+                if (found != null) {
+                    this.m_server = found;
                     this.m_server.Connect();
                     //连接状态的数据变更事件绑定到OPC服务实现的事件中
                     this.m_server.ServerShutdown += new ServerShutdownEventHandler(m_server_ServerShutdown);

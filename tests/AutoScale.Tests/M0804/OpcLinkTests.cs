@@ -101,5 +101,16 @@ namespace AutoScale.Tests.M0804
             set("SystemRun.RunComplete", true);
             saw("run complete");
         }
+
+        [Fact]
+        public void ConnectToAServerNotFoundFailsAfterAnEarlierConnect()
+        {
+            XElement named = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OPCSettings.xml")).Root.Element("DeviceServer");
+            string name = named.Attribute("ServerName").Value, host = named.Attribute("RemoteIP").Value;
+            Environment.SetEnvironmentVariable("OPCDA_SERVERS", name);
+            var server = new DeviceOpcNetEx.Server();
+            Assert.True(server.ConnectRemoteServer(new global::DeviceService.Device.DeviceServer { ServerName = name, RemoteIP = host }));
+            Assert.False(server.ConnectRemoteServer(new global::DeviceService.Device.DeviceServer { ServerName = name + "2", RemoteIP = host }));
+        }
     }
 }
