@@ -364,8 +364,7 @@ namespace RS4In4Out
                 return;
             }
 
-            // OnLine reads true only while a receive event is being handled. The finally block
-            // sets it back to false.
+            // OnLine reads true from the first received data until the port is closed.
             m_IsReceiving = true;
             stateTime = 0;
             try
@@ -415,10 +414,6 @@ namespace RS4In4Out
             }
             catch (Exception ex)
             {
-            }
-            finally
-            {
-                m_IsReceiving = false;
             }
 
         }
@@ -629,6 +624,7 @@ namespace RS4In4Out
                 // Set before closing, so a receive event that fires during the close returns
                 // early.
                 m_IsTryToClosePort = true;
+                m_IsReceiving = false;
                 if (ComDevice != null)
                 {
                     if (ComDevice.IsOpen)

@@ -27,6 +27,10 @@ namespace AutoScale.Tests.Foundation
                 Assert.True(Loopback.Wait(() => state != null));
                 Assert.True(state[StateID.I5]);
                 Assert.False(state[StateID.Output1]);
+                // the board has answered, so it reads online until the port is closed
+                Assert.True(rs.OnLine);
+                rs.Close();
+                Assert.False(rs.OnLine);
             }
         }
 
