@@ -218,7 +218,10 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
         //是否清零
         public bool IsZeroing = false;
         public bool IsEmptyBucketing = false;
-        public decimal EmptyBucketWG = 0;
+        // Each machine's tare, by MachineCode. Machine 1 runs the read loop for every station and
+        // subtracts the tare of the station that answered.
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<int, decimal> EmptyBucketWGs = new System.Collections.Concurrent.ConcurrentDictionary<int, decimal>();
+        public decimal EmptyBucketWG { get { return EmptyBucketWGs.GetOrAdd(MachineCode, 0); } set { EmptyBucketWGs[MachineCode] = value; } }
 
         bool isState = false;
         int sleepTime = 0;
@@ -630,40 +633,40 @@ namespace MODBUS.MicroScale.Business.CustomMachine.ManualScaleSWS
                 ArrayList arr1 = new ArrayList();
                 arr1.Add(stationNo.ToString() + ":  " + (dataValue / 10).ToString());
                 Log.GetIns().WriteReadmeLog(arr1, LogType.STACKINGPRODUCTION, "Value");
-                // Each slot gets raw/10 minus this instance's EmptyBucketWG. Raw 12345 with
-                // EmptyBucketWG 200 stores 1234.5 − 200 = 1034.5. Keys other than "1" to "10"
+                // Each slot gets raw/10 minus the EmptyBucketWG of that station's machine. Raw 12345
+                // with a tare of 200 stores 1234.5 − 200 = 1034.5. Keys other than "1" to "10"
                 // store nothing.
                 switch (stationNo)
                 {
                     case "1":
-                        RealTimeValue.RealTimeWeighing.NO_1 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_1 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(1, 0);
                         break;
                     case "2":
-                        RealTimeValue.RealTimeWeighing.NO_2 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_2 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(2, 0);
                         break;
                     case "3":
-                        RealTimeValue.RealTimeWeighing.NO_3 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_3 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(3, 0);
                         break;
                     case "4":
-                        RealTimeValue.RealTimeWeighing.NO_4 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_4 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(4, 0);
                         break;
                     case "5":
-                        RealTimeValue.RealTimeWeighing.NO_5 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_5 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(5, 0);
                         break;
                     case "6":
-                        RealTimeValue.RealTimeWeighing.NO_6 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_6 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(6, 0);
                         break;
                     case "7":
-                        RealTimeValue.RealTimeWeighing.NO_7 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_7 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(7, 0);
                         break;
                     case "8":
-                        RealTimeValue.RealTimeWeighing.NO_8 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_8 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(8, 0);
                         break;
                     case "9":
-                        RealTimeValue.RealTimeWeighing.NO_9 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_9 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(9, 0);
                         break;
                     case "10":
-                        RealTimeValue.RealTimeWeighing.NO_10 = dataValue / 10 - EmptyBucketWG;
+                        RealTimeValue.RealTimeWeighing.NO_10 = dataValue / 10 - EmptyBucketWGs.GetOrAdd(10, 0);
                         break;
                 }
             }
